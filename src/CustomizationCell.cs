@@ -11,7 +11,7 @@ public class CustomizationCell : GameTableViewCell
     public void OnClick()
     {
         Hashtable htMessage = new Hashtable();
-        htMessage[PopupProperty.Prefab] = CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.CustomizationPopup);
-        CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.AddPopupToQueueAndShow(htMessage);
+        htMessage[PopupProperty.Prefab] = SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.CustomizationPopup);
+        SceneInstance<CalviNor.PopupManager>.Instance.AddPopupToQueueAndShow(htMessage);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using Parse;
 using CalviNor;
 using UnityEngine.Scripting;
+using UnityEngine;
 
 /// <summary>
 /// 每日獎勵相關設定

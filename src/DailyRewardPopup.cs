@@ -100,7 +100,7 @@ public class DailyRewardPopup : SimplePopup
 		{
 			// Bundle rows need at least four values; index 1 scales with the prestige bonus and
 			// index 3 with stage gold.
-			float prestigePointBonus = data.Value[1] * DataCenter.Instance.GetPrestigeBonus();
+			float prestigePointBonus = data.Value[1] * DataCenter.Instance.GetPrestigeBonus(false);
 			double artifactBonus = data.Value[3] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold;
 			currentRewardDes = string.Format(Language.Get(curData.Desc, "Game"), data.Value[0], " + " + prestigePointBonus,
 				" + " + data.Value[2], " + " + artifactBonus.ToDecimalDisplay());

@@ -2,7 +2,7 @@ using UnityEngine;
 using CalviNor;
 using System.Collections;
 using System.Collections.Generic;
-using EnemyState;
+using static FairyAnimator;
 using UnityEngine.UI;
 using System;
 

@@ -263,7 +263,7 @@ public class HeroCell : GameTableViewCell
                 levelupButtonImage.NormalSprite = HeroesTableView.Sprites.GetSpriteByName("btn_die");
 
                 long cost;
-                levelupButtonImage.SetStatus(DataCenter.Instance.CheckReviveCost(data.Id, out cost) ? ButtonStatus.Normal : ButtonStatus.Deactive);
+                levelupButtonImage.SetStatus(DataCenter.Instance.CheckReviveCost(data.Id, out cost, 0f) ? ButtonStatus.Normal : ButtonStatus.Deactive);
                 levelupButton.AllowMultipleButton = false;
 
                 price.text = $"<sprite=1> {cost}";
@@ -357,7 +357,7 @@ public class HeroCell : GameTableViewCell
                     }
                     break;
                 case ButtonAction.Recover:
-                    if (SceneInstance<ActionController>.Instance.ReviveHero(heroId))
+                    if (SceneInstance<ActionController>.Instance.ReviveHero(heroId, 0f))
                     {
                         icon.transform.SetGlowFrame();
                     }
@@ -472,8 +472,8 @@ public class HeroCell : GameTableViewCell
             htMessage["weaponDesc"] = string.Format(Evmevan.Language.Get("txt_weapon_level"), GameSave.GetWeaponLevel(heroId), SystemExtensions.ToPercentage(GameSave.GetWeaponModifier(heroId)));
 
 
-            htMessage[PopupProperty.Prefab] = CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.HeroDetailPopup);
-            CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.AddPopupToQueueAndShow(htMessage);
+            htMessage[PopupProperty.Prefab] = SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.HeroDetailPopup);
+            SceneInstance<CalviNor.PopupManager>.Instance.AddPopupToQueueAndShow(htMessage);
         }
         else
         {

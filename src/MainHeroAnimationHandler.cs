@@ -9,6 +9,11 @@ public enum HeroAnimation
     Attack,
     Skill,
     JumpAttack,
+    Ready,
+    HitPoint,
+    Dead,
+    DeadIdle,
+    UniqueSkill,
 }
 
 public class MainHeroAnimationHandler : MonoBehaviour

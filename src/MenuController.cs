@@ -200,7 +200,7 @@ public class MenuController : MonoBehaviour
         {
             case MenuContent.Skill:
                 scrollBG.PlayReverse();
-                scrollPointer.Rotate(null, isAntiClockWise: true);
+                scrollPointer.Rotate(null);
                 break;
             case MenuContent.Hiden:
                 break;
@@ -208,7 +208,7 @@ public class MenuController : MonoBehaviour
                 scrollBG.PlayForward();
                 if (previousMenu == MenuContent.Skill)
                 {
-                    scrollPointer.Rotate(null, isAntiClockWise: true);
+                    scrollPointer.Rotate(null);
                 }
                 break;
         }

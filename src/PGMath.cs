@@ -3,10 +3,14 @@ using UnityEngine;
 
 public static class PGMath {
 
-	public static long CeilToLong(double value) {
+	public static long CeilToLong(this double value) {
         // The cast does not check for overflow, so values outside the long range give an undefined
         // result.
         return (long)Math.Ceiling(value);
+    }
+
+	public static long CeilToLong(this float value) {
+        return CeilToLong((double)value);
     }
 
 	public static long Max(long value1, long value2) {

@@ -739,21 +739,21 @@ public class SocialMenu : MonoBehaviour
 
     public void ShareSuccessPopup(){
         Hashtable args = new Hashtable();
-        args[PopupProperty.Prefab] = CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
+        args[PopupProperty.Prefab] = SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
         args[PopupProperty.Title] = "txt_success";
         args[PopupProperty.Description] = "txt_shared";
         args[PopupProperty.ConfirmButton] = new CalviNor.ButtonFormat("txt_ok", null, SpriteAlignment.BottomCenter, false, new Vector3(0f, 100f, 0f));
-        CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.ShowPopup(args);
+        SceneInstance<CalviNor.PopupManager>.Instance.ShowPopup(args);
     }
 
     public void ShowFacebookSharePopup()
     {
         // Needs an active popup; a null ActivePopup throws here before the share popup opens.
-        CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.ActivePopup.Close();
+        SceneInstance<CalviNor.PopupManager>.Instance.ActivePopup.Close();
 
         Hashtable args = new Hashtable();
         args[PopupProperty.Prefab] = SceneInstance<PopupManager>.Instance.GetPopupPrefab(PopupPrefab.FacebookSharePopup);
-        CalviNor.SceneInstance<CalviNor.PopupManager>.Instance.ShowPopup(args);
+        SceneInstance<CalviNor.PopupManager>.Instance.ShowPopup(args);
         SoundManager.Instance.Play("UIButtonClick");
     }
     #endregion
