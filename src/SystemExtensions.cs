@@ -31,7 +31,8 @@ public static class SystemExtensions
         {
             return sign + plain.ToString("F" + decimals, CultureInfo.InvariantCulture);
         }
-        int unit = (int)Math.Floor(Math.Log10(abs) / 3);
+        // At least K: 999.6 shown with no places rounds up to 1000, which reads "1.00K".
+        int unit = Math.Max(1, (int)Math.Floor(Math.Log10(abs) / 3));
         double mantissa = Math.Round(abs / Math.Pow(1000, unit), 2, MidpointRounding.AwayFromZero);
         // Also catches Log10 landing just below a power of 1000.
         if (mantissa >= 1000)
