@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CalviNor;
+using CalviNor.Extensions.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The base pieces: number and time formats as the game's labels show them, table keys, events,
+/// gesture directions and the one-per-scene / one-per-run components.
+/// </summary>
+public class BaseTests
+{
+    static T Field<T>(object owner, string name)
+    {
+        for (Type t = owner.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (f != null) return (T)f.GetValue(owner);
+        }
+        throw new MissingFieldException(owner.GetType().Name, name);
+    }
+
+    static string CountdownText(string formatType, double secondsLeft)
+    {
+        CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();
+        label.SetCountDown(InGameTimer.RealTime.AddSeconds(secondsLeft), null, "0d 00:00:00");
+        label.FormatType = formatType;
+        label.TimeUpdate();
+        return Field<TextMeshProUGUI>(label, "countdownText").text;
+    }
+
+    [Theory]
+    [InlineData("countdown", 90061.5, "1d 01:01:01")]
+    [InlineData("countdown", 59.5, "0d 00:00:59")]
+    [InlineData("countdownSimple", 90061.5, "1d 1h")]
+    [InlineData("countdownSimple", 3725.5, "1h 2m")]
+    [InlineData("countdownSimple", 65.5, "1m 5s")]
+    [InlineData("countdownWithoutDay", 90061.5, "25:01:01")]
+    [InlineData("", 90061.5, "25:01:01")]
+    [InlineData("", 125.9, "02:05")]
+    public void CountdownLabelShowsTheTimeLeftInItsFormat(string formatType, double secondsLeft, string expected)
+    {
+        Assert.Equal(expected, CountdownText(formatType, secondsLeft));
+    }
+
+    [Fact]
+    public void CountdownLabelShowsItsIdleMessageAndCallsBackOncePassed()
+    {
+        CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();
+        int ended = 0;
+        label.SetCountDown(InGameTimer.RealTime.AddSeconds(-1), () => ended++, "0d 00:00:00");
+        label.FormatType = "countdown";
+        label.TimeUpdate();
+        Assert.Equal("0d 00:00:00", Field<TextMeshProUGUI>(label, "countdownText").text);
+        Assert.Equal(1, ended);
+    }
+
+    [Fact]
+    public void FairyTimerShowsWholeSecondsLeft()
+    {
+        FairyTimer timer = new GameObject("FairyTimer").AddComponent<FairyTimer>();
+        timer.OnCounting(65.9f, 120f);
+        Assert.Equal("01:05", Field<TextMeshProUGUI>(timer, "timeText").text);
+        timer.OnCounting(3600f, 7200f);
+        Assert.Equal("01:00:00", Field<TextMeshProUGUI>(timer, "timeText").text);
+    }
+
+    [Theory]
+    [InlineData(0d, "0")]
+    [InlineData(12.5d, "13")]
+    [InlineData(999d, "999")]
+    [InlineData(999.6d, "1.00K")]
+    [InlineData(1234d, "1.23K")]
+    [InlineData(123456d, "123.46K")]
+    [InlineData(999995d, "1.00M")]
+    [InlineData(1234567d, "1.23M")]
+    [InlineData(2.5e9d, "2.50B")]
+    [InlineData(1e12d, "1.00T")]
+    [InlineData(1.5e15d, "1.50aa")]
+    [InlineData(1e18d, "1.00ab")]
+    [InlineData(1e93d, "1.00bb")]
+    [InlineData(-2500d, "-2.50K")]
+    public void BigNumbersShowTwoPlacesAndAUnit(double value, string expected)
+    {
+        Assert.Equal(expected, value.ToDecimalDisplay());
+        Assert.Equal(expected, SystemExtensions.ToDecimalDisplay(value));
+    }
+
+    [Fact]
+    public void NumbersBelowAThousandShowTheAskedPlaces()
+    {
+        // AchievementHandler.ReportProgress shows progress as "120.00/500.00".
+        Assert.Equal("120.00/500.00", 120d.ToDecimalDisplay(2) + "/" + 500d.ToDecimalDisplay(2));
+        Assert.Equal("1.50K", 1500d.ToDecimalDisplay(2));
+        Assert.Equal("42", 42L.ToDecimalDisplay());
+    }
+
+    [Theory]
+    [InlineData(0.25f, "25%")]
+    [InlineData(0.125f, "12.5%")]
+    [InlineData(0.07f, "7%")]
+    [InlineData(1.5f, "150%")]
+    [InlineData(0.333333f, "33.33%")]
+    public void FractionsShowAsPercentages(float value, string expected)
+    {
+        Assert.Equal(expected, value.ToPercentage());
+    }
+
+    [Fact]
+    public void RoundKeepsTheAskedPlacesAwayFromZero()
+    {
+        // ArtifactPopup: 0.125 as a percentage to two places is 12.5.
+        Assert.Equal(12.5f, (0.125f * 100).Round(2));
+        Assert.Equal(0.13f, 0.125f.Round(2));
+    }
+
+    [Fact]
+    public void TableKeysBecomeNumbers()
+    {
+        Dictionary<int, string> rows = new Dictionary<string, string> { { "1", "a" }, { "25", "b" } }.ConvertKey();
+        Assert.Equal("b", rows[25]);
+        Assert.Equal(2, rows.Count);
+        Assert.Throws<FormatException>(() => new Dictionary<string, int> { { "x", 1 } }.ConvertKey());
+    }
+
+    [Fact]
+    public void SafeInvokeCallsEveryListenerAndIgnoresNone()
+    {
+        List<int> got = new List<int>();
+        MethodInt method = null;
+        method.SafeInvoke(1);
+        method += v => got.Add(v);
+        method += v => got.Add(v * 10);
+        method.SafeInvoke(2);
+        SystemExtensions.SafeInvoke(method, new object[] { 3 });
+        Assert.Equal(new[] { 2, 20, 3, 30 }, got);
+    }
+
+    [Fact]
+    public void SafeInvokeLetsAListenersExceptionThroughAsItself()
+    {
+        MethodVoid method = () => throw new InvalidOperationException("listener");
+        Assert.Equal("listener", Assert.Throws<InvalidOperationException>(() => method.SafeInvoke()).Message);
+    }
+
+    [Fact]
+    public void ReviveCostRoundsPartPeriodsUp()
+    {
+        // Every 180 s of revive time left costs one gem, rounded up.
+        Assert.Equal(1L, GameSetting.GetReviveCost(180f));
+        Assert.Equal(2L, GameSetting.GetReviveCost(181f));
+        Assert.Equal(8L, (7.5f).CeilToLong());
+    }
+
+    [Fact]
+    public void GestureStrokesAreReadInOrderAndReversed()
+    {
+        GameObject go = new GameObject("Gesture");
+        go.SetActive(false);
+        GestureDetector detector = go.AddComponent<GestureDetector>();
+        List<Vector3> square = new List<Vector3>
+        {
+            new Vector3(0, 0), new Vector3(10, 0), new Vector3(10, 10), new Vector3(0, 10), new Vector3(0, 0), new Vector3(10, 10),
+        };
+        List<int> pattern = detector.GeneratePattern(square);
+        Assert.Equal(new[] { GestureStroke.Right, GestureStroke.Up, GestureStroke.Left, GestureStroke.Down, GestureStroke.RightUp },
+            pattern.ConvertAll(code => (GestureStroke)code));
+        // Drawn backwards: from (10,10) down-left to (0,0), then up, right, down, left.
+        Assert.Equal(new[] { GestureStroke.LeftDown, GestureStroke.Up, GestureStroke.Right, GestureStroke.Down, GestureStroke.Left },
+            detector.Reverse(pattern).ConvertAll(code => (GestureStroke)code));
+    }
+
+    [Fact]
+    public void UnixTimeIsReadAsUtc()
+    {
+        DateTime date = Tools.UnixTimeStampToDateTime(86400 + 3600);
+        Assert.Equal(new DateTime(1970, 1, 2, 1, 0, 0, DateTimeKind.Utc), date);
+        Assert.Equal(DateTimeKind.Utc, date.Kind);
+    }
+
+    [Fact]
+    public void BirthdayGateCountsWholeYears()
+    {
+        DateTime today = DateTime.Today;
+        Assert.True(today.AddYears(-13).ValidateDateByStandardCOPPA(13));
+        Assert.False(today.AddYears(-13).AddDays(1).ValidateDateByStandardCOPPA(13));
+        Assert.True(today.AddYears(-30).ValidateDateByStandardCOPPA(13));
+    }
+}
