@@ -1,0 +1,129 @@
+// Stand-in for UnityEngine.Resources: loads from the Resources folder beside the program. Text files
+// (json, txt, csv, bytes) give a TextAsset; a `.prefab` text file names, one a line, the component types
+// of the prefab's root object; a path with no file gives a blank placeholder of the asked type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static readonly string[] textExtensions = { ".json", ".txt", ".csv", ".bytes", ".xml" };
+		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+		/// <summary>The Resources folder; the host may point it elsewhere.</summary>
+		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+		internal static void ClearCache() { cache.Clear(); }
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type type)
+		{
+			string key = path + "|" + type.FullName;
+			if (cache.TryGetValue(key, out Object found) && found) return found;
+			Object asset = LoadUncached(path, type);
+			if (asset != null) cache[key] = asset;
+			return asset;
+		}
+
+		static Object LoadUncached(string path, Type type)
+		{
+			string file = Path.Combine(root, path);
+			string name = Path.GetFileName(path);
+			if (type == typeof(Object) || type == typeof(TextAsset))
+				foreach (string ext in textExtensions)
+					if (File.Exists(file + ext)) return new TextAsset(File.ReadAllBytes(file + ext)) { name = name };
+			if (type == typeof(TextAsset)) return null;
+			bool wantsObject = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+			if (wantsObject)
+			{
+				GameObject prefab = new GameObject(name, true) { isAsset = true };
+				if (File.Exists(file + ".prefab"))
+				{
+					foreach (string line in File.ReadAllLines(file + ".prefab").Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+					{
+						Type t = FindType(line);
+						if (t == null) Debug.LogError("Prefab " + path + ": no component type " + line);
+						else prefab.AddComponent(t);
+					}
+				}
+				else prefab.isPlaceholder = true;
+				if (type == typeof(Object) || type == typeof(GameObject)) return prefab;
+				return prefab.GetComponent(type);
+			}
+			if (type.IsAbstract) return null;
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+			Object blank = (Object)Activator.CreateInstance(type, true);
+			blank.name = name;
+			return blank;
+		}
+
+		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+		internal static Type FindType(string name)
+		{
+			if (types.TryGetValue(name, out Type t)) return t;
+			t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
+				.FirstOrDefault(x => (x.FullName == name || x.Name == name) && typeof(Component).IsAssignableFrom(x));
+			return types[name] = t;
+		}
+
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			string dir = Path.Combine(root, path);
+			if (!Directory.Exists(dir)) return new T[0];
+			return Directory.GetFiles(dir).Select(f => Path.Combine(path, Path.GetFileNameWithoutExtension(f)))
+				.Distinct().Select(p => Load<T>(p)).Where(a => a != null).ToArray();
+		}
+		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
+		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+		public static ResourceRequest LoadAsync(string path, Type type)
+		{
+			var request = new ResourceRequest { asset = Load(path, type) };
+			request.Finish();
+			return request;
+		}
+		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+		public static void UnloadAsset(Object asset) { }
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return PlayerLoop.AllObjects(typeof(T), true).Cast<T>().ToArray(); }
+		public static Object[] FindObjectsOfTypeAll(Type type) { return PlayerLoop.AllObjects(type, true).ToArray(); }
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
+	/// <summary>A text or binary file from the Resources folder.</summary>
+	public class TextAsset : Object
+	{
+		readonly byte[] data;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] data) { this.data = data; }
+		public string text
+		{
+			get
+			{
+				int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+				return System.Text.Encoding.UTF8.GetString(data, skip, data.Length - skip);
+			}
+		}
+		public byte[] bytes { get { return data; } }
+		public override string ToString() { return text; }
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			so.name = type.Name;
+			return so;
+		}
+	}
+}

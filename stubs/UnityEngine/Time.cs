@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.Time: game time advanced by the PlayerLoop's fixed step, scaled by timeScale.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+		public static float fixedTime { get { return time; } }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		static float levelLoadTime;
+
+		internal static void Advance(float step)
+		{
+			frameCount++;
+			unscaledDeltaTime = step;
+			unscaledTime += step;
+			realtimeSinceStartup += step;
+			deltaTime = step * timeScale;
+			time += deltaTime;
+		}
+		internal static void LevelLoaded() { levelLoadTime = time; }
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+			frameCount = 0;
+			timeScale = 1f;
+		}
+	}
+}
