@@ -2,13 +2,12 @@ using System;
 using System.Globalization;
 using System.Runtime.ExceptionServices;
 using System.Reflection;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Display formats for numbers and times, and small helpers that the scripts call both as
 /// extension methods and as plain statics.
 /// </summary>
-public static class SystemExtensions
+public static partial class SystemExtensions
 {
     static readonly string[] units = { "", "K", "M", "B", "T" };
 
@@ -46,16 +45,6 @@ public static class SystemExtensions
     public static string ToDecimalDisplay(this long value, int decimals = 0)
     {
         return ToDecimalDisplay((double)value, decimals);
-    }
-
-    public static string ToDecimalDisplay(this ObscuredDouble value)
-    {
-        return ToDecimalDisplay((double)value);
-    }
-
-    public static string ToDecimalDisplay(this ObscuredLong value)
-    {
-        return ToDecimalDisplay((double)(long)value);
     }
 
     static string UnitName(int unit)
