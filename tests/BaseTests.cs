@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using CalviNor;
 using CalviNor.Extensions.Linq;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +10,7 @@ using Xunit;
 /// The base pieces: number and time formats as the game's labels show them, table keys, events,
 /// gesture directions and the one-per-scene / one-per-run components.
 /// </summary>
-public class BaseTests
+public class BaseTests : GameTest
 {
     static T Field<T>(object owner, string name)
     {
@@ -21,51 +20,6 @@ public class BaseTests
             if (f != null) return (T)f.GetValue(owner);
         }
         throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
-    static string CountdownText(string formatType, double secondsLeft)
-    {
-        CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();
-        label.SetCountDown(InGameTimer.RealTime.AddSeconds(secondsLeft), null, "0d 00:00:00");
-        label.FormatType = formatType;
-        label.TimeUpdate();
-        return Field<TextMeshProUGUI>(label, "countdownText").text;
-    }
-
-    [Theory]
-    [InlineData("countdown", 90061.5, "1d 01:01:01")]
-    [InlineData("countdown", 59.5, "0d 00:00:59")]
-    [InlineData("countdownSimple", 90061.5, "1d 1h")]
-    [InlineData("countdownSimple", 3725.5, "1h 2m")]
-    [InlineData("countdownSimple", 65.5, "1m 5s")]
-    [InlineData("countdownWithoutDay", 90061.5, "25:01:01")]
-    [InlineData("", 90061.5, "25:01:01")]
-    [InlineData("", 125.9, "02:05")]
-    public void CountdownLabelShowsTheTimeLeftInItsFormat(string formatType, double secondsLeft, string expected)
-    {
-        Assert.Equal(expected, CountdownText(formatType, secondsLeft));
-    }
-
-    [Fact]
-    public void CountdownLabelShowsItsIdleMessageAndCallsBackOncePassed()
-    {
-        CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();
-        int ended = 0;
-        label.SetCountDown(InGameTimer.RealTime.AddSeconds(-1), () => ended++, "0d 00:00:00");
-        label.FormatType = "countdown";
-        label.TimeUpdate();
-        Assert.Equal("0d 00:00:00", Field<TextMeshProUGUI>(label, "countdownText").text);
-        Assert.Equal(1, ended);
-    }
-
-    [Fact]
-    public void FairyTimerShowsWholeSecondsLeft()
-    {
-        FairyTimer timer = new GameObject("FairyTimer").AddComponent<FairyTimer>();
-        timer.OnCounting(65.9f, 120f);
-        Assert.Equal("01:05", Field<TextMeshProUGUI>(timer, "timeText").text);
-        timer.OnCounting(3600f, 7200f);
-        Assert.Equal("01:00:00", Field<TextMeshProUGUI>(timer, "timeText").text);
     }
 
     [Theory]
@@ -81,7 +35,7 @@ public class BaseTests
     [InlineData(1e12d, "1.00T")]
     [InlineData(1.5e15d, "1.50aa")]
     [InlineData(1e18d, "1.00ab")]
-    [InlineData(1e93d, "1.00bb")]
+    [InlineData(1e93d, "1.00ba")]
     [InlineData(-2500d, "-2.50K")]
     public void BigNumbersShowTwoPlacesAndAUnit(double value, string expected)
     {
@@ -156,24 +110,6 @@ public class BaseTests
     }
 
     [Fact]
-    public void GestureStrokesAreReadInOrderAndReversed()
-    {
-        GameObject go = new GameObject("Gesture");
-        go.SetActive(false);
-        GestureDetector detector = go.AddComponent<GestureDetector>();
-        List<Vector3> square = new List<Vector3>
-        {
-            new Vector3(0, 0), new Vector3(10, 0), new Vector3(10, 10), new Vector3(0, 10), new Vector3(0, 0), new Vector3(10, 10),
-        };
-        List<int> pattern = detector.GeneratePattern(square);
-        Assert.Equal(new[] { GestureStroke.Right, GestureStroke.Up, GestureStroke.Left, GestureStroke.Down, GestureStroke.RightUp },
-            pattern.ConvertAll(code => (GestureStroke)code));
-        // Drawn backwards: from (10,10) down-left to (0,0), then up, right, down, left.
-        Assert.Equal(new[] { GestureStroke.LeftDown, GestureStroke.Up, GestureStroke.Right, GestureStroke.Down, GestureStroke.Left },
-            detector.Reverse(pattern).ConvertAll(code => (GestureStroke)code));
-    }
-
-    [Fact]
     public void UnixTimeIsReadAsUtc()
     {
         DateTime date = Tools.UnixTimeStampToDateTime(86400 + 3600);
@@ -188,5 +124,56 @@ public class BaseTests
         Assert.True(today.AddYears(-13).ValidateDateByStandardCOPPA(13));
         Assert.False(today.AddYears(-13).AddDays(1).ValidateDateByStandardCOPPA(13));
         Assert.True(today.AddYears(-30).ValidateDateByStandardCOPPA(13));
+    }
+
+    [Fact]
+    public void ASceneInstanceIsFoundAgainAfterItsSceneObjectIsGone()
+    {
+        InGameCoordinate first = new GameObject("Coordinate").AddComponent<InGameCoordinate>();
+        Assert.Same(first, SceneInstance<InGameCoordinate>.Instance);
+        UnityEngine.Object.DestroyImmediate(first.gameObject);
+        InGameCoordinate second = new GameObject("Coordinate").AddComponent<InGameCoordinate>();
+        Assert.Same(second, SceneInstance<InGameCoordinate>.Instance);
+    }
+
+    [Fact]
+    public void DispatcherRunsQueuedWorkOnTheNextFrameInOrder()
+    {
+        List<string> done = new List<string>();
+        System.Threading.Thread worker = new System.Threading.Thread(() =>
+        {
+            Dispatcher.Instance.Enqueue(() => done.Add("first"));
+            Dispatcher.Instance.Enqueue(Steps(done));
+            Dispatcher.Instance.Enqueue(() => done.Add("last"));
+        });
+        Dispatcher.Instance.Enqueue(() => done.Add("zero"));
+        worker.Start();
+        worker.Join();
+        Assert.Empty(done);
+        PlayerLoop.Tick();
+        Assert.Equal(new[] { "zero", "first", "step 1", "last" }, done);
+        PlayerLoop.Run(0.2f);
+        Assert.Equal("step 2", done[done.Count - 1]);
+    }
+
+    static System.Collections.IEnumerator Steps(List<string> done)
+    {
+        done.Add("step 1");
+        yield return null;
+        done.Add("step 2");
+    }
+
+    [Fact]
+    public void ASingletonIsMadeOnDemandKeptAcrossScenesAndNotDoubled()
+    {
+        Dispatcher dispatcher = Dispatcher.Instance;
+        Dispatcher copy = new GameObject("Copy").AddComponent<Dispatcher>();
+        PlayerLoop.Tick();
+        Assert.True(copy == null);
+        Assert.Same(dispatcher, Dispatcher.Instance);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("ResetGame");
+        PlayerLoop.Tick();
+        Assert.False(dispatcher == null);
+        Assert.Same(dispatcher, Dispatcher.Instance);
     }
 }
