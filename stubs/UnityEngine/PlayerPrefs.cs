@@ -19,7 +19,7 @@ namespace UnityEngine
 				if (values == null || loadedFrom != path)
 				{
 					loadedFrom = path;
-					values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(path)) : new Dictionary<string, object>();
+					values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) : new Dictionary<string, object>();
 				}
 				return values;
 			}
