@@ -19,11 +19,6 @@ public static class GameSave
     /// </summary>
     public static List<GameSaveInterface> SaveObjectList = new List<GameSaveInterface>();
 
-    /// <summary>
-    /// Hero levels read so far. ResetHeroLevelDict empties it when the save underneath is replaced.
-    /// </summary>
-    private static Dictionary<int, int> heroLevelDict = new Dictionary<int, int>();
-
     #region Storage
 
     private static List<string> KeyList()
@@ -59,7 +54,15 @@ public static class GameSave
         }
         keys.RemoveAll(deleted.Contains);
         PlayerPrefs.SetString(KeyListKey, string.Join(",", keys));
-        heroLevelDict.Clear();
+    }
+
+    /// <summary>
+    /// True for a per-id key under the prefix (the id follows it), so "HERO_LEVEL_3" matches
+    /// "HERO_LEVEL_" but "HERO_LEVEL_UP_TIMES" does not.
+    /// </summary>
+    private static bool IsIdKey(string key, string prefix)
+    {
+        return key.Length > prefix.Length && key.StartsWith(prefix, StringComparison.Ordinal) && char.IsDigit(key[prefix.Length]);
     }
 
     private static int GetInt(string key, int defaultValue = 0)
@@ -129,8 +132,8 @@ public static class GameSave
             "STORE_MONSTER_COUNT_MODIFIER", "LAST_ACTIVE_EFFECT"
         };
         string[] runPrefixes = { "HERO_EVOLVE_", "HERO_DEAD_TIME_", "ACTIVE_SKILL_LEVEL_", "ACTIVE_SKILL_COOLDOWN_", "PASSIVE_SKILL_" };
-        DeleteKeys(key => runKeys.Contains(key) || Array.Exists(runPrefixes, key.StartsWith)
-            || (key.StartsWith("HERO_LEVEL_") && GetInt(key) >= 0));
+        DeleteKeys(key => runKeys.Contains(key) || Array.Exists(runPrefixes, prefix => IsIdKey(key, prefix))
+            || (IsIdKey(key, "HERO_LEVEL_") && GetInt(key) >= 0));
         PlayerPrefs.Save();
     }
 
@@ -150,9 +153,13 @@ public static class GameSave
         PlayerPrefs.Save();
     }
 
+    /// <summary>
+    /// Clears every saved hero level (the main hero back to 1, the others to 0), so a save applied
+    /// afterwards brings only its own heroes.
+    /// </summary>
     public static void ResetHeroLevelDict()
     {
-        heroLevelDict.Clear();
+        DeleteKeys(key => IsIdKey(key, "HERO_LEVEL_"));
     }
 
     /// <summary>
@@ -335,22 +342,8 @@ public static class GameSave
     /// The main hero (0) starts at level 1, the others at 0 (locked). A premium hero bought but not
     /// yet on the field is -1, on the field -2.
     /// </summary>
-    public static int GetHeroLevel(int id)
-    {
-        int level;
-        if (!heroLevelDict.TryGetValue(id, out level))
-        {
-            level = GetInt("HERO_LEVEL_" + id, id == 0 ? 1 : 0);
-            heroLevelDict[id] = level;
-        }
-        return level;
-    }
-
-    public static void SetHeroLevel(int id, int level)
-    {
-        heroLevelDict[id] = level;
-        SetInt("HERO_LEVEL_" + id, level);
-    }
+    public static int GetHeroLevel(int id) { return GetInt("HERO_LEVEL_" + id, id == 0 ? 1 : 0); }
+    public static void SetHeroLevel(int id, int level) { SetInt("HERO_LEVEL_" + id, level); }
 
     public static int GetHeroEvolveCount(int id) { return GetInt("HERO_EVOLVE_" + id); }
     public static void SetHeroEvolveCount(int id, int count) { SetInt("HERO_EVOLVE_" + id, count); }
