@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using CalviNor;
+using CalviNor.Extensions;
 using CalviNor.Extensions.Linq;
 using UnityEngine;
 using Xunit;
@@ -175,5 +176,47 @@ public class BaseTests : GameTest
         PlayerLoop.Tick();
         Assert.False(dispatcher == null);
         Assert.Same(dispatcher, Dispatcher.Instance);
+    }
+
+    [Fact]
+    public void CopiesAndInstancesArePlacedByTheirRules()
+    {
+        Transform parent = new GameObject("Parent").transform;
+        parent.position = new Vector3(10, 0, 0);
+        GameObject prefab = new GameObject("Prefab");
+        prefab.transform.position = new Vector3(1, 2, 0);
+
+        // World objects keep the prefab's place; UI keeps its place relative to the parent.
+        Assert.Equal(new Vector3(1, 2, 0), prefab.ToInstantiate(parent).transform.position);
+        GameObject ui = prefab.ToInstantiateForUI(parent);
+        Assert.Equal(new Vector3(11, 2, 0), ui.transform.position);
+        Assert.Same(parent, ui.transform.parent);
+
+        GameObject copy = ui.CopyObject(prefab.transform);
+        Assert.Equal(ui.transform.position, copy.transform.position);
+        Assert.Same(prefab.transform, copy.transform.parent);
+    }
+
+    [Fact]
+    public void ChildrenAreFoundAtAnyDepthAndKeepTheirScaleWhenMoved()
+    {
+        Transform root = new GameObject("Root").transform;
+        Transform child = new GameObject("Child").transform;
+        Transform grandchild = new GameObject("Button").transform;
+        child.SetParent(root);
+        grandchild.SetParent(child);
+        Assert.Same(grandchild, root.FindRecursively("Button"));
+        Assert.Null(root.FindRecursively("Missing"));
+
+        Transform big = new GameObject("Big").transform;
+        big.localScale = new Vector3(2, 2, 2);
+        grandchild.SetParentAndKeepScale(big);
+        Assert.Same(big, grandchild.parent);
+        Assert.Equal(Vector3.one, grandchild.localScale);
+
+        GameObject[] group = { root.gameObject, big.gameObject, null };
+        group.SetActive(false);
+        Assert.False(root.gameObject.activeSelf);
+        Assert.False(big.gameObject.activeSelf);
     }
 }

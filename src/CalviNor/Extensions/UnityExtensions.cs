@@ -14,7 +14,9 @@ namespace CalviNor.Extensions
         /// </summary>
         public static GameObject ToInstantiate(this GameObject prefab, Transform parent)
         {
-            return Object.Instantiate(prefab, parent, true);
+            GameObject copy = Object.Instantiate(prefab);
+            copy.transform.SetParent(parent, true);
+            return copy;
         }
 
         /// <summary>A copy of the UI prefab under the parent, keeping its layout relative to the parent.</summary>
