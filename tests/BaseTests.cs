@@ -219,4 +219,25 @@ public class BaseTests : GameTest
         Assert.False(root.gameObject.activeSelf);
         Assert.False(big.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void SortingAndLayersReachChildrenOnlyWhenAsked()
+    {
+        GameObject hero = new GameObject("Hero");
+        MeshRenderer body = hero.AddComponent<MeshRenderer>();
+        GameObject effect = new GameObject("Effect");
+        effect.transform.SetParent(hero.transform);
+        MeshRenderer glow = effect.AddComponent<MeshRenderer>();
+
+        hero.SetSortingLayerWithOrder("Effect", 1000);
+        Assert.Equal(("Effect", 1000), (body.sortingLayerName, body.sortingOrder));
+        Assert.Equal(("Default", 0), (glow.sortingLayerName, glow.sortingOrder));
+        hero.SetSortingLayerWithOrder("Effect", 1100, true);
+        Assert.Equal(("Effect", 1100), (glow.sortingLayerName, glow.sortingOrder));
+        hero.SetSortingOrderRecursively(7);
+        Assert.Equal((7, 7), (body.sortingOrder, glow.sortingOrder));
+
+        hero.SetGameObjectLayer("UI");
+        Assert.Equal(LayerMask.NameToLayer("UI"), effect.layer);
+    }
 }
