@@ -1,0 +1,20 @@
+// Stands in for UnityEngine.UI.InputField: keeps its text and calls onValueChanged when it changes.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+
+        [SerializeField] protected string m_Text = "";
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+
+        public string text
+        {
+            get { return m_Text; }
+            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
+        }
+    }
+}
