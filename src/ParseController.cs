@@ -13,8 +13,6 @@ using UnityEngine.SceneManagement;
 using Facebook.Unity;
 
 #if UNITY_ANDROID
-using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 #endif
 
 public class ParseController :  SceneInstance<ParseController>{

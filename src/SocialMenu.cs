@@ -1,4 +1,3 @@
-using UnionAssets.FLE;
 
 using System;
 using System.Linq;

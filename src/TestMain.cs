@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using FrameWork.Stage;
 using FrameWork;
 using CalviNor;
-using Parabox.CSG;
 
 /// <summary>
 /// Debug harness with on-screen buttons for Bingo board tests and for logging the screen positions

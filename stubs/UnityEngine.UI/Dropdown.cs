@@ -23,7 +23,22 @@ namespace UnityEngine.UI
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
 
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
+        /// <summary>The label showing the chosen option; one is made on a child when none was wired.</summary>
+        public Text captionText
+        {
+            get
+            {
+                if (m_CaptionText == null)
+                {
+                    var label = new GameObject("Label");
+                    label.transform.SetParent(transform, false);
+                    m_CaptionText = label.AddComponent<Text>();
+                    RefreshShownValue();
+                }
+                return m_CaptionText;
+            }
+            set { m_CaptionText = value; RefreshShownValue(); }
+        }
 
         /// <summary>Kept within the options; a change shows the option's text and calls the listeners.</summary>
         public int value
