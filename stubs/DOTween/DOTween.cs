@@ -1,6 +1,7 @@
 // Stands in for DOTween (DG.Tweening): a tween starts playing at once and, in the frame loop
 // (UnityEngine.PlayerLoop.OnFrame, by Time.deltaTime), moves its value from where it was to the end
 // value over its duration with its ease, then calls OnComplete (after the last loop) and is gone.
+// A tween whose target is destroyed or whose setter throws is dropped, as in DOTween's safe mode.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -133,7 +134,8 @@ namespace DG.Tweening
             {
                 if (!active.Contains(t) || !t.playing) continue;
                 if (t.TargetGone) { active.Remove(t); continue; }
-                t.Step(Time.deltaTime);
+                try { t.Step(Time.deltaTime); }
+                catch (Exception e) { active.Remove(t); Debug.LogException(e); }
             }
         }
     }

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using Xunit;
+
+public class UITests : GameTest
+{
+	class FlowPlayer : SpineAnimationPlayer
+	{
+		public void SetFlow(params SpineAnimationSet[] sets) { animationFlow = new List<SpineAnimationSet>(sets); }
+	}
+
+	static SpineAnimationSet Set(string name, bool loop) { return new SpineAnimationSet(name, loop); }
+
+	[Fact]
+	public void SpineFlowMovesOnAsEachClipCompletes()
+	{
+		var go = new GameObject("fairy");
+		go.AddComponent<SkeletonGraphic>();
+		var player = go.AddComponent<FlowPlayer>();
+		player.SetFlow(Set("appear", false), Set("fly", true));
+		player.Play();
+		var state = player.AnimationController.AnimationState;
+		Assert.Equal("appear", state.GetCurrent(0).Animation.Name);
+		PlayerLoop.Run(Spine.SkeletonData.PlaceholderDuration + 0.1f);
+		Assert.Equal("fly", state.GetCurrent(0).Animation.Name);
+		// The looping clip completes each pass, but the flow has no further step: it keeps flying.
+		PlayerLoop.Run(3 * Spine.SkeletonData.PlaceholderDuration);
+		Assert.Equal("fly", state.GetCurrent(0).Animation.Name);
+	}
+
+	[Fact]
+	public void SpinePlayerWaitsEachClipsLengthBeforeTheNext()
+	{
+		var go = new GameObject("smoke");
+		go.SetActive(false);
+		go.AddComponent<SkeletonAnimation>();
+		var player = go.AddComponent<SpinePlayer>();
+		player.AddAnimation("puff");
+		player.AddAnimation("fade");
+		go.SetActive(true);
+		var state = go.GetComponent<SkeletonAnimation>().state;
+		PlayerLoop.Run(0.5f);
+		Assert.Equal("puff", state.GetCurrent(0).Animation.Name);
+		PlayerLoop.Run(Spine.SkeletonData.PlaceholderDuration);
+		Assert.Equal("fade", state.GetCurrent(0).Animation.Name);
+		Assert.Equal(new[] { "puff", "fade" }, player.GetAnimation());
+	}
+
+	[Fact]
+	public void BoostLightingTweensTheTrailToItsLevel()
+	{
+		var go = new GameObject("boost");
+		go.SetActive(false);
+		var boost = go.AddComponent<BoostLighting>();
+		var trail = go.GetComponentInChildren<ParticleSystemRenderer>(true);
+		trail.lengthScale = 3;
+		go.SetActive(true);
+		Assert.Equal(0, trail.lengthScale);
+		boost.SetLevel(BoostLighting.LightingLevel.Three);
+		PlayerLoop.Run(0.25f);
+		Assert.InRange(trail.lengthScale, 0.5f, 2.9f);
+		PlayerLoop.Run(0.3f);
+		Assert.Equal(3, trail.lengthScale, 3);
+		boost.SetLevel(BoostLighting.LightingLevel.One);
+		PlayerLoop.Run(0.6f);
+		Assert.Equal(1, trail.lengthScale, 3);
+	}
+
+	[Fact]
+	public void LimboFadesToBlackAndWhiteAndBack()
+	{
+		var limbo = new GameObject("limbo").AddComponent<LimboController>();
+		var volume = limbo.GetComponentInChildren<PostProcessVolume>(true);
+		Assert.False(volume.enabled);
+		limbo.StartLimbo(LimboController.Type.BlackWhite);
+		Assert.True(limbo.IsLimboStarted);
+		var grading = volume.profile.GetSetting<ColorGrading>();
+		PlayerLoop.Run(1f);
+		Assert.InRange(grading.saturation.value, 0.6f, 0.9f);
+		PlayerLoop.Run(1.2f);
+		Assert.Equal(limbo.value, grading.saturation.value, 3);
+		Assert.Equal(limbo.aux_value, volume.profile.GetSetting<Vignette>().intensity.value, 3);
+		limbo.EndLimbo();
+		PlayerLoop.Run(1.2f);
+		// The last frame's value is taken before its time step, so it stops a frame short of 1.
+		Assert.InRange(grading.saturation.value, 0.95f, 1f);
+		Assert.False(volume.enabled);
+		Assert.False(limbo.IsLimboStarted);
+	}
+
+	[Fact]
+	public void EventBusCallsEachListenerUntilItStops()
+	{
+		var got = new List<string>();
+		UnityEngine.Events.UnityAction<object> a = m => got.Add("a:" + m), b = m => got.Add("b:" + m);
+		EventManager.StartListening("gold", a);
+		EventManager.StartListening("gold", b);
+		EventManager.TriggerEvent("gold", 5);
+		EventManager.StopListening("gold", a);
+		EventManager.TriggerEvent("gold", 6);
+		EventManager.TriggerEvent("nobody");
+		Assert.Equal(new[] { "a:5", "b:5", "b:6" }, got);
+	}
+
+	[Fact]
+	public void WebViewReportsThatNoPageCanBeShown()
+	{
+		var view = new GameObject("web").AddComponent<UIWebView>();
+		var errors = new List<string>();
+		var external = new List<string>();
+		view.CallOnErrorEvent += errors.Add;
+		view.CallExternalEvent += external.Add;
+		view.LoadUrlAsync("https://example.invalid/a b");
+		view.LoadUrlAsync("https://external/offer");
+		PlayerLoop.Tick();
+		Assert.Single(errors);
+		Assert.Contains("https://example.invalid/a%20b", errors[0]);
+		Assert.Equal(new[] { "https://external/offer" }, external);
+	}
+}
