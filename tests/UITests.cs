@@ -31,6 +31,26 @@ public class UITests : GameTest
 	}
 
 	[Fact]
+	public void ACopiedFlowPlaysOnItsOwnSkeleton()
+	{
+		var go = new GameObject("fairy");
+		go.AddComponent<SkeletonGraphic>();
+		var player = go.AddComponent<FlowPlayer>();
+		player.SetFlow(Set("appear", false), Set("fly", true));
+		player.Play();
+		PlayerLoop.Run(Spine.SkeletonData.PlaceholderDuration / 2);
+		// The copy starts its flow on enable and is half a clip behind.
+		var copy = Object.Instantiate(player);
+		Assert.Equal("appear", copy.AnimationController.AnimationState.GetCurrent(0).Animation.Name);
+		PlayerLoop.Run(Spine.SkeletonData.PlaceholderDuration * 0.6f);
+		Assert.NotSame(player.AnimationController.AnimationState, copy.AnimationController.AnimationState);
+		Assert.Equal("fly", player.AnimationController.AnimationState.GetCurrent(0).Animation.Name);
+		Assert.Equal("appear", copy.AnimationController.AnimationState.GetCurrent(0).Animation.Name);
+		PlayerLoop.Run(Spine.SkeletonData.PlaceholderDuration / 2);
+		Assert.Equal("fly", copy.AnimationController.AnimationState.GetCurrent(0).Animation.Name);
+	}
+
+	[Fact]
 	public void SpinePlayerWaitsEachClipsLengthBeforeTheNext()
 	{
 		var go = new GameObject("smoke");

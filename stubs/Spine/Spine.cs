@@ -56,6 +56,7 @@ namespace Spine
     public class Skeleton
     {
         public bool flipX;
+        internal object owner;
         readonly Dictionary<string, string> attachments = new Dictionary<string, string>();
 
         public Skeleton(SkeletonData data) { Data = data; Skin = data.skins[0]; }

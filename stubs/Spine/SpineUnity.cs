@@ -32,12 +32,19 @@ namespace Spine.Unity
         public Skeleton skeleton { get { Initialize(false); return m_skeleton; } }
         public Skeleton Skeleton { get { return skeleton; } }
 
+        /// <summary>
+        /// Makes the skeleton (and state) unless this component has its own already: Instantiate
+        /// copies fields as they are, and a copy must not share the original's skeleton.
+        /// </summary>
         public virtual void Initialize(bool overwrite)
         {
-            if (m_skeleton != null && !overwrite) return;
+            if (!overwrite && m_skeleton != null && m_skeleton.owner == (object)this) return;
             if (skeletonDataAsset == null) skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-            m_skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false));
+            m_skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false)) { owner = this };
+            NewSkeleton();
         }
+
+        internal virtual void NewSkeleton() { }
 
         public virtual void Awake() { Initialize(false); }
 
@@ -53,12 +60,7 @@ namespace Spine.Unity
         public AnimationState state { get { Initialize(false); return m_state; } }
         public AnimationState AnimationState { get { return state; } }
 
-        public override void Initialize(bool overwrite)
-        {
-            if (m_skeleton != null && !overwrite) return;
-            base.Initialize(overwrite);
-            m_state = new AnimationState(m_skeleton.Data);
-        }
+        internal override void NewSkeleton() { m_state = new AnimationState(m_skeleton.Data); }
 
         public virtual void Update() { state.Update(Time.deltaTime * timeScale); }
     }
@@ -76,9 +78,9 @@ namespace Spine.Unity
 
         public void Initialize(bool overwrite)
         {
-            if (m_skeleton != null && !overwrite) return;
+            if (!overwrite && m_skeleton != null && m_skeleton.owner == (object)this) return;
             if (skeletonDataAsset == null) skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-            m_skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false));
+            m_skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false)) { owner = this };
             m_state = new AnimationState(m_skeleton.Data);
         }
 

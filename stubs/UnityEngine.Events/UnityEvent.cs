@@ -11,6 +11,8 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         readonly List<Delegate> listeners = new List<Delegate>();
+        /// <summary>The component whose own event this is; a copy of that component gets a new one.</summary>
+        internal object owner;
 
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { listeners.Remove(d); }

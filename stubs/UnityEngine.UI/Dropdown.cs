@@ -21,7 +21,8 @@ namespace UnityEngine.UI
         [SerializeField] Text m_CaptionText;
         [SerializeField] int m_Value;
         public List<OptionData> options = new List<OptionData>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
+        DropdownEvent m_OnValueChanged;
+        public DropdownEvent onValueChanged { get { return Own(ref m_OnValueChanged); } }
 
         /// <summary>The label showing the chosen option; one is made on a child when none was wired.</summary>
         public Text captionText

@@ -9,7 +9,8 @@ namespace UnityEngine.UI
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = "";
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        OnChangeEvent m_OnValueChanged;
+        public OnChangeEvent onValueChanged { get { return Own(ref m_OnValueChanged); } }
 
         public string text
         {

@@ -13,6 +13,16 @@ namespace UnityEngine.UI
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+        /// <summary>
+        /// The component's own event: Instantiate copies fields as they are, and a copied component
+        /// must not share the original's runtime listeners (Unity does not copy them either).
+        /// </summary>
+        internal T Own<T>(ref T e) where T : UnityEventBase, new()
+        {
+            if (e == null || e.owner != (object)this) e = new T { owner = this };
+            return e;
+        }
+
         public Image image
         {
             get { return m_TargetGraphic as Image ?? GetComponent<Image>(); }
@@ -27,15 +37,16 @@ namespace UnityEngine.UI
         /// <summary>A tap: calls the onClick listeners when the button is active and interactable.</summary>
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && interactable) onClick.Invoke(); }
 
-        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        ButtonClickedEvent m_OnClick;
+        public ButtonClickedEvent onClick { get { return Own(ref m_OnClick); } }
     }
 
     public class Toggle : Selectable
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleEvent onValueChanged = new ToggleEvent();
+        ToggleEvent m_OnValueChanged;
+        public ToggleEvent onValueChanged { get { return Own(ref m_OnValueChanged); } }
         [SerializeField] bool m_IsOn = true;
 
         /// <summary>A change of state calls the onValueChanged listeners with the new state.</summary>
