@@ -81,25 +81,34 @@ namespace DG.Tweening
         readonly Transform target;
         readonly PathType type;
         readonly Vector3[] points;
+        readonly float[] reach;
 
         internal PathTweener(Transform target, Vector3[] path, PathType type)
         {
             this.target = target; this.type = type;
             points = new Vector3[path.Length + 1];
+            reach = new float[path.Length + 1];
             Array.Copy(path, 0, points, 1, path.Length);
         }
 
         internal override bool TargetGone { get { return target == null; } }
-        internal override void Begin() { points[0] = target.position; }
 
-        /// <summary>Runs through the points from the target's start, one equal share of the time a segment.</summary>
+        /// <summary>The path starts where the target is; each point is reached at its share of the length.</summary>
+        internal override void Begin()
+        {
+            points[0] = target.position;
+            for (int i = 1; i < points.Length; i++) reach[i] = reach[i - 1] + Vector3.Distance(points[i - 1], points[i]);
+        }
+
         internal override void Apply(float p)
         {
             int n = points.Length - 1;
             if (n <= 0) return;
-            float f = p * n;
-            int i = Mathf.Min((int)f, n - 1);
-            float t = f - i;
+            float d = p * reach[n];
+            int i = 0;
+            while (i < n - 1 && reach[i + 1] < d) i++;
+            float len = reach[i + 1] - reach[i];
+            float t = len > 0 ? Mathf.Clamp01((d - reach[i]) / len) : 1f;
             Vector3 a = points[i], b = points[i + 1];
             if (type == PathType.Linear) { target.position = Vector3.Lerp(a, b, t); return; }
             Vector3 p0 = points[Mathf.Max(i - 1, 0)], p3 = points[Mathf.Min(i + 2, n)];
