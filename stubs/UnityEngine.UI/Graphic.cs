@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.UI's Graphic, MaskableGraphic and CanvasUpdate: a graphic keeps its
-// colour and material; nothing is drawn, so rebuilding and cross-fading change nothing visible.
+// colour; nothing is drawn, so rebuilding and cross-fading change nothing visible.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,12 +9,10 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] protected Material m_Material;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
 
-        public RectTransform rectTransform { get { return transform as RectTransform ?? GetComponent<RectTransform>(); } }
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
 
         public virtual void Rebuild(CanvasUpdate update) { }
 

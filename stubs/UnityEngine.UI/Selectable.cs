@@ -12,7 +12,6 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         /// <summary>
         /// The component's own event: Instantiate copies fields as they are, and a copied component
         /// must not share the original's runtime listeners (Unity does not copy them either).
@@ -23,11 +22,8 @@ namespace UnityEngine.UI
             return e;
         }
 
-        public Image image
-        {
-            get { return m_TargetGraphic as Image ?? GetComponent<Image>(); }
-            set { m_TargetGraphic = value; }
-        }
+        /// <summary>The graphic the selectable tints: the wired one, else the Image beside it.</summary>
+        public Image image { get { return m_TargetGraphic as Image ?? GetComponent<Image>(); } }
     }
 
     public class Button : Selectable, IPointerClickHandler
