@@ -34,7 +34,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && interactable) onClick.Invoke(); }
 
         ButtonClickedEvent m_OnClick;
-        public ButtonClickedEvent onClick { get { return Own(ref m_OnClick); } }
+        public ButtonClickedEvent onClick { get { return Own(ref m_OnClick); } set { m_OnClick = value; value.owner = this; } }
     }
 
     public class Toggle : Selectable
