@@ -107,6 +107,9 @@ namespace UnityEngine
 		public Color endColor { get; set; }
 		public void SetPosition(int index, Vector3 position) { }
 		public void SetPositions(Vector3[] positions) { positionCount = positions.Length; }
+		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetVertexCount(int count) { positionCount = count; }
 	}
 	public class TextMesh : Component
 	{
@@ -141,6 +144,8 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public bool isStopped { get { return !isPlaying; } }
 		public MainModule main { get { return new MainModule(); } }
+		public float duration { get { return main.duration; } }
+		public float startLifetime { get; set; } = 1f;
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { isPlaying = true; }
 		public void Stop() { Stop(true); }
