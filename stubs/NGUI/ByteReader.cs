@@ -6,12 +6,12 @@ using UnityEngine;
 
 public class BetterList<T>
 {
-    public T[] buffer = new T[8];
+    T[] buffer = new T[8];
     public int size;
 
     public T this[int i] { get { return buffer[i]; } set { buffer[i] = value; } }
 
-    public void Add(T item)
+    internal void Add(T item)
     {
         if (size == buffer.Length) System.Array.Resize(ref buffer, size * 2);
         buffer[size++] = item;
@@ -25,7 +25,7 @@ public class ByteReader
 
     public ByteReader(TextAsset asset) { text = asset.text.TrimStart('\uFEFF'); }
 
-    public bool canRead { get { return pos < text.Length; } }
+    bool canRead { get { return pos < text.Length; } }
 
     string ReadLine()
     {
