@@ -1,0 +1,136 @@
+// Stands in for the Facebook SDK (Facebook.Unity): log-in always succeeds as this machine's local
+// Facebook user with the permissions asked for; graph calls answer from that local user (no
+// friends here), and requests and shares are printed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+	public delegate void InitDelegate();
+	public delegate void HideUnityDelegate(bool isUnityShown);
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public interface IResult
+	{
+		string Error { get; }
+		string RawResult { get; }
+	}
+	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface IGraphResult : IResult { Texture2D Texture { get; } }
+	public interface IAppRequestResult : IResult { }
+	public interface IShareResult : IResult { }
+	public interface IAccessTokenRefreshResult : IResult { }
+
+	class Result : ILoginResult, IGraphResult, IAppRequestResult, IShareResult, IAccessTokenRefreshResult
+	{
+		public string Error { get; set; }
+		public string RawResult { get; set; }
+		public AccessToken AccessToken { get; set; }
+		public Texture2D Texture { get { return null; } }
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string TokenString { get; internal set; }
+		public string UserId { get; internal set; }
+		public IEnumerable<string> Permissions { get; internal set; }
+	}
+
+	public static class FB
+	{
+		/// <summary>The local Facebook user this machine logs in as.</summary>
+		public static string LocalUserId = "100000000000001";
+		public static string LocalUserName = "Local Player";
+		static int lastScore;
+
+		public static bool IsInitialized { get; private set; }
+		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+
+		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
+		{
+			IsInitialized = true;
+			if (onInitComplete != null) onInitComplete();
+		}
+
+		public static void ActivateApp() { Debug.Log("[FB] App activated"); }
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			LogIn(permissions, callback);
+		}
+
+		public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			LogIn(permissions, callback);
+		}
+
+		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			var had = IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions : Enumerable.Empty<string>();
+			AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId, TokenString = "fb-" + Guid.NewGuid().ToString("N"), Permissions = had.Union(permissions ?? Enumerable.Empty<string>()).ToList() };
+			Debug.Log("[FB] Logged in as " + LocalUserId);
+			if (callback != null) callback(new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = new JObject { { "user_id", LocalUserId }, { "access_token", AccessToken.CurrentAccessToken.TokenString } }.ToString() });
+		}
+
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+			Debug.Log("[FB] Logged out");
+		}
+
+		static Result NotLoggedIn() { return new Result { Error = "Not logged in to Facebook" }; }
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
+		{
+			Result r;
+			if (!IsLoggedIn) r = NotLoggedIn();
+			else if (query.TrimStart('/').StartsWith("me/friends")) r = new Result { RawResult = new JObject { { "data", new JArray() } }.ToString() };
+			else if (query.TrimStart('/').StartsWith("me/scores"))
+			{
+				if (method == HttpMethod.POST && formData != null && formData.ContainsKey("score")) int.TryParse(formData["score"], out lastScore);
+				r = new Result { RawResult = method == HttpMethod.POST ? "{\"success\":true}" : Scores().ToString() };
+			}
+			else if (query.TrimStart('/').StartsWith("me/photos")) r = new Result { RawResult = new JObject { { "id", Guid.NewGuid().ToString("N") } }.ToString() };
+			else if (query.TrimStart('/').StartsWith("me"))
+				r = new Result { RawResult = new JObject { { "id", LocalUserId }, { "name", LocalUserName }, { "first_name", LocalUserName.Split(' ')[0] }, { "scores", Scores() } }.ToString() };
+			else r = new Result { Error = "Unknown graph path: " + query };
+			Debug.Log("[FB] " + method + " " + query + " -> " + (r.Error ?? r.RawResult));
+			if (callback != null) callback(r);
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
+		{
+			API(query, method, callback, (IDictionary<string, string>)null);
+		}
+
+		static JObject Scores() { return new JObject { { "data", new JArray { new JObject { { "score", lastScore } } } } }; }
+
+		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+		{
+			Result r = IsLoggedIn ? new Result { RawResult = new JObject { { "request", Guid.NewGuid().ToString("N") }, { "to", new JArray((to ?? Enumerable.Empty<string>()).ToArray()) } }.ToString() } : NotLoggedIn();
+			Debug.Log("[FB] App request \"" + title + "\": " + message + " -> " + (r.Error ?? r.RawResult));
+			if (callback != null) callback(r);
+		}
+
+		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+		{
+			Debug.Log("[FB] Share link " + contentURL + " \"" + contentTitle + "\": " + contentDescription);
+			if (callback != null) callback(new Result { RawResult = new JObject { { "postId", Guid.NewGuid().ToString("N") } }.ToString() });
+		}
+
+		public static class Mobile
+		{
+			public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback = null)
+			{
+				Result r = IsLoggedIn ? new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = "{\"refreshed\":true}" } : NotLoggedIn();
+				if (callback != null) callback(r);
+			}
+		}
+	}
+}
