@@ -24,7 +24,7 @@ namespace Parse
 		class StoreData
 		{
 			public Dictionary<string, UserRecord> users = new Dictionary<string, UserRecord>();
-			public Dictionary<string, object> config = new Dictionary<string, object> { { "ANDROID_VERSION", "1.0" } };
+			public Dictionary<string, object> config = new Dictionary<string, object> { { "ANDROID_VERSION", "1.0.0" } };
 			public string currentUser;
 		}
 
