@@ -36,7 +36,8 @@ namespace Facebook.Unity
 
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; internal set; }
+		static AccessToken current;
+		public static AccessToken CurrentAccessToken { get { FB.CheckDevice(); return current; } internal set { current = value; } }
 		public string TokenString { get; internal set; }
 		public string UserId { get; internal set; }
 		public IEnumerable<string> Permissions { get; internal set; }
@@ -48,8 +49,20 @@ namespace Facebook.Unity
 		public static string LocalUserId = "100000000000001";
 		public static string LocalUserName = "Local Player";
 		static int lastScore;
+		static bool initialized;
+		static string device;
 
-		public static bool IsInitialized { get; private set; }
+		/// <summary>A new save folder is a new device: not initialized, nobody logged in.</summary>
+		internal static void CheckDevice()
+		{
+			if (device == Application.persistentDataPath) return;
+			device = Application.persistentDataPath;
+			initialized = false;
+			AccessToken.CurrentAccessToken = null;
+			lastScore = 0;
+		}
+
+		public static bool IsInitialized { get { CheckDevice(); return initialized; } private set { CheckDevice(); initialized = value; } }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)

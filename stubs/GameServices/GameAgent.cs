@@ -76,6 +76,7 @@ public class GameAgent
 				state = File.Exists(path) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(path)) : new State();
 				statePath = path;
 				loggedIn = false;
+				extraLoginCallbacks.Clear();
 			}
 			return state;
 		}
@@ -87,7 +88,10 @@ public class GameAgent
 		File.WriteAllText(statePath, JsonConvert.SerializeObject(Kept));
 	}
 
-	public void addExtraLoginCallback(Action<GSCode> _callback) { extraLoginCallbacks.Add(_callback); }
+	public void addExtraLoginCallback(Action<GSCode> _callback)
+	{
+		if (Kept != null) extraLoginCallbacks.Add(_callback);
+	}
 
 	/// <summary>Sets up the client; a device signed in before signs in again silently.</summary>
 	public void setupClient()
