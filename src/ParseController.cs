@@ -1487,7 +1487,7 @@ public class ParseController :  SceneInstance<ParseController>{
         ShowSelectionPopup("txt_parse_fail", "This facebook ID has been linked to another account. Do you want to switch to another account?", LoginFacebookForPopup);
     }
 
-    public void ShowAlertPopup(string title, string description, System.Action action)
+    public void ShowAlertPopup(string title, string description, System.Action action = null)
     {
         Hashtable popupHash = new Hashtable();
         popupHash[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
