@@ -172,7 +172,7 @@ public class ServicesTests : GameTest
 		Assert.Equal(IAPCode.INITIALIZATION_INCOMPLETE, result);
 		Assert.Equal("GPlay Key is EMPTY!", why);
 		Assert.False(IAPAgent.Instance.isShopInit);
-		IAPAgent.Instance.purchaseItem("gems.pack1", (c, m, p) => result = c);
+		IAPAgent.Instance.purchaseItem("product_gem_pack_1", (c, m, p) => result = c);
 		Assert.Equal(IAPCode.INITIALIZATION_INCOMPLETE, result);
 	}
 
@@ -195,20 +195,21 @@ public class ServicesTests : GameTest
 			Assert.Equal(IAPCode.SUCCESS, result);
 			List<IAPProduct> products = null;
 			store.requestIAPProduct((c, m, list, owned) => products = list);
-			IAPProduct pack = products.Find(p => p.m_id == "gems.pack1");
+			IAPProduct pack = products.Find(p => p.m_id == "product_gem_pack_1");
 			Assert.Equal(0.99, pack.m_currencyAmount, 3);
 			Assert.Equal("USD", pack.m_currencyCode);
+			Assert.Equal("$0.99", pack.m_formattedPrice);
 
 			IAPVerifiedProduct bought = null;
-			store.purchaseItem("gems.pack1", (c, m, p) => { result = c; bought = p; });
+			store.purchaseItem("product_gem_pack_1", (c, m, p) => { result = c; bought = p; });
 			Assert.Equal(IAPCode.PAYMENT_DECLINE, result);
 			Assert.Empty(bought.validationData);
 			List<IAPVerifiedProduct> restored = null;
 			store.restorePurchases((c, m, list) => restored = list);
 			Assert.Empty(restored);
 
-			UnityPurchasing.PaidByTest.Add("gems.pack1");
-			store.purchaseItem("gems.pack1", (c, m, p) => result = c);
+			UnityPurchasing.PaidByTest.Add("product_gem_pack_1");
+			store.purchaseItem("product_gem_pack_1", (c, m, p) => result = c);
 			Assert.Equal(IAPCode.SUCCESS, result);
 		}
 		finally { IAPSetting.isUseVerification = true; }
@@ -222,7 +223,7 @@ public class ServicesTests : GameTest
 		store.init((c, m) => result = c);
 		PlayerLoop.Run(1.1f);
 		store.requestIAPProduct((c, m, list, owned) => { });
-		store.purchaseItem("gems.pack2", (c, m, p) => result = c);
+		store.purchaseItem("product_gem_pack_2", (c, m, p) => result = c);
 		PlayerLoop.Run(0.5f);
 		Assert.Equal(IAPCode.SERVER_DOWN, result);
 	}

@@ -181,7 +181,12 @@ namespace UnityEngine.Purchasing
 
 		internal ProductMetadata Metadata()
 		{
-			return new ProductMetadata { localizedTitle = title, localizedDescription = description, isoCurrencyCode = currency, localizedPrice = price, localizedPriceString = price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + currency };
+			return new ProductMetadata { localizedTitle = title, localizedDescription = description, isoCurrencyCode = currency, localizedPrice = price, localizedPriceString = currency == "USD" ? "$" + Amount() : Amount() + " " + currency };
+		}
+
+		string Amount()
+		{
+			return price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 
