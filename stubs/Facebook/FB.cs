@@ -13,14 +13,14 @@ namespace Facebook.Unity
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, POST }
 
 	public interface IResult
 	{
 		string Error { get; }
 		string RawResult { get; }
 	}
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { Texture2D Texture { get; } }
 	public interface IAppRequestResult : IResult { }
 	public interface IShareResult : IResult { }
@@ -30,7 +30,6 @@ namespace Facebook.Unity
 	{
 		public string Error { get; set; }
 		public string RawResult { get; set; }
-		public AccessToken AccessToken { get; set; }
 		public Texture2D Texture { get { return null; } }
 	}
 
@@ -39,7 +38,6 @@ namespace Facebook.Unity
 		static AccessToken current;
 		public static AccessToken CurrentAccessToken { get { FB.CheckDevice(); return current; } internal set { current = value; } }
 		public string TokenString { get; internal set; }
-		public string UserId { get; internal set; }
 		public IEnumerable<string> Permissions { get; internal set; }
 	}
 
@@ -86,9 +84,9 @@ namespace Facebook.Unity
 		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			var had = IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions : Enumerable.Empty<string>();
-			AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId, TokenString = "fb-" + Guid.NewGuid().ToString("N"), Permissions = had.Union(permissions ?? Enumerable.Empty<string>()).ToList() };
+			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "fb-" + Guid.NewGuid().ToString("N"), Permissions = had.Union(permissions ?? Enumerable.Empty<string>()).ToList() };
 			Debug.Log("[FB] Logged in as " + LocalUserId);
-			if (callback != null) callback(new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = new JObject { { "user_id", LocalUserId }, { "access_token", AccessToken.CurrentAccessToken.TokenString } }.ToString() });
+			if (callback != null) callback(new Result { RawResult = new JObject { { "user_id", LocalUserId }, { "access_token", AccessToken.CurrentAccessToken.TokenString } }.ToString() });
 		}
 
 		public static void LogOut()
@@ -141,7 +139,7 @@ namespace Facebook.Unity
 		{
 			public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback = null)
 			{
-				Result r = IsLoggedIn ? new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = "{\"refreshed\":true}" } : NotLoggedIn();
+				Result r = IsLoggedIn ? new Result { RawResult = "{\"refreshed\":true}" } : NotLoggedIn();
 				if (callback != null) callback(r);
 			}
 		}
