@@ -90,7 +90,7 @@ public class GameAgent
 
 	public void addExtraLoginCallback(Action<GSCode> _callback)
 	{
-		if (Kept != null) extraLoginCallbacks.Add(_callback);
+		if (Kept != null && !extraLoginCallbacks.Contains(_callback)) extraLoginCallbacks.Add(_callback);
 	}
 
 	/// <summary>Sets up the client; a device signed in before signs in again silently.</summary>
