@@ -227,4 +227,41 @@ public class ServicesTests : GameTest
 		PlayerLoop.Run(0.5f);
 		Assert.Equal(IAPCode.SERVER_DOWN, result);
 	}
+
+	[Fact]
+	public void AnalyticsEventsReachTheStandInWithTheirValues()
+	{
+		GameAnalyticsSDK.GameAnalytics.Events.Clear();
+		var ga = new GameObject("ga").AddComponent<GameAnalyticsManager>();
+		ga.LogDesignEvent("Ads:OfflineGold:Watched");
+		ga.LogDesignEvent("Prestige:Level", 3f);
+		ga.LogProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "Stage", "12", string.Empty);
+		ga.LogProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "Stage", string.Empty, "x", 5);
+		ga.LogResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Gem", 25, "Effect", "Fairy");
+		GameSave.IsFirstSession = false;
+		ga.LogFirstSession("FirstSession:Comic:Started");
+		GameSave.IsFirstSession = true;
+		ga.LogFirstSession("FirstSession:Prestige:FirstTime");
+		Assert.Equal(new[] {
+			"Design:Ads:OfflineGold:Watched", "Design:Prestige:Level=3", "Progression:Complete:Stage:12",
+			"Progression:Complete:Stage::x=5", "Resource:Source:Gem:25:Effect:Fairy", "Design:FirstSession:Prestige:FirstTime" },
+			GameAnalyticsSDK.GameAnalytics.Events);
+	}
+
+	[Fact]
+	public void ScoresArePostedOnlyWhenSignedInWithGameServicesOn()
+	{
+		var board = new GameObject("board").AddComponent<LeaderboardHandler>();
+		GameSave.GameServiceActive = true;
+		board.PostLeaderBoard("kills", 40);
+		long best = -1;
+
+		GameAgent.Instance.connect(c => { });
+		board.PostLeaderBoard("kills", 30);
+		board.PostLeaderBoard("kills", 20);
+		GameSave.GameServiceActive = false;
+		board.PostLeaderBoard("kills", 50);
+		GameAgent.Instance.submitScore("kills", 0, (c, m, s) => best = s);
+		Assert.Equal(30, best);
+	}
 }
