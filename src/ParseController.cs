@@ -561,7 +561,7 @@ public class ParseController :  SceneInstance<ParseController>{
 			if (Version != null && Local_Version >= Version) {
 				ErrorList ["GAME_VERSION"] = false;
                 if(InitGame.Instance != null) {
-                    InitGame.instance.SetLoadingBar(20);
+                    InitGame.Instance.SetLoadingBar(20);
                 }
                 isInitialized = true;
                 Dispatcher.Instance.Enqueue(() => {
