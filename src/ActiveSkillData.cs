@@ -7,6 +7,12 @@ using UnityEngine;
 public class ActiveSkillData
 {
     /// <summary>
+    /// Skill ids, the keys of ActiveSkillConfiguration.
+    /// </summary>
+    public const int HeavenlyStrike = 1, FrogId = 2, Fanaticism = 3, MagicWeapon = 4, LegendaryFortune = 5,
+        Soulstealer = 6, Guardian = 7, TimeHop = 8, MiracleDrawId = 9, EnergizeId = 10;
+
+    /// <summary>
     /// 技能冷卻時間
     /// </summary>
     public float CoolDownDuration { get; set; }

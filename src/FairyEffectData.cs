@@ -9,6 +9,12 @@ using UnityEngine.Scripting;
 public class FairyEffectData : ProbabilitySet
 {
     /// <summary>
+    /// Effect ids, the keys of FairyEffectConfiguration (5 and 6 have draw rules in DataCenter).
+    /// </summary>
+    public const int GemDropId = 1, ActiveSkillTimerReduce = 2, ActiveSkillEffectTimerUp = 3, KeyDropId = 4,
+        DPSIncreaseId = 5, CoinRainId = 6, FreeGemId = 7, CollectKeyId = 8, RelicsRainId = 9;
+
+    /// <summary>
     /// ID
     /// </summary>
     public int Id { get; set; }

@@ -8,6 +8,10 @@ using UnityEngine;
 /// </summary>
 public class HeroData
 {
+    /// <summary>
+    /// The premium hero bought in the store (ShopItemData.Id_Nakoruru).
+    /// </summary>
+    public const int NakoruruSkillId = 21;
 
     #region  Read from table
 
