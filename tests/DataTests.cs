@@ -79,7 +79,7 @@ public class DataTests : GameTest
 		Assert.Equal(50, center.GetStorePrice(ShopItemData.Id_DPS_Leaderboard));
 		GameSave.StoreBattlecryPurchasedCount = 2;
 		Assert.Equal(113, center.GetStorePrice(ShopItemData.Id_DPS_Leaderboard));
-		Assert.Equal(DataCenter.ShopItemDic[ShopItemData.Id_GemPack1].Price, center.GetStorePrice(ShopItemData.Id_GemPack1));
+		Assert.Equal(50, center.GetStorePrice(ShopItemData.Id_AutoTap));
 	}
 
 	[Fact]
