@@ -75,6 +75,7 @@ public class DataTests : GameTest
 		ArtifactData artifact = DataCenter.ArtifactDataDic[11];
 		Assert.Equal(3L, GameSetting.GetArtifactUpgradePrice(1, artifact.CostCoX, artifact.CostCoY));
 		Assert.Equal(18L, GameSetting.GetArtifactUpgradePrice(4, artifact.CostCoX, artifact.CostCoY));
+		Assert.Equal(5L + 3L + 7L, GameSetting.GetArtifactReturnValue(3, 2, artifact.CostCoX, artifact.CostCoY));
 		var center = new DataCenter();
 		Assert.Equal(50, center.GetStorePrice(ShopItemData.Id_DPS_Leaderboard));
 		GameSave.StoreBattlecryPurchasedCount = 2;
@@ -92,6 +93,13 @@ public class DataTests : GameTest
 		Assert.Equal("Nakoruru", Language.Find("txt_master_21"));
 		Assert.Equal("txt_no_such_key", Language.Get("txt_no_such_key", "Game"));
 		Assert.All(DataCenter.ArtifactDataDic.Values, a => Assert.NotEqual(a.Name, Language.Get(a.Name, "Artifact")));
+		var keys = DataCenter.HeroDataDic.Values.SelectMany(h => h.SkillName.Append(h.Name).Append(h.Description))
+			.Concat(DataCenter.FairyDataDic.Values.SelectMany(f => new[] { f.Name, f.Description }))
+			.Concat(DataCenter.ShopItemDic.Values.SelectMany(i => new[] { i.Name, i.Description }))
+			.Concat(DataCenter.ActiveSkillDataDic.Values.SelectMany(a => new[] { a.Name, a.Description }))
+			.Concat(DataCenter.PassiveSkillTypeDataDic.Values.Select(p => p.Description))
+			.Concat(DataCenter.DailyRewardDataDic.Values.SelectMany(d => new[] { d.Desc, d.ShortDesc }));
+		Assert.All(keys, key => Assert.NotEqual(key, Language.Find(key)));
 		Assert.True(Language.IsLanguageAvailable(SystemLanguage.English));
 		Assert.False(Language.IsLanguageAvailable(SystemLanguage.French));
 	}
