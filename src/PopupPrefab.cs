@@ -33,5 +33,6 @@ public enum PopupPrefab
     UpdateGamePopup,
     WeaponDetailPopup,
     WeaponResultPopup,
-    WeaponSpinPopup
+    WeaponSpinPopup,
+    SpinPopup
 }

@@ -63,8 +63,9 @@ namespace CalviNor
         /// </summary>
         protected void SetText(TextMeshProUGUI label, object text)
         {
+            string value = text == null ? string.Empty : text.ToString();
             label.gameObject.SetActive(text != null);
-            label.text = text == null ? string.Empty : Language.Get(text.ToString(), "Game");
+            label.text = value.Length == 0 ? value : Language.Get(value, "Game");
         }
 
         protected void SetButton(Button button, TextMeshProUGUI label, ButtonFormat format)
