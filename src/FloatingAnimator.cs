@@ -44,7 +44,10 @@ public class FloatingAnimator : AnimatingUpdater
             isPlaying = false;
             if (!string.IsNullOrEmpty(landMessage))
             {
-                SendMessageUpwards(landMessage, SendMessageOptions.DontRequireReceiver);
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    t.gameObject.SendMessage(landMessage);
+                }
             }
         }
     }
