@@ -1,0 +1,128 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using CalviNor;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The popups: the queue, the plain popup's buttons, the loading popup and the back key.
+/// </summary>
+public class PopupTests : GameTest
+{
+    readonly PopupManager manager = new GameObject("PopupManager").AddComponent<PopupManager>();
+
+    static string Title(SimplePopup popup)
+    {
+        FieldInfo f = typeof(SimplePopup).GetField("popupTitle", BindingFlags.Instance | BindingFlags.NonPublic);
+        return ((TextMeshProUGUI)f.GetValue(popup)).text;
+    }
+
+    Hashtable Message(string title, ButtonFormat confirm = null, ButtonFormat dismiss = null)
+    {
+        Hashtable table = new Hashtable();
+        table[PopupProperty.Prefab] = manager.GetPopupPrefab(PopupPrefab.SimplePopup);
+        table[PopupProperty.Title] = title;
+        table[PopupProperty.ConfirmButton] = confirm;
+        table[PopupProperty.DismissButton] = dismiss;
+        return table;
+    }
+
+    static int OpenPopups()
+    {
+        return UnityEngine.Object.FindObjectsOfType<SimplePopup>().Length;
+    }
+
+    [Fact]
+    public void QueuedPopupsShowOneAtATimeInOrder()
+    {
+        manager.AddPopupToQueueAndShow(Message("first"));
+        manager.AddPopupToQueueAndShow(Message("second"));
+        manager.AddPopupToQueueAndShow(Message("third"));
+        foreach (string title in new[] { "first", "second", "third" })
+        {
+            PlayerLoop.Tick();
+            Assert.Equal(1, OpenPopups());
+            Assert.Equal(title, Title(manager.ActivePopup));
+            manager.ActivePopup.Close();
+        }
+        PlayerLoop.Tick();
+        Assert.Equal(0, OpenPopups());
+        Assert.Null(manager.ActivePopup);
+    }
+
+    [Fact]
+    public void ConfirmButtonRunsItsActionAndClosesThePopup()
+    {
+        int confirmed = 0, dismissed = 0;
+        SimplePopup popup = manager.ShowPopup(Message("txt_reward", new ButtonFormat("txt_ok", () => confirmed++), new ButtonFormat("txt_cancel", () => dismissed++)));
+        Assert.Same(popup, manager.ActivePopup);
+        popup.Confirm();
+        PlayerLoop.Tick();
+        Assert.Equal(1, confirmed);
+        Assert.Equal(0, dismissed);
+        Assert.True(popup == null);
+        Assert.Null(manager.ActivePopup);
+    }
+
+    [Fact]
+    public void ButtonsWithoutAFormatAreHidden()
+    {
+        SimplePopup popup = manager.ShowPopup(Message("txt_oops", new ButtonFormat("txt_ok")));
+        FieldInfo dismiss = typeof(SimplePopup).GetField("dismissButton", BindingFlags.Instance | BindingFlags.NonPublic);
+        FieldInfo confirm = typeof(SimplePopup).GetField("confirmButton", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.False(((Component)dismiss.GetValue(popup)).gameObject.activeSelf);
+        Assert.True(((Component)confirm.GetValue(popup)).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PopupShownOnTopDoesNotReleaseTheQueue()
+    {
+        manager.AddPopupToQueueAndShow(Message("queued"));
+        manager.AddPopupToQueueAndShow(Message("next"));
+        SimplePopup top = manager.ShowPopup(Message("on top"));
+        Assert.Same(top, manager.ActivePopup);
+        top.Close();
+        PlayerLoop.Tick();
+        Assert.Equal("queued", Title(manager.ActivePopup));
+        Assert.Equal(1, OpenPopups());
+    }
+
+    [Fact]
+    public void BackKeyClosesTheActivePopup()
+    {
+        manager.ShowPopup(Message("a"));
+        Input.keysHeld.Add(KeyCode.Escape);
+        PlayerLoop.Tick();
+        Input.keysHeld.Remove(KeyCode.Escape);
+        PlayerLoop.Tick();
+        Assert.Null(manager.ActivePopup);
+    }
+
+    [Fact]
+    public void LoadingPopupClosesWhenItsConditionHolds()
+    {
+        bool done = false;
+        int timedOut = 0;
+        manager.ShowAdvanceLoadingPopup(() => done, () => timedOut++, 10f);
+        PlayerLoop.Run(1f);
+        Assert.NotNull(manager.ActivePopup);
+        done = true;
+        PlayerLoop.Run(0.2f);
+        Assert.Null(manager.ActivePopup);
+        Assert.Equal(0, timedOut);
+    }
+
+    [Fact]
+    public void LoadingPopupGivesUpAfterItsTimeout()
+    {
+        int timedOut = 0;
+        manager.ShowAdvanceLoadingPopup(() => false, () => timedOut++, 2f);
+        PlayerLoop.Run(1.5f);
+        Assert.Equal(0, timedOut);
+        PlayerLoop.Run(1f);
+        Assert.Equal(1, timedOut);
+        Assert.Null(manager.ActivePopup);
+    }
+}
