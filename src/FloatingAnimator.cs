@@ -44,9 +44,9 @@ public class FloatingAnimator : AnimatingUpdater
             isPlaying = false;
             if (!string.IsNullOrEmpty(landMessage))
             {
-                for (Transform t = transform; t != null; t = t.parent)
+                for (Transform node = transform; node != null; node = node.parent)
                 {
-                    t.gameObject.SendMessage(landMessage);
+                    node.gameObject.SendMessage(landMessage);
                 }
             }
         }
