@@ -11,7 +11,12 @@ using Xunit;
 /// </summary>
 public class PopupTests : GameTest
 {
-    readonly PopupManager manager = new GameObject("PopupManager").AddComponent<PopupManager>();
+    readonly PopupManager manager;
+
+    public PopupTests()
+    {
+        manager = new GameObject("PopupManager").AddComponent<PopupManager>();
+    }
 
     static string Title(SimplePopup popup)
     {
