@@ -130,4 +130,75 @@ public class PopupTests : GameTest
         Assert.Equal(1, timedOut);
         Assert.Null(manager.ActivePopup);
     }
+
+    [Fact]
+    public void MathGateRunsTheActionOnlyAfterTheRightSum()
+    {
+        int ran = 0;
+        manager.HandleShowMathGatePopup(() => ran++);
+        MathGatePopup gate = (MathGatePopup)manager.ActivePopup;
+        int answer = (int)typeof(MathGatePopup).GetField("answer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gate);
+        foreach (char digit in (answer + 1).ToString()) gate.Input(digit - '0');
+        gate.Enter();
+        Assert.Equal(0, ran);
+        Assert.Equal(Evmevan.Language.Get("txt_math_gate_fail_title", "Game"), Title(manager.ActivePopup));
+        manager.ActivePopup.Close();
+        gate.Backspace();
+        gate.Backspace();
+        foreach (char digit in answer.ToString()) gate.Input(digit - '0');
+        gate.Enter();
+        PlayerLoop.Tick();
+        Assert.Equal(1, ran);
+        Assert.Null(manager.ActivePopup);
+    }
+
+    [Fact]
+    public void PageTweensEndInTheFrameLoop()
+    {
+        GameObject icon = new GameObject("Icon");
+        CalviNor.UIAnimation.UITweenResizeAnimation grow = icon.AddComponent<CalviNor.UIAnimation.UITweenResizeAnimation>();
+        int ended = 0;
+        MethodVoid onEnd = () => ended++;
+        CalviNor.UIAnimation.UITweenResizeAnimation.OnAnimationEnd += onEnd;
+        grow.SetInitStatus(false, true);
+        Assert.Equal(0f, grow.TargetRecTransform.localScale.x);
+        grow.FadeIn();
+        PlayerLoop.Run(0.1f);
+        Assert.Equal(0, ended);
+        PlayerLoop.Run(0.3f);
+        Assert.Equal(1, ended);
+        Assert.Equal(1f, grow.TargetRecTransform.localScale.x, 3);
+        grow.FadeOut();
+        PlayerLoop.Run(0.4f);
+        CalviNor.UIAnimation.UITweenResizeAnimation.OnAnimationEnd -= onEnd;
+        Assert.Equal(2, ended);
+        Assert.False(icon.activeSelf);
+
+        GeneralPopupAnimation popup = new GameObject("Popup").AddComponent<GeneralPopupAnimation>();
+        int closed = 0;
+        popup.Show();
+        PlayerLoop.Run(0.4f);
+        popup.Close(() => closed++);
+        Assert.Equal(0, closed);
+        PlayerLoop.Run(0.4f);
+        Assert.Equal(1, closed);
+        Assert.False(popup.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SwirlEndsAtItsAngleAndDistance()
+    {
+        SwirlEffect swirl = new GameObject("Weapon").AddComponent<SwirlEffect>();
+        int completed = 0;
+        MethodVoid onComplete = () => completed++;
+        SwirlEffect.OnSwirlComplete += onComplete;
+        swirl.Play(90f, 2f, 1f, 1, new Vector3(1f, 0f, 0f));
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(0, completed);
+        PlayerLoop.Run(0.6f);
+        SwirlEffect.OnSwirlComplete -= onComplete;
+        Assert.Equal(1, completed);
+        Assert.Equal(1f, swirl.transform.position.x, 3);
+        Assert.Equal(2f, swirl.transform.position.y, 3);
+    }
 }
