@@ -201,4 +201,17 @@ public class PopupTests : GameTest
         Assert.Equal(1f, swirl.transform.position.x, 3);
         Assert.Equal(2f, swirl.transform.position.y, 3);
     }
+
+    [Fact]
+    public void FairyGiftFallsThenBurstsWhereItLanded()
+    {
+        GiftEffectHandler gift = new GameObject("GiftEffect").AddComponent<GiftEffectHandler>();
+        int bursts = 0;
+        gift.Callback = position => bursts++;
+        gift.Play(new Vector3(0f, 3f, 0f));
+        PlayerLoop.Run(1.5f);
+        Assert.Equal(0, bursts);
+        PlayerLoop.Run(1f);
+        Assert.Equal(1, bursts);
+    }
 }
