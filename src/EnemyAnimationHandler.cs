@@ -57,8 +57,17 @@ public class EnemyAnimationHandler : MonoBehaviour
         IsAllowAttack = false;
         GameObject effect = ReuseableObjectManager.Instantiate("Prefab/Effect/Die_Effect", transform.parent);
         effect.transform.position = transform.position;
-        Spine.TrackEntry entry = animationController.state.SetAnimation(0, DieAnimation, false);
-        entry.Complete += trackEntry => DestroyObject();
+        animationController.state.Complete += OnAnimationComplete;
+        animationController.state.SetAnimation(0, DieAnimation, false);
+    }
+
+    private void OnAnimationComplete(Spine.TrackEntry trackEntry)
+    {
+        if (trackEntry.Animation.Name == DieAnimation)
+        {
+            animationController.state.Complete -= OnAnimationComplete;
+            DestroyObject();
+        }
     }
 
     public void DestroyObject()
