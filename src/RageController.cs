@@ -161,7 +161,7 @@ public class RageController : MonoBehaviour
         timerBoxShowPosition = timerBoxInitPosition + new Vector3(0, 112, 0);
         // The gauge stays hidden until the general tutorial passes step 14. Charge repeats the
         // same check.
-        var activate =  GameSave.GeneralTutorial > 14;
+        var activate =  GameSave.GeneralTutorial > 14 || GameSave.GeneralTutorial == -1;
         gameObject.SetActive(activate);
     }
 
@@ -247,7 +247,7 @@ public class RageController : MonoBehaviour
     {
         // Taps are ignored during rage, during auto-tap, before tutorial step 15, and while a full
         // charge waits for the gesture.
-        if (inRageMode || InputHandler.IsAutoTap || GameSave.GeneralTutorial <= 14 || charged)
+        if (inRageMode || InputHandler.IsAutoTap || (GameSave.GeneralTutorial <= 14 && GameSave.GeneralTutorial != -1) || charged)
             return;
         reset = false;
         idleTime = 0f;

@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A battle test: it runs once the battle's scripts are part of the game build.</summary>
+public sealed class BattleFactAttribute : FactAttribute
+{
+	public BattleFactAttribute()
+	{
+		if (typeof(GameSave).Assembly.GetType("MainUIController") == null) Skip = "the battle's scripts are not in the game build yet";
+	}
+}
+
+/// <summary>The battle as the start program builds it, played with the player's commands. The battle's
+/// scripts are reached by name (Commands.Live), so this file builds before they do.</summary>
+public class BattleTests : GameTest
+{
+	const string Tap = "call MainUIController.FingerTapAttack";
+
+	static dynamic Live(string type) { return Commands.Live(type); }
+
+	static string Run(string command)
+	{
+		string result = Commands.Run(command);
+		Assert.False(result.StartsWith("error"), result);
+		return result;
+	}
+
+	/// <summary>A player past the tutorial opens the battle.</summary>
+	static dynamic StartBattle()
+	{
+		GameSave.GeneralTutorial = -1;
+		Load("BattleScene");
+		PlayerLoop.Run(1f);
+		return Live("DataCenter");
+	}
+
+	/// <summary>Taps (one a few frames) until the condition holds; false if it never did.</summary>
+	static bool TapUntil(System.Func<bool> done, int taps = 400)
+	{
+		for (int i = 0; i < taps && !done(); i++)
+		{
+			Run(Tap);
+			PlayerLoop.Run(0.1f);
+		}
+		return done();
+	}
+
+	/// <summary>Buys main-hero levels with gold given as a console credit, so each tap kills.</summary>
+	static void Strengthen(int levels)
+	{
+		Run("call ActionController.GainMainCurrency 1000000000000");
+		PlayerLoop.Run(0.3f);
+		Assert.Contains("True", Run("call ActionController.UpgradeMainHero " + levels));
+	}
+
+	[BattleFact]
+	public void TapsHurtTheEnemyAndItsCoinsAreCollectedIntoTheGoldOnTheHud()
+	{
+		dynamic data = StartBattle();
+		dynamic enemy = data.CurrentEnemy;
+		double hp = enemy.Hp, damage = data.GetTapDamage();
+		Run(Tap);
+		Assert.True((double)enemy.Hp <= hp - damage);
+		Assert.Contains("hpBar/description: " + ((double)enemy.Hp).ToDecimalDisplay() + " HP", Run("show MainUIController"));
+
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentIndexOfEnemy > 1));
+		PlayerLoop.Run(5f);
+		double gold = data.MainCurrency;
+		Assert.True(gold > 0);
+		Assert.Contains("mainCurrency: " + gold.ToDecimalDisplay(), Run("show MainUIController"));
+	}
+
+	[BattleFact]
+	public void KillingTheRoundBringsTheBossWhoseTimeoutSendsThePlayerBackUntilTheyReturn()
+	{
+		dynamic data = StartBattle();
+		Strengthen(50);
+		Assert.True(TapUntil(() => data.CurrentEnemy.Type.ToString() == "Boss"));
+		Assert.True(data.CurrentEnemy.BossTimer.IsCounting);
+		Assert.Contains("bossHpBar/timeText", Run("show MainUIController"));
+
+		PlayerLoop.Run(31f);
+		Assert.NotEqual("Boss", data.CurrentEnemy.Type.ToString());
+		Assert.False(GameSave.IsOnProgress);
+		Assert.Contains("leaveBattleButtonDescription/textField: Fight Boss", Run("show MainUIController"));
+
+		Run("call MainUIController.BossSwitch");
+		Assert.Equal("Boss", data.CurrentEnemy.Type.ToString());
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentRound == 2));
+		PlayerLoop.Run(1f);
+		Assert.Contains("stageBar/description: 1 / 10", Run("show MainUIController"));
+	}
+
+	[BattleFact]
+	public void BeatingTheFifthBossMovesToTheNextStageWithItsBackground()
+	{
+		GameSave.TotalRound = 4;
+		GameSave.EnemyIndex = 9;
+		GameSave.IsOnProgress = true;
+		dynamic data = StartBattle();
+		Assert.Equal(1, (int)data.CurrentStage.CurrentStage);
+		Assert.Equal(1, (int)data.CurrentStage.BackgroundIndex);
+		Strengthen(100);
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentRound == 6));
+		PlayerLoop.Run(2f);
+		Assert.Equal(2, (int)data.CurrentStage.CurrentStage);
+		Assert.Equal(2, (int)data.CurrentStage.BackgroundIndex);
+		Assert.False(Live("TransitionHandler").transform.Find("stageTransition").gameObject.activeSelf);
+		Assert.Equal("Normal", data.CurrentEnemy.Type.ToString());
+		Assert.Contains("currentStage: 6", Run("show MainUIController"));
+	}
+}
