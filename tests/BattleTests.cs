@@ -111,4 +111,45 @@ public class BattleTests : GameTest
 		Assert.Equal("Normal", data.CurrentEnemy.Type.ToString());
 		Assert.Contains("currentStage: 6", Run("show MainUIController"));
 	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	[BattleFact]
+	public void HiredHeroesFightAloneAndABossWoundsOneUntilItsReviveTimeUnlessShielded()
+	{
+		GameSave.TotalRound = 29;
+		GameSave.EnemyIndex = 10;
+		dynamic data = StartBattle();
+		Run("call ActionController.GainMainCurrency 1000000000000000000000000000000");
+		PlayerLoop.Run(0.3f);
+		Assert.Contains("True", Run("call ActionController.UpgradeHero 1 1"));
+		Assert.Contains("True", Run("call ActionController.UpgradeHero 2 1"));
+		Assert.Contains("Hero DPS <color=#E17B28>" + ((double)data.CurrentHeroDamage).ToDecimalDisplay(), Run("show MainUIController"));
+		double hp = data.CurrentEnemy.Hp;
+		PlayerLoop.Run(3f);
+		Assert.True((double)data.CurrentEnemy.Hp < hp);
+
+		Run("call MainUIController.BossSwitch");
+		Assert.Equal("Boss", data.CurrentEnemy.Type.ToString());
+		// The boss rolled to wound a hero when 29 of its seconds are left.
+		dynamic boss = data.CurrentEnemy;
+		SetField(boss, "isKillHero", true);
+		SetField(boss, "killTime", 29f);
+		PlayerLoop.Run(1.5f);
+		dynamic hero1 = data.HeroDic[1], hero2 = data.HeroDic[2];
+		dynamic wounded = hero1.IsAlive ? hero2 : hero1;
+		Assert.False(wounded.IsAlive);
+		PlayerLoop.Run(GameSetting.GetReviveTime(wounded.Id) + 1f);
+		Assert.True(wounded.IsAlive);
+
+		// Under the Guardian shield the roll does nothing.
+		GameSave.IsGuardianShield = true;
+		SetField(data.CurrentEnemy, "isKillHero", true);
+		SetField(data.CurrentEnemy, "killTime", 29f);
+		PlayerLoop.Run(3f);
+		Assert.True(hero1.IsAlive && hero2.IsAlive);
+	}
 }
