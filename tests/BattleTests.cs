@@ -152,4 +152,19 @@ public class BattleTests : GameTest
 		PlayerLoop.Run(3f);
 		Assert.True(hero1.IsAlive && hero2.IsAlive);
 	}
+
+	[BattleFact]
+	public void AWeakPointAppearsOnTheEnemyAndATapOnItDealsWeakPointDamage()
+	{
+		GameSave.TotalRound = 29;
+		dynamic data = StartBattle();
+		dynamic generator = Live("WeakPointGenerator");
+		for (int i = 0; i < 60 && generator.WeakPointCount == 0; i++) PlayerLoop.Run(1f);
+		Assert.Equal(1, (int)generator.WeakPointCount);
+		double hp = data.CurrentEnemy.Hp, damage = data.GetWeakPointDamage();
+		Assert.True(damage > (double)data.GetTapDamage());
+		Run("call WeakPointHandler.OnMouseDown");
+		Assert.True((double)data.CurrentEnemy.Hp <= hp - damage);
+		Assert.Equal(0, (int)generator.WeakPointCount);
+	}
 }
