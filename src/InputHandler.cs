@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The battle field's touch surface. A short touch is a tap attack that also charges the rage
-/// gauge; a longer stroke is handed to the gesture detector as a drawn shape. While auto-tap runs
-/// (rage or the store item) the player's own touches are ignored.
+/// gauge; a longer stroke is handed to the gesture detector as a drawn shape. IsAutoTap is raised
+/// while rage or the store item taps for the player.
 /// </summary>
 public class InputHandler : MonoBehaviour
 {
@@ -30,48 +30,45 @@ public class InputHandler : MonoBehaviour
         if (Input.touchCount > 0)
         {
             Touch touch = Input.GetTouch(0);
-            Vector3 position = touch.position;
             switch (touch.phase)
             {
                 case TouchPhase.Began:
-                    PointerDown(position);
+                    PointerDown(touch.position.x, touch.position.y);
                     break;
                 case TouchPhase.Moved:
                 case TouchPhase.Stationary:
-                    Drag(position);
+                    Drag(touch.position.x, touch.position.y);
                     break;
                 default:
-                    PointerUp(position);
+                    PointerUp(touch.position.x, touch.position.y);
                     break;
             }
         }
     }
 
-    public void PointerDown(Vector3 screenPosition)
+    /// <summary>A finger touches the field at a screen point (pixels).</summary>
+    public void PointerDown(float x, float y)
     {
-        stroke = new List<Vector3> { screenPosition };
+        stroke = new List<Vector3> { new Vector3(x, y) };
         isDrawing = false;
     }
 
-    public void Drag(Vector3 screenPosition)
+    public void Drag(float x, float y)
     {
         if (stroke == null)
             return;
-        stroke.Add(screenPosition);
-        if (!isDrawing && Vector3.Distance(stroke[0], screenPosition) >= dragThreshold)
+        stroke.Add(new Vector3(x, y));
+        if (!isDrawing && Vector3.Distance(stroke[0], stroke[stroke.Count - 1]) >= dragThreshold)
             isDrawing = true;
     }
 
-    public void PointerUp(Vector3 screenPosition)
+    public void PointerUp(float x, float y)
     {
         if (stroke == null)
             return;
-        stroke.Add(screenPosition);
+        Drag(x, y);
         List<Vector3> points = stroke;
         stroke = null;
-        if (IsAutoTap)
-            return;
-
         if (isDrawing && points.Count >= 3)
         {
             Singleton<GestureDetector>.Instance.StartAnalyze(points);

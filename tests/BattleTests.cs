@@ -167,4 +167,42 @@ public class BattleTests : GameTest
 		Assert.True((double)data.CurrentEnemy.Hp <= hp - damage);
 		Assert.Equal(0, (int)generator.WeakPointCount);
 	}
+
+	static bool AutoTap { get { return (bool)typeof(GameSave).Assembly.GetType("InputHandler").GetProperty("IsAutoTap").GetValue(null); } }
+
+	[BattleFact]
+	public void TapsChargeTheRageAndADrawnThunderStartsAutoTapForItsPeriod()
+	{
+		GameSave.TotalRound = 29;
+		dynamic data = StartBattle();
+		dynamic rage = Live("RageController");
+		for (int i = 0; i < 600 && !(bool)GetField(rage, "charged"); i++)
+		{
+			Run("call InputHandler.PointerDown 360 640");
+			Run("call InputHandler.PointerUp 360 640");
+			PlayerLoop.Tick();
+		}
+		Assert.True((bool)GetField(rage, "charged"));
+		Assert.False(AutoTap);
+
+		// A bolt: down-left, right, down-left.
+		Run("call InputHandler.PointerDown 600 1000");
+		Run("call InputHandler.Drag 400 800");
+		Run("call InputHandler.Drag 600 800");
+		Run("call InputHandler.PointerUp 400 600");
+		for (int i = 0; i < 200 && !AutoTap; i++) { PlayerLoop.Tick(); System.Threading.Thread.Sleep(5); }
+		Assert.True(AutoTap);
+		Assert.True(rage.InRageMode);
+		double hp = data.CurrentEnemy.Hp;
+		PlayerLoop.Run(1f);
+		Assert.True((double)data.CurrentEnemy.Hp < hp);
+		PlayerLoop.Run(30f);
+		Assert.False(AutoTap);
+		Assert.False(rage.InRageMode);
+	}
+
+	static object GetField(object target, string name)
+	{
+		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+	}
 }
