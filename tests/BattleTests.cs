@@ -201,6 +201,27 @@ public class BattleTests : GameTest
 		Assert.False(rage.InRageMode);
 	}
 
+	[BattleFact]
+	public void TheFairyFliesInOnItsTimerAndATapOnItGivesAFreeGift()
+	{
+		dynamic data = StartBattle();
+		dynamic fairyController = Live("FairyController");
+		dynamic fairy = fairyController.Fairy;
+		Assert.False(fairy.gameObject.activeSelf);
+		PlayerLoop.Run(74f);
+		Assert.False(fairy.gameObject.activeSelf);
+		PlayerLoop.Run(2f);
+		Assert.True(fairy.gameObject.activeSelf);
+
+		double gold = data.MainCurrency;
+		long gems = data.PremiumCurrency, keys = data.Relics;
+		Run("call FairyAnimator.OnMouseDown");
+		PlayerLoop.Run(12f);
+		// The ad stand-in has no video, so only the free gifts are drawn: a rain of gold, gems or keys.
+		Assert.True((double)data.MainCurrency > gold || (long)data.PremiumCurrency > gems || (long)data.Relics > keys);
+		Assert.Null(Live("PopupManager").ActivePopup);
+	}
+
 	static object GetField(object target, string name)
 	{
 		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
