@@ -222,6 +222,38 @@ public class BattleTests : GameTest
 		Assert.Null(Live("PopupManager").ActivePopup);
 	}
 
+	[BattleFact]
+	public void AnActiveSkillRunsItsEffectForItsPeriodThenCoolsDownAndIsReadyAgain()
+	{
+		GameSave.TotalRound = 29;
+		dynamic data = StartBattle();
+		Run("call ActionController.GainMainCurrency 1000000");
+		PlayerLoop.Run(0.3f);
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 3"));
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 2"));
+		dynamic fanaticism = Live("ActiveSkillButtonManager").ActiveSkillTimerDic[3];
+		Assert.Equal("Ready", fanaticism.Status.ToString());
+		double tap = data.GetTapDamage();
+
+		fanaticism.OnClick();
+		Assert.Equal("Running", fanaticism.Status.ToString());
+		Assert.True((double)data.GetTapDamage() > tap);
+		Assert.False(Live("ActiveEffectController").VerifyActiveSkill(3));
+		PlayerLoop.Run(31f);
+		Assert.Equal(tap, (double)data.GetTapDamage());
+		Assert.Equal("CoolingDown", fanaticism.Status.ToString());
+		Assert.Contains("SkillBox2/timeText: 08:00", Run("show ActiveSkillButtonManager"));
+		PlayerLoop.Run(480f);
+		Assert.Equal("Ready", fanaticism.Status.ToString());
+		Assert.True(Live("ActiveEffectController").VerifyActiveSkill(3));
+
+		// The shadow clone fights beside the hero while its skill lasts.
+		double hp = data.CurrentEnemy.Hp;
+		Run("call ActionController.UseActiveSkill 2");
+		PlayerLoop.Run(5f);
+		Assert.True((double)data.CurrentEnemy.Hp < hp);
+	}
+
 	static object GetField(object target, string name)
 	{
 		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
