@@ -254,6 +254,56 @@ public class BattleTests : GameTest
 		Assert.True((double)data.CurrentEnemy.Hp < hp);
 	}
 
+	[BattleFact]
+	public void TimeAwayOffersTheOfflineGoldWhichIsCollectedIntoGold()
+	{
+		GameSave.SetHeroLevel(1, 5);
+		GameSave.LastEffectiveServerGameTime = InGameTimerNow() - 7200;
+		dynamic data = StartBattle();
+		PlayerLoop.Run(2f);
+		double bonus = GameSave.OfflineBonus;
+		Assert.True(bonus > 0);
+		Assert.True(((GameObject)GetField(Live("MainUIController"), "offlineGoldButton")).activeSelf);
+
+		double gold = data.MainCurrency;
+		Run("call MainUIController.CollectOfflineBonus");
+		PlayerLoop.Run(2f);
+		Assert.Equal(0, GameSave.OfflineBonus);
+		Assert.InRange((double)data.MainCurrency - gold, System.Math.Round(bonus), System.Math.Round(bonus) + 20);
+	}
+
+	static int InGameTimerNow() { return (int)(System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalSeconds; }
+
+	[BattleFact]
+	public void TheGameSavesEveryThirtySecondsOnPauseAndOnQuitSoARestartContinuesIt()
+	{
+		dynamic data = StartBattle();
+		Strengthen(20);
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentIndexOfEnemy > 4));
+		PlayerLoop.Run(31f);
+		Assert.Equal((double)data.MainCurrency, GameSave.MainCurrency);
+		Assert.Equal((int)data.CurrentStage.CurrentIndexOfEnemy - 1, GameSave.EnemyIndex);
+
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentIndexOfEnemy > 6));
+		PlayerLoop.Run(4f);
+		PlayerLoop.Pause(true);
+		Assert.Equal((double)data.MainCurrency, GameSave.MainCurrency);
+		PlayerLoop.Pause(false);
+
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentIndexOfEnemy > 8));
+		PlayerLoop.Run(4f);
+		double gold = data.MainCurrency;
+		int index = data.CurrentStage.CurrentIndexOfEnemy, level = data.Vellafen.Level;
+		PlayerLoop.Quit();
+
+		// A new run of the app reads the save file.
+		PlayerPrefs.Reload();
+		data = StartBattle();
+		Assert.Equal(gold, (double)data.MainCurrency);
+		Assert.Equal(index, (int)data.CurrentStage.CurrentIndexOfEnemy);
+		Assert.Equal(level, (int)data.Vellafen.Level);
+	}
+
 	static object GetField(object target, string name)
 	{
 		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
