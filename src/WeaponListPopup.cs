@@ -83,5 +83,4 @@ public class WeaponListPopup : HeroPopup
         weaponDescriptionText.text = string.Format(Language.Get(data.Description, "Game"), (GameSave.GetWeaponModifier(weaponId) * 100f).ToString("0.##"));
         weaponDetailIcon.sprite = Resources.Load<SpriteReference>("ImageDic/WeaponImages").GetSpriteByName(WeaponListHandler.weaponKey + data.Icon);
     }
-
-    /// <summary>
+}
