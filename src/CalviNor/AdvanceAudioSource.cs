@@ -3,45 +3,34 @@ using UnityEngine;
 namespace CalviNor
 {
     /// <summary>
-    /// Wraps an AudioSource of its own: Play plays the clip for the clip's length, after which the
-    /// source stops and raises AudioSourceDidFinish. A looping clip never finishes.
+    /// An AudioSource that tells when its clip has finished playing. A one-shot source is stopped
+    /// there; a looping one keeps playing and never finishes.
     /// </summary>
     public class AdvanceAudioSource : MonoBehaviour
     {
-        public delegate void AudioSourceEvent(AdvanceAudioSource audioSource);
+        public delegate void AudioSourceEvent(AdvanceAudioSource source);
 
         public event AudioSourceEvent AudioSourceDidFinish;
 
-        /// <summary>A one-shot source gives its clip up when it finishes.</summary>
+        [SerializeField]
+        private AudioSource baseAudioSource;
+        [SerializeField]
+        private bool isBGM;
+
+        private bool isPlaying;
+
+        public AudioSource BaseAudioSource { get { return baseAudioSource; } }
+
+        /// <summary>Stops the source once its clip has played through.</summary>
         public bool OneShot { get; set; }
 
-        public bool IsBGM;
-
-        private AudioSource baseAudioSource;
-        private bool playing;
-
-        public AudioSource BaseAudioSource
-        {
-            get
-            {
-                if (baseAudioSource == null)
-                {
-                    baseAudioSource = gameObject.AddComponent<AudioSource>();
-                    baseAudioSource.playOnAwake = false;
-                }
-                return baseAudioSource;
-            }
-        }
-
-        /// <summary>True from Play until the clip has run out, Pause or Stop.</summary>
-        public bool IsPlaying
-        {
-            get { return playing; }
-        }
+        public bool IsBGM { get { return isBGM; } }
 
         public void InitAudioSource()
         {
-            BaseAudioSource.loop = false;
+            if (baseAudioSource == null || baseAudioSource.gameObject != gameObject)
+                baseAudioSource = gameObject.AddComponent<AudioSource>();
+            baseAudioSource.playOnAwake = false;
         }
 
         public void InitWithAudioClip(AudioClip clip)
@@ -52,48 +41,35 @@ namespace CalviNor
 
         public void SetClip(AudioClip clip)
         {
-            BaseAudioSource.Stop();
-            BaseAudioSource.clip = clip;
-            playing = false;
+            baseAudioSource.clip = clip;
         }
 
         public void Play()
         {
-            if (BaseAudioSource.clip == null)
-            {
-                return;
-            }
-            BaseAudioSource.Play();
-            playing = true;
-        }
-
-        public void Pause()
-        {
-            BaseAudioSource.Pause();
-            playing = false;
+            baseAudioSource.Play();
+            isPlaying = true;
         }
 
         public void Stop()
         {
-            BaseAudioSource.Stop();
-            playing = false;
+            baseAudioSource.Stop();
+            isPlaying = false;
+        }
+
+        public void Pause()
+        {
+            baseAudioSource.Pause();
+            isPlaying = false;
         }
 
         void Update()
         {
-            if (!playing || BaseAudioSource.isPlaying)
+            if (isPlaying && !baseAudioSource.isPlaying)
             {
-                return;
-            }
-            playing = false;
-            BaseAudioSource.Stop();
-            if (OneShot)
-            {
-                BaseAudioSource.clip = null;
-            }
-            if (AudioSourceDidFinish != null)
-            {
-                AudioSourceDidFinish(this);
+                isPlaying = false;
+                if (OneShot)
+                    baseAudioSource.Stop();
+                AudioSourceDidFinish?.Invoke(this);
             }
         }
     }
