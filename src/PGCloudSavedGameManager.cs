@@ -77,8 +77,10 @@ public class PGCloudSavedGameManager : Singleton<PGCloudSavedGameManager>
     {
         cloudData = data;
         ParseController parse = SceneInstance<ParseController>.Instance;
-        bool freshInstall = GameSave.IsNewGame && CloudGameStarted();
-        if (!parse.UserConsent && !parse.IsMerge && parse.IsSameAccount && !freshInstall) return;
+        Dictionary<string, string> save = Parse();
+        string isNew;
+        bool freshInstall = GameSave.IsNewGame && save != null && save.TryGetValue("IS_NEW_GAME", out isNew) && isNew == "0";
+        if (save == null || (!parse.UserConsent && !parse.IsMerge && parse.IsSameAccount && !freshInstall)) return;
         Debug.Log("CloudSave: restoring the fetched save.");
         parse.UserConsent = false;
         parse.IsMerge = false;
@@ -110,13 +112,6 @@ public class PGCloudSavedGameManager : Singleton<PGCloudSavedGameManager>
     {
         Dictionary<string, string> save = Parse();
         if (save != null) GameSave.FromDictionary(save);
-    }
-
-    bool CloudGameStarted()
-    {
-        Dictionary<string, string> save = Parse();
-        string isNew;
-        return save != null && save.TryGetValue("IS_NEW_GAME", out isNew) && isNew == "0";
     }
 
     Dictionary<string, string> Parse()
