@@ -86,10 +86,10 @@ public class ExtraTests : GameTest
         source.InitWithAudioClip(new AudioClip { length = 1.5f });
         source.Play();
         PlayerLoop.Run(1.2f);
-        Assert.True(source.IsPlaying);
+        Assert.True(source.BaseAudioSource.isPlaying);
         Assert.Equal(0, finished);
         PlayerLoop.Run(0.5f);
-        Assert.False(source.IsPlaying);
+        Assert.False(source.BaseAudioSource.isPlaying);
         Assert.Equal(1, finished);
         PlayerLoop.Run(2f);
         Assert.Equal(1, finished);
@@ -108,7 +108,7 @@ public class ExtraTests : GameTest
         PlayerLoop.Run(1f);
         source.Play();
         PlayerLoop.Run(2f);
-        Assert.True(source.IsPlaying);
+        Assert.True(source.BaseAudioSource.isPlaying);
         Assert.Equal(0, finished);
     }
 
