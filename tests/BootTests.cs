@@ -187,15 +187,20 @@ public class BootTests : GameTest
 		Assert.Equal(3, GameSave.PrestigeTimes);
 	}
 
-	[Fact]
-	public void MergeOfferKeepsTheSaveWithMorePrestiges()
+	[Theory]
+	[InlineData(9, 5, 2, 50, 9, 5)]
+	[InlineData(3, 10, 3, 20, 3, 20)]
+	[InlineData(3, 30, 3, 20, 3, 30)]
+	public void MergeOfferKeepsTheSaveWithMorePrestigesThenMoreRounds(int facebookPrestiges, int facebookRound, int prestiges, int round, int keptPrestiges, int keptRound)
 	{
 		BootReturning();
-		GameSave.PrestigeTimes = 9;
+		GameSave.PrestigeTimes = facebookPrestiges;
+		GameSave.TotalRound = facebookRound;
 		Press("ParseController.LoginFacebook fb-b token");
 		string facebookAccount = ParseUser.CurrentUser.ObjectId;
 		Press("ParseController.Logout");
-		GameSave.PrestigeTimes = 2;
+		GameSave.PrestigeTimes = prestiges;
+		GameSave.TotalRound = round;
 		SignIn();
 		Assert.NotEqual(facebookAccount, ParseUser.CurrentUser.ObjectId);
 
@@ -206,7 +211,8 @@ public class BootTests : GameTest
 		PlayerLoop.Run(1);
 		Assert.Equal(facebookAccount, ParseUser.CurrentUser.ObjectId);
 		Assert.Equal(GameAgent.LocalAccountId, ParseAgent.Instance.getLinkedID(ParseAccountType.GOOGLE_PLAY_GAMES));
-		Assert.Equal(9, GameSave.PrestigeTimes);
+		Assert.Equal(keptPrestiges, GameSave.PrestigeTimes);
+		Assert.Equal(keptRound, GameSave.TotalRound);
 	}
 
 	[Fact]
