@@ -1,0 +1,208 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A battle test: it runs once the battle's scripts are part of the game build.</summary>
+public sealed class BattleFactAttribute : FactAttribute
+{
+	public BattleFactAttribute()
+	{
+		if (typeof(GameSave).Assembly.GetType("MainUIController") == null) Skip = "the battle's scripts are not in the game build yet";
+	}
+}
+
+/// <summary>The battle as the start program builds it, played with the player's commands. The battle's
+/// scripts are reached by name (Commands.Live), so this file builds before they do.</summary>
+public class BattleTests : GameTest
+{
+	const string Tap = "call MainUIController.FingerTapAttack";
+
+	static dynamic Live(string type) { return Commands.Live(type); }
+
+	static string Run(string command)
+	{
+		string result = Commands.Run(command);
+		Assert.False(result.StartsWith("error"), result);
+		return result;
+	}
+
+	/// <summary>A player past the tutorial opens the battle.</summary>
+	static dynamic StartBattle()
+	{
+		GameSave.GeneralTutorial = -1;
+		Load("BattleScene");
+		PlayerLoop.Run(1f);
+		return Live("DataCenter");
+	}
+
+	/// <summary>Taps (one a few frames) until the condition holds; false if it never did.</summary>
+	static bool TapUntil(System.Func<bool> done, int taps = 400)
+	{
+		for (int i = 0; i < taps && !done(); i++)
+		{
+			Run(Tap);
+			PlayerLoop.Run(0.1f);
+		}
+		return done();
+	}
+
+	/// <summary>Buys main-hero levels with gold given as a console credit, so each tap kills.</summary>
+	static void Strengthen(int levels)
+	{
+		Run("call ActionController.GainMainCurrency 1000000000000");
+		PlayerLoop.Run(0.3f);
+		Assert.Contains("True", Run("call ActionController.UpgradeMainHero " + levels));
+	}
+
+	[BattleFact]
+	public void TapsHurtTheEnemyAndItsCoinsAreCollectedIntoTheGoldOnTheHud()
+	{
+		dynamic data = StartBattle();
+		dynamic enemy = data.CurrentEnemy;
+		double hp = enemy.Hp, damage = data.GetTapDamage();
+		Run(Tap);
+		Assert.True((double)enemy.Hp <= hp - damage);
+		Assert.Contains("hpBar/description: " + ((double)enemy.Hp).ToDecimalDisplay() + " HP", Run("show MainUIController"));
+
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentIndexOfEnemy > 1));
+		PlayerLoop.Run(5f);
+		double gold = data.MainCurrency;
+		Assert.True(gold > 0);
+		Assert.Contains("mainCurrency: " + gold.ToDecimalDisplay(), Run("show MainUIController"));
+	}
+
+	[BattleFact]
+	public void KillingTheRoundBringsTheBossWhoseTimeoutSendsThePlayerBackUntilTheyReturn()
+	{
+		dynamic data = StartBattle();
+		Strengthen(50);
+		Assert.True(TapUntil(() => data.CurrentEnemy.Type.ToString() == "Boss"));
+		Assert.True(data.CurrentEnemy.BossTimer.IsCounting);
+		Assert.Contains("bossHpBar/timeText", Run("show MainUIController"));
+
+		PlayerLoop.Run(31f);
+		Assert.NotEqual("Boss", data.CurrentEnemy.Type.ToString());
+		Assert.False(GameSave.IsOnProgress);
+		Assert.Contains("leaveBattleButtonDescription/textField: Fight Boss", Run("show MainUIController"));
+
+		Run("call MainUIController.BossSwitch");
+		Assert.Equal("Boss", data.CurrentEnemy.Type.ToString());
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentRound == 2));
+		PlayerLoop.Run(1f);
+		Assert.Contains("stageBar/description: 1 / 10", Run("show MainUIController"));
+	}
+
+	[BattleFact]
+	public void BeatingTheFifthBossMovesToTheNextStageWithItsBackground()
+	{
+		GameSave.TotalRound = 4;
+		GameSave.EnemyIndex = 9;
+		GameSave.IsOnProgress = true;
+		dynamic data = StartBattle();
+		Assert.Equal(1, (int)data.CurrentStage.CurrentStage);
+		Assert.Equal(1, (int)data.CurrentStage.BackgroundIndex);
+		Strengthen(100);
+		Assert.True(TapUntil(() => (int)data.CurrentStage.CurrentRound == 6));
+		PlayerLoop.Run(2f);
+		Assert.Equal(2, (int)data.CurrentStage.CurrentStage);
+		Assert.Equal(2, (int)data.CurrentStage.BackgroundIndex);
+		Assert.False(Live("TransitionHandler").transform.Find("stageTransition").gameObject.activeSelf);
+		Assert.Equal("Normal", data.CurrentEnemy.Type.ToString());
+		Assert.Contains("currentStage: 6", Run("show MainUIController"));
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	[BattleFact]
+	public void HiredHeroesFightAloneAndABossWoundsOneUntilItsReviveTimeUnlessShielded()
+	{
+		GameSave.TotalRound = 29;
+		GameSave.EnemyIndex = 10;
+		dynamic data = StartBattle();
+		Run("call ActionController.GainMainCurrency 1000000000000000000000000000000");
+		PlayerLoop.Run(0.3f);
+		Assert.Contains("True", Run("call ActionController.UpgradeHero 1 1"));
+		Assert.Contains("True", Run("call ActionController.UpgradeHero 2 1"));
+		Assert.Contains("Hero DPS <color=#E17B28>" + ((double)data.CurrentHeroDamage).ToDecimalDisplay(), Run("show MainUIController"));
+		double hp = data.CurrentEnemy.Hp;
+		PlayerLoop.Run(3f);
+		Assert.True((double)data.CurrentEnemy.Hp < hp);
+
+		Run("call MainUIController.BossSwitch");
+		Assert.Equal("Boss", data.CurrentEnemy.Type.ToString());
+		// The boss rolled to wound a hero when 29 of its seconds are left.
+		dynamic boss = data.CurrentEnemy;
+		SetField(boss, "isKillHero", true);
+		SetField(boss, "killTime", 29f);
+		PlayerLoop.Run(1.5f);
+		dynamic hero1 = data.HeroDic[1], hero2 = data.HeroDic[2];
+		dynamic wounded = hero1.IsAlive ? hero2 : hero1;
+		Assert.False(wounded.IsAlive);
+		PlayerLoop.Run(GameSetting.GetReviveTime(wounded.Id) + 1f);
+		Assert.True(wounded.IsAlive);
+
+		// Under the Guardian shield the roll does nothing.
+		GameSave.IsGuardianShield = true;
+		SetField(data.CurrentEnemy, "isKillHero", true);
+		SetField(data.CurrentEnemy, "killTime", 29f);
+		PlayerLoop.Run(3f);
+		Assert.True(hero1.IsAlive && hero2.IsAlive);
+	}
+
+	[BattleFact]
+	public void AWeakPointAppearsOnTheEnemyAndATapOnItDealsWeakPointDamage()
+	{
+		GameSave.TotalRound = 29;
+		dynamic data = StartBattle();
+		dynamic generator = Live("WeakPointGenerator");
+		for (int i = 0; i < 60 && generator.WeakPointCount == 0; i++) PlayerLoop.Run(1f);
+		Assert.Equal(1, (int)generator.WeakPointCount);
+		double hp = data.CurrentEnemy.Hp, damage = data.GetWeakPointDamage();
+		Assert.True(damage > (double)data.GetTapDamage());
+		Run("call WeakPointHandler.OnMouseDown");
+		Assert.True((double)data.CurrentEnemy.Hp <= hp - damage);
+		Assert.Equal(0, (int)generator.WeakPointCount);
+	}
+
+	static bool AutoTap { get { return (bool)typeof(GameSave).Assembly.GetType("InputHandler").GetProperty("IsAutoTap").GetValue(null); } }
+
+	[BattleFact]
+	public void TapsChargeTheRageAndADrawnThunderStartsAutoTapForItsPeriod()
+	{
+		GameSave.TotalRound = 29;
+		dynamic data = StartBattle();
+		dynamic rage = Live("RageController");
+		for (int i = 0; i < 600 && !(bool)GetField(rage, "charged"); i++)
+		{
+			Run("call InputHandler.PointerDown 360 640");
+			Run("call InputHandler.PointerUp 360 640");
+			PlayerLoop.Tick();
+		}
+		Assert.True((bool)GetField(rage, "charged"));
+		Assert.False(AutoTap);
+
+		// A bolt: down-left, right, down-left.
+		Run("call InputHandler.PointerDown 600 1000");
+		Run("call InputHandler.Drag 400 800");
+		Run("call InputHandler.Drag 600 800");
+		Run("call InputHandler.PointerUp 400 600");
+		for (int i = 0; i < 200 && !AutoTap; i++) { PlayerLoop.Tick(); System.Threading.Thread.Sleep(5); }
+		Assert.True(AutoTap);
+		Assert.True(rage.InRageMode);
+		double hp = data.CurrentEnemy.Hp;
+		PlayerLoop.Run(1f);
+		Assert.True((double)data.CurrentEnemy.Hp < hp);
+		PlayerLoop.Run(30f);
+		Assert.False(AutoTap);
+		Assert.False(rage.InRageMode);
+	}
+
+	static object GetField(object target, string name)
+	{
+		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+	}
+}
