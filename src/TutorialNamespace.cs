@@ -1,0 +1,4 @@
+// The tutorial namespace: CustomizationHeroPopup names it in a using line only.
+namespace Tutorial
+{
+}
