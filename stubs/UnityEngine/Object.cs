@@ -100,7 +100,7 @@ namespace UnityEngine
 			copy.transform.localPosition = original.transform.localPosition;
 			copy.transform.localRotation = original.transform.localRotation;
 			copy.transform.localScale = original.transform.localScale;
-			PlayerLoop.Register(copy);
+			foreach (GameObject g in copy.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject)) PlayerLoop.Register(g);
 			PlayerLoop.Activate(copy);
 			return copy;
 		}
