@@ -140,9 +140,8 @@ public class FairyController : SceneInstance<FairyController>
 
     public void FairyLeave(int timerId)
     {
-        // Only a creature still in the Stay state is sent off; in any other state the timeout does
-        // nothing.
-        if (Fairy.CurrentStatus == FairyStatus.Stay)
+        // A creature left untapped is sent off; a tapped one (Stay) is already on its way out.
+        if (Fairy.CurrentStatus != FairyStatus.Stay)
         {
             Fairy.SetLeave();
             if (audioSource != null)

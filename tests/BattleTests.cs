@@ -212,6 +212,11 @@ public class BattleTests : GameTest
 		Assert.False(fairy.gameObject.activeSelf);
 		PlayerLoop.Run(2f);
 		Assert.True(fairy.gameObject.activeSelf);
+		// Left alone it flies off after its stay, and the next one comes on the same timer.
+		PlayerLoop.Run(20f);
+		Assert.False(fairy.gameObject.activeSelf);
+		PlayerLoop.Run(75f);
+		Assert.True(fairy.gameObject.activeSelf);
 
 		double gold = data.MainCurrency;
 		long gems = data.PremiumCurrency, keys = data.Relics;
