@@ -73,6 +73,26 @@ public class BattleTests : GameTest
 	}
 
 	[BattleFact]
+	public void SomeTapsAreCriticalAndDealTheCriticalMultiple()
+	{
+		GameSave.TotalRound = 29;
+		dynamic data = StartBattle();
+		Random.InitState(7);
+		double damage = data.GetTapDamage(), critical = damage * (float)data.CriticalDamageModifier;
+		var hits = new List<double>();
+		for (int i = 0; i < 600; i++)
+		{
+			double hp = data.CurrentEnemy.Hp;
+			Run(Tap);
+			hits.Add(hp - (double)data.CurrentEnemy.Hp);
+			PlayerLoop.Tick();
+		}
+		Assert.All(hits, hit => Assert.True(hit == damage || System.Math.Abs(hit - critical) < 1e-6 * critical));
+		Assert.Contains(hits, hit => hit > damage);
+		Assert.True(hits.Count(hit => hit > damage) < 30);
+	}
+
+	[BattleFact]
 	public void KillingTheRoundBringsTheBossWhoseTimeoutSendsThePlayerBackUntilTheyReturn()
 	{
 		dynamic data = StartBattle();
