@@ -277,6 +277,18 @@ public class BattleTests : GameTest
 		Run("call ActionController.UseActiveSkill 2");
 		PlayerLoop.Run(5f);
 		Assert.True((double)data.CurrentEnemy.Hp < hp);
+
+		// The heavenly strike lands one blow of its power; fortune raises the gold dropped while it lasts.
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 1"));
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 5"));
+		hp = data.CurrentEnemy.Hp;
+		Run("call ActionController.UseActiveSkill 1");
+		PlayerLoop.Run(1f);
+		Assert.True(hp - (double)data.CurrentEnemy.Hp >= tap * (float)data.ActiveSkillDynamicData[1].Power);
+		Run("call ActionController.UseActiveSkill 5");
+		Assert.Equal((float)data.ActiveSkillDynamicData[5].Power, (float)data.ActiveGoldDropModifier);
+		PlayerLoop.Run(31f);
+		Assert.Equal(0f, (float)data.ActiveGoldDropModifier);
 	}
 
 	[BattleFact]
