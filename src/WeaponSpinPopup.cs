@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using CalviNor;
 using Spine;
@@ -21,14 +22,12 @@ public class WeaponSpinPopup : SpinPopup
     public static event MethodVoid OnSetInitAnimComplete;
 
     protected List<WeaponData> spinResults = new List<WeaponData>();
-    private TrackEntry initAnimation;
 
     protected override void OnEnable()
     {
         base.OnEnable();
         WeaponSpinResultHandler.OnShowResultPopup += SetInitAnimation;
         WeaponSpinResultHandler.OnCloseResultPopup += OnCloseResultPopup;
-        orko.AnimationState.Complete += OnAnimationComplete;
         orko.AnimationState.SetAnimation(0, SpinOrkoAnimation.weapon_idle.ToString(), true);
     }
 
@@ -36,7 +35,6 @@ public class WeaponSpinPopup : SpinPopup
     {
         WeaponSpinResultHandler.OnShowResultPopup -= SetInitAnimation;
         WeaponSpinResultHandler.OnCloseResultPopup -= OnCloseResultPopup;
-        orko.AnimationState.Complete -= OnAnimationComplete;
         base.OnDisable();
     }
 
@@ -99,17 +97,14 @@ public class WeaponSpinPopup : SpinPopup
 
     void SetInitAnimation()
     {
-        initAnimation = orko.AnimationState.SetAnimation(0, SpinOrkoAnimation.idle.ToString(), false);
+        TrackEntry initAnimation = orko.AnimationState.SetAnimation(0, SpinOrkoAnimation.idle.ToString(), false);
         orko.AnimationState.AddAnimation(0, SpinOrkoAnimation.weapon_idle.ToString(), true, 0f);
+        StartCoroutine(InitAnimationPlayed(initAnimation.Animation.Duration));
     }
 
-    void OnAnimationComplete(TrackEntry entry)
+    IEnumerator InitAnimationPlayed(float duration)
     {
-        if (entry != initAnimation)
-        {
-            return;
-        }
-        initAnimation = null;
+        yield return new WaitForSeconds(duration);
         if (OnSetInitAnimComplete != null)
         {
             OnSetInitAnimComplete();

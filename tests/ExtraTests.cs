@@ -179,3 +179,225 @@ public class ExtraTests : GameTest
         Assert.False(manager.Play("MainHero"));
     }
 }
+
+/// <summary>An extra battle test: it runs once the battle's scripts and mine are part of the game build.</summary>
+public sealed class ExtraBattleFactAttribute : FactAttribute
+{
+    public ExtraBattleFactAttribute()
+    {
+        if (typeof(GameSave).Assembly.GetType("DailyRewardHandler") == null || typeof(GameSave).Assembly.GetType("MainUIController") == null)
+        {
+            Skip = "the battle's scripts are not in the game build yet";
+        }
+    }
+}
+
+/// <summary>
+/// Daily reward, achievements, tasks, weapons and costumes in the battle as the start program builds
+/// it. Classes that wait on others' pieces are reached by name, so this file builds before they do.
+/// </summary>
+public class ExtraBattleTests : GameTest
+{
+    static dynamic Live(string type) { return Commands.Live(type); }
+
+    static string Run(string command)
+    {
+        string result = Commands.Run(command);
+        Assert.False(result.StartsWith("error"), result);
+        return result;
+    }
+
+    static System.Type GameType(string name) { return typeof(GameSave).Assembly.GetType(name); }
+
+    /// <summary>A player past the tutorial opens the battle; the server time comes in.</summary>
+    static dynamic StartBattle()
+    {
+        GameSave.GeneralTutorial = -1;
+        Load("BattleScene");
+        PlayerLoop.Run(2f);
+        return Live("DataCenter");
+    }
+
+    [ExtraBattleFact]
+    public void DailyRewardIsClaimedOnceADayAndTheStripMovesOn()
+    {
+        dynamic data = StartBattle();
+        dynamic handler = Live("DailyRewardHandler");
+        Assert.True(handler.IsDailyRewardReady);
+        Assert.Equal(0, handler.GetCurrentDailyRewardIndex());
+        long gems = data.PremiumCurrency;
+        Assert.EndsWith("True", Run("call DailyRewardHandler.ClaimDailyReward 2"));
+        Assert.Equal(gems + 20, (long)data.PremiumCurrency);
+        Assert.False(handler.IsDailyRewardReady);
+        Assert.Equal(1, handler.GetCurrentDailyRewardIndex());
+        Assert.EndsWith("False", Run("call DailyRewardHandler.ClaimDailyReward"));
+
+        // The next server day: day 2's gold, scaled by the stage's gold.
+        GameSave.LastDailyRewardCollectTime -= 24 * 3600;
+        Assert.True(handler.IsDailyRewardReady);
+        double gold = data.MainCurrency;
+        double reward = 2 * data.CurrentStage.TotalStageMonsterGold;
+        Assert.EndsWith("True", Run("call DailyRewardHandler.ClaimDailyReward"));
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(gold + System.Math.Ceiling(reward), (double)data.MainCurrency);
+        Assert.Equal(2, handler.GetCurrentDailyRewardIndex());
+    }
+
+    [ExtraBattleFact]
+    public void DailyRewardWaitsForTheServerTimeAndWrapsAfterTheLastDay()
+    {
+        dynamic data = StartBattle();
+        dynamic handler = Live("DailyRewardHandler");
+        var serverTime = GameType("CalviNor.InGameTimer").GetField("serverTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        object known = serverTime.GetValue(null);
+        serverTime.SetValue(null, -1);
+        Assert.False(handler.IsDailyRewardReady);
+        Assert.EndsWith("False", Run("call DailyRewardHandler.ClaimDailyReward"));
+        serverTime.SetValue(null, known);
+
+        PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 6);
+        long gems = data.PremiumCurrency;
+        int potions = data.TimeTravelPotion;
+        Assert.EndsWith("True", Run("call DailyRewardHandler.ClaimDailyReward"));
+        Assert.Equal(gems + 50, (long)data.PremiumCurrency);
+        Assert.Equal(potions + 1, (int)data.TimeTravelPotion);
+        Assert.Equal(0, handler.GetCurrentDailyRewardIndex());
+    }
+
+    [ExtraBattleFact]
+    public void AchievementPopupCollectsEachReachedLevelsGemsOnce()
+    {
+        dynamic data = StartBattle();
+        GameSave.SetAchievementLevel(3, 2);
+        Run("call MainUIController.ShowAchievement");
+        PlayerLoop.Tick();
+        dynamic menu = Live("AchievementMenu");
+        Assert.Contains("3. Achievement 3: reach 1.00K  Lv.2/3", Commands.Show(menu));
+        Assert.Contains("[Collect 1]", Commands.Show(menu));
+        long gems = data.PremiumCurrency;
+        Run("call AchievementMenu.Collect 3");
+        Run("call AchievementMenu.Collect 3");
+        Run("call AchievementMenu.Collect 3");
+        Assert.Equal(gems + 1 + 5, (long)data.PremiumCurrency);
+        Assert.DoesNotContain("Collect", Commands.Show(menu));
+    }
+
+    [ExtraBattleFact]
+    public void TaskPopupFollowsTheTaskAndItsConfirmMovesToTheNextStep()
+    {
+        StartBattle();
+        new GameObject("TaskHandler").AddComponent(GameType("TaskHandler"));
+        PlayerLoop.Tick();
+        Run("call TaskHandler.ShowProgress");
+        PlayerLoop.Tick();
+        dynamic popup = Live("TaskPopup");
+        string shown = Commands.Show(popup);
+        Assert.Contains("Task 1", shown);
+        Assert.Contains("[ ] Reach 100: gold 0/100", shown);
+
+        Run("call ActionController.GainMainCurrency 150");
+        PlayerLoop.Run(0.5f);
+        Assert.Contains("[x] Reach 100: gold", Commands.Show(popup));
+        Run("call TaskPopup.Confirm");
+        PlayerLoop.Tick();
+        Run("call TaskHandler.ShowProgress");
+        PlayerLoop.Tick();
+        shown = Commands.Show(Live("TaskPopup"));
+        Assert.Contains("[x] Reach 100: gold", shown);
+        Assert.Contains("[ ] Reach 10: upgrade 0/10", shown);
+    }
+
+    [ExtraBattleFact]
+    public void ChestShowsTheWeaponsDrawnWithTheirAmounts()
+    {
+        StartBattle();
+        Run("call WeaponListHandler.OpenWeaponChest 3 0 wood");
+        PlayerLoop.Tick();
+        string shown = Commands.Show(Live("ChestPopup"));
+        Assert.Contains("Weapon Box Wood", shown);
+        Assert.Contains("You got 3 weapons!", shown);
+        int levels = 0;
+        for (int id = 1; id <= 20; id++)
+        {
+            levels += GameSave.GetWeaponLevel(id);
+        }
+        Assert.Equal(3, levels);
+    }
+
+    [ExtraBattleFact]
+    public void WeaponDetailShowsLevelAndBonus()
+    {
+        StartBattle();
+        GameSave.SetWeaponLevel(2, 4);
+        GameSave.SetWeaponModifier(2, 0.4f);
+        Run("call WeaponListHandler.ShowWeaponDetail 2");
+        PlayerLoop.Tick();
+        string shown = Commands.Show(Live("WeaponDetailPopup"));
+        Assert.Contains("Weapon of Bram", shown);
+        Assert.Contains("Lv 4", shown);
+        Assert.Contains("+40% damage of Bram", shown);
+    }
+
+    [ExtraBattleFact]
+    public void WeaponSpinSpendsThePointsAndTheResultPopupWaitsForTheSpinner()
+    {
+        dynamic data = StartBattle();
+        if (Object.FindObjectOfType(GameType("SpinResultHandler")) == null)
+        {
+            new GameObject("SpinResultHandler").AddComponent(GameType("WeaponSpinResultHandler"));
+        }
+        if (Object.FindObjectOfType(GameType("CalviNor.QueueSystem")) == null)
+        {
+            new GameObject("QueueSystem").AddComponent(GameType("CalviNor.QueueSystem"));
+        }
+        Run("call ActionController.GainWeaponPoints 5");
+        Run("call WeaponListHandler.ShowSpinPopup");
+        PlayerLoop.Tick();
+        Run("call WeaponSpinPopup.Charge");
+        Assert.Equal(0, (int)data.WeaponPoint);
+        int levels = 0;
+        for (int id = 1; id <= 20; id++)
+        {
+            levels += GameSave.GetWeaponLevel(id);
+        }
+        Assert.Equal(5, levels);
+        Run("call WeaponSpinPopup.Charge");
+        PlayerLoop.Run(2.5f);
+
+        Run("call WeaponSpinResultHandler.ShowWeaponResultPopup");
+        PlayerLoop.Tick();
+        dynamic result = Live("WeaponResultPopup");
+        Assert.Contains("You got 5 weapons!", Commands.Show(result));
+        var single = (UnityEngine.UI.Button)GameType("WeaponResultPopup").GetField("singleConfirmButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
+        single.gameObject.SetActive(false);
+        PlayerLoop.Run(1.5f);
+        Assert.True(single.gameObject.activeSelf);
+    }
+
+    [ExtraBattleFact]
+    public void CostumeMenuListsTheCategorysPartsAndBuysOne()
+    {
+        dynamic data = StartBattle();
+        var table = new System.Collections.Hashtable();
+        table[PopupProperty.Prefab] = Resources.Load<GameObject>("Prefab/Popup/CustomizationPopup");
+        Live("PopupManager").ShowPopup(table);
+        PlayerLoop.Tick();
+        dynamic menu = Live("CustomizationMenuController");
+        Assert.Equal("weapon", (string)menu.CurrentCategory);
+        Assert.Equal(2, (int)menu.Parts.Count);
+        dynamic gun = menu.Parts[1];
+        Assert.Equal("wp_01", (string)gun.Data.Mark);
+        Assert.True(gun.IsLock);
+        Assert.False(menu.Parts[0].IsLock);
+
+        Run("call ActionController.GainPremiumCurrency 200");
+        gun.Purchase();
+        Assert.False(gun.IsLock);
+        Assert.Equal(0, (long)data.PremiumCurrency);
+        Assert.True(data.VellafenCustomization[1]);
+
+        Run("call CustomizationMenuController.ShowCategory head");
+        Assert.Equal(2, (int)menu.Parts.Count);
+        Assert.Equal("hd_00", (string)menu.Parts[0].Data.Mark);
+    }
+}
