@@ -339,6 +339,30 @@ public class ExtraBattleTests : GameTest
     }
 
     [ExtraBattleFact]
+    public void WeaponPageListsTheWeaponsAndShowsTheChosenOnesDetail()
+    {
+        StartBattle();
+        GameSave.SetWeaponLevel(3, 2);
+        GameSave.SetWeaponModifier(3, 0.2f);
+        // The hero page's skill table, which the popup's prefab would hold.
+        Component popupPrefab = Resources.Load<GameObject>("Prefab/Popup/HeroDetailPopup").GetComponent(GameType("WeaponListPopup"));
+        var skillTable = GameType("HeroPopup").GetField("skillTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        skillTable.SetValue(popupPrefab, new GameObject("skillTableView").AddComponent(GameType("HeroPassiveSkillTableView")));
+        Run("call WeaponListHandler.ShowWeaponListPopup");
+        PlayerLoop.Tick();
+        dynamic popup = Live("WeaponListPopup");
+        Assert.Equal(20, Object.FindObjectsOfType(GameType("WeaponListIcon")).Length);
+        Assert.Equal(1, (int)popup.SelectedWeaponId);
+        Run("call WeaponListIcon#2.ShowWeaponDetail");
+        Assert.Equal(3, (int)popup.SelectedWeaponId);
+        string shown = Commands.Show(popup);
+        Assert.Contains("weaponNameText: Weapon of Cora", shown);
+        Assert.Contains("weaponLevelText: Lv 2", shown);
+        Assert.Contains("+20% damage of Cora", shown);
+        Assert.Contains("Weapon3/weaponLevel: 2", shown);
+    }
+
+    [ExtraBattleFact]
     public void WeaponSpinSpendsThePointsAndTheResultPopupWaitsForTheSpinner()
     {
         dynamic data = StartBattle();
