@@ -415,7 +415,17 @@ public class ExtraBattleTests : GameTest
         Assert.False(menu.Parts[0].IsLock);
 
         Run("call ActionController.GainPremiumCurrency 200");
-        gun.Purchase();
+        if (Object.FindObjectOfType(GameType("SpinResultHandler")) == null)
+        {
+            new GameObject("SpinResultHandler").AddComponent(GameType("WeaponSpinResultHandler"));
+        }
+        gun.UnlockButtonClicked();
+        PlayerLoop.Tick();
+        dynamic confirm = Live("CustomizationConfirmPopup");
+        string shown = Commands.Show(confirm);
+        Assert.Contains("+10% TapDamage", shown);
+        Assert.Contains("200", shown);
+        confirm.Confirm();
         Assert.False(gun.IsLock);
         Assert.Equal(0, (long)data.PremiumCurrency);
         Assert.True(data.VellafenCustomization[1]);
