@@ -172,6 +172,17 @@ public class ExtraTests : GameTest
         PlayerLoop.Tick();
         Assert.Equal(1, manager.CurrentStep);
         Assert.Equal(1, PlayerPrefs.GetInt("TUTORIAL_STEP_MainHero"));
+
+        // A restart halfway: a new manager resumes at the saved step.
+        PlayerPrefs.Save();
+        Object.Destroy(manager.gameObject);
+        Object.Destroy(Object.FindObjectOfType<SimpleTutorialEntry>().gameObject);
+        PlayerLoop.Tick();
+        PlayerPrefs.Reload();
+        manager = Singleton<TutorialManager>.Instance;
+        manager.OnTutorialFinished += () => finished = true;
+        Assert.True(manager.Play("MainHero"));
+        Assert.Equal(1, manager.CurrentStep);
         Assert.False(finished);
         PlayerLoop.Run(1f);
         Assert.True(finished);
