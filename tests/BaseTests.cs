@@ -4,6 +4,7 @@ using System.Reflection;
 using CalviNor;
 using CalviNor.Extensions;
 using CalviNor.Extensions.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,52 @@ public class BaseTests : GameTest
             if (f != null) return (T)f.GetValue(owner);
         }
         throw new MissingFieldException(owner.GetType().Name, name);
+    }
+
+    static string CountdownText(string formatType, double secondsLeft)
+    {
+        CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();
+        label.SetCountDown(InGameTimer.RealTime.AddSeconds(secondsLeft), null, "0d 00:00:00");
+        label.FormatType = formatType;
+        label.TimeUpdate();
+        return Field<TextMeshProUGUI>(label, "countdownText").text;
+    }
+
+    [Theory]
+    [InlineData("countdown", 90061.5, "1d 01:01:01")]
+    [InlineData("countdown", 59.5, "0d 00:00:59")]
+    [InlineData("countdownSimple", 90061.5, "1d 1h")]
+    [InlineData("countdownSimple", 3725.5, "1h 2m")]
+    [InlineData("countdownSimple", 65.5, "1m 5s")]
+    [InlineData("countdownWithoutDay", 90061.5, "25:01:01")]
+    [InlineData("", 90061.5, "25:01:01")]
+    [InlineData("", 125.9, "02:05")]
+    public void CountdownLabelShowsTheTimeLeftInItsFormat(string formatType, double secondsLeft, string expected)
+    {
+        Assert.Equal(expected, CountdownText(formatType, secondsLeft));
+    }
+
+    [Fact]
+    public void CountdownLabelShowsItsIdleMessageAndCallsBackOncePassed()
+    {
+        new GameObject("Clock").AddComponent<InGameTimer>();
+        CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();
+        int ended = 0;
+        label.SetCountDown(InGameTimer.RealTime.AddSeconds(-1), () => ended++, "0d 00:00:00");
+        label.FormatType = "countdown";
+        label.TimeUpdate();
+        Assert.Equal("0d 00:00:00", Field<TextMeshProUGUI>(label, "countdownText").text);
+        Assert.Equal(1, ended);
+    }
+
+    [Fact]
+    public void FairyTimerShowsWholeSecondsLeft()
+    {
+        FairyTimer timer = new GameObject("FairyTimer").AddComponent<FairyTimer>();
+        timer.OnCounting(65.9f, 120f);
+        Assert.Equal("01:05", Field<TextMeshProUGUI>(timer, "timeText").text);
+        timer.OnCounting(3600f, 7200f);
+        Assert.Equal("01:00:00", Field<TextMeshProUGUI>(timer, "timeText").text);
     }
 
     [Theory]
@@ -239,5 +286,31 @@ public class BaseTests : GameTest
 
         hero.SetGameObjectLayer("UI");
         Assert.Equal(LayerMask.NameToLayer("UI"), effect.layer);
+    }
+
+    [Fact]
+    public void GestureStrokesAreReadInOrderAndReversed()
+    {
+        GameObject go = new GameObject("Gesture");
+        go.SetActive(false);
+        GestureDetector detector = go.AddComponent<GestureDetector>();
+        List<Vector3> square = new List<Vector3>
+        {
+            new Vector3(0, 0), new Vector3(10, 0), new Vector3(10, 10), new Vector3(0, 10), new Vector3(0, 0), new Vector3(10, 10),
+        };
+        List<int> pattern = detector.GeneratePattern(square);
+        Assert.Equal(new[] { GestureStroke.Right, GestureStroke.Up, GestureStroke.Left, GestureStroke.Down, GestureStroke.RightUp },
+            pattern.ConvertAll(code => (GestureStroke)code));
+        // Drawn backwards: from (10,10) down-left to (0,0), then up, right, down, left.
+        Assert.Equal(new[] { GestureStroke.LeftDown, GestureStroke.Up, GestureStroke.Right, GestureStroke.Down, GestureStroke.Left },
+            detector.Reverse(pattern).ConvertAll(code => (GestureStroke)code));
+    }
+
+    [Fact]
+    public void InitGameIsFoundThoughItNeverSetsItsInstance()
+    {
+        // InitGame sets its instance only in Enable(), which no engine calls; Start never ran here.
+        InitGame init = new GameObject("InitGame").AddComponent<InitGame>();
+        Assert.Same(init, InitGame.Instance);
     }
 }
