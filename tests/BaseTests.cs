@@ -313,4 +313,36 @@ public class BaseTests : GameTest
         InitGame init = new GameObject("InitGame").AddComponent<InitGame>();
         Assert.Same(init, InitGame.Instance);
     }
+
+    [Fact]
+    public void TheBattleHudShowsGoldInItsShortForm()
+    {
+        GameSave.GeneralTutorial = -1;
+        Load("BattleScene");
+        PlayerLoop.Run(1f);
+        Commands.Run("call ActionController.GainMainCurrency 1234567");
+        PlayerLoop.Run(0.3f);
+        Assert.Contains("mainCurrency: 1.23M", Commands.Run("show MainUIController"));
+    }
+
+    [Fact]
+    public void ACopiedButtonClicksTheOriginalOnlyWhenAsked()
+    {
+        Transform overlay = new GameObject("Overlay").transform;
+        UnityEngine.UI.Button original = new GameObject("MainHero").AddComponent<UnityEngine.UI.Button>();
+        int clicks = 0;
+        original.onClick.AddListener(() => clicks++);
+
+        UnityEngine.UI.Button copy = original.gameObject.CopyButton(overlay);
+        bool stepDone = false;
+        copy.onClick.AddListener(() => stepDone = true);
+        copy.onClick.Invoke();
+        Assert.Equal((1, true), (clicks, stepDone));
+        stepDone = false;
+        original.onClick.Invoke();
+        Assert.Equal((2, false), (clicks, stepDone));
+
+        original.gameObject.CopyButton(overlay, false).onClick.Invoke();
+        Assert.Equal(2, clicks);
+    }
 }
