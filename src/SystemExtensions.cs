@@ -2,12 +2,13 @@ using System;
 using System.Globalization;
 using System.Runtime.ExceptionServices;
 using System.Reflection;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Display formats for numbers and times, and small helpers that the scripts call both as
 /// extension methods and as plain statics.
 /// </summary>
-public static partial class SystemExtensions
+public static class SystemExtensions
 {
     static readonly string[] units = { "", "K", "M", "B", "T" };
 
@@ -45,6 +46,16 @@ public static partial class SystemExtensions
     public static string ToDecimalDisplay(this long value, int decimals = 0)
     {
         return ToDecimalDisplay((double)value, decimals);
+    }
+
+    public static string ToDecimalDisplay(this ObscuredDouble value)
+    {
+        return ToDecimalDisplay((double)value);
+    }
+
+    public static string ToDecimalDisplay(this ObscuredLong value)
+    {
+        return ToDecimalDisplay((long)value);
     }
 
     static string UnitName(int unit)

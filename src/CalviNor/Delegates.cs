@@ -13,6 +13,8 @@ namespace CalviNor
     public delegate void MethodVector(Vector3 position);
     public delegate void MethodType(EnemyType type);
     public delegate void MethodAttackType(AttackType type);
+    public delegate void MethodEnemy(Enemy enemy);
+    public delegate void MethodUnlockCustomization(CustomizationContentData data);
 
     /// <summary>InGameTimer's per-second, slow and reaction ticks.</summary>
     public delegate void TimeUpdateVoid();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace CalviNor.Extensions
 {
@@ -6,7 +7,7 @@ namespace CalviNor.Extensions
     /// Helpers for GameObjects, Transforms and RectTransforms: making and copying objects under a
     /// parent, sizes, sorting and layers.
     /// </summary>
-    public static partial class UnityExtensions
+    public static class UnityExtensions
     {
         /// <summary>
         /// A copy of the prefab under the parent, placed in world space as the prefab is (the
@@ -31,6 +32,23 @@ namespace CalviNor.Extensions
             GameObject copy = Object.Instantiate(original, original.transform.position, original.transform.rotation);
             copy.transform.SetParent(parent, true);
             return copy;
+        }
+
+        /// <summary>
+        /// A copy of a live button under the parent, on top of the original. As in Unity, listeners
+        /// added in code are not copied; when <paramref name="clickOriginal"/> is true a click on
+        /// the copy also clicks the original.
+        /// </summary>
+        public static Button CopyButton(this GameObject original, Transform parent, bool clickOriginal = true)
+        {
+            Button button = original.CopyObject(parent).GetComponent<Button>();
+            button.onClick = new Button.ButtonClickedEvent();
+            if (clickOriginal)
+            {
+                Button source = original.GetComponent<Button>();
+                button.onClick.AddListener(() => source.onClick.Invoke());
+            }
+            return button;
         }
 
         public static Vector2 GetSize(this RectTransform rectTransform)
