@@ -16,9 +16,10 @@ public class StatisticsHandler
         }
     }
 
-    /// <summary>The highest stage (round) ever reached.</summary>
-    public int HighestStage { get { return System.Math.Max(1, GameSave.HighestRound); } }
+    /// <summary>The highest stage (round) ever reached: the one after the highest cleared.</summary>
+    public int HighestStage { get { return GameSave.HighestRound + 1; } }
 
+    /// <summary>The stage (round) being fought: the one after those cleared.</summary>
     public int CurrentStage { get { return GameSave.TotalRound + 1; } }
 
     public long TotalTaps { get { return GameSave.TapAllTimes; } }

@@ -20,6 +20,8 @@ public class BattleTests : GameTest
 
 	static dynamic Live(string type) { return Commands.Live(type); }
 
+	static Object[] LiveAll(string type) { return Object.FindObjectsOfType(typeof(GameSave).Assembly.GetType(type)); }
+
 	static string Run(string command)
 	{
 		string result = Commands.Run(command);
@@ -339,6 +341,137 @@ public class BattleTests : GameTest
 		Assert.Equal(gold, (double)data.MainCurrency);
 		Assert.Equal(index, (int)data.CurrentStage.CurrentIndexOfEnemy);
 		Assert.Equal(level, (int)data.Vellafen.Level);
+	}
+
+	[BattleFact]
+	public void ACoinIsPaidOnceWhenCollectedAndKeyCoinsPayRelics()
+	{
+		dynamic data = StartBattle();
+		dynamic coins = Live("CoinController");
+		double gold = data.MainCurrency;
+		long relics = data.Relics;
+		coins.DropCoin(3, 10.0, new Vector3(0, 2), Currency.Coin, false);
+		coins.DropCoin(2, 1.0, new Vector3(0, 2), Currency.Key, false);
+		var dropped = LiveAll("CoinEffect");
+		Assert.Equal(5, dropped.Length);
+		foreach (dynamic coin in dropped) { coin.OnMouseDown(); coin.OnMouseDown(); }
+		PlayerLoop.Run(1f);
+		foreach (dynamic coin in dropped) coin.AutoCollect(true);
+		PlayerLoop.Run(1f);
+		Assert.Equal(gold + 30, (double)data.MainCurrency);
+		Assert.Equal(relics + 2, (long)data.Relics);
+		Assert.Empty(LiveAll("CoinEffect"));
+	}
+
+	[BattleFact]
+	public void UncollectedCoinsLandAndAreGatheredOnTheSlowTick()
+	{
+		dynamic data = StartBattle();
+		double gold = data.MainCurrency;
+		Live("CoinController").DropCoin(4, 5.0, false);
+		PlayerLoop.Run(1f);
+		Assert.Equal(4, LiveAll("CoinEffect").Length);
+		PlayerLoop.Run(4f);
+		Assert.Equal(gold + 20, (double)data.MainCurrency);
+	}
+
+	[BattleFact]
+	public void AStrongerShakeIsNotCutShortAndTheCameraSettlesBack()
+	{
+		StartBattle();
+		dynamic shaker = Live("CameraShaker");
+		Vector3 rest = shaker.transform.localPosition;
+		shaker.Shake(CameraShakerLevel("High"));
+		PlayerLoop.Tick();
+		shaker.Shake(CameraShakerLevel("Low"));
+		PlayerLoop.Run(0.2f);
+		Assert.True(shaker.IsShaking);
+		PlayerLoop.Run(0.3f);
+		Assert.False(shaker.IsShaking);
+		Assert.Equal(rest, (Vector3)shaker.transform.localPosition);
+	}
+
+	static dynamic CameraShakerLevel(string name) { return System.Enum.Parse(typeof(GameSave).Assembly.GetType("CameraShaker+IntensityLevel"), name); }
+
+	[BattleFact]
+	public void TheUniqueSkillBlockerEndsOnItsTimeoutWhichEachHitRestarts()
+	{
+		StartBattle();
+		dynamic blocker = Live("UniqueSkillBlocker");
+		int ended = 0;
+		blocker.Show((System.Action)(() => ended++), 2);
+		PlayerLoop.Run(1.5f);
+		blocker.ResetTimeout();
+		PlayerLoop.Run(1.5f);
+		Assert.Equal(0, ended);
+		Assert.True(blocker.IsShowing);
+		PlayerLoop.Run(1f);
+		Assert.Equal(1, ended);
+		Assert.False(blocker.IsShowing);
+
+		blocker.Show((System.Action)(() => ended++), 2);
+		blocker.Show((System.Action)(() => ended += 10), 2);
+		Assert.Equal(2, ended);
+		PlayerLoop.Run(2.5f);
+		Assert.Equal(12, ended);
+	}
+
+	[BattleFact]
+	public void ADyingEnemyTakesNoMoreHitsAndIsRemovedAfterItsDieClip()
+	{
+		dynamic data = StartBattle();
+		Strengthen(20);
+		dynamic enemy = data.CurrentEnemy;
+		GameObject body = enemy.EnemyAnimation.gameObject;
+		Run(Tap);
+		Assert.Equal("Dead", enemy.Status.ToString());
+		Assert.False(enemy.EnemyAnimation.IsAllowAttack);
+		Assert.False(enemy.GotAttacked(1.0, AttackType.Normal));
+		PlayerLoop.Run(1.5f);
+		Assert.True(body == null);
+		Assert.Equal("Alive", data.CurrentEnemy.Status.ToString());
+	}
+
+	[BattleFact]
+	public void AnUnlearnedSkillsButtonIsLockedUntilTheSkillIsLearned()
+	{
+		dynamic data = StartBattle();
+		dynamic box = Live("ActiveSkillButtonManager").ActiveSkillTimerDic[4];
+		Assert.Equal("Locked", box.Status.ToString());
+		box.OnClick();
+		Assert.Empty(Live("ActiveEffectController").ActiveEffectTimer);
+		Run("call ActionController.GainMainCurrency 1000000");
+		PlayerLoop.Run(0.3f);
+		Run("call ActionController.UpgradeActiveSkill 4");
+		Assert.Equal("Ready", box.Status.ToString());
+		box.OnClick();
+		Assert.Equal("Running", box.Status.ToString());
+		Assert.True(data.ActiveForceWeakPoint);
+	}
+
+	[BattleFact]
+	public void AnEventEggIsGatheredIntoTheEventPoints()
+	{
+		StartBattle();
+		int points = GameSave.BingoPoint;
+		Live("EventCurrencyController").CreateEgg();
+		PlayerLoop.Run(2f);
+		Assert.Equal(points + 1, GameSave.BingoPoint);
+	}
+
+	[BattleFact]
+	public void TheStatisticsPageShowsTheLifetimeFigures()
+	{
+		GameSave.TotalRound = 41;
+		GameSave.PrestigeTimes = 2;
+		StartBattle();
+		var page = new GameObject("Statistics");
+		dynamic stats = page.AddComponent(typeof(GameSave).Assembly.GetType("StatisticsUpdate"));
+		stats.setStatistics();
+		string shown = Commands.Show((Component)stats);
+		Assert.Contains("highestStage: 42", shown);
+		Assert.Contains("currentStage: 42", shown);
+		Assert.Contains("prestiges: 2", shown);
 	}
 
 	static object GetField(object target, string name)
