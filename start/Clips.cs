@@ -30,3 +30,19 @@ public class ClipEvents : MonoBehaviour
 		return clips;
 	}
 }
+
+/// <summary>The host's stand-in for a one-shot effect's particle system set to disable its object when it
+/// has played: the object hides itself that long after it is shown, ready to be reused from the pool.</summary>
+public class EffectLifetime : MonoBehaviour
+{
+	public float length = 1f;
+	float shown;
+
+	void OnEnable() { shown = 0f; }
+
+	void Update()
+	{
+		shown += Time.deltaTime;
+		if (shown + 1e-4f >= length) gameObject.SetActive(false);
+	}
+}
