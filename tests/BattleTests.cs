@@ -474,6 +474,35 @@ public class BattleTests : GameTest
 		Assert.Contains("prestiges: 2", shown);
 	}
 
+	[BattleFact]
+	public void APowerUpIntroPlaysForItsTimeThenCallsTheSkillBack()
+	{
+		StartBattle();
+		System.Type introType = typeof(GameSave).Assembly.GetType("SimplePowerUpIntro");
+		var prefab = new GameObject("Guardian");
+		System.Array intros = System.Array.CreateInstance(introType, 1);
+		intros.SetValue(prefab.AddComponent(introType), 0);
+		var holder = new GameObject("Intros");
+		holder.SetActive(false);
+		Component controller = holder.AddComponent(typeof(GameSave).Assembly.GetType("PowerUpIntroController"));
+		controller.GetType().GetField("powerUpIntroList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, intros);
+		holder.SetActive(true);
+		PlayerLoop.Tick();
+
+		dynamic skill = System.Activator.CreateInstance(typeof(GameSave).Assembly.GetType("ActiveSkillData"));
+		skill.Name = "txt_skill_guardian";
+		skill.PowerUpIntro = "Guardian";
+		bool called = false;
+		((dynamic)controller).PlayPowerUpIntro(skill, (System.Action)(() => called = true));
+		PlayerLoop.Run(1f);
+		Assert.True(((dynamic)controller).IsPlayingIntro);
+		Assert.False(called);
+		Assert.Contains("Guardian", Commands.Show(controller));
+		PlayerLoop.Run(1f);
+		Assert.True(called);
+		Assert.False(((dynamic)controller).IsPlayingIntro);
+	}
+
 	static object GetField(object target, string name)
 	{
 		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
