@@ -63,10 +63,10 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject go) return Cloner.Clone(go, parent);
+			if (original is GameObject go) return Cloner.Clone(go, parent, worldPositionStays);
 			if (original is Component c)
 			{
-				GameObject copy = Cloner.Clone(c.gameObject, parent);
+				GameObject copy = Cloner.Clone(c.gameObject, parent, worldPositionStays);
 				int index = c.gameObject.components.IndexOf(c);
 				return copy.components[index];
 			}
@@ -88,7 +88,7 @@ namespace UnityEngine
 	/// <summary>Copies a GameObject with its children and components, pointing references inside the copy at the copy.</summary>
 	static class Cloner
 	{
-		internal static GameObject Clone(GameObject original, Transform parent)
+		internal static GameObject Clone(GameObject original, Transform parent, bool worldPositionStays)
 		{
 			var map = new Dictionary<Object, Object>();
 			GameObject copy = CopyTree(original, map);
@@ -100,6 +100,7 @@ namespace UnityEngine
 			copy.transform.localPosition = original.transform.localPosition;
 			copy.transform.localRotation = original.transform.localRotation;
 			copy.transform.localScale = original.transform.localScale;
+			if (worldPositionStays && parent != null) { copy.transform.position = original.transform.position; copy.transform.rotation = original.transform.rotation; }
 			foreach (GameObject g in copy.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject)) PlayerLoop.Register(g);
 			PlayerLoop.Activate(copy);
 			return copy;
