@@ -4,6 +4,7 @@ using System.Reflection;
 using CalviNor;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -205,7 +206,8 @@ public class PopupTests : GameTest
     [Fact]
     public void FairyGiftFallsThenBurstsWhereItLanded()
     {
-        GiftEffectHandler gift = new GameObject("GiftEffect").AddComponent<GiftEffectHandler>();
+        GameObject effect = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefab/Effect/GiftEffect"));
+        GiftEffectHandler gift = effect.GetComponent<GiftEffectHandler>();
         int bursts = 0;
         gift.Callback = position => bursts++;
         gift.Play(new Vector3(0f, 3f, 0f));
@@ -213,5 +215,81 @@ public class PopupTests : GameTest
         Assert.Equal(0, bursts);
         PlayerLoop.Run(1f);
         Assert.Equal(1, bursts);
+    }
+
+    static ActionController StartBattle()
+    {
+        GameSave.GeneralTutorial = -1;
+        Load("BattleScene");
+        PlayerLoop.Run(1f);
+        return SceneInstance<ActionController>.Instance;
+    }
+
+    [Fact]
+    public void SkillRowUnlocksItsSkillForGoldFromItsUnlockLevel()
+    {
+        ActionController action = StartBattle();
+        action.GainMainCurrency(1e15);
+        PlayerLoop.Run(0.3f);
+        ActiveSkillCell cell = new GameObject("SkillCell").AddComponent<ActiveSkillCell>();
+        cell.SetRowNumber(MainHeroTableView.CustomCellCount);
+        ActiveSkillData skill = DataCenter.Instance.GetActiveSkillDataByOrder(0);
+        Assert.True(DataCenter.Instance.Vellafen.Level < skill.UnLockLevel);
+        Assert.False(cell.LevelupButton.interactable);
+        cell.OnLevelupClicked();
+        Assert.Equal(0, GameSave.GetActiveSkillLevel(skill.Id));
+
+        Assert.True(action.UpgradeMainHero(skill.UnLockLevel));
+        PlayerLoop.Run(0.3f);
+        cell.UpdateProgressiveInformations();
+        Assert.True(cell.LevelupButton.interactable);
+        double gold = DataCenter.Instance.MainCurrency;
+        cell.OnLevelupClicked();
+        PlayerLoop.Run(0.3f);
+        Assert.Equal(1, GameSave.GetActiveSkillLevel(skill.Id));
+        Assert.True(DataCenter.Instance.MainCurrency < gold);
+    }
+
+    [Fact]
+    public void StoreRowOffersItsGemItemOnlyWhenTheGemsCoverThePrice()
+    {
+        ActionController action = StartBattle();
+        int row = DataCenter.EffectItemDic.FindIndex(item => item.CurrencyType == ShopCurrency.Gem && item.Price > 0);
+        ShopItemData item = DataCenter.EffectItemDic[row];
+        action.GainPremiumCurrency(-DataCenter.Instance.PremiumCurrency);
+        ShopCell cell = new GameObject("ShopCell").AddComponent<ShopCell>();
+        cell.SetRowNumber(row);
+        Button buy = (Button)typeof(ShopCell).GetField("purchaseButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cell);
+        Assert.False(buy.interactable);
+
+        Assert.Equal(Evmevan.Language.Get(item.Name, "Shop"), ((TextMeshProUGUI)typeof(ShopCell).GetField("title", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cell)).text);
+
+        action.GainPremiumCurrency(item.Price - 1);
+        cell.UpdateProgressiveInformations();
+        Assert.False(buy.interactable);
+        action.GainPremiumCurrency(1);
+        cell.UpdateProgressiveInformations();
+        Assert.True(buy.interactable);
+    }
+
+    [Fact]
+    public void ArtifactRowOpensTheSpinPopupOnlyWhenTheRelicsCoverTheNextArtifact()
+    {
+        ActionController action = StartBattle();
+        PopupManager popups = SceneInstance<PopupManager>.Instance;
+        long price;
+        action.GainRelics(-DataCenter.Instance.Relics);
+        DataCenter.Instance.CheckArtifactPrice(out price);
+        ArtifactHandlerCell cell = new GameObject("ArtifactHandlerCell").AddComponent<ArtifactHandlerCell>();
+        cell.SetRowNumber(0);
+        Assert.False(cell.PurchaseButton.interactable);
+        cell.OnPurchaseClicked();
+        Assert.Null(popups.ActivePopup);
+
+        action.GainRelics(price);
+        cell.UpdateProgressiveInformations();
+        Assert.True(cell.PurchaseButton.interactable);
+        cell.OnPurchaseClicked();
+        Assert.IsType<SpinPopup>(popups.ActivePopup);
     }
 }
