@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
@@ -12,6 +13,47 @@ public class UITests : GameTest
 	}
 
 	static SpineAnimationSet Set(string name, bool loop) { return new SpineAnimationSet(name, loop); }
+
+	class SkillTable : HeroPassiveSkillTableView
+	{
+		public void UseCell(GameTableViewCell cell) { tableViewCell = cell; }
+	}
+
+	static string SkillNameAt(Tacticsoft.TableView table, int row)
+	{
+		return table.GetCellAtRow(row).transform.Find("skillName").GetComponent<TMPro.TextMeshProUGUI>().text;
+	}
+
+	[Fact]
+	public void SkillTableShowsTheHerosMasterSkillsAndReusesItsRows()
+	{
+		GameSave.GeneralTutorial = -1;
+		Load("BattleScene");
+		PlayerLoop.Run(1f);
+		var prefab = new GameObject("SkillCell");
+		prefab.SetActive(false);
+		var cellPrefab = prefab.AddComponent<PassiveSkillDetailCell>();
+		var go = new GameObject("skills");
+		go.SetActive(false);
+		var skills = go.AddComponent<SkillTable>();
+		skills.UseCell(cellPrefab);
+		HeroPassiveSkillTableView.SelectedHeroId = 1;
+		go.SetActive(true);
+		PlayerLoop.Tick();
+		var table = skills.TableViewScript;
+		var rows = table.GetAllCell();
+		Assert.Equal(8, rows.Count);
+		var hero = DataCenter.Instance.HeroDic[1];
+		Assert.Equal(Evmevan.Language.Get(hero.Data.SkillName[0], "Master"), SkillNameAt(table, 0));
+		Assert.Equal(Evmevan.Language.Get(hero.Data.SkillName[7], "Master"), SkillNameAt(table, 7));
+
+		// Another hero: the same eight cells come back from the pool with that hero's skills.
+		HeroPassiveSkillTableView.SelectedHeroId = 2;
+		skills.Reload();
+		Assert.Equal(rows.OrderBy(c => c.GetInstanceID()), table.GetAllCell().OrderBy(c => c.GetInstanceID()));
+		Assert.Equal(Evmevan.Language.Get(DataCenter.Instance.HeroDic[2].Data.SkillName[0], "Master"), SkillNameAt(table, 0));
+		Assert.Equal(0, table.scrollY);
+	}
 
 	[Fact]
 	public void SpineFlowMovesOnAsEachClipCompletes()
