@@ -255,6 +255,20 @@ public class ExtraBattleTests : GameTest
     }
 
     [ExtraBattleFact]
+    public void DoubleClaimWithoutAVideoGrantsTheSingleReward()
+    {
+        dynamic data = StartBattle();
+        Run("call MainUIController.ShowDailyReward");
+        PlayerLoop.Tick();
+        long gems = data.PremiumCurrency;
+        Run("call DailyRewardPopup.ShowVideo");
+        Assert.Equal(gems + 10, (long)data.PremiumCurrency);
+        string shown = Commands.Show(Live("DailyRewardPopup"));
+        Assert.EndsWith("gold", shown.Split('\n').Single(l => l.Contains("todayRewardDesc: Claim ")));
+        Assert.False(Live("DailyRewardHandler").IsDailyRewardReady);
+    }
+
+    [ExtraBattleFact]
     public void DailyRewardWaitsForTheServerTimeAndWrapsAfterTheLastDay()
     {
         dynamic data = StartBattle();
