@@ -131,7 +131,7 @@ namespace DG.Tweening
         {
             t.duration = duration;
             active.Add(t);
-            if (!hooked) { hooked = true; PlayerLoop.OnFrame += Frame; }
+            if (!hooked) { hooked = true; PlayerLoop.OnFrame += Frame; PlayerLoop.Cleared += active.Clear; }
             return t;
         }
 

@@ -65,6 +65,9 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			if (type == typeof(Transform) || type == typeof(RectTransform)) return transform;
+			foreach (RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type t in need.types)
+					if (t != null && GetComponents(t).Length == 0 && !t.IsAbstract) AddComponent(t);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			Placeholders.Fill(c);

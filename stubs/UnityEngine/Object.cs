@@ -131,27 +131,44 @@ namespace UnityEngine
 			return copy;
 		}
 
+		/// <summary>As Unity's serializer: a component of the game copies its serialized fields (public or
+		/// [SerializeField]), lists, arrays and [Serializable] classes as new copies; the rest keep what the
+		/// new object's constructor gave them. An engine component copies its whole state.</summary>
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
 		{
 			for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			{
+				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					f.SetValue(to, Remap(f.GetValue(from), map));
+				{
+					if (engine) f.SetValue(to, Remap(f.GetValue(from), map, false));
+					else if (Placeholders.IsSerialized(f)) f.SetValue(to, Remap(f.GetValue(from), map, true));
+				}
+			}
 			if (from is Behaviour b) ((Behaviour)to).enabledValue = b.enabledValue;
 		}
 
-		static object Remap(object value, Dictionary<Object, Object> map)
+		static object Remap(object value, Dictionary<Object, Object> map, bool deep)
 		{
 			if (value is Object o) return map.TryGetValue(o, out Object m) ? m : o;
-			if (value is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+			if (value is Array a && (deep || typeof(Object).IsAssignableFrom(a.GetType().GetElementType())))
 			{
 				Array copy = (Array)a.Clone();
-				for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+				for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map, deep), i);
 				return copy;
 			}
-			if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+			Type type = value?.GetType();
+			if (value is IList list && type.IsGenericType && (deep || typeof(Object).IsAssignableFrom(type.GetGenericArguments()[0])))
 			{
-				IList copy = (IList)Activator.CreateInstance(value.GetType());
-				foreach (object item in list) copy.Add(Remap(item, map));
+				IList copy = (IList)Activator.CreateInstance(type);
+				foreach (object item in list) copy.Add(Remap(item, map, deep));
+				return copy;
+			}
+			if (deep && type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate) && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object copy = Activator.CreateInstance(type);
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					f.SetValue(copy, Placeholders.IsSerialized(f) ? Remap(f.GetValue(value), map, true) : f.GetValue(value));
 				return copy;
 			}
 			return value;

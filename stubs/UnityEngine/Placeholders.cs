@@ -28,6 +28,8 @@ namespace UnityEngine
 		static bool IsAsset(GameObject go) { return go.transform.root.gameObject.isAsset; }
 		static int Depth(GameObject go) { return depth.TryGetValue(go, out int d) ? d : 0; }
 
+		internal static bool IsSerialized(FieldInfo f) { return (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly; }
+
 		internal static void Fill(Component c)
 		{
 			GameObject go = c.gameObject;
@@ -35,7 +37,7 @@ namespace UnityEngine
 			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly) continue;
+					if (!IsSerialized(f)) continue;
 					Type ft = f.FieldType;
 					if (!typeof(Object).IsAssignableFrom(ft)) { if (f.GetValue(c) == null) f.SetValue(c, Data(ft, 0)); continue; }
 					if (ft.IsAbstract || ft.IsGenericTypeDefinition || f.GetValue(c) != null) continue;
@@ -54,7 +56,7 @@ namespace UnityEngine
 			if (!type.IsClass || type.IsAbstract || !type.IsSerializable || level > 5 || typeof(Delegate).IsAssignableFrom(type) || type.GetConstructor(Type.EmptyTypes) == null) return null;
 			object data = Activator.CreateInstance(type);
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly && !typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(data) == null)
+				if (IsSerialized(f) && !typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(data) == null)
 					f.SetValue(data, Data(f.FieldType, level + 1));
 			return data;
 		}

@@ -14,6 +14,8 @@ namespace UnityEngine
 		public const float FrameStep = 1f / 30f;
 		/// <summary>Raised once a frame after LateUpdate (tweens and animation stand-ins run on it).</summary>
 		public static event Action OnFrame;
+		/// <summary>Raised by Clear, so that what the stand-ins keep in statics (running tweens) goes too.</summary>
+		public static event Action Cleared;
 
 		internal static readonly List<GameObject> liveObjects = new List<GameObject>();
 		internal static readonly HashSet<MonoBehaviour> invokers = new HashSet<MonoBehaviour>();
@@ -291,6 +293,7 @@ namespace UnityEngine
 			Resources.ClearCache();
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
+			Cleared?.Invoke();
 		}
 	}
 
