@@ -44,3 +44,15 @@ public class StartTests : GameTest
 		Assert.Equal(180f, rotator.transform.eulerAngles.z, 2);
 	}
 }
+
+public class PrefabTests : GameTest
+{
+	[Fact]
+	public void HeroDetailPrefabWiresItsSkillTable()
+	{
+		var popup = Object.Instantiate(Resources.Load<GameObject>("Prefab/Popup/HeroDetailPopup")).GetComponent<HeroPopup>();
+		var table = typeof(HeroPopup).GetField("skillTableView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+		Assert.IsType<HeroPassiveSkillTableView>(table);
+		Assert.Equal(popup.transform, ((Component)table).transform.parent);
+	}
+}

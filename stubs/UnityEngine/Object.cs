@@ -164,7 +164,7 @@ namespace UnityEngine
 				foreach (object item in list) copy.Add(Remap(item, map, deep));
 				return copy;
 			}
-			if (deep && type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate) && type.GetConstructor(Type.EmptyTypes) != null)
+			if (deep && type != null && type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate) && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(type);
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

@@ -45,9 +45,11 @@ namespace UnityEngine
 				{
 					foreach (string line in File.ReadAllLines(file + ".prefab").Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
 					{
-						Type t = FindType(line);
-						if (t == null) Debug.LogError("Prefab " + path + ": no component type " + line);
-						else prefab.AddComponent(t);
+						string[] wiring = line.Split('=').Select(w => w.Trim()).ToArray();
+						Type t = FindType(wiring.Last());
+						if (t == null) Debug.LogError("Prefab " + path + ": no component type " + wiring.Last());
+						else if (wiring.Length == 1) prefab.AddComponent(t);
+						else Wire(prefab, wiring[0], t);
 					}
 				}
 				else prefab.isPlaceholder = true;
@@ -59,6 +61,19 @@ namespace UnityEngine
 			Object blank = (Object)Activator.CreateInstance(type, true);
 			blank.name = name;
 			return blank;
+		}
+
+		/// <summary>A line `field = Type` of a prefab file: the root components' serialized field of that name
+		/// holds a child object with a component of that type (as the prefab wires it).</summary>
+		static void Wire(GameObject prefab, string field, Type type)
+		{
+			foreach (Component c in prefab.components)
+				for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				{
+					var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+					if (f == null || !f.FieldType.IsAssignableFrom(type)) continue;
+					f.SetValue(c, Placeholders.Child(prefab, field).AddComponent(type));
+				}
 		}
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
