@@ -29,7 +29,6 @@ public class ActiveSkillBox : MonoBehaviour
     private int skillId = -1;
     private SkillStatus status = SkillStatus.Locked;
 
-    public int SkillId { get { return skillId; } }
     public SkillStatus Status { get { return status; } }
 
     void Awake()

@@ -11,10 +11,10 @@ using UnityEngine;
 /// </summary>
 public class BattleEffect : SceneInstance<BattleEffect>
 {
-    public const string DamageEffectPath = "Prefab/Effect/DamageEffectObject";
-    public const string HeroDiePath = "Prefab/Effect/Die_Effect";
-    public const string InstantlyKillPath = "Prefab/Effect/ActiveSkills/InstantlyKill_Hit";
-    public const string ActiveSkillEffectPath = "Prefab/Effect/ActiveSkills/";
+    private const string DamageEffectPath = "Prefab/Effect/DamageEffectObject";
+    private const string HeroDiePath = "Prefab/Effect/Die_Effect";
+    private const string InstantlyKillPath = "Prefab/Effect/ActiveSkills/InstantlyKill_Hit";
+    private const string ActiveSkillEffectPath = "Prefab/Effect/ActiveSkills/";
 
     /// <summary>The clone's Spine object in the scene, off-screen until the skill calls it in.</summary>
     [SerializeField]

@@ -31,10 +31,6 @@ public class CoinEffect : MonoBehaviour
     private Vector3 collectFrom;
     private Vector3 collectTo;
 
-    public double Value { get { return value; } }
-    public Currency Type { get { return type; } }
-    public bool IsCollecting { get { return isCollecting; } }
-
     public void Explsion(Vector3 position, Vector2 velocity, double value, Currency type, float scale)
     {
         this.value = value;

@@ -19,8 +19,6 @@ public class EnemyAnimationHandler : MonoBehaviour
     /// <summary>False until the enemy is set up, and again once it starts dying.</summary>
     public bool IsAllowAttack { get; private set; }
 
-    public SkeletonAnimation AnimationController { get { return animationController; } }
-
     public void SetHandler(SkeletonAnimation controller)
     {
         animationController = controller;

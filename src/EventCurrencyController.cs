@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class EventCurrencyController : SceneInstance<EventCurrencyController>
 {
-    public const string EggPrefab = "Prefab/Effect/EventEgg";
-    public const string EventCurrencyName = "Egg";
+    private const string EggPrefab = "Prefab/Effect/EventEgg";
+    private const string EventCurrencyName = "Egg";
 
     [SerializeField]
     private float collectDelay = 1.5f;
