@@ -114,6 +114,13 @@ public class BattleTests : GameTest
 
 		Run("call MainUIController.BossSwitch");
 		Assert.Equal(EnemyType.Boss, data.CurrentEnemy.Type);
+		// Leaving the fight on purpose stops its timer; the switch brings the boss back.
+		Run("call MainUIController.BossSwitch");
+		Assert.NotEqual(EnemyType.Boss, data.CurrentEnemy.Type);
+		Assert.True(GameSave.BossPaused);
+		Run("call MainUIController.BossSwitch");
+		Assert.Equal(EnemyType.Boss, data.CurrentEnemy.Type);
+		Assert.True(data.CurrentEnemy.BossTimer.IsCounting);
 		Assert.True(TapUntil(() => data.CurrentStage.CurrentRound == 2));
 		PlayerLoop.Run(1f);
 		Assert.Contains("stageBar/description: 1 / 10", Run("show MainUIController"));
