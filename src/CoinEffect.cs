@@ -67,7 +67,8 @@ public class CoinEffect : MonoBehaviour
         }
         collectCount = 0f;
         collectFrom = transform.position;
-        collectTo = SceneInstance<InGameCoordinate>.Instance.GetCoordinate(Horizontal.Center, Vertical.Up);
+        // The purse is at the top of the screen.
+        collectTo = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 1f, 0f));
     }
 
     void Update()
