@@ -31,10 +31,6 @@ public class CoinEffect : MonoBehaviour
     private Vector3 collectFrom;
     private Vector3 collectTo;
 
-    public double Value { get { return value; } }
-    public Currency Type { get { return type; } }
-    public bool IsCollecting { get { return isCollecting; } }
-
     public void Explsion(Vector3 position, Vector2 velocity, double value, Currency type, float scale)
     {
         this.value = value;
@@ -71,7 +67,8 @@ public class CoinEffect : MonoBehaviour
         }
         collectCount = 0f;
         collectFrom = transform.position;
-        collectTo = SceneInstance<InGameCoordinate>.Instance.GetCoordinate(Horizontal.Center, Vertical.Up);
+        // The purse is at the top of the screen.
+        collectTo = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 1f, 0f));
     }
 
     void Update()
