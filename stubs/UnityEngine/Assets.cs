@@ -123,6 +123,7 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public void Play(string stateName) { }
 		public void Play(string stateName, int layer, float normalizedTime = 0f) { }
+		public void CrossFade(string stateName, float normalizedTransitionDuration) { }
 		public void SetTrigger(string name) { }
 		public void ResetTrigger(string name) { }
 		public void SetBool(string name, bool value) { }
