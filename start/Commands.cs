@@ -52,7 +52,7 @@ public static class Commands
 		Type type = FindType(typeName.Split('#')[0]);
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
 			.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
-			.OrderBy(m => m.GetParameters().Length).FirstOrDefault() ?? throw new ArgumentException("no method " + target + " taking " + args.Length + " arguments");
+			.OrderBy(m => m.GetParameters().Length).ThenBy(m => m.GetParameters().Take(args.Length).Count(p => !typeof(IConvertible).IsAssignableFrom(Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType))).FirstOrDefault() ?? throw new ArgumentException("no method " + target + " taking " + args.Length + " arguments");
 		object instance = method.IsStatic ? null : Live(typeName);
 		ParameterInfo[] ps = method.GetParameters();
 		object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();

@@ -35,7 +35,9 @@ public class PluginAgent
 
 	public void clearNotification(bool _remote)
 	{
-		if (!_remote) Scheduled.Clear();
+		if (_remote || Scheduled.Count == 0) return;
+		Debug.Log("[PluginAgent] " + Scheduled.Count + " notifications cleared");
+		Scheduled.Clear();
 	}
 
 	/// <summary>Whether the app was opened from a notification with this action; none here.</summary>
