@@ -135,7 +135,7 @@ namespace Evmevan.BRIDATEC
 		{
 			interstitialCallback = _onClosed;
 			bool shown = Client.showInterstitial(_location);
-			if (!shown) interstitialCallback = null;
+			if (!shown) { interstitialCallback = null; Debug.Log("BRIDATEC interstitial not ready: " + _location); }
 			return shown;
 		}
 
