@@ -108,46 +108,85 @@ public class PluginTests : GameTest
 		Assert.Equal(new[] { "Design:Ads:Fairy:Watched", "Resource:Source:Gem:1:Effect:Fairy" }, events.Skip(events.Count - 2));
 	}
 
-	[Fact]
-	public void BirthdayUnderTheCoppaAgeRestrictsGatedButtonsAndTheMathGateChecksTheSum()
+	/// <summary>A new player enters a birthday in the birthday popup of the loading screen.</summary>
+	static void EnterBirthday(DateTime birthday)
 	{
 		Load("InitScene");
 		PlayerLoop.Run(30);
 		Run("call InitGame.StartCoroutine ShowDatePicker");
 		PlayerLoop.Run(2);
 		Run("call BirthdayPopup.SelectDate");
-		Run("call DateSelectionView.Select " + (DateTime.Now.Year - 8) + " 2 30");
+		Run("call DateSelectionView.Select " + birthday.Year + " 2 30");
 		Assert.Contains("message: ?", Run("show BirthdayPopup"));
-		Run("call DateSelectionView.Select " + (DateTime.Now.Year - 8) + " 3 1");
+		Run("call DateSelectionView.Select " + birthday.Year + " " + birthday.Month + " " + birthday.Day);
 		Run("call BirthdayPopup.EnterGame");
-		Assert.False(PluginWrapper.Instance.IsValidAge);
+	}
+
+	/// <summary>Whether a button gated by the age policy can be pressed.</summary>
+	static bool GatedButtonWorks()
+	{
 		var gated = new GameObject("facebookButton");
 		gated.AddComponent<Button>();
 		gated.AddComponent<ButtonVerifyByCOPPA>();
 		PlayerLoop.Tick();
-		Assert.False(Field<Button>(gated.GetComponent<ButtonVerifyByCOPPA>(), "targetButton").interactable);
+		return Field<Button>(gated.GetComponent<ButtonVerifyByCOPPA>(), "targetButton").interactable;
+	}
 
+	/// <summary>The math gate before a takeover page: the sum it asks, from the screen.</summary>
+	static int OpenMathGate()
+	{
+		Run("call PluginWrapper.ShowTakeoverWithLoadingPopup News Showing_News");
+		string formula = Run("show MathGatePopup");
+		return formula.Substring(formula.IndexOf("formulaString: ") + 15).Split(' ').Where(w => w.Length > 0 && w.All(char.IsDigit)).Select(int.Parse).Sum();
+	}
+
+	[Fact]
+	public void BirthdayUnderTheCoppaAgeRestrictsGatedButtonsAndTheMathGateChecksTheSum()
+	{
+		EnterBirthday(DateTime.Today.AddYears(-8));
+		Assert.False(PluginWrapper.Instance.IsValidAge);
+		Assert.False(GatedButtonWorks());
 		Run("call ComicController.StartGame");
 		PlayerLoop.Run(5);
 		Assert.False(GameSave.NotificationOn);
 		Assert.Contains("notifications off", Printed(() => PlayerLoop.Pause(true)));
 		PlayerLoop.Pause(false);
 
-		Run("call PluginWrapper.ShowTakeoverWithLoadingPopup News Showing_News");
-		string formula = Run("show MathGatePopup");
-		int[] terms = formula.Substring(formula.IndexOf("formulaString: ") + 15).Split(' ').Where(w => w.All(char.IsDigit) && w.Length > 0).Select(int.Parse).ToArray();
-		Run("call MathGatePopup.Input " + (terms[0] + terms[1] + 1) % 10);
+		int sum = OpenMathGate();
+		Run("call MathGatePopup.Input " + (sum + 1) % 10);
 		Run("call MathGatePopup.Enter");
 		Assert.Contains("Please ask a parent to help.", TopPopup());
 		Run("call CalviNor.SimplePopup#1.Confirm");
 		Run("call MathGatePopup.Backspace");
-		foreach (char digit in (terms[0] + terms[1]).ToString()) Run("call MathGatePopup.Input " + digit);
+		foreach (char digit in sum.ToString()) Run("call MathGatePopup.Input " + digit);
 		Assert.Contains("Showing News", Printed(() => Run("call MathGatePopup.Enter")));
 		Assert.False(PluginWrapper.Instance.IsTakeoverEnd);
 	}
 
+	[Theory]
+	[InlineData(0, true)]
+	[InlineData(1, false)]
+	public void TheAgeGateOpensOnTheThirteenthBirthday(int daysLater, bool adult)
+	{
+		EnterBirthday(DateTime.Today.AddYears(-13).AddDays(daysLater));
+		Assert.Equal(adult, PluginWrapper.Instance.IsValidAge);
+		Assert.Equal(adult, GatedButtonWorks());
+	}
+
 	[Fact]
-	public void RatePromptAppearsOnTheFourHundredthKillAfterABossAndItsAnswerIsKept()
+	public void TheMathGateRefusesALeadingZero()
+	{
+		BootReturning();
+		OpenMathGate();
+		Run("call MathGatePopup.Input 0");
+		Assert.DoesNotContain("inputField", Run("show MathGatePopup"));
+		Run("call MathGatePopup.Input 1");
+		Run("call MathGatePopup.Input 0");
+		Assert.Contains("inputField: 10", Run("show MathGatePopup"));
+	}
+
+	/// <summary>The battle with the round's boss next and 398 kills counted; the boss is beaten.</summary>
+	static void BeatTheBossAsFourHundredthKill()
 	{
 		GameSave.TotalRound = 4;
 		GameSave.EnemyIndex = 9;
@@ -158,13 +197,28 @@ public class PluginTests : GameTest
 		Run("call ActionController.GainMainCurrency 1000000000000");
 		Run("call ActionController.UpgradeMainHero 100");
 		for (int i = 0; i < 100 && GameSave.TotalRound == 4; i++) Run("call MainUIController.FingerTapAttack");
+		Assert.True(GameSave.TotalMonstersDefeated >= 400);
 		PlayerLoop.Run(11);
+	}
+
+	[Fact]
+	public void RatePromptAppearsOnTheFourHundredthKillAfterABossAndItsAnswerIsKept()
+	{
+		BeatTheBossAsFourHundredthKill();
 		Assert.Contains("Rate Us", Run("show RatePopup"));
 		Run("call RatePopup.Dismiss");
 		Assert.Equal(2, GameSave.RatingStatus);
 		PlayerLoop.Quit();
 		PlayerPrefs.Reload();
 		Assert.Equal(2, GameSave.RatingStatus);
+	}
+
+	[Fact]
+	public void APlayerWhoDeclinedIsNotAskedAgain()
+	{
+		GameSave.RatingStatus = 2;
+		BeatTheBossAsFourHundredthKill();
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<RatePopup>());
 	}
 
 	[Fact]
@@ -176,5 +230,18 @@ public class PluginTests : GameTest
 		Run("call MainUIController.ShowGameServices");
 		Assert.Contains("BRIDATEC interstitial not ready: menu", Printed(() => Run("call GameServicesPopup.Close")));
 		Assert.True(BRIDATECController.Instance.CanShowInterstitial);
+	}
+
+	[Fact]
+	public void OfflineTheCrossPromotionDoesNotConnectAndParseIsNotStarted()
+	{
+		Application.internetReachability = NetworkReachability.NotReachable;
+		try
+		{
+			string printed = Printed(() => { Load("InitScene"); PlayerLoop.Run(1); });
+			Assert.Contains("Unable to connect to BRIDATEC", printed);
+			Assert.DoesNotContain("Check Parse Config.", printed);
+		}
+		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
 	}
 }
