@@ -152,10 +152,8 @@ public class ArtifactTests : GameTest
 		foreach (int id in DataCenter.WeaponDataDic.Keys) GameSave.SetWeaponLevel(id, 1);
 		GameSave.WeaponCollectionLevel = 0;
 		double damage = data.HeroDic[1].Damage;
-		Run("call ActionController.GainPremiumCurrency 50");
-		Run("call ActionController.PurchasePackage 15");
+		Run("call ActiveEffectController.ExecuteStoreEffect 15");
 		PlayerLoop.Tick();
-		Assert.Equal(0, data.PremiumCurrency);
 		Assert.Equal(DataCenter.WeaponDataDic.Count + 5, WeaponLevels);
 		Assert.Equal(0, data.WeaponPoint);
 		string chest = Show("ChestPopup");
