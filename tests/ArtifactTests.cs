@@ -29,6 +29,9 @@ public class ArtifactTests : GameTest
 		return DataCenter.Instance;
 	}
 
+	/// <summary>The artifacts menu's row of the n-th owned artifact.</summary>
+	static ArtifactCell Row(int n) { return Object.FindObjectsOfType<ArtifactCell>().Single(c => c.RowNumber == n + ArtifactTableView.CustomCellCount); }
+
 	static int WeaponLevels { get { return DataCenter.WeaponDataDic.Keys.Sum(GameSave.GetWeaponLevel); } }
 
 	/// <summary>The artifact the seeded weighted draw gives now, among those not owned.</summary>
@@ -89,11 +92,11 @@ public class ArtifactTests : GameTest
 		float effect = data.ArtifactEffect.GetArtifactEffect(first).MainEffect;
 		long relics = data.Relics, cost;
 		data.CheckArtifactUpgradePrice(first, out cost);
-		Run("call ArtifactCell#0.OnUpgradeClicked");
+		Row(0).OnUpgradeClicked();
 		Assert.Equal(2, GameSave.GetArtifactLevel(first));
 		Assert.Equal(relics - cost, data.Relics);
 		Assert.True(data.ArtifactEffect.GetArtifactEffect(first).MainEffect > effect);
-		Assert.Contains("level: Lv 2", Show("ArtifactCell#0"));
+		Assert.Contains("level: Lv 2", Commands.Show(Row(0)));
 
 		Run("call ArtifactListButton.OnClick");
 		PlayerLoop.Tick();
@@ -139,7 +142,7 @@ public class ArtifactTests : GameTest
 
 		PlayerLoop.Tick();
 		GameSave.SetArtifactLevel(id, DataCenter.ArtifactDataDic[id].MaxLv);
-		Run("call ArtifactCell#0.OnUpgradeClicked");
+		Row(0).OnUpgradeClicked();
 		Assert.Equal(DataCenter.ArtifactDataDic[id].MaxLv, GameSave.GetArtifactLevel(id));
 	}
 
@@ -233,5 +236,42 @@ public class ArtifactTests : GameTest
 		Assert.Equal(3, GameSave.GetWeaponLevel(4));
 		Assert.Equal(3, GameSave.WeaponCollectionLevel);
 		Assert.Equal(DataCenter.WeaponDataDic[4].Modifier * 3, GameSave.GetWeaponModifier(4), 4);
+	}
+
+	[Fact]
+	public void AFreeUpgradeCostsNoRelicsOnceAndTheLastArtifactLeavesTheRowAtMax()
+	{
+		DataCenter data = StartBattle();
+		Run("call ActionController.GainRelics 100000");
+		foreach (int unused in DataCenter.ArtifactDataDic.Keys) Run("call ActionController.PurchaseArtifact");
+		PlayerLoop.Tick();
+		Assert.Contains("price: MAX", Show("ArtifactHandlerCell"));
+		Assert.False(Live<ArtifactHandlerCell>().PurchaseButton.interactable);
+
+		GameSave.FreeUpgradeTime = InGameTimer.ServerTime;
+		Run("call MenuController.SwitchMenu 4");
+		PlayerLoop.Run(1f);
+		Run("call MenuController.SwitchMenu 2");
+		PlayerLoop.Tick();
+		Assert.True(ArtifactTableView.IsFreeUpgrade);
+		long relics = data.Relics;
+		Row(0).OnUpgradeClicked();
+		Assert.Equal(relics, data.Relics);
+		Assert.Equal(-1, GameSave.FreeUpgradeTime);
+		Row(0).OnUpgradeClicked();
+		Assert.True(data.Relics < relics);
+		Assert.Equal(3, GameSave.GetArtifactLevel(data.ArtifactsList[0]));
+	}
+
+	[Fact]
+	public void TheWeaponSpinNeedsPoints()
+	{
+		StartBattle();
+		Run("call WeaponListHandler.ShowSpinPopup");
+		PlayerLoop.Tick();
+		Run("call WeaponSpinPopup.Charge");
+		PlayerLoop.Run(2.5f);
+		Assert.Equal(0, WeaponLevels);
+		Assert.NotNull(Live<WeaponSpinPopup>());
 	}
 }
