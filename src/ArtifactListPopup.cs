@@ -50,7 +50,7 @@ public class ArtifactListPopup : SimplePopup
 
 	private int pageIndex = 0;
 
-	void Awake()
+	void Start()
 	{
 		GenerateArtifactIcon();
 	}

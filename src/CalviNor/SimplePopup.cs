@@ -36,13 +36,20 @@ namespace CalviNor
         public bool IsClosed { get; private set; }
 
         /// <summary>
-        /// Called by PopupManager once the popup is on screen.
+        /// Called by PopupManager as the popup comes on screen; PopupDidShow follows once it has
+        /// shown its first frame (after its own Start).
         /// </summary>
         public void Open(Hashtable parameters)
         {
             this.parameters = parameters ?? new Hashtable();
             IsClosed = false;
             InitPopup();
+            StartCoroutine(DidShow());
+        }
+
+        IEnumerator DidShow()
+        {
+            yield return null;
             PopupDidShow();
         }
 
