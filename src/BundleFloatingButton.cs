@@ -14,6 +14,9 @@ public class BundleFloatingButton : MonoBehaviour
     [SerializeField]
     protected Text countdown;
 
+    /// <summary>How long a timed offer runs once its button shows.</summary>
+    public const double OfferHours = 24;
+
     public int BundleId { get; private set; }
 
     void OnEnable()
@@ -25,6 +28,11 @@ public class BundleFloatingButton : MonoBehaviour
     public void Initiate(int bundleId)
     {
         BundleId = bundleId;
+        // The offer's time starts when its button is first placed.
+        if (!GameSave.GetBundleStart(bundleId))
+        {
+            GameSave.SetBundleTime(bundleId, InGameTimer.RealTime.AddHours(OfferHours).ToString());
+        }
         icon.sprite = ShopTableView.Sprites.GetSpriteByName(DataCenter.ShopItemDic[bundleId].FloatingIconName);
         UpdateCountdown();
     }
