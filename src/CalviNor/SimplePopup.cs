@@ -119,6 +119,11 @@ namespace CalviNor
             }
             IsClosed = true;
             gameObject.SetActive(false);
+            // A popup whose own OnDisable hides this one's still leaves the manager's list and queue.
+            if (SceneInstance<PopupManager>.Instance != null)
+            {
+                SceneInstance<PopupManager>.Instance.PopupDidClose(this);
+            }
             Destroy(gameObject);
         }
 
