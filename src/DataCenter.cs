@@ -2311,6 +2311,8 @@ public class DataCenter : GameSaveObject
         // Customization bonuses are wiped before the skin's effects are applied, so effects from
         // earlier skins do not stack.
         customizationEffect.Reset();
+        // Owned costume parts keep their bonus whatever the skin, and again after a restart.
+        foreach (var part in CustomizationContentDic.Values) if (VellafenCustomization[part.SaveCode]) customizationEffect.ExecuteEffect(part);
         GameSave.SetHeroSkinIndex(id, index);
         if (SkinDic.TryGetValue(index, out SkinData skinData))
         {
