@@ -14,7 +14,6 @@ namespace Parse
 			UsernameMissing = 200,
 			PasswordMissing = 201,
 			UsernameTaken = 202,
-			SessionMissing = 206,
 			AccountAlreadyLinked = 208,
 			InvalidSessionToken = 209,
 			LinkedIdMissing = 250,
