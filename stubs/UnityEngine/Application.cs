@@ -14,24 +14,17 @@ namespace UnityEngine
 			get { Directory.CreateDirectory(dataPath); return dataPath; }
 			set { dataPath = value; }
 		}
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get; internal set; } = true;
 		public static string version { get; set; } = "1.0.0";
 		public static string identifier { get { return "com.game.tap"; } }
 		public static string bundleIdentifier { get { return identifier; } }
 		public static string productName { get { return "Game"; } }
-		public static string companyName { get { return "Studio"; } }
-		public static string unityVersion { get { return "2018.4.0f1"; } }
 		public static int targetFrameRate { get; set; } = 30;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static ThreadPriority backgroundLoadingPriority { get; set; }
 		/// <summary>True once the game asked to quit; the host then ends the run.</summary>
 		public static bool quitRequested { get; private set; }
 		public static event Action<string, string, LogType> logMessageReceived;
@@ -57,16 +50,12 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 720;
 		public static int height { get; set; } = 1280;
-		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static bool autorotateToPortrait { get; set; }
 		public static bool autorotateToPortraitUpsideDown { get; set; }
 		public static bool autorotateToLandscapeLeft { get; set; }
 		public static bool autorotateToLandscapeRight { get; set; }
 		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 	}
 
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
@@ -74,10 +63,5 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier { get { return "local-device"; } }
-		public static string deviceModel { get { return "Headless"; } }
-		public static string deviceName { get { return "Headless"; } }
-		public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
-		public static int systemMemorySize { get { return 4096; } }
 	}
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -38,13 +36,9 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 		public byte[] EncodeToPNG() { return new byte[0]; }
-		public Color GetPixel(int x, int y) { return Color.clear; }
-		public void SetPixel(int x, int y, Color c) { }
 	}
 
-	public class RenderTexture : Texture { }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
@@ -56,7 +50,6 @@ namespace UnityEngine
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; color = source.color; }
 		public void SetFloat(string property, float value) { }
-		public void SetColor(string property, Color value) { }
 		public float GetFloat(string property) { return 0f; }
 	}
 
@@ -76,12 +69,9 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public int sortingOrder { get; set; }
 		public Material material { get; set; } = new Material((Shader)null);
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -89,7 +79,6 @@ namespace UnityEngine
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 		public Vector2 size { get; set; }
 	}
 	public class MeshRenderer : Renderer { }
@@ -105,7 +94,6 @@ namespace UnityEngine
 		public float endWidth { get; set; }
 		public Color startColor { get; set; }
 		public Color endColor { get; set; }
-		public void SetPosition(int index, Vector3 position) { }
 		public void SetPositions(Vector3[] positions) { positionCount = positions.Length; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
@@ -120,16 +108,11 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public float speed { get; set; } = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public void Play(string stateName) { }
 		public void Play(string stateName, int layer, float normalizedTime = 0f) { }
 		public void CrossFade(string stateName, float normalizedTransitionDuration) { }
-		public void SetTrigger(string name) { }
-		public void ResetTrigger(string name) { }
 		public void SetBool(string name, bool value) { }
-		public void SetInteger(string name, int value) { }
 		public void SetFloat(string name, float value) { }
-		public void Rebind() { }
 	}
 	public class RuntimeAnimatorController : Object { }
 	public class Animation : Behaviour
@@ -143,7 +126,6 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public bool isStopped { get { return !isPlaying; } }
 		public MainModule main { get { return new MainModule(); } }
 		public float duration { get { return main.duration; } }
 		public float startLifetime { get; set; } = 1f;
@@ -154,7 +136,6 @@ namespace UnityEngine
 		public void Pause() { isPlaying = false; }
 		public void Clear() { }
 		public void Emit(int count) { }
-		public void Simulate(float t) { }
 		public struct MainModule
 		{
 			public float duration { get { return 1f; } }
@@ -179,8 +160,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 6.4f;
 		public bool orthographic { get; set; } = true;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public Color backgroundColor { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
 		public static Camera main
 		{
@@ -202,48 +181,26 @@ namespace UnityEngine
 			return new Vector3((w.x - c.x) / UnitsPerPixel + Screen.width / 2f, (w.y - c.y) / UnitsPerPixel + Screen.height / 2f, w.z - c.z);
 		}
 		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-		public Vector3 WorldToViewportPoint(Vector3 w) { return ScreenToViewportPoint(WorldToScreenPoint(w)); }
 		public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z)); }
 	}
 
 	public static class RectTransformUtility
 	{
 		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint; }
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-		{
-			localPoint = rect.InverseTransformPoint(cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint);
-			return true;
-		}
 	}
 
 	public class Canvas : Behaviour
 	{
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public bool overrideSorting { get; set; }
-		public Camera worldCamera { get; set; }
-		public float scaleFactor { get; set; } = 1f;
-		public static void ForceUpdateCanvases() { }
-	}
-	public class CanvasGroup : Behaviour
-	{
-		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 
 	public class Collider2D : Behaviour { }
-	public class BoxCollider2D : Collider2D
-	{
-		public Vector2 size { get; set; } = Vector2.one;
-		public Vector2 offset { get; set; }
-	}
 
 	public static class Physics2D
 	{
 		static readonly bool[,] ignored = new bool[32, 32];
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { ignored[layer1, layer2] = ignored[layer2, layer1] = ignore; }
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored[layer1, layer2]; }
 	}
 
 	public struct LayerMask
@@ -251,8 +208,6 @@ namespace UnityEngine
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "PopupEffect" };
 		public int value;
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
@@ -261,7 +216,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public float time { get; set; }
@@ -271,17 +225,8 @@ namespace UnityEngine
 		bool playing;
 		float startedAt;
 		public void Play() { playing = true; startedAt = Time.time; }
-		public void PlayDelayed(float delay) { Play(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
-		public void UnPause() { playing = true; }
-	}
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public class UnityException : Exception

@@ -47,9 +47,7 @@ namespace UnityEngine
 		{
 			get { return !destroyed && !isAsset && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool isStatic { get; set; }
 		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneName); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -84,7 +82,6 @@ namespace UnityEngine
 			return null;
 		}
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c != null && c.GetType().Name == type); }
-		public bool TryGetComponent<T>(out T component) { component = (T)(object)components.FirstOrDefault(c => c is T); return component != null; }
 		public T[] GetComponents<T>() { return components.Where(c => c != null).OfType<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return components.Where(c => c != null && type.IsInstanceOfType(c)).ToArray(); }
 
@@ -124,22 +121,12 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var found = new List<T>();
-			for (Transform t = transform; t != null; t = t.parent) found.AddRange(t.gameObject.GetComponents<T>());
-			return found.ToArray();
-		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null); }
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour) PlayerLoop.Message(c, methodName, value);
-		}
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			foreach (Component c in GetComponentsInChildren<MonoBehaviour>()) PlayerLoop.Message(c, methodName, value);
 		}
 
 		public static GameObject Find(string name)
@@ -154,8 +141,6 @@ namespace UnityEngine
 			return PlayerLoop.liveObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 		public static GameObject FindWithTag(string tag) { return PlayerLoop.liveObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.liveObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			var go = new GameObject(type.ToString());

@@ -10,23 +10,16 @@ namespace UnityEngine
 		/// <summary>The keys held down, set by the host.</summary>
 		public static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return touches.Count; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
 		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return keysHeld.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return keysHeld.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static float GetAxis(string axis) { return 0f; }
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 		public int tapCount { get; set; }
 	}

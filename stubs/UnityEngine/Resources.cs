@@ -95,14 +95,6 @@ namespace UnityEngine
 			return types[name] = t;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			string dir = Path.Combine(root, path);
-			if (!Directory.Exists(dir)) return new T[0];
-			return Directory.GetFiles(dir).Select(f => Path.Combine(path, Path.GetFileNameWithoutExtension(f)))
-				.Distinct().Select(p => Load<T>(p)).Where(a => a != null).ToArray();
-		}
-		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
 		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type)
@@ -112,7 +104,6 @@ namespace UnityEngine
 			return request;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-		public static void UnloadAsset(Object asset) { }
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return PlayerLoop.AllObjects(typeof(T), true).Cast<T>().ToArray(); }
 		public static Object[] FindObjectsOfTypeAll(Type type) { return PlayerLoop.AllObjects(type, true).ToArray(); }
 	}

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
 		public override bool keepWaiting { get { return false; } }
 		public void Dispose() { }
-		public static string EscapeURL(string s) { return System.Uri.EscapeDataString(s); }
 	}
 
 	public class WWWForm

@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
 		readonly string sceneName;
 		internal Scene(string name) { sceneName = name; }
 		public string name { get { return sceneName; } }
-		public bool isLoaded { get { return sceneName != null; } }
-		public bool IsValid() { return sceneName != null; }
-		public int buildIndex { get { return SceneManager.builderNames.IndexOf(sceneName); } }
 	}
 
 	public enum LoadSceneMode { Single, Additive }
@@ -34,7 +31,6 @@ namespace UnityEngine.SceneManagement
 			if (!builderNames.Contains(sceneName)) builderNames.Add(sceneName);
 		}
 
-		public static int sceneCount { get { return active == null ? 0 : 1; } }
 		public static Scene GetActiveScene() { return new Scene(active); }
 		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
 		public static void LoadScene(int index) { LoadScene(builderNames[index]); }

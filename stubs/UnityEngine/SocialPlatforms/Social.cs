@@ -10,11 +10,7 @@ namespace UnityEngine
 	{
 		static readonly LocalUser user = new LocalUser();
 		internal static readonly Dictionary<string, double> progress = new Dictionary<string, double>();
-		public static ILocalUser localUser { get { return user; } }
 		public static void ReportProgress(string achievementID, double value, Action<bool> callback) { progress[achievementID] = value; callback?.Invoke(true); }
-		public static void ReportScore(long score, string board, Action<bool> callback) { callback?.Invoke(true); }
-		public static void ShowAchievementsUI() { }
-		public static void ShowLeaderboardUI() { }
 
 		class LocalUser : ILocalUser
 		{
