@@ -40,8 +40,6 @@ namespace UnityEngine
 	}
 
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Material : Object
 	{
@@ -114,7 +112,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { }
 		public void SetFloat(string name, float value) { }
 	}
-	public class RuntimeAnimatorController : Object { }
 	public class Animation : Behaviour
 	{
 		public bool Play() { return true; }
@@ -180,7 +177,6 @@ namespace UnityEngine
 			Vector3 c = transform.position;
 			return new Vector3((w.x - c.x) / UnitsPerPixel + Screen.width / 2f, (w.y - c.y) / UnitsPerPixel + Screen.height / 2f, w.z - c.z);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z)); }
 	}
 
@@ -194,8 +190,6 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 	}
-
-	public class Collider2D : Behaviour { }
 
 	public static class Physics2D
 	{

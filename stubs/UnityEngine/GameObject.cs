@@ -140,7 +140,6 @@ namespace UnityEngine
 			}
 			return PlayerLoop.liveObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return PlayerLoop.liveObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			var go = new GameObject(type.ToString());

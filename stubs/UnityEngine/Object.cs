@@ -81,9 +81,6 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type type) { return PlayerLoop.AllObjects(type, false).ToArray(); }
 	}
 
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
 	/// <summary>Copies a GameObject with its children and components, pointing references inside the copy at the copy.</summary>
 	static class Cloner
 	{
