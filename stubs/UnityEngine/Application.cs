@@ -57,9 +57,5 @@ namespace UnityEngine
 		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-
-	public static class SystemInfo
-	{
-	}
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 }
