@@ -44,9 +44,6 @@ public class GameAgent
 		public string id { get; set; }
 		public double percentCompleted { get; set; }
 		public bool completed { get { return percentCompleted >= 100.0; } }
-		public bool hidden { get { return false; } }
-		public DateTime lastReportedDate { get; set; }
-		public void ReportProgress(Action<bool> callback) { GameAgent.Instance.reportAchievement(id, percentCompleted / 100.0, (code, msg) => callback?.Invoke(code == GSCode.SUCCESS)); }
 	}
 
 	static GameAgent instance;
