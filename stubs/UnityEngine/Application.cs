@@ -20,18 +20,14 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static string version { get; set; } = "1.0.0";
 		public static string identifier { get { return "com.game.tap"; } }
-		public static string bundleIdentifier { get { return identifier; } }
-		public static string productName { get { return "Game"; } }
 		public static int targetFrameRate { get; set; } = 30;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		/// <summary>True once the game asked to quit; the host then ends the run.</summary>
 		public static bool quitRequested { get; private set; }
-		public static event Action<string, string, LogType> logMessageReceived;
 
 		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-		public static void CaptureScreenshot(string filename) { }
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }

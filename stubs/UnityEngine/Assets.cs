@@ -9,9 +9,7 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0f)); } }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" }; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
 	}
 
 	public struct Bounds
@@ -47,8 +45,6 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; color = source.color; }
-		public void SetFloat(string property, float value) { }
-		public float GetFloat(string property) { return 0f; }
 	}
 
 	public class Shader : Object
@@ -61,7 +57,6 @@ namespace UnityEngine
 	{
 		public float length { get; set; } = 1f;
 	}
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public class Renderer : Component
 	{
@@ -69,7 +64,6 @@ namespace UnityEngine
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
 		public Material material { get; set; } = new Material((Shader)null);
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -105,12 +99,10 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		public float speed { get; set; } = 1f;
 		public void Play(string stateName) { }
 		public void Play(string stateName, int layer, float normalizedTime = 0f) { }
 		public void CrossFade(string stateName, float normalizedTransitionDuration) { }
 		public void SetBool(string name, bool value) { }
-		public void SetFloat(string name, float value) { }
 	}
 	public class Animation : Behaviour
 	{
@@ -130,9 +122,7 @@ namespace UnityEngine
 		public void Play(bool withChildren) { isPlaying = true; }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 		public void Clear() { }
-		public void Emit(int count) { }
 		public struct MainModule
 		{
 			public float duration { get { return 1f; } }
@@ -185,12 +175,6 @@ namespace UnityEngine
 		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint; }
 	}
 
-	public class Canvas : Behaviour
-	{
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-	}
-
 	public static class Physics2D
 	{
 		static readonly bool[,] ignored = new bool[32, 32];
@@ -225,8 +209,6 @@ namespace UnityEngine
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
-		public UnityException(string message) : base(message) { }
 	}
 
 	/// <summary>Unity's immediate-mode GUI: nothing is drawn and no button is ever pressed here.</summary>

@@ -41,7 +41,6 @@ namespace UnityEngine
 		}
 		static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new UnityFields() };
 		public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
-		public static string ToJson(object obj, bool prettyPrint) { return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings); }
 		public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
 	}
 }

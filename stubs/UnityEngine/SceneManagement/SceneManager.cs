@@ -33,8 +33,6 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene() { return new Scene(active); }
 		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
-		public static void LoadScene(int index) { LoadScene(builderNames[index]); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadScene(sceneName); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(int index) { return LoadSceneAsync(builderNames[index]); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

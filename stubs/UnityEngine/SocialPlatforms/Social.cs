@@ -1,17 +1,5 @@
-// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms: achievements reported here are
-// only kept in memory.
-using System;
-using System.Collections.Generic;
-
-namespace UnityEngine
-{
-	public static class Social
-	{
-		internal static readonly Dictionary<string, double> progress = new Dictionary<string, double>();
-		public static void ReportProgress(string achievementID, double value, Action<bool> callback) { progress[achievementID] = value; callback?.Invoke(true); }
-	}
-}
-
+// Stand-in for UnityEngine.SocialPlatforms' IAchievement: what the game reads of an achievement the
+// game services stand-in reports.
 namespace UnityEngine.SocialPlatforms
 {
 	public interface IAchievement
