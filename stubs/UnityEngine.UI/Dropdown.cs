@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         [Serializable] public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -58,12 +57,6 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> texts)
         {
             foreach (string t in texts) options.Add(new OptionData(t));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<OptionData> list)
-        {
-            options.AddRange(list);
             RefreshShownValue();
         }
 

@@ -22,8 +22,6 @@ namespace UnityEngine.UI
             return e;
         }
 
-        /// <summary>The graphic the selectable tints: the wired one, else the Image beside it.</summary>
-        public Image image { get { return m_TargetGraphic as Image ?? GetComponent<Image>(); } }
     }
 
     public class Button : Selectable, IPointerClickHandler
