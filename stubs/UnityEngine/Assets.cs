@@ -37,7 +37,7 @@ namespace UnityEngine
 		public byte[] EncodeToPNG() { return new byte[0]; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3 }
 
 	public class Material : Object
 	{

@@ -99,7 +99,6 @@ namespace UnityEngine
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 	}
 
-	public enum Space { World, Self }
 
 	public partial class RectTransform : Transform
 	{

@@ -13,7 +13,7 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return sceneName; } }
 	}
 
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{
