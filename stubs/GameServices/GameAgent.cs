@@ -16,8 +16,7 @@ public enum GSCode
 	SUCCESS = 0,
 	Success = SUCCESS,
 	AUTH_DISABLED,
-	NOT_LOGINED,
-	FAILED
+	NOT_LOGINED
 }
 
 /// <summary>What to do once signed in to game services.</summary>
