@@ -19,7 +19,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad }
     public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum PathMode { Full3D = 1, Sidescroller2D = 3 }
 
     public abstract class Tween
     {
