@@ -145,7 +145,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize { get; set; } = 6.4f;
-		public bool orthographic { get; set; } = true;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public float depth { get; set; }
 		public static Camera main

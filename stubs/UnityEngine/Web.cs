@@ -30,6 +30,5 @@ namespace UnityEngine
 		public void AddField(string name, string value) { fields.Add(System.Uri.EscapeDataString(name) + "=" + System.Uri.EscapeDataString(value ?? "")); }
 		public void AddBinaryData(string name, byte[] contents, string fileName = null, string mimeType = null) { fields.Add(System.Uri.EscapeDataString(name) + "=<" + contents.Length + " bytes>"); }
 		public byte[] data { get { return System.Text.Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
 	}
 }
