@@ -28,7 +28,6 @@ namespace Spine
     public class Event
     {
         public EventData Data { get; private set; }
-        public Event(EventData data) { Data = data; }
     }
 
     public class SkeletonData
