@@ -12,15 +12,6 @@ namespace UnityEngine
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" }; }
 	}
 
-	public struct Bounds
-	{
-		public Vector3 center, size;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 extents { get { return size * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
-	}
-
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
@@ -70,8 +61,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public Vector2 size { get; set; }
 	}
 	public class MeshRenderer : Renderer { }
 	public class TrailRenderer : Renderer
@@ -90,11 +79,6 @@ namespace UnityEngine
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetVertexCount(int count) { positionCount = count; }
-	}
-	public class TextMesh : Component
-	{
-		public string text { get; set; }
-		public Color color { get; set; }
 	}
 
 	public class Animator : Behaviour
@@ -127,7 +111,6 @@ namespace UnityEngine
 		{
 			public float duration { get { return 1f; } }
 			public MinMaxGradient startColor { get; set; }
-			public bool loop { get; set; }
 		}
 		public struct MinMaxGradient
 		{
@@ -146,7 +129,6 @@ namespace UnityEngine
 	{
 		public float orthographicSize { get; set; } = 6.4f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public float depth { get; set; }
 		public static Camera main
 		{
 			get
@@ -193,7 +175,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public float time { get; set; }
 		public bool playOnAwake { get; set; } = true;

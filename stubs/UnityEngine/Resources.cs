@@ -127,7 +127,6 @@ namespace UnityEngine
 				return System.Text.Encoding.UTF8.GetString(data, skip, data.Length - skip);
 			}
 		}
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
 	}
 
