@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-        [SerializeField] Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         /// <summary>
@@ -21,7 +20,6 @@ namespace UnityEngine.UI
             if (e == null || e.owner != (object)this) e = new T { owner = this };
             return e;
         }
-
     }
 
     public class Button : Selectable, IPointerClickHandler
