@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application, Screen and SystemInfo: answers as an Android device whose data
+// Stand-in for UnityEngine.Application, Screen and SleepTimeout: answers as an Android device whose data
 // folder is the one the host sets (the stand-in services are on this machine, so the network is reachable).
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types: Vector2, Vector3, Vector4, Quaternion, Mathf, Color, Color32, Rect,
+// Stand-in for Unity's math types: Vector2, Vector3, Quaternion, Mathf, Color, Color32, Rect,
 // Random, AnimationCurve and Keyframe, computing for real.
 using System;
 using System.Linq;
