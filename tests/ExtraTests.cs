@@ -311,7 +311,7 @@ public class ExtraBattleTests : GameTest
     public void TaskPopupFollowsTheTaskAndItsConfirmMovesToTheNextStep()
     {
         StartBattle();
-        new GameObject("TaskHandler").AddComponent(GameType("TaskHandler"));
+        if (Object.FindObjectOfType(GameType("TaskHandler")) == null) new GameObject("TaskHandler").AddComponent(GameType("TaskHandler"));
         PlayerLoop.Tick();
         Run("call TaskHandler.ShowProgress");
         PlayerLoop.Tick();
