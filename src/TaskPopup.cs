@@ -19,7 +19,12 @@ public class TaskPopup : SimplePopup
 
     private static SpriteReference sprites;
 
-    public static bool IsShowing { get; private set; }
+    static bool showing;
+
+    /// <summary>
+    /// True while a task popup is open; one destroyed with its scene is not.
+    /// </summary>
+    public static bool IsShowing { get { return showing && Instance != null; } private set { showing = value; } }
 
     public static TaskPopup Instance { get; private set; }
 

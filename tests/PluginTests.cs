@@ -188,6 +188,7 @@ public class PluginTests : GameTest
 	/// <summary>The battle with the round's boss next and 398 kills counted; the boss is beaten.</summary>
 	static void BeatTheBossAsFourHundredthKill()
 	{
+		GameSave.TaskTutorial = -1;
 		GameSave.TotalRound = 4;
 		GameSave.EnemyIndex = 9;
 		GameSave.IsOnProgress = true;
