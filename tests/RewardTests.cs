@@ -112,6 +112,41 @@ public class RewardTests : GameTest
 		Assert.Equal(kills, (int)services["scores"]["LEADERBOARD_ID_PLACEHOLDER"]);
 	}
 
+	static JObject Services(string SaveDir) { return JObject.Parse(File.ReadAllText(Path.Combine(SaveDir, "gameservices.json"))); }
+
+	[Fact]
+	public void AchievementsEarnedSignedOutAreMarkedAndPostedAfterSignIn()
+	{
+		GameSave.IsNewGame = false;
+		GameSave.GeneralTutorial = -1;
+		Load("InitScene");
+		PlayerLoop.Run(25f);
+		for (int i = 0; i < 10; i++) Run(Tap);
+		Assert.True(GameSave.GetTryPostAchievement(8));
+		Assert.False(File.Exists(Path.Combine(SaveDir, "gameservices.json")) && Services(SaveDir)["achievements"].HasValues);
+
+		Run("call GSController.LoginInWithAction 0");
+		Run("call ActionController.GainMainCurrency 20");
+		PlayerLoop.Run(0.5f);
+		JObject services = Services(SaveDir);
+		Assert.Equal(100.0, (double)services["achievements"]["ach_1_0"]);
+		// The retry posts the id the achievement holds now, that of its next level (the code's own choice).
+		Assert.Contains(((JObject)services["achievements"]).Properties(), p => p.Name.StartsWith("ach_8_"));
+		Assert.False(GameSave.GetTryPostAchievement(8));
+	}
+
+	[Theory]
+	[InlineData(-1, null)]
+	[InlineData(4, null)]
+	[InlineData(3, "previewBar/text: Relics\n0/5")]
+	public void ASavedTaskResumesAtItsFirstStepAndNoneLeftRemovesTheBar(int saved, string bar)
+	{
+		GameSave.TaskTutorial = saved;
+		StartBattle();
+		if (bar == null) Assert.Null(Live<TaskHandler>());
+		else Assert.Contains(bar, Screen<TaskHandler>());
+	}
+
 	[Fact]
 	public void TaskStepsCountTheGamesEventsAndAFinishedTaskMovesToTheNext()
 	{
