@@ -72,8 +72,8 @@ namespace Tacticsoft
             if (!m_reusable.TryGetValue(reuseIdentifier, out pool)) return null;
             pool.RemoveAll(c => c == null);
             if (pool.Count == 0) return null;
-            TableViewCell cell = pool[pool.Count - 1];
-            pool.RemoveAt(pool.Count - 1);
+            TableViewCell cell = pool[0];
+            pool.RemoveAt(0);
             return cell;
         }
 
