@@ -123,6 +123,7 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public void Play(string stateName) { }
 		public void Play(string stateName, int layer, float normalizedTime = 0f) { }
+		public void CrossFade(string stateName, float normalizedTransitionDuration) { }
 		public void SetTrigger(string name) { }
 		public void ResetTrigger(string name) { }
 		public void SetBool(string name, bool value) { }
@@ -247,7 +248,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "PopupEffect" };
 		public int value;
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
 		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
