@@ -232,4 +232,53 @@ public class UpgradeTests : GameTest
 		Gold("1000");
 		Assert.DoesNotContain("currencyInfoText: " + data.MainCurrency.ToDecimalDisplay(), Show("MenuInfoUpdater"));
 	}
+
+	[Fact]
+	public void TheTenButtonBuysWhatTheGoldAffordsWhenTenLevelsCostTooMuch()
+	{
+		DataCenter data = StartBattle();
+		Run("call MainHeroCell.OnSecondClick");
+		Assert.Equal(1, data.Vellafen.Level);
+		double ten;
+		data.CheckMainHeroPrice(10, out ten);
+		Gold((ten - 1).ToString(System.Globalization.CultureInfo.InvariantCulture));
+		int affordable = data.CheckMainHeroUpgradableLevel();
+		Assert.InRange(affordable, 1, 9);
+		Run("call MainHeroCell.OnSecondClick");
+		Assert.Equal(1 + affordable, data.Vellafen.Level);
+	}
+
+	[Fact]
+	public void AnUpgradeTapHoldsBackTheDetailPopupUntilTheNextTap()
+	{
+		StartBattle();
+		Gold("1000");
+		Run("call MainHeroCell.OnFirstClick");
+		Run("call MainHeroCell.ShowHeroDetail");
+		PlayerLoop.Run(0.5f);
+		Assert.Null(Object.FindObjectOfType<MainHeroPopup>());
+		Run("call MainHeroCell.ShowHeroDetail");
+		PlayerLoop.Run(0.5f);
+		Assert.NotNull(Object.FindObjectOfType<MainHeroPopup>());
+	}
+
+	[Fact]
+	public void PrestigeWaitsForItsUnlockAndSkipsTheOfferWhenThePrestigeBundleIsOwned()
+	{
+		DataCenter data = StartBattle();
+		Gold("1e30");
+		Run("call ActionController.ShowPrestige");
+		PlayerLoop.Run(0.5f);
+		Assert.Contains("conditionText: Reach stage 400 and hire Lisa", Show("PrestigePopup"));
+		Run("call PrestigePopup.Comfirm");
+		PlayerLoop.Run(0.5f);
+		Assert.NotNull(Object.FindObjectOfType<PrestigePopup>());
+		Assert.Null(Object.FindObjectOfType<BundlePopup>());
+
+		Run("call ActionController.UpgradeMainHero 400");
+		GameSave.SetPurchaseRecord(26, 1);
+		Run("call PrestigePopup.Comfirm");
+		PlayerLoop.Run(0.1f);
+		Assert.Equal("PrestigeScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
 }
