@@ -83,7 +83,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 		// its initial cost.
 		if(step == 7 && !isTriger)
 		{
-			ActiveSkillData SkillData = DataCenter.Instance.GetActiveSkillDataByOrder(0);
+			ActiveSkillData SkillData = DataCenter.ActiveSkillDataDic[0];
 
 			if(DataCenter.Instance.Vellafen.Level >= SkillData.UnLockLevel
 			   && DataCenter.Instance.MainCurrency >= SkillData.InitCost)

@@ -269,7 +269,7 @@ public class BattleTests : GameTest
 		PlayerLoop.Run(31f);
 		Assert.Equal(tap, data.GetTapDamage());
 		Assert.Equal(ActiveSkillBox.SkillStatus.CoolingDown, fanaticism.Status);
-		Assert.Contains("SkillBox2/timeText: 08:00", Run("show ActiveSkillButtonManager"));
+		Assert.Contains("SkillBox3/timeText: 08:00", Run("show ActiveSkillButtonManager"));
 		PlayerLoop.Run(480f);
 		Assert.Equal(ActiveSkillBox.SkillStatus.Ready, fanaticism.Status);
 		Assert.True(ActiveEffectController.Instance.VerifyActiveSkill(ActiveSkillData.Fanaticism));

@@ -53,7 +53,7 @@ public class PluginTests : GameTest
 		Assert.False(IAPController.Instance.IsInitialized);
 		Assert.Empty(DataCenter.ProductLocalPriceList);
 		Assert.Contains("False", Run("call ActionController.PurchasePackage 9"));
-		Assert.Contains("txt_loading", TopPopup());
+		Assert.Contains("Loading...", TopPopup());
 		PlayerLoop.Run(21);
 
 		Run("call PluginWrapper.PurchaseProduct 9 product_gold_permanent");
