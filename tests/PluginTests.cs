@@ -41,6 +41,7 @@ public class PluginTests : GameTest
 	{
 		GameSave.IsNewGame = false;
 		GameSave.GeneralTutorial = -1;
+		GameSave.TaskTutorial = -1;
 		Load("InitScene");
 		PlayerLoop.Run(30);
 		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -188,7 +189,6 @@ public class PluginTests : GameTest
 	/// <summary>The battle with the round's boss next and 398 kills counted; the boss is beaten.</summary>
 	static void BeatTheBossAsFourHundredthKill()
 	{
-		GameSave.TaskTutorial = -1;
 		GameSave.TotalRound = 4;
 		GameSave.EnemyIndex = 9;
 		GameSave.IsOnProgress = true;

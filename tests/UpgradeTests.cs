@@ -18,6 +18,7 @@ public class UpgradeTests : GameTest
 	static DataCenter StartBattle()
 	{
 		GameSave.GeneralTutorial = -1;
+		GameSave.TaskTutorial = -1;
 		Load("BattleScene");
 		PlayerLoop.Run(1f);
 		return DataCenter.Instance;
