@@ -43,6 +43,18 @@ public class RewardTests : GameTest
 		PlayerLoop.Run(61f);
 	}
 
+	/// <summary>A returning player past the tutorial boots straight into the battle.</summary>
+	static void BootReturning()
+	{
+		GameSave.IsNewGame = false;
+		GameSave.GeneralTutorial = -1;
+		Load("InitScene");
+		PlayerLoop.Run(25f);
+	}
+
+	/// <summary>What the game-services stand-in keeps: achievements and best scores.</summary>
+	JObject Services { get { return JObject.Parse(File.ReadAllText(Path.Combine(SaveDir, "gameservices.json"))); } }
+
 	static GameObject DailyButton
 	{
 		get { return MainUIController.Instance.RewardGroup.Cast<Transform>().Single(t => t.name.StartsWith(MainUIController.dailyRewardButtonName)).gameObject; }
@@ -83,11 +95,7 @@ public class RewardTests : GameTest
 	[Fact]
 	public void TapsAndKillsRaiseAchievementsWhoseGemsAreCollectedAndTheGameServicesHearOfThem()
 	{
-		// A returning player boots into the battle and signs in to game services.
-		GameSave.IsNewGame = false;
-		GameSave.GeneralTutorial = -1;
-		Load("InitScene");
-		PlayerLoop.Run(25f);
+		BootReturning();
 		DataCenter data = DataCenter.Instance;
 		Run("call GSController.LoginInWithAction 0");
 		for (int i = 0; i < 12; i++) Run(Tap);
@@ -107,28 +115,23 @@ public class RewardTests : GameTest
 
 		// The achievement went to game services at once; the kills reach the leaderboard within a minute.
 		PlayerLoop.Run(60f);
-		JObject services = JObject.Parse(File.ReadAllText(Path.Combine(SaveDir, "gameservices.json")));
+		JObject services = Services;
 		Assert.Equal(100.0, (double)services["achievements"]["ach_8_0"]);
 		Assert.Equal(kills, (int)services["scores"]["LEADERBOARD_ID_PLACEHOLDER"]);
 	}
 
-	static JObject Services(string SaveDir) { return JObject.Parse(File.ReadAllText(Path.Combine(SaveDir, "gameservices.json"))); }
-
 	[Fact]
 	public void AchievementsEarnedSignedOutAreMarkedAndPostedAfterSignIn()
 	{
-		GameSave.IsNewGame = false;
-		GameSave.GeneralTutorial = -1;
-		Load("InitScene");
-		PlayerLoop.Run(25f);
+		BootReturning();
 		for (int i = 0; i < 10; i++) Run(Tap);
 		Assert.True(GameSave.GetTryPostAchievement(8));
-		Assert.False(File.Exists(Path.Combine(SaveDir, "gameservices.json")) && Services(SaveDir)["achievements"].HasValues);
+		Assert.False(File.Exists(Path.Combine(SaveDir, "gameservices.json")) && Services["achievements"].HasValues);
 
 		Run("call GSController.LoginInWithAction 0");
 		Run("call ActionController.GainMainCurrency 20");
 		PlayerLoop.Run(0.5f);
-		JObject services = Services(SaveDir);
+		JObject services = Services;
 		Assert.Equal(100.0, (double)services["achievements"]["ach_1_0"]);
 		// The retry posts the id the achievement holds now, that of its next level (the code's own choice).
 		Assert.Contains(((JObject)services["achievements"]).Properties(), p => p.Name.StartsWith("ach_8_"));
