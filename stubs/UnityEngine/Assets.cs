@@ -288,12 +288,4 @@ namespace UnityEngine
 		public UnityException() { }
 		public UnityException(string message) : base(message) { }
 	}
-
-	/// <summary>Unity's immediate-mode GUI: nothing is drawn and no button is ever pressed here.</summary>
-	public static class GUI
-	{
-		public static bool Button(Rect position, string text) { return false; }
-		public static string TextField(Rect position, string text) { return text; }
-		public static void Label(Rect position, string text) { }
-	}
 }

@@ -71,6 +71,14 @@ namespace UnityEngine
 				for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 				{
 					var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+					if (f != null && f.FieldType.IsArray && f.FieldType.GetElementType().IsAssignableFrom(type))
+					{
+						// An array field: each line adds one element.
+						Array old = (Array)f.GetValue(c) ?? Array.CreateInstance(type, 0), grown = Array.CreateInstance(f.FieldType.GetElementType(), old.Length + 1);
+						old.CopyTo(grown, 0);
+						grown.SetValue(Placeholders.Child(prefab, field + old.Length).AddComponent(type), old.Length);
+						f.SetValue(c, grown);
+					}
 					if (f == null || !f.FieldType.IsAssignableFrom(type)) continue;
 					f.SetValue(c, Placeholders.Child(prefab, field).AddComponent(type));
 				}
