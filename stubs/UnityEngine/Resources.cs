@@ -64,7 +64,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>A line `field = Type` of a prefab file: the root components' serialized field of that name
-		/// holds a child object with a component of that type (as the prefab wires it).</summary>
+		/// holds a child object with a component of that type (as the prefab wires it); an array field gets one a line.</summary>
 		static void Wire(GameObject prefab, string field, Type type)
 		{
 			foreach (Component c in prefab.components)
@@ -74,10 +74,12 @@ namespace UnityEngine
 					if (f != null && f.FieldType.IsArray && f.FieldType.GetElementType().IsAssignableFrom(type))
 					{
 						// An array field: each line adds one element.
-						Array old = (Array)f.GetValue(c) ?? Array.CreateInstance(type, 0), grown = Array.CreateInstance(f.FieldType.GetElementType(), old.Length + 1);
+						var old = (Array)f.GetValue(c) ?? Array.CreateInstance(type, 0);
+						var grown = Array.CreateInstance(f.FieldType.GetElementType(), old.Length + 1);
 						old.CopyTo(grown, 0);
 						grown.SetValue(Placeholders.Child(prefab, field + old.Length).AddComponent(type), old.Length);
 						f.SetValue(c, grown);
+						continue;
 					}
 					if (f == null || !f.FieldType.IsAssignableFrom(type)) continue;
 					f.SetValue(c, Placeholders.Child(prefab, field).AddComponent(type));
