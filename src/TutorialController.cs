@@ -83,7 +83,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 		// its initial cost.
 		if(step == 7 && !isTriger)
 		{
-			ActiveSkillData SkillData = DataCenter.ActiveSkillDataDic[0];
+			ActiveSkillData SkillData = DataCenter.ActiveSkillDataDic[ActiveSkillData.HeavenlyStrike];
 
 			if(DataCenter.Instance.Vellafen.Level >= SkillData.UnLockLevel
 			   && DataCenter.Instance.MainCurrency >= SkillData.InitCost)
@@ -303,7 +303,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 
         case 7:
             // If skill 0 is already learned, steps 8 to 10 are skipped.
-            if(DataCenter.Instance.ActiveSkillDynamicData.ContainsKey(0) && DataCenter.Instance.ActiveSkillDynamicData[0].Level > 0)
+            if(DataCenter.Instance.ActiveSkillDynamicData.ContainsKey(ActiveSkillData.HeavenlyStrike) && DataCenter.Instance.ActiveSkillDynamicData[ActiveSkillData.HeavenlyStrike].Level > 0)
             {
                 step = 10;
                 OnStepCompleted();
@@ -553,14 +553,14 @@ public class TutorialController : SceneInstance<TutorialController> {
 	}
 
     public TableViewBase ScrollToTop(string path){
-		TableViewBase tableView = GameObject.Find (path).GetComponent<TableViewBase> ();
+		TableViewBase tableView = GameObject.Find (path).GetComponentInChildren<TableViewBase> ();
         // Sets scroll position 0, which is the top row.
         tableView.TableViewScript.scrollY = 0f;
 		return tableView;
 	}
 
 	public TableViewBase ScrollToBottom(string path){
-		TableViewBase tableView = GameObject.Find (path).GetComponent<TableViewBase> ();
+		TableViewBase tableView = GameObject.Find (path).GetComponentInChildren<TableViewBase> ();
         tableView.TableViewScript.scrollY = tableView.TableViewScript.scrollableHeight;
 		return tableView;
     }

@@ -91,6 +91,9 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
+			// One the objects really hold comes before a blank made on a placeholder child.
+			T held = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+			if (held != null) return held;
 			T own = GetComponents<T>().FirstOrDefault();
 			if (own != null && (includeInactive || activeInHierarchy)) return own;
 			foreach (Transform child in transform.children)
