@@ -23,12 +23,3 @@ public static class Finger
 		Input.touches.Clear();
 	}
 }
-public static class DebugTree
-{
-	public static string Of(string type) { var sb = new System.Text.StringBuilder(); Walk(Commands.Live(type).transform, "", sb); return sb.ToString(); }
-	static void Walk(UnityEngine.Transform t, string ind, System.Text.StringBuilder sb)
-	{
-		sb.Append("\n" + ind + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<UnityEngine.Component>().Select(c => c.GetType().Name + (c is UnityEngine.UI.Selectable s ? (s.interactable ? "" : "-noninteractable") : ""))) + "]");
-		foreach (UnityEngine.Transform c in t) Walk(c, ind + "  ", sb);
-	}
-}

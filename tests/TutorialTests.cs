@@ -1,13 +1,24 @@
+using System.IO;
 using System.Linq;
+using CalviNor;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using Language = Evmevan.Language;
 using Object = UnityEngine.Object;
 
 /// <summary>The tutorial, the comic, sound, settings, cheats and the debug harnesses, played as the start program does.</summary>
 public class TutorialTests : GameTest
 {
 	static string Run(string command) { string result = Commands.Run(command); Assert.DoesNotContain("error", result); return result; }
+
+	static string Screen(string type) { return Commands.Run("show " + type); }
+
+	static string Text(string key) { return Language.Get(key, "Game"); }
+
+	/// <summary>Taps the button the tutorial's step points at (its copy over the real one).</summary>
+	static void Tap(string type = "TutorialController") { Run("call Finger.Tap " + type); PlayerLoop.Run(1); }
+
+	static string Playing { get { return Speakers.Playing(); } }
 
 	/// <summary>A new player boots, skips the comic into the battle.</summary>
 	static void NewPlayer()
@@ -16,22 +27,331 @@ public class TutorialTests : GameTest
 		PlayerLoop.Run(26);
 		Run("call ComicController.StartGame");
 		PlayerLoop.Run(5);
+		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	/// <summary>A player who has played before and finished the tutorial boots straight into the battle.</summary>
+	static void ReturningPlayer()
+	{
+		GameSave.IsNewGame = false;
+		GameSave.GeneralTutorial = -1;
+		Load("InitScene");
+		PlayerLoop.Run(26);
+		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	/// <summary>The app quits and the player opens it again on this device: straight into the battle.</summary>
+	void Restart()
+	{
+		PlayerLoop.Quit();
+		PlayerLoop.Clear();
+		PlayerPrefs.Reload();
+		Load("InitScene");
+		PlayerLoop.Run(26);
+		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	/// <summary>Taps the enemy until the condition holds.</summary>
+	static void TapUntil(System.Func<bool> done)
+	{
+		for (int i = 0; i < 200 && !done(); i++) { Run("call MainUIController.TapAttack true"); PlayerLoop.Run(0.2f); }
+		Assert.True(done());
 	}
 
 	[Fact]
-	public void Explore()
+	public void FirstSessionTutorialStepsFollowThePlayersActions()
 	{
 		NewPlayer();
-		Run("call Finger.Tap TutorialController");
-		PlayerLoop.Run(1);
+		Assert.True(TutorialController.IsTutorial);
+		Assert.Equal(1, GameSave.GeneralTutorial);
+		Tap();
+		// Gold for a level-up: the main hero panel is open, so the arrow points at its level-up button.
 		Run("call ActionController.GainMainCurrency 1000");
-		PlayerLoop.Run(1f);
-		var tv = GameObject.Find("Menus/MainHeroMenu").GetComponentInChildren<TableViewBase>();
-		var c0 = tv.TableViewScript.GetCellAtRow(0);
-		System.Console.WriteLine("cell0 " + c0?.name + " " + tv.name + " " + string.Join(",", c0.GetComponentsInChildren<Component>().Select(x => x.GetType().Name + ":" + x.name)));
-		var cell = Object.FindObjectOfType<MainHeroCell>();
-		foreach (var b in Resources.FindObjectsOfTypeAll<MainHeroUpgradeButton>())
-			System.Console.WriteLine("MHB " + ((System.Array)typeof(MultiButton).GetField("buttons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)).Length + b.name + " parent " + b.transform.parent?.name + " " + (b.transform.parent?.parent?.name));
-		System.Console.WriteLine("cell " + cell.name + " " + cell.transform.parent?.name);
+		PlayerLoop.Run(2);
+		Assert.Contains("button0", Run("call Finger.Tap TutorialController"));
+		Assert.Equal(4, GameSave.GeneralTutorial);
+		// A kill ends the weak-point step; gold for hero 1 shows the heroes tab with its hint.
+		TapUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
+		Assert.True(Object.FindObjectOfType<GeneralTutorialSheet>().transform.Find("indicator").gameObject.activeSelf);
+		Tap();
+		Tap();
+		Assert.Equal(6, GameSave.GeneralTutorial);
+		// The first skill unlocks at level 50: the main hero tab, the skill's level-up, the skill bar, the skill.
+		Run("call ActionController.GainMainCurrency 1000000000");
+		PlayerLoop.Run(1);
+		Run("call ActionController.UpgradeMainHero 60");
+		Run("call ActionController.GainMainCurrency 1000");
+		PlayerLoop.Run(2);
+		Assert.Contains(Text("txt_tutorial_text_6"), Screen("TutorialController"));
+		Assert.Equal(10, GameSave.GeneralTutorial);
+		Tap();
+		Run("call Finger.Tap TutorialController");
+		Run("call ActiveSkillCell#0.OnLevelupClicked");
+		PlayerLoop.Run(1);
+		Assert.Contains(Text("txt_tutorial_text_7"), Screen("TutorialController"));
+		Tap();
+		Tap();
+		Assert.False(TutorialController.IsTutorial);
+		// Relics for an artifact: the hint popup, the artifacts tab, the purchase.
+		Run("call ActionController.GainRelics 1000");
+		PlayerLoop.Run(2);
+		Assert.Contains(Text("txt_tutorial_text_5"), Screen("PopupManager"));
+		Tap("PopupManager");
+		Tap();
+		Run("call Finger.Tap TutorialController");
+		Run("call ArtifactHandlerCell.OnPurchaseClicked");
+		PlayerLoop.Run(3);
+		Assert.IsType<SpinPopup>(PopupManager.Instance.ActivePopup);
+		Assert.Equal(14, GameSave.GeneralTutorial);
+		// Level 400 unlocks time travel: the prestige popup, then the main hero tab.
+		Run("call ActionController.GainMainCurrency 1e30");
+		PlayerLoop.Run(1);
+		Run("call ActionController.UpgradeMainHero 400");
+		PlayerLoop.Run(1);
+		Assert.Contains(Text("txt_prestige_unlock_popup_desc"), Screen("PopupManager"));
+		Tap("PopupManager");
+		Assert.Contains("MainHero(Clone)", Screen("TutorialController"));
+		Assert.Equal(17, GameSave.GeneralTutorial);
+	}
+
+	[Fact]
+	public void ARestartResumesTheSavedStep()
+	{
+		NewPlayer();
+		Tap();
+		// With the heroes panel open, the level-up step first points at the main hero tab.
+		Run("call MenuController.SwitchMenu 1");
+		Run("call ActionController.GainMainCurrency 1000");
+		PlayerLoop.Run(2);
+		Assert.Contains(Text("txt_tutorial_text_2"), Screen("TutorialController"));
+		Assert.Equal(3, GameSave.GeneralTutorial);
+
+		Restart();
+		Assert.True(TutorialController.IsTutorial);
+		Assert.DoesNotContain(Text("txt_tutorial_text_2"), Screen("TutorialController"));
+		// Resumed at the weak-point step: a kill ends it, and the recruit step follows.
+		TapUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
+		Assert.Equal(6, GameSave.GeneralTutorial);
+	}
+
+	[Fact]
+	public void TheWeakPointStepForcesAWeakPointAndItsTapHitsIt()
+	{
+		ReturningPlayer();
+		Object.Instantiate(Resources.Load<GameObject>("Tutorial/StepWeakPoint"), Object.FindObjectOfType<TutorialController>().transform);
+		PlayerLoop.Run(1);
+		Assert.True(DataCenter.Instance.ActiveForceWeakPoint);
+		var hits = new System.Collections.Generic.List<AttackType>();
+		MethodAttackType onAttacked = type => hits.Add(type);
+		ActionController.OnAttacked += onAttacked;
+		Run("call WeakPointTutorial.WeakPointAttack");
+		ActionController.OnAttacked -= onAttacked;
+		Assert.Equal(new[] { AttackType.WeakPoint }, hits);
+		Object.Destroy(Object.FindObjectOfType<WeakPointTutorial>().gameObject);
+		PlayerLoop.Run(0.1f);
+		Assert.False(DataCenter.Instance.ActiveForceWeakPoint);
+	}
+
+	[Fact]
+	public void AFinishedTutorialDoesNotStartAgain()
+	{
+		GameSave.IsNewGame = false;
+		GameSave.GeneralTutorial = -1;
+		Load("InitScene");
+		PlayerLoop.Run(26);
+		Assert.False(TutorialController.IsTutorial);
+		Assert.Equal(0, Object.FindObjectOfType<TutorialController>().transform.childCount);
+	}
+
+	[Fact]
+	public void ComicPagesForwardOnTapCanBeSkippedStartsTheGameAndReplaysFromSettings()
+	{
+		Load("InitScene");
+		PlayerLoop.Run(27);
+		Assert.Contains("Panel2", Screen("ComicController"));
+		Assert.DoesNotContain("Panel4", Screen("ComicController"));
+		Run("call Finger.Touch");
+		Run("call Finger.Touch");
+		PlayerLoop.Run(0.5f);
+		// Panel 4 starts the second page: the first page's panels are gone.
+		Assert.Contains("Panel4", Screen("ComicController"));
+		Assert.DoesNotContain("Panel1", Screen("ComicController"));
+		Run("call Finger.Touch");
+		Run("call Finger.Touch");
+		PlayerLoop.Run(0.5f);
+		Assert.Contains("startButton", Screen("ComicController"));
+		Assert.DoesNotContain("skipButton", Screen("ComicController"));
+		Run("call ComicController.StartGame");
+		PlayerLoop.Run(5);
+		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.False(GameSave.IsNewGame);
+
+		Run("call MainUIController.ShowSetting");
+		PlayerLoop.Run(1);
+		Run("call SettingMenu.ShowStory");
+		PlayerLoop.Run(4);
+		Assert.Contains("Panel2", Screen("ComicController"));
+		Run("call ComicController.SkipComic");
+		PlayerLoop.Run(1);
+		Assert.False(Resources.FindObjectsOfTypeAll<ComicController>().Single(c => c.gameObject.scene.name != null).gameObject.activeSelf);
+		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void MusicEffectsAndVoicesPlayByNameAndTheSettingsTogglesAreKept()
+	{
+		ReturningPlayer();
+		Assert.Contains("bgm0", Playing);
+		Run("call SoundManager.Play UIButtonClick false");
+		Assert.Contains("UIButtonClick", Playing);
+		// A battle event's voice line: the first skill used.
+		Run("call ActionController.GainMainCurrency 1000000000");
+		PlayerLoop.Run(1);
+		Run("call ActionController.UpgradeMainHero 60");
+		Run("call ActiveSkillCell#0.OnLevelupClicked");
+		Run("call ActionController.UseActiveSkill 1");
+		Assert.Contains("skillActivate", Playing);
+
+		Run("call MainUIController.ShowSetting");
+		PlayerLoop.Run(1);
+		Run("call SettingMenu.ToggleMusic false");
+		Run("call SettingMenu.ToggleSfx false");
+		Run("call SettingMenu.ToggleVO false");
+		PlayerLoop.Run(2);
+		Assert.Equal("", Playing);
+		Run("call SoundManager.Play UIButtonClick false");
+		Assert.Null(VoiceOverController.Instance.PlayVoiceOverByName("MasterWounded"));
+		Assert.Equal("", Playing);
+		PopupManager.Instance.ActivePopup.Close();
+		PlayerLoop.Run(1);
+
+		Restart();
+		Assert.Equal("", Playing);
+		Assert.False(GameSave.MusicOn);
+		Assert.False(GameSave.SfxOn);
+		Assert.False(VoiceOverController.IsOn);
+		Run("call MainUIController.ShowSetting");
+		PlayerLoop.Run(1);
+		Run("call SettingMenu.ToggleMusic true");
+		Assert.Contains("bgm", Playing);
+	}
+
+	[Fact]
+	public void TheSoundPoolReusesItsTenPlayersInTurn()
+	{
+		NewPlayer();
+		AdvanceAudioSource first = SoundManager.Instance.Play("Hit", false);
+		for (int i = 1; i < 10; i++) Assert.NotSame(first, SoundManager.Instance.Play("Hit" + i, false));
+		Assert.Same(first, SoundManager.Instance.Play("UIButtonClick", false));
+		Assert.Equal("UIButtonClick", first.BaseAudioSource.clip.name);
+		Assert.Null(SoundManager.Instance.Play("", false));
+	}
+
+	[Fact]
+	public void SettingsTogglesLanguageRestoreLinksStatisticsAndCloudPage()
+	{
+		NewPlayer();
+		Run("call MainUIController.ShowSetting");
+		PlayerLoop.Run(1);
+		Assert.True(GameSave.NotificationOn);
+		Run("call SettingMenu.ToggleNotification");
+		Assert.False(GameSave.NotificationOn);
+		Run("call SettingMenu.ToggleVibration");
+		Assert.False(GameSave.VibrationOn);
+		// Turning one on again asks the math gate first.
+		Run("call SettingMenu.ToggleVibration");
+		PlayerLoop.Run(1);
+		Assert.False(GameSave.VibrationOn);
+		Assert.IsType<MathGatePopup>(PopupManager.Instance.ActivePopup);
+		PopupManager.Instance.ActivePopup.Close();
+		PlayerLoop.Run(1);
+
+		Run("call SettingMenu.ChangeLanguages French");
+		Assert.Equal("French", Localization.language);
+		Assert.Equal("French", GameSave.GameLanguage);
+		Assert.Equal(Evmevan.LanguageCode.FRENCH, Language.CurrentLanguage());
+		// Only English texts exist: French falls back to them.
+		Assert.Equal("OK", Text("txt_ok"));
+		Run("call SettingMenu.ChangeLanguages Klingon");
+		Assert.Equal("English", Localization.language);
+
+		Assert.Contains("Restore", Printed(() => Run("call SettingMenu.RestorePurchase")));
+		Assert.Contains("OpenURL: ", Printed(() => Run("call SettingMenu.ShowPrivacyPolicy")));
+		Run("call SettingPopup.SwitchPage 2");
+		Assert.Contains("highestStage: 1", Screen("SettingPopup"));
+		Run("call SettingPopup.SwitchPage 4");
+		PlayerLoop.Run(1);
+		Assert.True(GetPage(4).gameObject.activeSelf);
+	}
+
+	static Component GetPage(int i)
+	{
+		var pages = (System.Array)typeof(SettingPopup).GetField("settingPages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<SettingPopup>());
+		return (Component)pages.GetValue(i);
+	}
+
+	static string Printed(System.Action action)
+	{
+		TextWriter console = System.Console.Out;
+		var printed = new StringWriter();
+		System.Console.SetOut(printed);
+		try { action(); }
+		finally { System.Console.SetOut(console); }
+		return printed.ToString();
+	}
+
+	[Fact]
+	public void CheatButtonsAddGoldGemsRelicsAndWeaponsAndAReportedCheatIsCounted()
+	{
+		ReturningPlayer();
+		Run("call Cheat.CheatGold");
+		PlayerLoop.Run(1);
+		Assert.True(DataCenter.Instance.MainCurrency >= 1e10);
+		Run("call Cheat.CheatGems");
+		Assert.Equal(100, DataCenter.Instance.PremiumCurrency);
+		Run("call Cheat.CheatRunes");
+		PlayerLoop.Run(1);
+		Assert.Equal(100, DataCenter.Instance.Relics);
+		System.Func<int> weaponLevels = () => DataCenter.WeaponDataDic.Keys.Sum(GameSave.GetWeaponLevel);
+		int levels = weaponLevels();
+		Run("call Cheat.CheatWeapon");
+		Assert.Equal(levels + 1, weaponLevels());
+		Run("call Cheat.CheatFortuneWeapon");
+		Assert.Equal(levels + 2, weaponLevels());
+
+		Run("call CheatHandler.CheatHandle Injection");
+		Run("call CheatHandler.CheatHandle Unknown");
+		Assert.Equal(2, GameSave.CheatCount);
+		Assert.Equal(1, GameSave.InjectionCount);
+		Assert.Equal(0, GameSave.SpeedHackCount);
+	}
+
+	[Fact]
+	public void DebugHarnessesRunTheirButtonsGesturesAndNoNetworkPaths()
+	{
+		Load("Debug");
+		PlayerLoop.Run(1);
+		string board = Printed(() => { Run("call GUI.Press Init"); Run("call GUI.Press Print"); });
+		Assert.Equal(5, board.Trim().Split('\n').Length);
+		Run("call GUI.Type 7");
+		Run("call GUI.Press Bingo");
+
+		Run("call TestPointInput.OnPointerDown null");
+		Assert.Contains("resultText: Detecting", Screen("TestPointInput"));
+		foreach (int x in new[] { 100, 200, 300 }) { Run("call Finger.At " + x + " 100"); Run("call TestPointInput.OnDrag null"); }
+		Run("call TestPointInput.OnPointerUp null");
+		PlayerLoop.Run(1);
+		Assert.DoesNotContain("Detecting", Screen("TestPointInput"));
+		Assert.NotEmpty(Object.FindObjectsOfType<LineRenderer>());
+		Run("call TestPointInput.Clear");
+		PlayerLoop.Run(0.1f);
+		Assert.Contains("resultText: -", Screen("TestPointInput"));
+		Assert.Empty(Object.FindObjectsOfType<LineRenderer>());
+
+		Assert.Contains("Button press exception", Commands.Run("call ThrowMeAnException.CrashForMe"));
+		Run("call GUI.Press Query");
+		PlayerLoop.Run(1);
+		Assert.Contains("CallOnError", Printed(() => { Run("call UIWebView.LoadUrlAsync http://example.com/page"); PlayerLoop.Run(0.5f); }));
+		Assert.Contains("It is an external", Printed(() => { Run("call UIWebView.LoadUrlAsync external:share"); PlayerLoop.Run(0.5f); }));
 	}
 }
