@@ -83,7 +83,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 		// its initial cost.
 		if(step == 7 && !isTriger)
 		{
-			ActiveSkillData SkillData = DataCenter.ActiveSkillDataDic[ActiveSkillData.HeavenlyStrike];
+			ActiveSkillData SkillData = DataCenter.ActiveSkillDataDic[0];
 
 			if(DataCenter.Instance.Vellafen.Level >= SkillData.UnLockLevel
 			   && DataCenter.Instance.MainCurrency >= SkillData.InitCost)
@@ -303,7 +303,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 
         case 7:
             // If skill 0 is already learned, steps 8 to 10 are skipped.
-            if(DataCenter.Instance.ActiveSkillDynamicData.ContainsKey(ActiveSkillData.HeavenlyStrike) && DataCenter.Instance.ActiveSkillDynamicData[ActiveSkillData.HeavenlyStrike].Level > 0)
+            if(DataCenter.Instance.ActiveSkillDynamicData.ContainsKey(0) && DataCenter.Instance.ActiveSkillDynamicData[0].Level > 0)
             {
                 step = 10;
                 OnStepCompleted();

@@ -112,6 +112,10 @@ public class TutorialTests : GameTest
 		Tap("PopupManager");
 		Assert.Contains("MainHero(Clone)", Screen("TutorialController"));
 		Assert.Equal(17, GameSave.GeneralTutorial);
+		// The last step points at the newest skill's level-up and ends the tutorial for good.
+		Tap();
+		Assert.Equal("levelupButton(Clone)", Object.FindObjectOfType<GeneralTutorialSheet>().GetComponentInChildren<UnityEngine.UI.Button>(true).name);
+		Assert.Equal(-1, GameSave.GeneralTutorial);
 	}
 
 	[Fact]
@@ -209,7 +213,7 @@ public class TutorialTests : GameTest
 		PlayerLoop.Run(1);
 		Run("call ActionController.UpgradeMainHero 60");
 		Run("call ActiveSkillCell#0.OnLevelupClicked");
-		Run("call ActionController.UseActiveSkill 1");
+		Run("call ActionController.UseActiveSkill 0");
 		Assert.Contains("skillActivate", Playing);
 
 		Run("call MainUIController.ShowSetting");
