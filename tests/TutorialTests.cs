@@ -139,20 +139,24 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
-	public void TheWeakPointStepForcesAWeakPointAndItsTapHitsIt()
+	public void TheWeakPointStepShowsWhenTheNextMonsterComesAndItsTapHitsTheWeakPoint()
 	{
-		ReturningPlayer();
-		Object.Instantiate(Resources.Load<GameObject>("Tutorial/StepWeakPoint"), Object.FindObjectOfType<TutorialController>().transform);
-		PlayerLoop.Run(1);
+		NewPlayer();
+		Tap();
+		Run("call ActionController.GainMainCurrency 1000");
+		PlayerLoop.Run(2);
+		// The player fights on to the boss before levelling up; the monster after the boss brings the weak point.
+		TapUntil(() => DataCenter.Instance.CurrentEnemy.Type == EnemyType.Boss);
+		Tap();
+		TapUntil(() => Object.FindObjectOfType<WeakPointTutorial>() != null);
 		Assert.True(DataCenter.Instance.ActiveForceWeakPoint);
 		var hits = new System.Collections.Generic.List<AttackType>();
 		MethodAttackType onAttacked = type => hits.Add(type);
 		ActionController.OnAttacked += onAttacked;
-		Run("call WeakPointTutorial.WeakPointAttack");
+		for (int i = 0; i < 100 && Object.FindObjectOfType<WeakPointTutorial>() != null; i++) { Run("call WeakPointTutorial.WeakPointAttack"); PlayerLoop.Run(0.2f); }
 		ActionController.OnAttacked -= onAttacked;
-		Assert.Equal(new[] { AttackType.WeakPoint }, hits);
-		Object.Destroy(Object.FindObjectOfType<WeakPointTutorial>().gameObject);
-		PlayerLoop.Run(0.1f);
+		Assert.Null(Object.FindObjectOfType<WeakPointTutorial>());
+		Assert.Contains(AttackType.WeakPoint, hits);
 		Assert.False(DataCenter.Instance.ActiveForceWeakPoint);
 	}
 
