@@ -220,6 +220,14 @@ public class TutorialTests : GameTest
 		Run("call ActionController.UseActiveSkill 0");
 		Assert.Contains("skillActivate", Playing);
 
+		// While a popup is open the intro plays instead of the battle music, and stops when it closes.
+		Run("call MainUIController.ShowSetting");
+		PlayerLoop.Run(1);
+		Assert.Contains("intro", Playing);
+		Run("call SettingPopup.Close");
+		PlayerLoop.Run(1);
+		Assert.DoesNotContain("intro", Playing);
+		Assert.Contains("bgm", Playing);
 		Run("call MainUIController.ShowSetting");
 		PlayerLoop.Run(1);
 		Run("call SettingMenu.ToggleMusic false");

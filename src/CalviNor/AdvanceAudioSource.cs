@@ -62,6 +62,15 @@ namespace CalviNor
             isPlaying = false;
         }
 
+        /// <summary>
+        /// The source it made on its own object goes with it, so a destroyed player falls silent.
+        /// </summary>
+        void OnDestroy()
+        {
+            if (baseAudioSource != null && baseAudioSource.gameObject == gameObject)
+                Destroy(baseAudioSource);
+        }
+
         void Update()
         {
             if (isPlaying && !baseAudioSource.isPlaying)
