@@ -41,6 +41,7 @@ public class PluginTests : GameTest
 	{
 		GameSave.IsNewGame = false;
 		GameSave.GeneralTutorial = -1;
+		GameSave.TaskTutorial = -1;
 		Load("InitScene");
 		PlayerLoop.Run(30);
 		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
