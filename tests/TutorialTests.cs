@@ -221,6 +221,7 @@ public class TutorialTests : GameTest
 		Assert.Contains("skillActivate", Playing);
 
 		// While a popup is open the intro plays instead of the battle music, and stops when it closes.
+		while (PopupManager.Instance.ActivePopup != null) { PopupManager.Instance.ActivePopup.Close(); PlayerLoop.Run(1); }
 		Run("call MainUIController.ShowSetting");
 		PlayerLoop.Run(1);
 		Assert.Contains("intro", Playing);
@@ -356,7 +357,8 @@ public class TutorialTests : GameTest
 		Assert.Contains("resultText: Detecting", Screen("TestPointInput"));
 		foreach (int x in new[] { 100, 200, 300 }) { Run("call Finger.At " + x + " 100"); Run("call TestPointInput.OnDrag null"); }
 		Run("call TestPointInput.OnPointerUp null");
-		PlayerLoop.Run(1);
+		// The stroke is analysed on a worker thread; its result shows on a later frame.
+		for (int i = 0; i < 300 && Screen("TestPointInput").Contains("Detecting"); i++) { System.Threading.Thread.Sleep(5); PlayerLoop.Tick(); }
 		Assert.DoesNotContain("Detecting", Screen("TestPointInput"));
 		Assert.NotEmpty(Object.FindObjectsOfType<LineRenderer>());
 		Run("call TestPointInput.Clear");
