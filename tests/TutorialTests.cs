@@ -41,10 +41,9 @@ public class TutorialTests : GameTest
 	}
 
 	/// <summary>The app quits and the player opens it again on this device: straight into the battle.</summary>
-	void Restart()
+	static void Restart()
 	{
 		PlayerLoop.Quit();
-		PlayerLoop.Clear();
 		PlayerPrefs.Reload();
 		Load("InitScene");
 		PlayerLoop.Run(26);
