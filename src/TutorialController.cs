@@ -553,14 +553,14 @@ public class TutorialController : SceneInstance<TutorialController> {
 	}
 
     public TableViewBase ScrollToTop(string path){
-		TableViewBase tableView = GameObject.Find (path).GetComponentInChildren<TableViewBase> ();
+		TableViewBase tableView = GameObject.Find (path).GetComponent<TableViewBase> ();
         // Sets scroll position 0, which is the top row.
         tableView.TableViewScript.scrollY = 0f;
 		return tableView;
 	}
 
 	public TableViewBase ScrollToBottom(string path){
-		TableViewBase tableView = GameObject.Find (path).GetComponentInChildren<TableViewBase> ();
+		TableViewBase tableView = GameObject.Find (path).GetComponent<TableViewBase> ();
         tableView.TableViewScript.scrollY = tableView.TableViewScript.scrollableHeight;
 		return tableView;
     }
