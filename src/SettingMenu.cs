@@ -117,13 +117,13 @@ public class SettingMenu : MonoBehaviour
 
         if (isOn)
         {
-            voButtonImage?.SetStatus(ButtonStatus.Normal);
-            voButtonStop?.SetStatus(ButtonStatus.Normal);
+            voButtonImage.SetStatus(ButtonStatus.Normal);
+            voButtonStop.SetStatus(ButtonStatus.Normal);
         }
         else
         {
-            voButtonImage?.SetStatus(ButtonStatus.Deactive);
-            voButtonStop?.SetStatus(ButtonStatus.Deactive);
+            voButtonImage.SetStatus(ButtonStatus.Deactive);
+            voButtonStop.SetStatus(ButtonStatus.Deactive);
         }
     }
 
