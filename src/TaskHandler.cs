@@ -188,7 +188,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
     {
         // For example, progress 3 with target 10 gives a 0.3 fill and "3/10" under the shortcut
         // text.
-        previewBar.UpdateProgress(((float)currentProgress) / currentStep.Target, Evmevan.Language.Get(currentStep.ShortCut, "Game") + "\n" + currentProgress + "/" + currentStep.Target);
+        previewBar.UpdateProgress(((float)currentProgress) / currentStep.Target, currentStep.ShortCut + "\n" + currentProgress + "/" + currentStep.Target);
     }
 
     public void OnStepCompleted()
