@@ -7,19 +7,12 @@ using Xunit;
 /// <summary>Artifacts (spin, list, salvage, upgrade) and weapons (chests, spin, list, lucky draw) in the battle.</summary>
 public class ArtifactTests : GameTest
 {
-	static string Run(string command)
-	{
-		string result = Commands.Run(command);
-		Assert.False(result.StartsWith("error"), result);
-		return result;
-	}
-
 	static string Show(string type) { return Run("show " + type); }
 
 	static T Live<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 	/// <summary>A player past the tutorial opens the battle and its artifacts menu.</summary>
-	static DataCenter StartBattle()
+	static new DataCenter StartBattle()
 	{
 		GameSave.GeneralTutorial = -1;
 		Load("BattleScene");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using CalviNor;
 using CalviNor.Extensions;
 using CalviNor.Extensions.Linq;
@@ -14,16 +13,6 @@ using Xunit;
 /// </summary>
 public class BaseTests : GameTest
 {
-    static T Field<T>(object owner, string name)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
-
     static string CountdownText(string formatType, double secondsLeft)
     {
         CountDownTMPro label = new GameObject("Timer").AddComponent<CountDownTMPro>();

@@ -12,22 +12,6 @@ public class BattleTests : GameTest
 
 	static T Live<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-	static string Run(string command)
-	{
-		string result = Commands.Run(command);
-		Assert.False(result.StartsWith("error"), result);
-		return result;
-	}
-
-	/// <summary>A player past the tutorial opens the battle.</summary>
-	static DataCenter StartBattle()
-	{
-		GameSave.GeneralTutorial = -1;
-		Load("BattleScene");
-		PlayerLoop.Run(1f);
-		return DataCenter.Instance;
-	}
-
 	/// <summary>Taps (one every few frames) until the condition holds; false if it never did.</summary>
 	static bool TapUntil(System.Func<bool> done, int taps = 400)
 	{

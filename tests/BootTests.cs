@@ -124,17 +124,6 @@ public class BootTests : GameTest
 		Assert.True(ParseAgent.Instance.IsCurrentUserAvailable);
 	}
 
-	/// <summary>What the stand-ins print while the action runs.</summary>
-	static string Printed(Action action)
-	{
-		TextWriter console = Console.Out;
-		var printed = new StringWriter();
-		Console.SetOut(printed);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return printed.ToString();
-	}
-
 	[Fact]
 	public void NewPlayerSeesTheComicAndAReturningOneGoesStraightIntoBattle()
 	{

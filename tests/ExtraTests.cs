@@ -211,17 +211,10 @@ public class ExtraBattleTests : GameTest
 {
     static dynamic Live(string type) { return Commands.Live(type); }
 
-    static string Run(string command)
-    {
-        string result = Commands.Run(command);
-        Assert.False(result.StartsWith("error"), result);
-        return result;
-    }
-
     static System.Type GameType(string name) { return typeof(GameSave).Assembly.GetType(name); }
 
     /// <summary>A player past the tutorial opens the battle; the server time comes in.</summary>
-    static dynamic StartBattle()
+    static new dynamic StartBattle()
     {
         GameSave.GeneralTutorial = -1;
         Load("BattleScene");

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using CalviNor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,27 +9,12 @@ using Xunit;
 /// notifications, analytics, the age gate, the rate prompt and cross-promotion.</summary>
 public class PluginTests : GameTest
 {
-	static string Run(string command)
+	static new string Run(string command)
 	{
 		string result = Commands.Run(command);
 		Assert.False(result.StartsWith("error"), result);
 		PlayerLoop.Run(0.3f);
 		return result;
-	}
-
-	static string Printed(Action action)
-	{
-		TextWriter console = Console.Out;
-		var printed = new StringWriter();
-		Console.SetOut(printed);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return printed.ToString();
-	}
-
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 	}
 
 	static string TopPopup() { return Commands.Show(SceneInstance<PopupManager>.Instance.ActivePopup); }

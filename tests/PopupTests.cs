@@ -217,7 +217,7 @@ public class PopupTests : GameTest
         Assert.Equal(1, bursts);
     }
 
-    static ActionController StartBattle()
+    static new ActionController StartBattle()
     {
         GameSave.GeneralTutorial = -1;
         Load("BattleScene");

@@ -16,7 +16,7 @@ public class RewardTests : GameTest
 
 	static T Live<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-	static string Run(string command)
+	static new string Run(string command)
 	{
 		string result = Commands.Run(command);
 		Assert.False(result.StartsWith("error"), result);
@@ -27,7 +27,7 @@ public class RewardTests : GameTest
 	static string Screen<T>() where T : Component { return Commands.Show(Live<T>()); }
 
 	/// <summary>A player past the tutorial opens the battle; the server time comes in.</summary>
-	static DataCenter StartBattle()
+	static new DataCenter StartBattle()
 	{
 		GameSave.GeneralTutorial = -1;
 		Load("BattleScene");

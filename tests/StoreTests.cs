@@ -8,22 +8,6 @@ using Xunit;
 /// <summary>The store, the offers, the skins and the costumes, played in the battle with the player's commands.</summary>
 public class StoreTests : GameTest
 {
-	static string Run(string command)
-	{
-		string result = Commands.Run(command);
-		Assert.False(result.StartsWith("error"), result);
-		return result;
-	}
-
-	static DataCenter StartBattle()
-	{
-		GameSave.GeneralTutorial = -1;
-		GameSave.TaskTutorial = -1;
-		Load("BattleScene");
-		PlayerLoop.Run(1f);
-		return DataCenter.Instance;
-	}
-
 	static void Strengthen()
 	{
 		Run("call ActionController.GainMainCurrency 1000000000000");

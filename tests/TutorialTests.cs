@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using CalviNor;
 using UnityEngine;
@@ -9,7 +8,6 @@ using Object = UnityEngine.Object;
 /// <summary>The tutorial, the comic, sound, settings, cheats and the debug harnesses, played as the start program does.</summary>
 public class TutorialTests : GameTest
 {
-	static string Run(string command) { string result = Commands.Run(command); Assert.DoesNotContain("error", result); return result; }
 
 	static string Screen(string type) { return Commands.Run("show " + type); }
 
@@ -305,16 +303,6 @@ public class TutorialTests : GameTest
 	{
 		var pages = (System.Array)typeof(SettingPopup).GetField("settingPages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<SettingPopup>());
 		return (Component)pages.GetValue(i);
-	}
-
-	static string Printed(System.Action action)
-	{
-		TextWriter console = System.Console.Out;
-		var printed = new StringWriter();
-		System.Console.SetOut(printed);
-		try { action(); }
-		finally { System.Console.SetOut(console); }
-		return printed.ToString();
 	}
 
 	[Fact]

@@ -5,24 +5,7 @@ using Xunit;
 /// <summary>The upgrade menus of the battle as the start program builds them, played with the player's commands.</summary>
 public class UpgradeTests : GameTest
 {
-	static string Run(string command)
-	{
-		string result = Commands.Run(command);
-		Assert.False(result.StartsWith("error"), result);
-		return result;
-	}
-
 	static string Show(string component) { return Run("show " + component); }
-
-	/// <summary>A player past the tutorial opens the battle, with the main hero's menu open.</summary>
-	static DataCenter StartBattle()
-	{
-		GameSave.GeneralTutorial = -1;
-		GameSave.TaskTutorial = -1;
-		Load("BattleScene");
-		PlayerLoop.Run(1f);
-		return DataCenter.Instance;
-	}
 
 	static void Gold(string amount)
 	{
