@@ -191,42 +191,27 @@ public class ExtraTests : GameTest
     }
 }
 
-/// <summary>An extra battle test: it runs once the battle's scripts and mine are part of the game build.</summary>
-public sealed class ExtraBattleFactAttribute : FactAttribute
-{
-    public ExtraBattleFactAttribute()
-    {
-        if (typeof(GameSave).Assembly.GetType("DailyRewardHandler") == null || typeof(GameSave).Assembly.GetType("MainUIController") == null)
-        {
-            Skip = "the battle's scripts are not in the game build yet";
-        }
-    }
-}
-
 /// <summary>
-/// Daily reward, achievements, tasks, weapons and costumes in the battle as the start program builds
-/// it. Classes that wait on others' pieces are reached by name, so this file builds before they do.
+/// Daily reward, achievements, tasks, weapons and costumes in the battle as the start program builds it.
 /// </summary>
 public class ExtraBattleTests : GameTest
 {
-    static dynamic Live(string type) { return Commands.Live(type); }
-
-    static System.Type GameType(string name) { return typeof(GameSave).Assembly.GetType(name); }
+    static T Live<T>() where T : Component { return Object.FindObjectOfType<T>(); }
 
     /// <summary>A player past the tutorial opens the battle; the server time comes in.</summary>
-    static new dynamic StartBattle()
+    static new DataCenter StartBattle()
     {
         GameSave.GeneralTutorial = -1;
         Load("BattleScene");
         PlayerLoop.Run(2f);
-        return Live("DataCenter");
+        return DataCenter.Instance;
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void DailyRewardIsClaimedOnceADayAndTheStripMovesOn()
     {
-        dynamic data = StartBattle();
-        dynamic handler = Live("DailyRewardHandler");
+        DataCenter data = StartBattle();
+        var handler = Live<DailyRewardHandler>();
         Assert.True(handler.IsDailyRewardReady);
         Assert.Equal(0, handler.GetCurrentDailyRewardIndex());
         long gems = data.PremiumCurrency;
@@ -247,26 +232,26 @@ public class ExtraBattleTests : GameTest
         Assert.Equal(2, handler.GetCurrentDailyRewardIndex());
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void DoubleClaimWithoutAVideoGrantsTheSingleReward()
     {
-        dynamic data = StartBattle();
+        DataCenter data = StartBattle();
         Run("call MainUIController.ShowDailyReward");
         PlayerLoop.Tick();
         long gems = data.PremiumCurrency;
         Run("call DailyRewardPopup.ShowVideo");
         Assert.Equal(gems + 10, (long)data.PremiumCurrency);
-        string shown = Commands.Show(Live("DailyRewardPopup"));
+        string shown = Commands.Show(Live<DailyRewardPopup>());
         Assert.EndsWith("gold", shown.Split('\n').Single(l => l.Contains("todayRewardDesc: Claim ")));
-        Assert.False(Live("DailyRewardHandler").IsDailyRewardReady);
+        Assert.False(Live<DailyRewardHandler>().IsDailyRewardReady);
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void DailyRewardWaitsForTheServerTimeAndWrapsAfterTheLastDay()
     {
-        dynamic data = StartBattle();
-        dynamic handler = Live("DailyRewardHandler");
-        var serverTime = GameType("CalviNor.InGameTimer").GetField("serverTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        DataCenter data = StartBattle();
+        var handler = Live<DailyRewardHandler>();
+        var serverTime = typeof(CalviNor.InGameTimer).GetField("serverTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
         object known = serverTime.GetValue(null);
         serverTime.SetValue(null, -1);
         Assert.False(handler.IsDailyRewardReady);
@@ -282,14 +267,14 @@ public class ExtraBattleTests : GameTest
         Assert.Equal(0, handler.GetCurrentDailyRewardIndex());
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void AchievementPopupCollectsEachReachedLevelsGemsOnce()
     {
-        dynamic data = StartBattle();
+        DataCenter data = StartBattle();
         GameSave.SetAchievementLevel(3, 2);
         Run("call MainUIController.ShowAchievement");
         PlayerLoop.Tick();
-        dynamic menu = Live("AchievementMenu");
+        var menu = Live<AchievementMenu>();
         Assert.Contains("3. Achievement 3: reach 1.00K  Lv.2/3", Commands.Show(menu));
         Assert.Contains("[Collect 1]", Commands.Show(menu));
         long gems = data.PremiumCurrency;
@@ -300,15 +285,14 @@ public class ExtraBattleTests : GameTest
         Assert.DoesNotContain("Collect", Commands.Show(menu));
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void TaskPopupFollowsTheTaskAndItsConfirmMovesToTheNextStep()
     {
         StartBattle();
-        if (Object.FindObjectOfType(GameType("TaskHandler")) == null) new GameObject("TaskHandler").AddComponent(GameType("TaskHandler"));
         PlayerLoop.Tick();
         Run("call TaskHandler.ShowProgress");
         PlayerLoop.Tick();
-        dynamic popup = Live("TaskPopup");
+        var popup = Live<TaskPopup>();
         string shown = Commands.Show(popup);
         Assert.Contains("Task 1", shown);
         Assert.Contains("[ ] Reach 100: gold 0/100", shown);
@@ -320,18 +304,18 @@ public class ExtraBattleTests : GameTest
         PlayerLoop.Tick();
         Run("call TaskHandler.ShowProgress");
         PlayerLoop.Tick();
-        shown = Commands.Show(Live("TaskPopup"));
+        shown = Commands.Show(Live<TaskPopup>());
         Assert.Contains("[x] Reach 100: gold", shown);
         Assert.Contains("[ ] Reach 10: upgrade 0/10", shown);
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void ChestShowsTheWeaponsDrawnWithTheirAmounts()
     {
         StartBattle();
         Run("call WeaponListHandler.OpenWeaponChest 3 0 wood");
         PlayerLoop.Tick();
-        string shown = Commands.Show(Live("ChestPopup"));
+        string shown = Commands.Show(Live<ChestPopup>());
         Assert.Contains("Weapon Box Wood", shown);
         Assert.Contains("You got 3 weapons!", shown);
         int levels = 0;
@@ -342,7 +326,7 @@ public class ExtraBattleTests : GameTest
         Assert.Equal(3, levels);
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void WeaponDetailShowsLevelAndBonus()
     {
         StartBattle();
@@ -350,26 +334,22 @@ public class ExtraBattleTests : GameTest
         GameSave.SetWeaponModifier(2, 0.4f);
         Run("call WeaponListHandler.ShowWeaponDetail 2");
         PlayerLoop.Tick();
-        string shown = Commands.Show(Live("WeaponDetailPopup"));
+        string shown = Commands.Show(Live<WeaponDetailPopup>());
         Assert.Contains("Weapon of Bram", shown);
         Assert.Contains("Lv 4", shown);
         Assert.Contains("+40% damage of Bram", shown);
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void WeaponPageListsTheWeaponsAndShowsTheChosenOnesDetail()
     {
         StartBattle();
         GameSave.SetWeaponLevel(3, 2);
         GameSave.SetWeaponModifier(3, 0.2f);
-        // The hero page's skill table, which the popup's prefab would hold.
-        Component popupPrefab = Resources.Load<GameObject>("Prefab/Popup/HeroDetailPopup").GetComponent(GameType("WeaponListPopup"));
-        var skillTable = GameType("HeroPopup").GetField("skillTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        skillTable.SetValue(popupPrefab, new GameObject("skillTableView").AddComponent(GameType("HeroPassiveSkillTableView")));
         Run("call WeaponListHandler.ShowWeaponListPopup");
         PlayerLoop.Tick();
-        dynamic popup = Live("WeaponListPopup");
-        Assert.Equal(20, Object.FindObjectsOfType(GameType("WeaponListIcon")).Length);
+        var popup = Live<WeaponListPopup>();
+        Assert.Equal(20, Object.FindObjectsOfType<WeaponListIcon>().Length);
         Assert.Equal(1, (int)popup.SelectedWeaponId);
         Run("call WeaponListIcon#2.ShowWeaponDetail");
         Assert.Equal(3, (int)popup.SelectedWeaponId);
@@ -380,18 +360,10 @@ public class ExtraBattleTests : GameTest
         Assert.Contains("Weapon3/weaponLevel: 2", shown);
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void WeaponSpinSpendsThePointsAndTheResultPopupWaitsForTheSpinner()
     {
-        dynamic data = StartBattle();
-        if (Object.FindObjectOfType(GameType("SpinResultHandler")) == null)
-        {
-            new GameObject("SpinResultHandler").AddComponent(GameType("WeaponSpinResultHandler"));
-        }
-        if (Object.FindObjectOfType(GameType("CalviNor.QueueSystem")) == null)
-        {
-            new GameObject("QueueSystem").AddComponent(GameType("CalviNor.QueueSystem"));
-        }
+        DataCenter data = StartBattle();
         Run("call ActionController.GainWeaponPoints 5");
         Run("call WeaponListHandler.ShowSpinPopup");
         PlayerLoop.Tick();
@@ -408,38 +380,34 @@ public class ExtraBattleTests : GameTest
 
         Run("call WeaponSpinResultHandler.ShowWeaponResultPopup");
         PlayerLoop.Tick();
-        dynamic result = Live("WeaponResultPopup");
+        var result = Live<WeaponResultPopup>();
         Assert.Contains("You got 5 weapons!", Commands.Show(result));
-        var single = (UnityEngine.UI.Button)GameType("WeaponResultPopup").GetField("singleConfirmButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
+        var single = Field<UnityEngine.UI.Button>(result, "singleConfirmButton");
         single.gameObject.SetActive(false);
         PlayerLoop.Run(1.5f);
         Assert.True(single.gameObject.activeSelf);
     }
 
-    [ExtraBattleFact]
+    [Fact]
     public void CostumeMenuListsTheCategorysPartsAndBuysOne()
     {
-        dynamic data = StartBattle();
+        DataCenter data = StartBattle();
         var table = new System.Collections.Hashtable();
         table[PopupProperty.Prefab] = Resources.Load<GameObject>("Prefab/Popup/CustomizationPopup");
-        Live("PopupManager").ShowPopup(table);
+        Live<PopupManager>().ShowPopup(table);
         PlayerLoop.Tick();
-        dynamic menu = Live("CustomizationMenuController");
+        var menu = Live<CustomizationMenuController>();
         Assert.Equal("weapon", (string)menu.CurrentCategory);
         Assert.Equal(2, (int)menu.Parts.Count);
-        dynamic gun = menu.Parts[1];
+        var gun = menu.Parts[1];
         Assert.Equal("wp_01", (string)gun.Data.Mark);
         Assert.True(gun.IsLock);
         Assert.False(menu.Parts[0].IsLock);
 
         Run("call ActionController.GainPremiumCurrency 200");
-        if (Object.FindObjectOfType(GameType("SpinResultHandler")) == null)
-        {
-            new GameObject("SpinResultHandler").AddComponent(GameType("WeaponSpinResultHandler"));
-        }
         gun.UnlockButtonClicked();
         PlayerLoop.Tick();
-        dynamic confirm = Live("CustomizationConfirmPopup");
+        var confirm = Live<CustomizationConfirmPopup>();
         string shown = Commands.Show(confirm);
         Assert.Contains("+10% TapDamage", shown);
         Assert.Contains("200", shown);

@@ -5,23 +5,15 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		/// <summary>Set by the host to silence ordinary logs (errors and exceptions still print).</summary>
-		public static bool quiet;
-		/// <summary>The exceptions logged so far in this run.</summary>
-		public static int exceptionCount;
 
-		public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
+		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarning(object message) { if (!quiet) Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-		public static void LogException(Exception exception)
-		{
-			exceptionCount++;
-			Console.WriteLine("Exception: " + exception);
-		}
+		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 		public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
 	}

@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		/// <summary>How deep placeholders may nest below the object the game or the host made.</summary>
 		const int MaxDepth = 3;
-		/// <summary>The host's say on which component types a scene would not hold as a blank (e.g. one-per-scene managers).</summary>
-		public static Func<Type, bool> Skip = t => false;
 		static readonly Dictionary<GameObject, int> depth = new Dictionary<GameObject, int>();
 
 		internal static GameObject Child(GameObject parent, string name)
@@ -41,7 +39,6 @@ namespace UnityEngine
 					Type ft = f.FieldType;
 					if (!typeof(Object).IsAssignableFrom(ft)) { if (f.GetValue(c) == null) f.SetValue(c, Data(ft, 0)); continue; }
 					if (ft.IsAbstract || ft.IsGenericTypeDefinition || f.GetValue(c) != null) continue;
-					if (typeof(Component).IsAssignableFrom(ft) && Skip(ft)) continue;
 					f.SetValue(c, Make(go, f.Name, ft));
 				}
 		}

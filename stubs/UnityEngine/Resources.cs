@@ -13,8 +13,8 @@ namespace UnityEngine
 		static readonly string[] textExtensions = { ".json", ".txt", ".csv", ".bytes", ".xml" };
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		/// <summary>The Resources folder; the host may point it elsewhere.</summary>
-		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		/// <summary>The Resources folder, copied beside the program.</summary>
+		static readonly string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		internal static void ClearCache() { cache.Clear(); }
 
