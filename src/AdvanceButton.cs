@@ -29,15 +29,6 @@ public class AdvanceButton : Button, IPointerDownHandler, IPointerUpHandler
     }
 
     /// <summary>
-    /// A tap: the finger goes down and lifts at once.
-    /// </summary>
-    public void Press()
-    {
-        OnPointerDown(null);
-        OnPointerUp(null);
-    }
-
-    /// <summary>
     /// Draws the button as usable or not; it stays touchable either way.
     /// </summary>
     public void SetApparenceActive(bool isActive)

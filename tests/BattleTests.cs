@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>The battle as the start program builds it (BattleScene), played with the player's commands.</summary>
 public class BattleTests : GameTest
 {
-	const string Tap = "call MainUIController.FingerTapAttack";
+	const string Tap = "call Finger.Touch";
 
 	static T Live<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
@@ -186,9 +186,7 @@ public class BattleTests : GameTest
 		RageController rage = RageController.Instance;
 		for (int i = 0; i < 600 && !(bool)GetField(rage, "charged"); i++)
 		{
-			Run("call InputHandler.PointerDown 360 640");
-			Run("call InputHandler.PointerUp 360 640");
-			PlayerLoop.Tick();
+			Run("call Finger.Touch");
 		}
 		Assert.True((bool)GetField(rage, "charged"));
 		Assert.False(InputHandler.IsAutoTap);

@@ -48,69 +48,82 @@ public class TutorialTests : GameTest
 		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
-	/// <summary>Taps the enemy until the condition holds.</summary>
-	static void TapUntil(System.Func<bool> done)
+	/// <summary>Touches the field until the condition holds.</summary>
+	static void TouchUntil(System.Func<bool> done)
 	{
-		for (int i = 0; i < 200 && !done(); i++) { Run("call MainUIController.TapAttack true"); PlayerLoop.Run(0.2f); }
+		Run("call Finger.At 360 640");
+		for (int i = 0; i < 200 && !done(); i++) { Run("call Finger.Touch"); PlayerLoop.Run(0.2f); }
 		Assert.True(done());
+	}
+
+	/// <summary>On the main hero tab (the menu bar's first), a second tap on the main hero's level-up shows its +10 and +100
+	/// buttons; each further tap buys 100 levels.</summary>
+	static void LevelUpMainHero(int hundreds)
+	{
+		Tap("ButtonStyleSetter#0");
+		Run("call Finger.Tap MainHeroCell");
+		Run("call Finger.Tap MainHeroCell");
+		for (int i = 0; i < hundreds; i++) Assert.Equal("button2", Run("call Finger.Tap MainHeroCell").Split(' ').Last());
 	}
 
 	[Fact]
 	public void FirstSessionTutorialStepsFollowThePlayersActions()
 	{
 		NewPlayer();
+		DataCenter data = DataCenter.Instance;
 		Assert.True(TutorialController.IsTutorial);
 		Assert.Equal(1, GameSave.GeneralTutorial);
 		Tap();
-		// Gold for a level-up: the main hero panel is open, so the arrow points at its level-up button.
-		Run("call ActionController.GainMainCurrency 1000");
+		// Gold from the cheat panel: the main hero panel is open, so the arrow points at its level-up button.
+		Run("call Cheat.CheatGold");
 		PlayerLoop.Run(2);
+		double gold = data.MainCurrency, price;
+		data.CheckMainHeroPrice(1, out price);
 		Assert.Contains("button0", Run("call Finger.Tap TutorialController"));
+		Assert.Equal(2, data.Vellafen.Level);
+		Assert.Equal(gold - price, data.MainCurrency);
 		Assert.Equal(4, GameSave.GeneralTutorial);
-		// A kill ends the weak-point step; gold for hero 1 shows the heroes tab with its hint.
-		TapUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
+		// A kill ends the weak-point step; the heroes tab with its hint follows, then hero 1's recruit.
+		TouchUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
 		Assert.True(Object.FindObjectOfType<GeneralTutorialSheet>().transform.Find("indicator").gameObject.activeSelf);
 		Tap();
 		Tap();
+		Assert.Equal(1, data.HeroDic[1].Level);
 		Assert.Equal(6, GameSave.GeneralTutorial);
-		// The first skill unlocks at level 50: the main hero tab, the skill's level-up, the skill bar, the skill.
-		Run("call ActionController.GainMainCurrency 1000000000");
-		PlayerLoop.Run(1);
-		Run("call ActionController.UpgradeMainHero 60");
-		Run("call ActionController.GainMainCurrency 1000");
+		// The first skill unlocks with the main hero's level: the main hero tab, the skill's level-up, the skill bar, the skill.
+		LevelUpMainHero(1);
+		Tap("ButtonStyleSetter#1"); // the heroes tab
+		Run("call Cheat.CheatGold");
 		PlayerLoop.Run(2);
 		Assert.Contains(Text("txt_tutorial_text_6"), Screen("TutorialController"));
 		Assert.Equal(10, GameSave.GeneralTutorial);
 		Tap();
-		Run("call Finger.Tap TutorialController");
-		Run("call ActiveSkillCell#0.OnLevelupClicked");
-		PlayerLoop.Run(1);
+		Tap();
+		Assert.Equal(1, data.ActiveSkillDynamicData[0].Level);
 		Assert.Contains(Text("txt_tutorial_text_7"), Screen("TutorialController"));
 		Tap();
 		Tap();
 		Assert.False(TutorialController.IsTutorial);
-		// Relics for an artifact: the hint popup, the artifacts tab, the purchase.
-		Run("call ActionController.GainRelics 1000");
+		// Relics for an artifact: the hint popup, the artifacts tab, the purchase, a tap on the spin.
+		Run("call Cheat.CheatRunes");
 		PlayerLoop.Run(2);
 		Assert.Contains(Text("txt_tutorial_text_5"), Screen("PopupManager"));
 		Tap("PopupManager");
 		Tap();
-		Run("call Finger.Tap TutorialController");
-		Run("call ArtifactHandlerCell.OnPurchaseClicked");
-		PlayerLoop.Run(3);
-		Assert.IsType<SpinPopup>(PopupManager.Instance.ActivePopup);
+		long relics = data.Relics, cost;
+		data.CheckArtifactPrice(out cost);
+		Tap();
+		Assert.Equal("tapArea", Run("call Finger.Tap SpinPopup").Split(' ').Last());
+		Assert.Equal(relics - cost, data.Relics);
+		Assert.Single(data.ArtifactsList);
 		Assert.Equal(14, GameSave.GeneralTutorial);
-		// Level 400 unlocks time travel: the prestige popup, then the main hero tab.
-		Run("call ActionController.GainMainCurrency 1e30");
-		PlayerLoop.Run(1);
-		Run("call ActionController.UpgradeMainHero 400");
+		// Level 400 unlocks time travel: the prestige popup, then the newest skill's level-up ends the tutorial for good.
+		PlayerLoop.Run(3);
+		for (int i = 0; i < 10; i++) { Run("call Cheat.CheatGold"); PlayerLoop.Run(0.1f); }
+		LevelUpMainHero(3);
 		PlayerLoop.Run(1);
 		Assert.Contains(Text("txt_prestige_unlock_popup_desc"), Screen("PopupManager"));
 		Tap("PopupManager");
-		Assert.Contains("MainHero(Clone)", Screen("TutorialController"));
-		Assert.Equal(17, GameSave.GeneralTutorial);
-		// The last step points at the newest skill's level-up and ends the tutorial for good.
-		Tap();
 		Assert.Equal("levelupButton(Clone)", Object.FindObjectOfType<GeneralTutorialSheet>().GetComponentInChildren<UnityEngine.UI.Button>(true).name);
 		Assert.Equal(-1, GameSave.GeneralTutorial);
 	}
@@ -131,7 +144,7 @@ public class TutorialTests : GameTest
 		Assert.True(TutorialController.IsTutorial);
 		Assert.DoesNotContain(Text("txt_tutorial_text_2"), Screen("TutorialController"));
 		// Resumed at the weak-point step: a kill ends it, and the recruit step follows.
-		TapUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
+		TouchUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
 		Assert.Equal(6, GameSave.GeneralTutorial);
 	}
 
@@ -143,9 +156,9 @@ public class TutorialTests : GameTest
 		Run("call ActionController.GainMainCurrency 1000");
 		PlayerLoop.Run(2);
 		// The player fights on to the boss before levelling up; the monster after the boss brings the weak point.
-		TapUntil(() => DataCenter.Instance.CurrentEnemy.Type == EnemyType.Boss);
+		TouchUntil(() => DataCenter.Instance.CurrentEnemy.Type == EnemyType.Boss);
 		Tap();
-		TapUntil(() => Object.FindObjectOfType<WeakPointTutorial>() != null);
+		TouchUntil(() => Object.FindObjectOfType<WeakPointTutorial>() != null);
 		Assert.True(DataCenter.Instance.ActiveForceWeakPoint);
 		var hits = new System.Collections.Generic.List<AttackType>();
 		MethodAttackType onAttacked = type => hits.Add(type);

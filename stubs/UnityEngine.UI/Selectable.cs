@@ -11,15 +11,8 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        /// <summary>
-        /// The component's own event: Instantiate copies fields as they are, and a copied component
-        /// must not share the original's runtime listeners (Unity does not copy them either).
-        /// </summary>
-        internal T Own<T>(ref T e) where T : UnityEventBase, new()
-        {
-            if (e == null || e.owner != (object)this) e = new T { owner = this };
-            return e;
-        }
+        /// <summary>The component's own event, made when first asked for (Instantiate gives a copy its own).</summary>
+        internal T Own<T>(ref T e) where T : UnityEventBase, new() { return e ?? (e = new T()); }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -30,7 +23,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && interactable) onClick.Invoke(); }
 
         ButtonClickedEvent m_OnClick;
-        public ButtonClickedEvent onClick { get { return Own(ref m_OnClick); } set { m_OnClick = value; value.owner = this; } }
+        public ButtonClickedEvent onClick { get { return Own(ref m_OnClick); } set { m_OnClick = value; } }
     }
 
     public class Toggle : Selectable

@@ -24,7 +24,7 @@ namespace UnityEngine
 		public int tapCount { get; set; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public enum KeyCode
 	{

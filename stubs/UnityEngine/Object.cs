@@ -128,8 +128,9 @@ namespace UnityEngine
 		}
 
 		/// <summary>As Unity's serializer: a component of the game copies its serialized fields (public or
-		/// [SerializeField]), lists, arrays and [Serializable] classes as new copies; the rest keep what the
-		/// new object's constructor gave them. An engine component copies its whole state.</summary>
+		/// [SerializeField]), lists, arrays and [Serializable] classes as new copies, events with only their
+		/// persistent listeners; the rest keep what the new object's constructor gave them. An engine
+		/// component copies its whole state.</summary>
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
 		{
 			for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
@@ -147,6 +148,7 @@ namespace UnityEngine
 		static object Remap(object value, Dictionary<Object, Object> map, bool deep)
 		{
 			if (value is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+			if (value is UnityEngine.Events.UnityEventBase e) return e.Copy(t => t is Object x && map.TryGetValue(x, out Object m) ? m : t);
 			if (value is Array a && (deep || typeof(Object).IsAssignableFrom(a.GetType().GetElementType())))
 			{
 				Array copy = (Array)a.Clone();
