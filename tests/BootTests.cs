@@ -250,15 +250,16 @@ public class BootTests : GameTest
 		Assert.Equal(FB.LocalUserId, ParseAgent.Instance.getLinkedID(ParseAccountType.FACEBOOK));
 		Assert.Contains("Facebook account linked.", TopPopup);
 
-		var leaderboard = new GameObject("Leaderboard").AddComponent<LeaderboardPopup>();
-		leaderboard.InitPopupUI();
+		Assert.DoesNotContain("Exception", Printed(() => Press("LeaderboardButton.OnClick")));
 		PlayerLoop.Run(1);
 		Assert.Equal(FB.LocalUserId, SocialMenu.Instance.UserInfo["id"]);
 		Assert.Single(SocialMenu.Instance.PlayerList);
 		Assert.Contains("App request \"Invite Friends\"", Printed(() => Press("LeaderboardPopup.OnInviteFriendClicked")));
 
-		new GameObject("SocialWrapper").AddComponent<SocialWrapper>().PrepareTextForSharing("Stage 10!", "txt_share");
+		SocialWrapper.Instance.PrepareTextForSharing("Stage 10!", "txt_share");
 		Assert.Contains("Share link", Printed(() => Press("SocialWrapper.OnClickFacebookShare")));
+		Assert.Contains("POST me/photos", Printed(() => { Press("SocialMenu.PublishScreenshot"); PlayerLoop.Run(1); }));
+		Assert.Contains("Thanks for sharing!", TopPopup);
 
 		Press("ParseController.UnlinkAccount FACEBOOK");
 		Assert.False(ParseAgent.Instance.isUserLinked(ParseAccountType.FACEBOOK));
