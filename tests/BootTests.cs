@@ -208,7 +208,13 @@ public class BootTests : GameTest
 	public void CloudBackupIsRestoredOnAFreshInstallAndAutosaveNeedsAUser()
 	{
 		BootReturning();
-		var autoSave = new GameObject("AutoSave").AddComponent<CloudSaveMenuAutoSave>();
+		Press("MainUIController.ShowGameServices");
+		Press("GameServicesPopup.OnCloudSaveButtonPressed");
+		PlayerLoop.Run(1);
+		var pages = Field<CalviNor.UIAnimation.UITweenFadeCrossAnimation[]>(Object.FindObjectOfType<GameServicesPopup>(), "pages");
+		Assert.False(pages[0].gameObject.activeSelf);
+		Assert.True(pages[1].gameObject.activeSelf);
+		var autoSave = Object.FindObjectOfType<CloudSaveMenuAutoSave>();
 		Assert.False(GameSave.AutoSaveEnabled);
 		SignIn();
 		autoSave.OnAutoSaveClicked();
