@@ -107,6 +107,7 @@ public class UpgradeTests : GameTest
 		Assert.Contains("lvText: Lv. <#1A89FF>1</color>", popup);
 		Assert.Contains("skillName: Power Strike", popup);
 		Assert.Contains("unlockLevel: Lv10", popup);
+		Assert.DoesNotContain("skinName", popup);
 	}
 
 	[Fact]

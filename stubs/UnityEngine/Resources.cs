@@ -46,6 +46,7 @@ namespace UnityEngine
 					foreach (string line in File.ReadAllLines(file + ".prefab").Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
 					{
 						string[] wiring = line.Split('=').Select(w => w.Trim()).ToArray();
+						if (wiring.Length == 2 && wiring[1].Length == 0) { Wire(prefab, wiring[0], null); continue; }
 						Type t = FindType(wiring.Last());
 						if (t == null) Debug.LogError("Prefab " + path + ": no component type " + wiring.Last());
 						else if (wiring.Length == 1) prefab.AddComponent(t);
@@ -64,7 +65,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>A line `field = Type` of a prefab file: the root components' serialized field of that name
-		/// holds a child object with a component of that type (as the prefab wires it); an array field gets one a line.</summary>
+		/// holds a child object with a component of that type (as the prefab wires it); an array field gets one a line.
+		/// A line `field =` (no type): the prefab leaves that field empty, so its placeholder is taken away.</summary>
 		static void Wire(GameObject prefab, string field, Type type)
 		{
 			foreach (Component c in prefab.components)
@@ -81,8 +83,9 @@ namespace UnityEngine
 						f.SetValue(c, grown);
 						continue;
 					}
-					if (f == null || !f.FieldType.IsAssignableFrom(type)) continue;
-					f.SetValue(c, Placeholders.Child(prefab, field).AddComponent(type));
+					if (f == null || type != null && !f.FieldType.IsAssignableFrom(type)) continue;
+					if (type == null) Object.DestroyImmediate(prefab.transform.Find(field)?.gameObject);
+					f.SetValue(c, type == null ? null : Placeholders.Child(prefab, field).AddComponent(type));
 				}
 		}
 
