@@ -30,9 +30,11 @@ public enum IAPType
     SpecialOffer,
 }
 
+/// <summary>The shop menu's pages: the items bought in the game (EffectItemDic), the real-money packs (IAPDic).</summary>
 public enum ShopType
 {
     Effect,
+    IAP,
 }
 
 /// <summary>Store item ids the code names.</summary>

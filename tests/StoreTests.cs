@@ -39,6 +39,13 @@ public class StoreTests : GameTest
 		Assert.True(InputHandler.IsAutoTap);
 		Assert.Equal(1.1f, GameSave.StoreDPSMultiplier, 3);
 		Assert.Equal(4, new[] { 2, 7, 3, 8 }.Count(id => GameSave.GetPurchaseRecord(id) == 1));
+		// The shop menu's other page lists the gem packs; the switch to the effects brings the items back.
+		Run("call MenuSwitcher.Switch 1");
+		PlayerLoop.Run(0.5f);
+		Assert.Contains("ShopIAP/tableViewScript/IAPCell(Clone)/title: Gem Pack 1", Run("show ShopTableView"));
+		Run("call MenuController.SwitchToShopEffect");
+		PlayerLoop.Run(0.5f);
+		Assert.Contains("ShopEffect/tableViewScript/ShopCell(Clone)/title: Coin Rain", Run("show ShopTableView"));
 
 		// No gems left for a wounded hero's revive: the store opens on the packs that cover it.
 		Strengthen();
