@@ -109,6 +109,15 @@ public class StoreTests : GameTest
 		PlayerLoop.Run(4f);
 		Assert.False(BundleController.Instance.BundleInCountdown.ContainsKey(24));
 		Assert.DoesNotContain("countdown:", Commands.Show(button));
+
+		// "Help me!" buys the Odin bundle, which the unpaid billing refuses; "I don't need you" travels in time.
+		Run("call RejectBundlePopup.OnConfirmButtonClicked");
+		Assert.Equal("LoadingPopup(Clone)", PopupManager.Instance.ActivePopup.name);
+		PlayerLoop.Run(21f);
+		Assert.Equal(0, GameSave.GetPurchaseRecord((int)BundleName.Odin));
+		Run("call RejectBundlePopup.OnRejectButtonClicked");
+		PlayerLoop.Run(8f);
+		Assert.Equal(1, GameSave.PrestigeTimes);
 	}
 
 	[Fact]

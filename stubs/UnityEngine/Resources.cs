@@ -106,8 +106,13 @@ namespace UnityEngine
 			return request;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return PlayerLoop.AllObjects(typeof(T), true).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfTypeAll(Type type) { return PlayerLoop.AllObjects(type, true).ToArray(); }
+		/// <summary>As in Unity: the live objects, inactive ones too, and the loaded assets (a loaded prefab's components).</summary>
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			IEnumerable<Object> assets = cache.Values.Where(a => a).SelectMany(a => a is GameObject g ? g.GetComponentsInChildren<Component>(true) : new[] { a });
+			return PlayerLoop.AllObjects(type, true).Concat(assets.Where(type.IsInstanceOfType)).Distinct().ToArray();
+		}
 	}
 
 	public class ResourceRequest : AsyncOperation
