@@ -103,6 +103,7 @@ public class StoreTests : GameTest
 		Run("call BundlePopup.Close");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("rejectButtonText: I don't need you", Run("show RejectBundlePopup"));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<BundleFloatingButton>());
 
 		Assert.True(BundleController.Instance.BundleInCountdown.ContainsKey(24));
 		GameSave.SetBundleTime(24, InGameTimer.RealTime.AddSeconds(2).ToString());
