@@ -39,6 +39,13 @@ public class StoreTests : GameTest
 		Assert.True(InputHandler.IsAutoTap);
 		Assert.Equal(1.1f, GameSave.StoreDPSMultiplier, 3);
 		Assert.Equal(4, new[] { 2, 7, 3, 8 }.Count(id => GameSave.GetPurchaseRecord(id) == 1));
+		// The shop menu's other page lists the gem packs; the switch to the effects brings the items back.
+		Run("call MenuSwitcher.Switch 1");
+		PlayerLoop.Run(0.5f);
+		Assert.Contains("ShopIAP/tableViewScript/IAPCell(Clone)/title: Gem Pack 1", Run("show ShopTableView"));
+		Run("call MenuController.SwitchToShopEffect");
+		PlayerLoop.Run(0.5f);
+		Assert.Contains("ShopEffect/tableViewScript/ShopCell(Clone)/title: Coin Rain", Run("show ShopTableView"));
 
 		// No gems left for a wounded hero's revive: the store opens on the packs that cover it.
 		Strengthen();
@@ -96,12 +103,22 @@ public class StoreTests : GameTest
 		Run("call BundlePopup.Close");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("rejectButtonText: I don't need you", Run("show RejectBundlePopup"));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<BundleFloatingButton>());
 
 		Assert.True(BundleController.Instance.BundleInCountdown.ContainsKey(24));
 		GameSave.SetBundleTime(24, InGameTimer.RealTime.AddSeconds(2).ToString());
 		PlayerLoop.Run(4f);
 		Assert.False(BundleController.Instance.BundleInCountdown.ContainsKey(24));
 		Assert.DoesNotContain("countdown:", Commands.Show(button));
+
+		// "Help me!" buys the Odin bundle, which the unpaid billing refuses; "I don't need you" travels in time.
+		Run("call RejectBundlePopup.OnConfirmButtonClicked");
+		Assert.Equal("LoadingPopup(Clone)", PopupManager.Instance.ActivePopup.name);
+		PlayerLoop.Run(21f);
+		Assert.Equal(0, GameSave.GetPurchaseRecord((int)BundleName.Odin));
+		Run("call RejectBundlePopup.OnRejectButtonClicked");
+		PlayerLoop.Run(8f);
+		Assert.Equal(1, GameSave.PrestigeTimes);
 	}
 
 	[Fact]
