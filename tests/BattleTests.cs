@@ -242,13 +242,15 @@ public class BattleTests : GameTest
 		GiveGold("1000000");
 		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 3"));
 		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 2"));
+		Assert.Contains("True", Run("call ActionController.UpgradeMainHero 30"));
 		ActiveSkillBox fanaticism = ActiveSkillButtonManager.Instance.ActiveSkillTimerDic[ActiveSkillData.Fanaticism];
 		Assert.Equal(ActiveSkillBox.SkillStatus.Ready, fanaticism.Status);
 		double tap = data.GetTapDamage();
 
 		fanaticism.OnClick();
 		Assert.Equal(ActiveSkillBox.SkillStatus.Running, fanaticism.Status);
-		Assert.True(data.GetTapDamage() > tap);
+		// "+30% tap damage": taps deal 1.3 times as much while it runs.
+		Assert.Equal(tap * 1.3, data.GetTapDamage(), 1.0);
 		Assert.False(ActiveEffectController.Instance.VerifyActiveSkill(ActiveSkillData.Fanaticism));
 		PlayerLoop.Run(31f);
 		Assert.Equal(tap, data.GetTapDamage());
@@ -275,6 +277,14 @@ public class BattleTests : GameTest
 		Assert.Equal(data.ActiveSkillDynamicData[ActiveSkillData.LegendaryFortune].Power, data.ActiveGoldDropModifier);
 		PlayerLoop.Run(31f);
 		Assert.Equal(0f, data.ActiveGoldDropModifier);
+
+		// Guardian defeats the enemy and wounds a hero, who "revives 50% sooner"; Energize readies the next skill.
+		Assert.Contains("True", Run("call ActionController.UpgradeHero 1 1"));
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 7"));
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 10"));
+		Assert.DoesNotContain("Exception", Printed(() => { Run("call ActionController.UseActiveSkill 7"); PlayerLoop.Run(1f); }));
+		Assert.InRange(data.HeroDic[1].DeadTime, 0.5f * GameSetting.GetReviveTime(1) - 1f, 0.5f * GameSetting.GetReviveTime(1));
+		Assert.DoesNotContain("Exception", Printed(() => { Run("call ActionController.UseActiveSkill 10"); PlayerLoop.Run(1f); }));
 	}
 
 	[Fact]
