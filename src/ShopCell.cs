@@ -50,7 +50,7 @@ public class ShopCell : GameTableViewCell
                 price.text = Language.Get("txt_watch", "Game");
                 break;
             default:
-                price.text = "<sprite=1> " + data.Price;
+                price.text = "<sprite=1> " + DataCenter.Instance.GetStorePrice(data.Id);
                 break;
         }
     }
@@ -62,7 +62,7 @@ public class ShopCell : GameTableViewCell
     {
         if (data != null)
         {
-            purchaseButton.interactable = data.CurrencyType != ShopCurrency.Gem || DataCenter.Instance.PremiumCurrency >= data.Price;
+            purchaseButton.interactable = data.CurrencyType != ShopCurrency.Gem || DataCenter.Instance.PremiumCurrency >= DataCenter.Instance.GetStorePrice(data.Id);
         }
     }
 

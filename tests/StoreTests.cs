@@ -24,7 +24,7 @@ public class StoreTests : GameTest
 	public void GemItemsApplyTheirEffectsAndTooFewGemsOpenThePacksThatCoverTheShortfall()
 	{
 		DataCenter data = StartBattle();
-		Run("call ActionController.GainPremiumCurrency 200");
+		Run("call ActionController.GainPremiumCurrency 250");
 		Run("call MenuController.SwitchMenu 3");
 		PlayerLoop.Run(0.5f);
 		double gold = data.MainCurrency;
@@ -33,12 +33,17 @@ public class StoreTests : GameTest
 		Row("Auto Tap").OnClick();
 		Row("Battlecry").OnClick();
 		PlayerLoop.Run(6f);
-		Assert.Equal(200 - 20 - 80 - 50 - 50, data.PremiumCurrency);
+		Assert.Equal(250 - 20 - 80 - 50 - 50, data.PremiumCurrency);
 		Assert.True(data.MainCurrency > gold);
 		Assert.True(GameSave.IsGuardianShield);
 		Assert.True(InputHandler.IsAutoTap);
 		Assert.Equal(1.1f, GameSave.StoreDPSMultiplier, 3);
 		Assert.Equal(4, new[] { 2, 7, 3, 8 }.Count(id => GameSave.GetPurchaseRecord(id) == 1));
+		// The next Battlecry costs more: its row shows and checks that price, which 50 gems do not reach.
+		ShopCell battlecry = Row("Battlecry");
+		Assert.Contains("price: <sprite=1> 75", Commands.Show(battlecry));
+		Assert.False(Field<Button>(battlecry, "purchaseButton").interactable);
+		Row("Auto Tap").OnClick();
 
 		// No gems left for a wounded hero's revive: the store opens on the packs that cover it.
 		Strengthen();
