@@ -133,7 +133,7 @@ public class ExtraTests : GameTest
         GeneralTutorialSheet sheet = step.GetComponent<GeneralTutorialSheet>();
         sheet.SetIndicator(new Vector3(10f, 20f), IndicatorDirection.Right, new Vector3(-5f, 0f), "txt_tutorial_text_2", true);
         Text text = step.transform.Find("text").GetComponent<Text>();
-        Assert.Equal("Tap the enemy to attack!", text.text);
+        Assert.Equal("Open the hero tab to level up your hero.", text.text);
         Assert.True(step.transform.Find("textPanel").gameObject.activeSelf);
         RectTransform arrow = (RectTransform)step.transform.Find("indicator");
         Assert.Equal(new Vector3(5f, 20f), arrow.position);
@@ -165,7 +165,7 @@ public class ExtraTests : GameTest
         SimpleTutorialEntry entry = Object.FindObjectOfType<SimpleTutorialEntry>();
         Button clone = entry.GetComponentsInChildren<Button>().Single(b => b.gameObject != button);
         Assert.True(entry.GetComponent<HighlightWithArrow>().enabled);
-        Assert.Equal("Spend gold to level up your hero.", entry.transform.Find("generalText").GetComponent<Text>().text);
+        Assert.Equal("Open the hero tab to level up your hero.", entry.transform.Find("generalText").GetComponent<Text>().text);
         Assert.Equal(0, PlayerPrefs.GetInt("TUTORIAL_STEP_MainHero"));
 
         clone.onClick.Invoke();
