@@ -253,7 +253,7 @@ public class UpgradeTests : GameTest
 		Gold("1e30");
 		Run("call ActionController.ShowPrestige");
 		PlayerLoop.Run(0.5f);
-		Assert.Contains("conditionText: Reach stage 400 and hire Lisa", Show("PrestigePopup"));
+		Assert.Contains("conditionText: Get your hero to level 400 or hire Lisa", Show("PrestigePopup"));
 		Run("call PrestigePopup.Comfirm");
 		PlayerLoop.Run(0.5f);
 		Assert.NotNull(Object.FindObjectOfType<PrestigePopup>());
