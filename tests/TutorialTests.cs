@@ -297,6 +297,12 @@ public class TutorialTests : GameTest
 		Run("call SettingPopup.SwitchPage 4");
 		PlayerLoop.Run(1);
 		Assert.True(GetPage(4).gameObject.activeSelf);
+
+		// The chosen language outlasts a restart.
+		Run("call SettingMenu.ChangeLanguages German");
+		Restart();
+		Assert.Equal("German", Localization.language);
+		Assert.Equal(Evmevan.LanguageCode.GERMAN, Language.CurrentLanguage());
 	}
 
 	static Component GetPage(int i)

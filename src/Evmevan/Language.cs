@@ -24,11 +24,13 @@ namespace Evmevan
         }
 
         /// <summary>
-        /// Later lookups answer from this language's sheets; sheets are read on first use.
+        /// Later lookups answer from this language's sheets; sheets are read on first use. The
+        /// choice is kept under "M2H_lastLanguage", so a restart keeps it rather than the device's.
         /// </summary>
         public static void SwitchLanguage(LanguageCode code)
         {
             current = code;
+            PlayerPrefs.SetString("M2H_lastLanguage", code.ToString());
         }
 
         /// <summary>
