@@ -9,8 +9,6 @@ using UnityEngine;
 /// </summary>
 public class DailyRewardHandler : SceneInstance<DailyRewardHandler>
 {
-    const string DayIndexKey = "DAILY_REWARD_INDEX";
-
     public event MethodVoid OnDailyRewardAvaliable;
     public event MethodVoid OnDailyRewardClaim;
 
@@ -82,7 +80,7 @@ public class DailyRewardHandler : SceneInstance<DailyRewardHandler>
     public int GetCurrentDailyRewardIndex()
     {
         int count = DataCenter.DailyRewardDataDic.Count;
-        return count == 0 ? 0 : PlayerPrefs.GetInt(DayIndexKey, 0) % count;
+        return count == 0 ? 0 : GameSave.DailyRewardIndex % count;
     }
 
     /// <summary>
@@ -114,7 +112,7 @@ public class DailyRewardHandler : SceneInstance<DailyRewardHandler>
                 break;
         }
         GameSave.LastDailyRewardCollectTime = InGameTimer.ServerTime;
-        PlayerPrefs.SetInt(DayIndexKey, (index + 1) % DataCenter.DailyRewardDataDic.Count);
+        GameSave.DailyRewardIndex = (index + 1) % DataCenter.DailyRewardDataDic.Count;
         GameSave.Save();
         if (OnDailyRewardClaim != null)
         {

@@ -272,6 +272,8 @@ public static class GameSave
     /// <summary>Seconds of guardian shield left.</summary>
     public static int GuardianShieldTime { get { return GetInt("GUARDIAN_SHIELD_TIME"); } set { SetInt("GUARDIAN_SHIELD_TIME", value); } }
     public static bool ResetPowerCoreReward { get { return GetBool("RESET_POWER_CORE_REWARD"); } set { SetBool("RESET_POWER_CORE_REWARD", value); } }
+    /// <summary>The daily reward's day to claim next, from 0.</summary>
+    public static int DailyRewardIndex { get { return GetInt("DAILY_REWARD_INDEX"); } set { SetInt("DAILY_REWARD_INDEX", value); } }
 
     #endregion
 

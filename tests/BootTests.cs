@@ -207,6 +207,7 @@ public class BootTests : GameTest
 	[Fact]
 	public void CloudBackupIsRestoredOnAFreshInstallAndAutosaveNeedsAUser()
 	{
+		GameSave.GeneralTutorial = -1;
 		BootReturning();
 		var autoSave = new GameObject("AutoSave").AddComponent<CloudSaveMenuAutoSave>();
 		Assert.False(GameSave.AutoSaveEnabled);
@@ -214,8 +215,10 @@ public class BootTests : GameTest
 		autoSave.OnAutoSaveClicked();
 		Assert.True(GameSave.AutoSaveEnabled);
 		GameSave.PrestigeTimes = 4;
+		Press("DailyRewardHandler.ClaimDailyReward");
 		Press("ParseController.BackupData");
 		Assert.Contains("\"PRESTIGE_TIMES\":\"4\"", CloudData);
+		Assert.Contains("\"DAILY_REWARD_INDEX\":\"1\"", CloudData);
 		GameSave.PrestigeTimes = 5;
 		PlayerLoop.Pause(true);
 		PlayerLoop.Pause(false);
@@ -286,11 +289,15 @@ public class BootTests : GameTest
 	[Fact]
 	public void ResetClearsTheSaveAndBootsAgain()
 	{
+		GameSave.GeneralTutorial = -1;
 		BootReturning();
 		GameSave.PrestigeTimes = 6;
+		Press("DailyRewardHandler.ClaimDailyReward");
+		Assert.Equal(1, GameSave.DailyRewardIndex);
 		Load("ResetGame");
 		PlayerLoop.Run(0.5f);
 		Assert.Equal(0, GameSave.PrestigeTimes);
+		Assert.Equal(0, GameSave.DailyRewardIndex);
 		Assert.True(GameSave.IsNewGame);
 		PlayerLoop.Run(9);
 		Assert.Equal("InitScene", Scene);

@@ -258,7 +258,7 @@ public class ExtraBattleTests : GameTest
         Assert.EndsWith("False", Run("call DailyRewardHandler.ClaimDailyReward"));
         serverTime.SetValue(null, known);
 
-        PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 6);
+        GameSave.DailyRewardIndex = 6;
         long gems = data.PremiumCurrency;
         int potions = data.TimeTravelPotion;
         Assert.EndsWith("True", Run("call DailyRewardHandler.ClaimDailyReward"));
