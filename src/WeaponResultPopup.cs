@@ -59,6 +59,12 @@ public class WeaponResultPopup : SimplePopup {
     GenerateWeaponIcon(weaponResults);
   }
 
+  /// <summary>
+  /// Its own buttons are set once the spin popup's intro ends (OnSetInitAnimComplete).
+  /// </summary>
+  protected override void InitButtons() {
+  }
+
   protected void GenerateWeaponIcon(Dictionary<WeaponData, int> weaponList) {
     // Adjust the icon spacing if the rotation ring is too close to the screen border
     if (WeaponListHandler.Instance.MainCamera.aspect > 0.7f) {

@@ -187,16 +187,15 @@ public class ArtifactTests : GameTest
 		Run("call WeaponSpinPopup.Charge");
 		Assert.Equal(0, data.WeaponPoint);
 		PlayerLoop.Run(2.5f);
+		// Spin again with the points bought meanwhile.
+		Run("call ActionController.GainWeaponPoints 1");
 		Run("call WeaponSpinResultHandler.ShowWeaponResultPopup");
 		PlayerLoop.Run(1.5f);
 		string result = Show("WeaponResultPopup");
 		Assert.Contains("You got 2 weapons!", result);
 		int drawn = before.Keys.First(id => GameSave.GetWeaponLevel(id) > before[id]);
 		Assert.Contains("Weapon" + drawn + "/levelText: Lv " + before[drawn] + " <sprite=6>  " + GameSave.GetWeaponLevel(drawn), result);
-
-		// Spin again with the points bought meanwhile.
-		Run("call ActionController.GainWeaponPoints 1");
-		Run("call WeaponResultPopup.Dismiss");
+		Assert.Contains("spinAgainButton", Run("call Finger.Tap WeaponResultPopup"));
 		PlayerLoop.Tick();
 		Run("call WeaponSpinPopup.Charge");
 		Assert.Equal(0, data.WeaponPoint);
@@ -204,7 +203,9 @@ public class ArtifactTests : GameTest
 		PlayerLoop.Run(2.5f);
 		Run("call WeaponSpinResultHandler.ShowWeaponResultPopup");
 		PlayerLoop.Run(1.5f);
-		Run("call WeaponResultPopup.Confirm");
+		// No points left: the popup offers only its single confirm.
+		Assert.Equal(new[] { "singleConfirmButton" }, Live<WeaponResultPopup>().GetComponentsInChildren<UnityEngine.UI.Button>().Select(b => b.name));
+		Run("call Finger.Tap WeaponResultPopup");
 		PlayerLoop.Tick();
 		Assert.Null(Live<WeaponSpinPopup>());
 

@@ -60,6 +60,14 @@ namespace CalviNor
             Sprite sprite = parameters[PopupProperty.Image] as Sprite;
             popupImage.gameObject.SetActive(sprite != null);
             popupImage.sprite = sprite;
+            InitButtons();
+        }
+
+        /// <summary>
+        /// A popup that holds buttons of its own sets them itself, and overrides this.
+        /// </summary>
+        protected virtual void InitButtons()
+        {
             SetButton(confirmButton, confirmLabel, parameters[PopupProperty.ConfirmButton] as ButtonFormat);
             SetButton(dismissButton, dismissLabel, parameters[PopupProperty.DismissButton] as ButtonFormat);
             SetButton(crossButton, null, parameters[PopupProperty.CrossButton] as ButtonFormat);
