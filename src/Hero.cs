@@ -159,7 +159,7 @@ public class Hero : BaseHero
             return 0;
 
         // Inverts GetPrice to find the largest amount whose total fits, truncated toward zero and
-        // limited by 1000 − Level. Returns 0 when not even one level is affordable.
-        return Mathf.Min(1000 - Level, (int)Math.Log(1 - currency * -0.07499999999999996 / BaseUpgradePrice, 1.075));
+        // limited by MaxLevel − Level. Returns 0 when not even one level is affordable.
+        return Mathf.Min(MaxLevel - Level, (int)Math.Log(1 - currency * -0.07499999999999996 / BaseUpgradePrice, 1.075));
     }
 }

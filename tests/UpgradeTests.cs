@@ -72,6 +72,13 @@ public class UpgradeTests : GameTest
 		Run("call HeroCell#0.OnFirstClick");
 		Assert.Equal(1, hero.EvolveCount);
 		Assert.Equal(2000, hero.MaxLevel);
+		// Past the old cap, gold for 26 levels buys 26 with the +100 button.
+		int level = hero.Level;
+		data.CheckHeroPrice(hero.Id, 26, out double cost);
+		Run("call ActionController.GainMainCurrency " + (-data.MainCurrency).ToString("R", System.Globalization.CultureInfo.InvariantCulture));
+		Gold((cost * 1.01).ToString("R", System.Globalization.CultureInfo.InvariantCulture));
+		Run("call HeroCell#0.OnThirdClick");
+		Assert.Equal(level + 26, hero.Level);
 
 		Run("call ActionController.KillRandomHero");
 		PlayerLoop.Run(1f);
