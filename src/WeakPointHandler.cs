@@ -126,9 +126,10 @@ public class WeakPointHandler : MonoBehaviour
 
     public void OnMouseDown()
     {
-        // The tap counts as a weak-point attack, then the point goes back to the pool.
-        ActionController.Instance.TapAttack(AttackType.WeakPoint, true);
+        // The point goes back to the pool, then the tap counts as a weak-point attack; a kill's
+        // StopAllWeakPoints then finds it ended and does not pool it twice.
         EndWeakPoint(0);
+        ActionController.Instance.TapAttack(AttackType.WeakPoint, true);
     }
 
     /// <summary>

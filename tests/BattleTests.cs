@@ -176,6 +176,14 @@ public class BattleTests : GameTest
 		Run("call WeakPointHandler.OnMouseDown");
 		Assert.True(data.CurrentEnemy.Hp <= hp - damage);
 		Assert.Equal(0, generator.WeakPointCount);
+
+		// A tap on the weak point that kills the enemy ends the point once.
+		Strengthen(150);
+		for (int i = 0; i < 60 && generator.WeakPointCount == 0; i++) PlayerLoop.Run(1f);
+		Enemy enemy = data.CurrentEnemy;
+		Run("call WeakPointHandler.OnMouseDown");
+		Assert.Equal(EnemyStatus.Dead, enemy.Status);
+		Assert.Equal(0, generator.WeakPointCount);
 	}
 
 	[Fact]
