@@ -176,6 +176,14 @@ public class BattleTests : GameTest
 		Run("call WeakPointHandler.OnMouseDown");
 		Assert.True(data.CurrentEnemy.Hp <= hp - damage);
 		Assert.Equal(0, generator.WeakPointCount);
+
+		// A tap on the weak point that kills the enemy ends the point once.
+		Strengthen(150);
+		for (int i = 0; i < 60 && generator.WeakPointCount == 0; i++) PlayerLoop.Run(1f);
+		Enemy enemy = data.CurrentEnemy;
+		Run("call WeakPointHandler.OnMouseDown");
+		Assert.Equal(EnemyStatus.Dead, enemy.Status);
+		Assert.Equal(0, generator.WeakPointCount);
 	}
 
 	[Fact]
@@ -240,13 +248,15 @@ public class BattleTests : GameTest
 		GiveGold("1000000");
 		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 3"));
 		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 2"));
+		Assert.Contains("True", Run("call ActionController.UpgradeMainHero 30"));
 		ActiveSkillBox fanaticism = ActiveSkillButtonManager.Instance.ActiveSkillTimerDic[ActiveSkillData.Fanaticism];
 		Assert.Equal(ActiveSkillBox.SkillStatus.Ready, fanaticism.Status);
 		double tap = data.GetTapDamage();
 
 		fanaticism.OnClick();
 		Assert.Equal(ActiveSkillBox.SkillStatus.Running, fanaticism.Status);
-		Assert.True(data.GetTapDamage() > tap);
+		// "+30% tap damage": taps deal 1.3 times as much while it runs.
+		Assert.Equal(tap * 1.3, data.GetTapDamage(), 1.0);
 		Assert.False(ActiveEffectController.Instance.VerifyActiveSkill(ActiveSkillData.Fanaticism));
 		PlayerLoop.Run(31f);
 		Assert.Equal(tap, data.GetTapDamage());
@@ -273,6 +283,14 @@ public class BattleTests : GameTest
 		Assert.Equal(data.ActiveSkillDynamicData[ActiveSkillData.LegendaryFortune].Power, data.ActiveGoldDropModifier);
 		PlayerLoop.Run(31f);
 		Assert.Equal(0f, data.ActiveGoldDropModifier);
+
+		// Guardian defeats the enemy and wounds a hero, who "revives 50% sooner"; Energize readies the next skill.
+		Assert.Contains("True", Run("call ActionController.UpgradeHero 1 1"));
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 7"));
+		Assert.Contains("True", Run("call ActionController.UpgradeActiveSkill 10"));
+		Assert.DoesNotContain("Exception", Printed(() => { Run("call ActionController.UseActiveSkill 7"); PlayerLoop.Run(1f); }));
+		Assert.InRange(data.HeroDic[1].DeadTime, 0.5f * GameSetting.GetReviveTime(1) - 1f, 0.5f * GameSetting.GetReviveTime(1));
+		Assert.DoesNotContain("Exception", Printed(() => { Run("call ActionController.UseActiveSkill 10"); PlayerLoop.Run(1f); }));
 	}
 
 	[Fact]
