@@ -32,8 +32,8 @@ public class GestureDetector : Singleton<GestureDetector>
 	private static SpriteReference sprites;
 
 	//Thread variables
-	protected bool isAnalyzing;
-	protected bool isAnalyzeCompleted;
+	protected volatile bool isAnalyzing;
+	protected volatile bool isAnalyzeCompleted;
 	protected GestureShape returnedResult;
 	protected float filterDistance = 25f;
 
@@ -365,7 +365,6 @@ public class GestureDetector : Singleton<GestureDetector>
 	{
 		List<Vector3> returnedList = (List<Vector3>)points;
 		returnedResult = GestureRecognize (returnedList);
-		isAnalyzing = false;
 		isAnalyzeCompleted = true;
 	}
 
@@ -381,10 +380,13 @@ public class GestureDetector : Singleton<GestureDetector>
 	void Update ()
 	{
 		// Listeners are called here, on the main thread, not from the worker thread.
+		// The analysis ends here, once its result is delivered, so no new worker can overwrite
+		// returnedResult or set isAnalyzeCompleted before it is read.
 		if (isAnalyzeCompleted)
 		{
-			OnAnalyzeCompleted ();
 			isAnalyzeCompleted = false;
+			isAnalyzing = false;
+			OnAnalyzeCompleted ();
 		}
 	}
 }

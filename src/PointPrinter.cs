@@ -48,7 +48,11 @@ public class PointPrinter : Singleton<PointPrinter>
 	{
 		while (shapeList.Count > 0)
 		{
-			Destroy (shapeList.Dequeue ());
+			// The shape's two materials were made at run time, so they go with it.
+			GameObject shapeGO = shapeList.Dequeue ();
+			Destroy (shapeGO.GetComponent<LineRenderer> ().sharedMaterial);
+			Destroy (shapeGO.GetComponentInChildren<MeshRenderer> ().sharedMaterial);
+			Destroy (shapeGO);
 		}
 	}
 }

@@ -83,8 +83,9 @@ public class TestMain : MonoBehaviour
 
 		if (GUI.Button(new Rect(0, 50, 100, 50), "Print"))
 		{
-			// Print expects Init to have run first, because b stays null until then.
-			b.PrintBoard();
+			// b stays null until Init has run, so there is nothing to print before it.
+			if (b != null)
+				b.PrintBoard();
 		}
 
 		input = GUI.TextField(new Rect(0, 100, 200, 50), input);

@@ -55,6 +55,7 @@ namespace UnityEngine
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
 		public Material material { get; set; } = new Material((Shader)null);
+		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 
 	public class SpriteRenderer : Renderer
