@@ -176,7 +176,7 @@ public class ParseController :  SceneInstance<ParseController>{
     private void InternalInitiateLogin()
     {
 		isInitialization = true;
-        StartCoroutine(CountdownStartGameWithoutSignin());
+        StartCoroutine("CountdownStartGameWithoutSignin");
         Account_Type = ParseAccountType.GOOGLE_PLAY_GAMES;
         if (IsCurrentUserAvailable)
         {
@@ -934,8 +934,7 @@ public class ParseController :  SceneInstance<ParseController>{
         if (_code == PFCode.SUCCESS) {
             Debug.Log(Log("Successfully Logged Out"));
             if (callback != null) {
-                Account_Type = ParseAccountType.GOOGLE_PLAY_GAMES;
-                callback(PFCode.SUCCESS, Credentials[ID_KEY]);
+                callback(PFCode.SUCCESS, Account_Type == ParseAccountType.FACEBOOK ? Credentials["fbId"] : Credentials[ID_KEY]);
                 callback = null;
             }
         }

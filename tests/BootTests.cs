@@ -176,6 +176,18 @@ public class BootTests : GameTest
 		Assert.Equal(3, GameSave.PrestigeTimes);
 	}
 
+	[Fact]
+	public void SwitchingToAnotherFacebookAccountSignsInWithIt()
+	{
+		BootReturning();
+		Press("ParseController.LoginFacebook fb-b token");
+		string first = ParseUser.CurrentUser.ObjectId;
+		Press("ParseController.LoginFacebook fb-c token");
+		PlayerLoop.Run(1);
+		Assert.NotEqual(first, ParseUser.CurrentUser.ObjectId);
+		Assert.Equal("fb-c", ParseAgent.Instance.getLinkedID(ParseAccountType.FACEBOOK));
+	}
+
 	[Theory]
 	[InlineData(9, 5, 2, 50, 9, 5)]
 	[InlineData(3, 10, 3, 20, 3, 20)]
