@@ -424,6 +424,7 @@ public class SocialMenu : MonoBehaviour
         tex.Apply();
 
         byte[] screenshot = tex.EncodeToPNG();
+        Destroy(tex);
         // Pixels were already read, so the flash and loading indicator never appear in the
         // uploaded image.
         ShareSelfieContainer.Instance.Controller.TakeScreenShotEffect();
@@ -432,8 +433,6 @@ public class SocialMenu : MonoBehaviour
         wwwForm.AddBinaryData("image", screenshot, "Vellafen.png");
         wwwForm.AddField("message", string.Empty);
         FB.API("me/photos", HttpMethod.POST, this.ScreenShotCallback, wwwForm);
-        // Shown as soon as the upload is sent; ScreenShotCallback does not touch it.
-        this.ShareSuccessPopup();
 
     }
 
@@ -449,10 +448,12 @@ public class SocialMenu : MonoBehaviour
         else if (!string.IsNullOrEmpty(result.RawResult))
         {
             Debug.Log("[ScreenShotCallback]Success Response:\n" + result.RawResult);
+            this.ShareSuccessPopup();
         }
         else if (result.Texture != null)
         {
             Debug.Log("[ScreenShotCallback]Success Response: texture\n");
+            this.ShareSuccessPopup();
         }
         else
         {
@@ -550,7 +551,7 @@ public class SocialMenu : MonoBehaviour
             { "fields", "name,id,gender,email,first_name,picture.width(128).height(128),scores{score}"}
         };
         leaderboard = param;
-        FB.API("/me?fields=name,id", HttpMethod.GET, GetSelfDataCallback);
+        FB.API("/me", HttpMethod.GET, GetSelfDataCallback, leaderboard);
     }
 
     public List<Player> PlayerList {

@@ -274,6 +274,7 @@ public class BootTests : GameTest
 		Assert.DoesNotContain("Exception", Printed(() => Press("LeaderboardButton.OnClick")));
 		PlayerLoop.Run(1);
 		Assert.Equal(FB.LocalUserId, SocialMenu.Instance.UserInfo["id"]);
+		Assert.Equal(FB.LocalUserEmail, SocialMenu.Instance.UserInfo["email"]);
 		Assert.Single(SocialMenu.Instance.PlayerList);
 		Assert.Contains("App request \"Invite Friends\"", Printed(() => Press("LeaderboardPopup.OnInviteFriendClicked")));
 

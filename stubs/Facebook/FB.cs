@@ -46,6 +46,7 @@ namespace Facebook.Unity
 		/// <summary>The local Facebook user this machine logs in as.</summary>
 		public static string LocalUserId = "100000000000001";
 		public static string LocalUserName = "Local Player";
+		public static string LocalUserEmail = "local.player@example.com";
 		static int lastScore;
 		static bool initialized;
 		static string device;
@@ -109,7 +110,7 @@ namespace Facebook.Unity
 			}
 			else if (query.TrimStart('/').StartsWith("me/photos")) r = new Result { RawResult = new JObject { { "id", Guid.NewGuid().ToString("N") } }.ToString() };
 			else if (query.TrimStart('/').StartsWith("me"))
-				r = new Result { RawResult = new JObject { { "id", LocalUserId }, { "name", LocalUserName }, { "first_name", LocalUserName.Split(' ')[0] }, { "scores", Scores() } }.ToString() };
+				r = new Result { RawResult = Me(formData != null && formData.ContainsKey("fields") ? formData["fields"] : query.Contains("fields=") ? query.Substring(query.IndexOf("fields=") + 7) : "id,name").ToString() };
 			else r = new Result { Error = "Unknown graph path: " + query };
 			Debug.Log("[FB] " + method + " " + query + " -> " + (r.Error ?? r.RawResult));
 			if (callback != null) callback(r);
@@ -118,6 +119,16 @@ namespace Facebook.Unity
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
 		{
 			API(query, method, callback, (IDictionary<string, string>)null);
+		}
+
+		/// <summary>The local user's profile, only the fields asked for (as "picture.width(128)" or "scores{score}"), as the graph answers.</summary>
+		static JObject Me(string fields)
+		{
+			var profile = new JObject { { "id", LocalUserId }, { "name", LocalUserName }, { "first_name", LocalUserName.Split(' ')[0] }, { "gender", "female" }, { "email", LocalUserEmail }, { "scores", Scores() } };
+			var me = new JObject();
+			foreach (string field in fields.Split(',').Select(f => f.Split('.', '{')[0]))
+				if (profile[field] != null) me[field] = profile[field];
+			return me;
 		}
 
 		static JObject Scores() { return new JObject { { "data", new JArray { new JObject { { "score", lastScore } } } } }; }
