@@ -54,20 +54,23 @@ public class LocalNotificationScheduler : MonoBehaviour
 
                 // Set Notification for next free upgrade reset
                 int cachedCurrentServerTime = CalviNor.InGameTimer.ServerTime;
-                // Schedules at most once per FreeUpgradeResetInterval, because the reset time is
-                // stored here. Repeated pauses within the interval add nothing.
+                // A free upgrade still to come is scheduled again on every pause, as each resume
+                // clears the notifications.
+                int freeUpgradeTime = cachedCurrentServerTime != -1 && GameSave.FreeUpgradeTime > cachedCurrentServerTime ? GameSave.FreeUpgradeTime - cachedCurrentServerTime : -1;
+                // Rolls at most once per FreeUpgradeResetInterval, because the reset time is
+                // stored here.
                 if (cachedCurrentServerTime != -1 && cachedCurrentServerTime - GameSave.LastFreeUpgradeResetTime >= GameSetting.FreeUpgradeResetInterval)
                 {
                     GameSave.LastFreeUpgradeResetTime = cachedCurrentServerTime;
-                    int freeUpgradeTime = DataCenter.Instance.TryGetFreeUpgradeTime();
-                    if (freeUpgradeTime != -1)
-                    {
-                        // The duration is divided by 60 and rounded, so 1800 becomes 30.
-                        ScheduleNotification(string.Empty,
-                            string.Format( Evmevan.Language.Get("txt_free_reward_upgrade", "Game"),
-                            Evmevan.Language.Get("txt_artifact_upgrade"), Mathf.RoundToInt(GameSetting.FreeUpgradeDuration / 60f)), 
-                            freeUpgradeTime);
-                    }
+                    freeUpgradeTime = DataCenter.Instance.TryGetFreeUpgradeTime();
+                }
+                if (freeUpgradeTime != -1)
+                {
+                    // The duration is divided by 60 and rounded, so 1800 becomes 30.
+                    ScheduleNotification(string.Empty,
+                        string.Format( Evmevan.Language.Get("txt_free_reward_upgrade", "Game"),
+                        Evmevan.Language.Get("txt_artifact_upgrade"), Mathf.RoundToInt(GameSetting.FreeUpgradeDuration / 60f)), 
+                        freeUpgradeTime);
                 }
             }
             else
@@ -168,8 +171,9 @@ public class LocalNotificationScheduler : MonoBehaviour
         // Daily Reward Notification set as 72,000 seconds from last Login Reward collection
         int timeRemaining = GameSave.LastDailyRewardCollectTime + 72000 - cachedServerTime;
         // 72000 s is 20 hours. Example: collected at 1000 with server time 50000 gives 1000 +
-        // 72000 - 50000 = 23000 s. cachedServerTime is 0 until the first server update.
-        if (timeRemaining > 0)
+        // 72000 - 50000 = 23000 s. cachedServerTime is 0 until the first server update, and no
+        // daily reward notification is set before it.
+        if (cachedServerTime > 0 && timeRemaining > 0)
         {
             ScheduleNotification(
                 Evmevan.Language.Get("txt_daily_bonus_title", "Game"),

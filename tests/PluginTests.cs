@@ -77,6 +77,17 @@ public class PluginTests : GameTest
 		Assert.All(scheduled, n => Assert.True(n.time > DateTime.Now));
 		PlayerLoop.Pause(false);
 		Assert.Empty(PluginAgent.Instance.Scheduled);
+
+		// A free upgrade rolled on an earlier pause is still to come: every pause schedules it again.
+		GameSave.LastFreeUpgradeResetTime = InGameTimer.ServerTime;
+		GameSave.FreeUpgradeTime = InGameTimer.ServerTime + 3600;
+		string freeUpgrade = string.Format(Evmevan.Language.Get("txt_free_reward_upgrade", "Game"), Evmevan.Language.Get("txt_artifact_upgrade"), 30);
+		PlayerLoop.Pause(true);
+		Assert.Single(PluginAgent.Instance.Scheduled, n => n.body == freeUpgrade);
+		PlayerLoop.Pause(false);
+		PlayerLoop.Pause(true);
+		Assert.Single(PluginAgent.Instance.Scheduled, n => n.body == freeUpgrade);
+		PlayerLoop.Pause(false);
 	}
 
 	[Fact]
