@@ -137,6 +137,7 @@ public class GSController : SceneInstance<GSController>
         else
         {
             PopupManager.Instance.ShowMessagePopup("Error", "Failed to retrieve data");
+            IsRequestEnd = true;
         }
     }
 
@@ -325,7 +326,8 @@ public class GSController : SceneInstance<GSController>
     public void CaptureScreenshot()
     {
         // ReadPixels copies from the active render target, so what is captured depends on when in
-        // the frame this is called. Apply uploads the pixels.
+        // the frame this is called. Apply uploads the pixels. The previous capture is released.
+        if (savedImage != null) Destroy(savedImage);
         savedImage = new Texture2D(Screen.width, Screen.height);
         savedImage.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         savedImage.Apply();

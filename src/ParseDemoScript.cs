@@ -120,12 +120,15 @@ public class ParseDemoScript : MonoBehaviour
     
     /// <summary>
     /// A sync changes only the user's data, so only the fetch is requested and the login panel is
-    /// left alone.
+    /// left alone. A failed sync requests nothing, or the fetch would start it again.
     /// </summary>
     private void onSyncUserDone(PFCode _result, ParseException.ErrorCode _parseErrorCode, string _msg)
     {
         msg = string.Format("SyncUser Result: {0}, Parse Err Code: {1}, message: {2}", _result, _parseErrorCode, _msg);
-        m_needFetchData = true;
+        if (_result == PFCode.Success)
+        {
+            m_needFetchData = true;
+        }
     }
 
     private void onSaveDataDone(PFCode _result, ParseException.ErrorCode _parseErrorCode, string _msg)
@@ -540,7 +543,7 @@ public class ParseDemoScript : MonoBehaviour
         if (ParseAgent.Instance.IsCurrentUserAvailable)
         {
             // Cached user data is read directly. Otherwise a sync is started, and onSyncUserDone
-            // requests this fetch again once the sync finishes.
+            // requests this fetch again once the sync succeeds.
             if (ParseAgent.Instance.IsUserDataAvailable)
             {
                 System.Object obj = ParseAgent.Instance.getUserData("data");

@@ -172,6 +172,7 @@ public class SocialWrapper : MonoBehaviour
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         tex.Apply();
         screenshotForSharing = tex.EncodeToPNG();
+        Destroy(tex);
 
         if (null != OnComplete)
             OnComplete();
