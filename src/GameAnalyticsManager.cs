@@ -64,7 +64,7 @@ public class GameAnalyticsManager : MonoBehaviour
     {
         // Only the filled levels are sent; an empty second level drops the third too. A score
         // below zero means none is sent.
-        if (string.IsNullOrEmpty(progression02) == true && string.IsNullOrEmpty(progression03) == true)
+        if (string.IsNullOrEmpty(progression02) == true)
         {
             if (score >= 0)
             {

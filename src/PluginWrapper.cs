@@ -1114,12 +1114,12 @@ public class PluginWrapper : MonoBehaviour
 
         // Buckets rounds into blocks of 50. Example: round 137 gives remainder 37, start 101, end
         // 150, logged as "0101-0150".
-        int remainder = currentMaxRound % 50;
+        int remainder = (currentMaxRound - 1) % 50 + 1;
         // Rounds up to 50 start at 1 rather than 1 - remainder + ... so the first bucket reads
         // "0001-0050".
         int startRound = (currentMaxRound <= 50) ? 1 : currentMaxRound - remainder + 1;
-        // An exact multiple of 50 has remainder 0 and so becomes the start of the next bucket's
-        // end. Example: round 100 gives start 101, end 150.
+        // An exact multiple of 50 has remainder 50 and so ends its own bucket. Example: round 100
+        // gives start 51, end 100.
         int endRound = currentMaxRound + (50 - remainder);
 
         // Digit count of a positive integer via Log10. Example: 101 gives floor(2.004) + 1 = 3.
@@ -1129,8 +1129,8 @@ public class PluginWrapper : MonoBehaviour
         string startRoundString = startRound.ToString();
         string endRoundString = endRound.ToString();
 
-        // Left-pads to four digits so event names sort as text; 3500 is the largest value allowed,
-        // and 3550 is the largest end, both four digits.
+        // Left-pads to four digits so event names sort as text; 3500 is the largest value allowed
+        // and the largest end, four digits.
         for (int i = 0; i < 4 - startRoundDigitCount; i++) startRoundString = "0" + startRoundString;
         for (int i = 0; i < 4 - endRoundDigitCount; i++) endRoundString = "0" + endRoundString;
 

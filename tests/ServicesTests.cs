@@ -244,7 +244,7 @@ public class ServicesTests : GameTest
 		ga.LogFirstSession("FirstSession:Prestige:FirstTime");
 		Assert.Equal(new[] {
 			"Design:Ads:OfflineGold:Watched", "Design:Prestige:Level=3", "Progression:Complete:Stage:12",
-			"Progression:Complete:Stage::x=5", "Resource:Source:Gem:25:Effect:Fairy", "Design:FirstSession:Prestige:FirstTime" },
+			"Progression:Complete:Stage=5", "Resource:Source:Gem:25:Effect:Fairy", "Design:FirstSession:Prestige:FirstTime" },
 			GameAnalyticsSDK.GameAnalytics.Events);
 	}
 
