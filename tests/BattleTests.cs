@@ -312,6 +312,31 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void SecondsPlayedBeforeAPauseAreNotTimeAwayAndTheServerTimeIsUtcInAnyZone()
+	{
+		string zone = System.Environment.GetEnvironmentVariable("TZ");
+		System.Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		System.TimeZoneInfo.ClearCachedData();
+		try
+		{
+			StartBattle();
+			Assert.InRange(GameSave.LastEffectiveServerGameTime, InGameTimer.CurrentSystemTime - 5, InGameTimer.CurrentSystemTime);
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("TZ", zone);
+			System.TimeZoneInfo.ClearCachedData();
+		}
+		// 55 s played, then the app is away until 30 min 27 s after the last server time: 29 min 32 s away.
+		PlayerLoop.Run(55f);
+		PlayerLoop.Pause(true);
+		GameSave.LastEffectiveServerGameTime -= 30 * 60 + 27;
+		PlayerLoop.Pause(false);
+		PlayerLoop.Run(2f);
+		Assert.Equal(0, GameSave.OfflineBonus);
+	}
+
+	[Fact]
 	public void TheGameSavesEveryThirtySecondsOnPauseAndOnQuitSoARestartContinuesIt()
 	{
 		DataCenter data = StartBattle();

@@ -244,8 +244,6 @@ namespace CalviNor
             Debug.Log("Game Server Time: " + GameSave.LastSystemGameTime);
             if (currentTime != -1)
             {
-                GameSave.OfflineTime = 0;
-                
                 // This has to run before LastEffectiveServerGameTime is overwritten below, because
                 // the old value is what it compares against.
                 VerifyNewDay(currentTime);
@@ -280,6 +278,7 @@ namespace CalviNor
                     Debug.Log("Invalid time");
                 }
                 GameSave.LastEffectiveServerGameTime = currentTime;
+                GameSave.OfflineTime = 0;
 
                 OnServerTimeUpdated?.Invoke(currentTime);
             }
@@ -356,9 +355,8 @@ namespace CalviNor
                 getServerTimeSucceed = true;
                 var _d = Convert.ToDateTime(_date);
                 realServerTime = _d.ToUniversalTime();
-                // This is measured from the epoch using the parsed value as given, while
-                // realServerTime is converted to UTC.
-                serverTime = (int)(_d - new DateTime(1970, 1, 1)).TotalSeconds;
+                // Measured from the epoch in UTC, as realServerTime is.
+                serverTime = (int)(realServerTime - new DateTime(1970, 1, 1)).TotalSeconds;
 
                 Debug.Log("Server Time -> " + _d + " || " + serverTime);
                 OnServerTimeUpdate(serverTime);
