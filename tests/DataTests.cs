@@ -130,4 +130,15 @@ public class DataTests : GameTest
 		Assert.Equal(LanguageCode.ENGLISH, Language.CurrentLanguage());
 		Assert.Equal("English", PlayerPrefs.GetString("Language"));
 	}
+
+	[Fact]
+	public void TheNextScenesLocalizationLeavesTheLoadedTextsInPlace()
+	{
+		Load("InitScene");
+		Localization.Set("English", new Dictionary<string, string> { { "txt_greeting", "Hello" } });
+		// InitScene again (as after a reset): its own Localization is a duplicate, removed as it wakes.
+		Load("InitScene");
+		PlayerLoop.Run(1);
+		Assert.Equal("Hello", Localization.Get("txt_greeting"));
+	}
 }

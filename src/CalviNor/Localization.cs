@@ -133,7 +133,8 @@ namespace CalviNor
                     mInstance = FindObjectOfType(typeof(Localization)) as Localization;
                     if (mInstance == null)
                     {
-                        GameObject go = Instantiate(Resources.Load("Prefab/Localization"), Vector3.zero, Quaternion.identity) as GameObject;
+                        GameObject go = Resources.Load("Prefab/Localization") as GameObject;
+                        if (go != null) go = Instantiate(go, Vector3.zero, Quaternion.identity);
                         if (go == null)
                         {
                             go = new GameObject("_Localization");
@@ -310,11 +311,15 @@ namespace CalviNor
         }
 
         /// <summary>
-        /// Runs for every instance, including a duplicate removed in Awake. Each time it clears the
-        /// shared static tables and index.
+        /// Only the cached instance clears the shared static tables and index, so a duplicate
+        /// removed in Awake keeps the live one's.
         /// </summary>
         private void OnDisable()
         {
+            if (mInstance != this)
+            {
+                return;
+            }
             localizationHasBeenSet = false;
             mLanguageIndex = -1;
             mDictionary.Clear();
