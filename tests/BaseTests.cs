@@ -234,6 +234,18 @@ public class BaseTests : GameTest
     }
 
     [Fact]
+    public void APooledObjectIsReusedByNameOnceFreeAndAnEmptiedPoolMakesANewOne()
+    {
+        GameObject first = ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity);
+        ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity);
+        first.SetActive(false);
+        Assert.Same(first, ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity));
+
+        ReuseableObjectManager.Clear("PooledSpark");
+        Assert.NotNull(ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity));
+    }
+
+    [Fact]
     public void ChildrenAreFoundAtAnyDepthAndKeepTheirScaleWhenMoved()
     {
         Transform root = new GameObject("Root").transform;

@@ -43,6 +43,7 @@ namespace CalviNor
                 }
                 //物件都在使用中, 要再建立一個
                 var obj = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+                obj.name = prefab.name;
                 objList.Add(obj);
                 return obj;
             }
@@ -51,6 +52,7 @@ namespace CalviNor
                 //物件池建立
                 var objList = new List<GameObject>();
                 var obj = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+                obj.name = prefab.name;
                 objList.Add(obj);
                 _objectPool.Add(prefab.name, objList);
                 return obj;
@@ -63,13 +65,15 @@ namespace CalviNor
             {
                 try
                 {
-                    // Uses the first pooled instance as the template to clone from.
+                    // Uses the first pooled instance as the template to clone from. Clones keep the
+                    // prefab's name, so the template's pool is this one.
                     return Instantiate(_objectPool[prefabName][0], position, rotation);
                 }
-                catch (UnityException e)
+                catch (Exception e)
                 {
                     Debug.LogError(e.Message);
-                    // Logs the error and falls back to loading the prefab from Resources by name.
+                    // An emptied pool or a destroyed template: logs the error and falls back to
+                    // loading the prefab from Resources by name.
                     return Instantiate(Resources.Load(prefabName) as GameObject, position, rotation);
                 }
             }
@@ -108,8 +112,8 @@ namespace CalviNor
             for (int i = objList.Count - 1; i >= 0; i--)
             {
                 // Zero destroys every entry, active ones included. Any nonzero value only destroys
-                // inactive entries.
-                if (remainingObjectsNumber == 0 || !objList[i].activeSelf)
+                // inactive entries; entries destroyed elsewhere are dropped.
+                if (remainingObjectsNumber == 0 || objList[i] == null || !objList[i].activeSelf)
                 {
                     UnityEngine.Object.Destroy(objList[i]);
                     objList.RemoveAt(i);
