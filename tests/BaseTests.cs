@@ -193,6 +193,18 @@ public class BaseTests : GameTest
         Assert.Equal("step 2", done[done.Count - 1]);
     }
 
+    [Fact]
+    public void AQueuedItemThatFailsToStartLetsTheNextOneRun()
+    {
+        new GameObject("QueueSystem").AddComponent<QueueSystem>();
+        int ran = 0;
+        QueueSystem.AddWaitingQueue(new SimpleQueue(() => throw new InvalidOperationException("broken")));
+        QueueSystem.AddWaitingQueue(new SimpleQueue(() => ran++));
+        QueueSystem.ExecuteQueues();
+        PlayerLoop.Run(1f);
+        Assert.Equal(1, ran);
+    }
+
     static System.Collections.IEnumerator Steps(List<string> done)
     {
         done.Add("step 1");

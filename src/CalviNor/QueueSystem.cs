@@ -96,9 +96,9 @@ namespace CalviNor {
                 catch(Exception e)
                 {
                     Debug.LogError(e.Message);
-                    // If an item throws on start, it is marked completed, but listening never
-                    // starts. The queue then stalls until another execute call.
+                    // If an item throws on start, it is marked completed and the queue moves on.
                     currentQueue.QueueCompleted();
+                    OnQueueCompleted();
                 }
             }
         }
