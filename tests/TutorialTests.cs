@@ -239,6 +239,15 @@ public class TutorialTests : GameTest
 		PlayerLoop.Run(1);
 		Assert.DoesNotContain("intro", Playing);
 		Assert.Contains("bgm", Playing);
+		// A popup shown over another shares its substitute, which stops once they close.
+		Run("call MainUIController.ShowSetting");
+		PlayerLoop.Run(1);
+		PopupManager.Instance.ShowPopup(new System.Collections.Hashtable { { PopupProperty.Prefab, PopupManager.Instance.GetPopupPrefab(PopupPrefab.GameServicesPopup) } });
+		PlayerLoop.Run(1);
+		Run("call GameServicesPopup.Close");
+		Run("call SettingPopup.Close");
+		PlayerLoop.Run(1);
+		Assert.DoesNotContain("intro", Playing);
 		Run("call MainUIController.ShowSetting");
 		PlayerLoop.Run(1);
 		Run("call SettingMenu.ToggleMusic false");

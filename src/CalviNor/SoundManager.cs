@@ -56,6 +56,7 @@ namespace CalviNor
             else if (instance != this)
             {
                 Destroy(gameObject);
+                return;
             }
 
             // Until GameStart swaps the handler, the intro replays itself each time it finishes.
@@ -309,10 +310,10 @@ namespace CalviNor
         {
             PauseBGM();
             PauseSFX();
-            if (GameSave.MusicOn)
+            if (GameSave.MusicOn && backupSource == null)
             {
                 // The substitute loops the intro through the effects mixer group and is created
-                // only when music is on.
+                // only when music is on and none exists yet.
                 backupSource = gameObject.AddComponent<AdvanceAudioSource>();
                 AudioClip clip = Resources.Load<AudioClip>(soundFolderPath + "/BGM/intro");
                 backupSource.InitWithAudioClip(clip);
