@@ -112,9 +112,10 @@ public class EvmevanUtils {
 		if (File.Exists(fullPath))
 		{
 			data = File.ReadAllBytes(fullPath);
+			return true;
 		}
 
-		return true;
+		return false;
 	}
 
 	public static void SaveToFile(string filename, string data)
@@ -139,9 +140,10 @@ public class EvmevanUtils {
 		if (File.Exists(fullPath))
 		{
 			data = File.ReadAllText(fullPath);
+			return true;
 		}
 
-		return true;
+		return false;
 	}
 
 	public static string getMd5Hash(string input)
