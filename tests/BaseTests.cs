@@ -193,6 +193,18 @@ public class BaseTests : GameTest
         Assert.Equal("step 2", done[done.Count - 1]);
     }
 
+    [Fact]
+    public void AQueuedItemThatFailsToStartLetsTheNextOneRun()
+    {
+        new GameObject("QueueSystem").AddComponent<QueueSystem>();
+        int ran = 0;
+        QueueSystem.AddWaitingQueue(new SimpleQueue(() => throw new InvalidOperationException("broken")));
+        QueueSystem.AddWaitingQueue(new SimpleQueue(() => ran++));
+        QueueSystem.ExecuteQueues();
+        PlayerLoop.Run(1f);
+        Assert.Equal(1, ran);
+    }
+
     static System.Collections.IEnumerator Steps(List<string> done)
     {
         done.Add("step 1");
@@ -231,6 +243,18 @@ public class BaseTests : GameTest
         GameObject copy = ui.CopyObject(prefab.transform);
         Assert.Equal(ui.transform.position, copy.transform.position);
         Assert.Same(prefab.transform, copy.transform.parent);
+    }
+
+    [Fact]
+    public void APooledObjectIsReusedByNameOnceFreeAndAnEmptiedPoolMakesANewOne()
+    {
+        GameObject first = ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity);
+        ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity);
+        first.SetActive(false);
+        Assert.Same(first, ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity));
+
+        ReuseableObjectManager.Clear("PooledSpark");
+        Assert.NotNull(ReuseableObjectManager.Instantiate("PooledSpark", Vector3.zero, Quaternion.identity));
     }
 
     [Fact]
