@@ -18,6 +18,9 @@ public class SettingMenu : MonoBehaviour
     private GameObject sfxButton = null;
 
     [SerializeField]
+    private GameObject voButton = null;
+
+    [SerializeField]
     private GameObject notificationButton = null;
 
     [SerializeField]
@@ -112,7 +115,6 @@ public class SettingMenu : MonoBehaviour
 
     public void ToggleVO(bool isOn)
     {
-        // The vo image setters are never assigned in this class, unlike the other buttons.
         VoiceOverController.Instance.ToggleVO(isOn);
 
         if (isOn)
@@ -179,6 +181,9 @@ public class SettingMenu : MonoBehaviour
 
         sfxButtonImage = sfxButton.GetComponent<ImageSetter>();
         sfxButtonStop = sfxButton.transform.GetChild(0).GetComponent<ImageSetter>();
+
+        voButtonImage = voButton.GetComponent<ImageSetter>();
+        voButtonStop = voButton.transform.GetChild(0).GetComponent<ImageSetter>();
 
         notificationButtonImage = notificationButton.GetComponent<ImageSetter>();
         notificationButtonStop = notificationButton.transform.GetChild(0).GetComponent<ImageSetter>();
@@ -284,8 +289,8 @@ public class SettingMenu : MonoBehaviour
     {
         SoundManager.Instance.Play(SoundKey.UIButtonClick.ToString(), false);
         // Also finds inactive controllers, so a comic already made but hidden is reused and
-        // reactivated.
-        ComicController[] controlers = Resources.FindObjectsOfTypeAll<ComicController>();
+        // reactivated; the loaded prefab asset, which is in no scene, is left out.
+        ComicController[] controlers = System.Array.FindAll(Resources.FindObjectsOfTypeAll<ComicController>(), c => c.gameObject.scene.name != null);
         if (controlers.Length == 0)
         {
             GameObject controllerPrefab = Resources.Load<GameObject>("Prefab/ComicController");

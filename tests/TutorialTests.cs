@@ -243,8 +243,7 @@ public class TutorialTests : GameTest
 		PlayerLoop.Run(1);
 		Run("call SettingMenu.ToggleMusic false");
 		Run("call SettingMenu.ToggleSfx false");
-		// The game's ToggleVO switches the voices, then throws: its button images are never assigned.
-		Commands.Run("call SettingMenu.ToggleVO false");
+		Run("call SettingMenu.ToggleVO false");
 		PlayerLoop.Run(2);
 		Assert.Equal("", Playing);
 		Run("call SoundManager.Play UIButtonClick false");
