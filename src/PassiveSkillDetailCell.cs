@@ -68,6 +68,12 @@ public class PassiveSkillDetailCell : GameTableViewCell
             }
 
             skillDescription.text = des;
+
+            // A cell last used for row 7 of a hero with an id above 20 had its children hidden.
+            foreach (Transform item in transform)
+            {
+                item.gameObject.SetActive(true);
+            }
         }
         else
         {

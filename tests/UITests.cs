@@ -53,6 +53,14 @@ public class UITests : GameTest
 		Assert.Equal(rows.OrderBy(c => c.GetInstanceID()), table.GetAllCell().OrderBy(c => c.GetInstanceID()));
 		Assert.Equal(Evmevan.Language.Get(DataCenter.Instance.HeroDic[2].Data.SkillName[0], "Master"), SkillNameAt(table, 0));
 		Assert.Equal(0, table.scrollY);
+
+		// Hero 21 has no row 7, so that row's cell is blanked; the active skills bring every cell's children back.
+		HeroPassiveSkillTableView.SelectedHeroId = 21;
+		skills.Reload();
+		Assert.False(table.GetCellAtRow(7).transform.Find("skillName").gameObject.activeSelf);
+		HeroPassiveSkillTableView.SelectedHeroId = 0;
+		skills.Reload();
+		Assert.All(table.GetAllCell(), c => Assert.True(c.transform.Find("skillName").gameObject.activeSelf));
 	}
 
 	[Fact]
