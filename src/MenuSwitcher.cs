@@ -5,6 +5,7 @@ using CalviNor.UIAnimation;
 /// <summary>
 /// Receives the index that was switched to.
 /// </summary>
+[System.Serializable]
 public class MenuCallback : UnityEvent<int> { }
 
 public class MenuSwitcher : MonoBehaviour

@@ -48,9 +48,13 @@ public class StoreTests : GameTest
 		Run("call MenuSwitcher.Switch 1");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("ShopIAP/tableViewScript/IAPCell(Clone)/title: Gem Pack 1", Run("show ShopTableView"));
+		// The switcher tells the listeners the inspector gives its callback.
+		int switchedTo = -1;
+		Field<MenuCallback>(Commands.Live("MenuSwitcher"), "callback").AddListener(i => switchedTo = i);
 		Run("call MenuController.SwitchToShopEffect");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("ShopEffect/tableViewScript/ShopCell(Clone)/title: Coin Rain", Run("show ShopTableView"));
+		Assert.Equal(0, switchedTo);
 
 		// No gems left for a wounded hero's revive: the store opens on the packs that cover it.
 		Strengthen();
