@@ -114,7 +114,8 @@ public class SkinIAPPopup : SimplePopup
 
         // Each " + " part becomes one card, so "A + B + C" gives three cards.
         string[] pattern = { " + " };
-        string description = Language.Get(shopData.Description);
+        // An unknown shop id has no offer text, so it gets no cards.
+        string description = shopData != null ? Language.Get(shopData.Description) : string.Empty;
         string[] attributes = description.Split(pattern, System.StringSplitOptions.RemoveEmptyEntries);
 
         var fitter = container.GetComponent<ContentSizeFitter>();

@@ -144,6 +144,13 @@ public class StoreTests : GameTest
 		Assert.Contains("countdownText: 1d 23:59:", offer);
 		Assert.Contains("BundleCard(Clone)/description: Costume", offer);
 		Run("call SkinIAPPopup.Close");
+		// A shop id with no offer opens expired and without cards.
+		Run("call MainUIController.ShowSkinIAPPopup 999");
+		PlayerLoop.Run(1.5f);
+		offer = Run("show SkinIAPPopup");
+		Assert.Contains("countdownText: 0d 00:00:00", offer);
+		Assert.DoesNotContain("BundleCard", offer);
+		Run("call SkinIAPPopup.Close");
 
 		float critical = data.CriticalDamageModifier;
 		Run("call MenuController.SwitchMenu 0");
