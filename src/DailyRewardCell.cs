@@ -55,7 +55,7 @@ public class DailyRewardCell : MonoBehaviour
             float heroDPSMultiplier = dailyReward.Value[1] * DataCenter.Instance.GetPrestigeBonus(false);
 
             double gold = dailyReward.Value[3] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold;
-            quantityText.GetComponent<TMProLocalize>().Set(tmp.ShortDesc, $"", "\n", "\n", "\n", "\n");
+            quantityText.GetComponent<TMProLocalize>().Set(tmp.ShortDesc, dailyReward.Value[0], "\n" + heroDPSMultiplier, "\n" + dailyReward.Value[2], "\n" + SystemExtensions.ToDecimalDisplay(gold));
         }
         else
         {

@@ -31,16 +31,19 @@ public class DailyRewardPopup : SimplePopup
 	#region PopupBase
 	protected void OnEnable()
 	{
-		UpdateInformations();
-		UpdateRewardImage();
-		// The handler can be absent from the scene, so subscribing is skipped and this popup then
-		// never hears of a new reward.
+		// The handler can be absent from the scene, so the refresh and the subscription are skipped
+		// and this popup then never hears of a new reward.
 		if (SceneInstance<DailyRewardHandler>.Instance != null)
+		{
+			UpdateInformations();
+			UpdateRewardImage();
 			SceneInstance<DailyRewardHandler>.Instance.OnDailyRewardAvaliable += OnDailyRewardAvaliable;
+		}
 
-		// Ad availability is checked only on enable; UpdateCollectButton later overrides it with
-		// reward readiness alone.
-		var isAvaliable = SSAgent.Instance.isVideoAdsAvailable();
+		// Ad availability is checked only on enable, with a reward ready; UpdateCollectButton later
+		// overrides it with reward readiness alone.
+		var isAvaliable = SSAgent.Instance.isVideoAdsAvailable() && SceneInstance<DailyRewardHandler>.Instance != null
+			&& SceneInstance<DailyRewardHandler>.Instance.IsDailyRewardReady;
 		collectDoubleButton.GetComponent<ImageSetter>().SetUIActive(isAvaliable);
 		collectDoubleButton.interactable = isAvaliable;
 	}

@@ -243,7 +243,19 @@ public class ExtraBattleTests : GameTest
         Assert.Equal(gems + 10, (long)data.PremiumCurrency);
         string shown = Commands.Show(Live<DailyRewardPopup>());
         Assert.EndsWith("gold", shown.Split('\n').Single(l => l.Contains("todayRewardDesc: Claim ")));
+        // Day 7's bundle cell shows its values.
+        Assert.Contains("Day7/quantityText/textField: 50", shown);
         Assert.False(Live<DailyRewardHandler>().IsDailyRewardReady);
+    }
+
+    [Fact]
+    public void DailyRewardPopupOpensWhereTheSceneHasNoRewardHandler()
+    {
+        Load("InitScene");
+        var table = new System.Collections.Hashtable();
+        table[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.DailyRewardPopup);
+        Assert.DoesNotContain("Exception", Printed(() => PopupManager.Instance.ShowPopup(table)));
+        Assert.IsType<DailyRewardPopup>(PopupManager.Instance.ActivePopup);
     }
 
     [Fact]
