@@ -49,4 +49,10 @@ public class AutoDeactivater : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    private void OnDisable()
+    {
+        // Deactivation stops the wait, so the next Play starts it again.
+        isCounting = false;
+    }
+
 }

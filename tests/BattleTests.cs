@@ -213,6 +213,15 @@ public class BattleTests : GameTest
 		PlayerLoop.Run(30f);
 		Assert.False(InputHandler.IsAutoTap);
 		Assert.False(rage.InRageMode);
+
+		// A drawn symbol hidden before its time comes back from the pool with the next gesture and hides after its 2 s.
+		Run("call MainUIController.GestureEffect Thunder false true");
+		GameObject symbol = Live<AutoDeactivater>().gameObject;
+		symbol.SetActive(false);
+		Run("call MainUIController.GestureEffect Thunder false true");
+		Assert.True(symbol.activeSelf);
+		PlayerLoop.Run(2.5f);
+		Assert.False(symbol.activeSelf);
 	}
 
 	[Fact]
