@@ -24,7 +24,7 @@ public class UIEasterEggManager : GameSaveObject
     public override void Reset()
     {
         Destroy(this);
-        Instance = new UIEasterEggManager();
+        Instance = null;
     }
 
     public override void Save()
