@@ -107,9 +107,9 @@ public class CustomizationHeroPopup : SimplePopup
         {
             isModifiedCustomization = true;
         }
-        if (data.Catergory == "weapon" && data.WeaponSystem == "long")
+        if (data.Catergory == "weapon")
         {
-            previewLongDistanceMode = true;
+            previewLongDistanceMode = data.WeaponSystem == "long";
         }
 
         SpineSetter.SetAttachment(data.Mark);

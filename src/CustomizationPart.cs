@@ -166,6 +166,7 @@ public class CustomizationPart : Locker
 		unlockFrame.enabled = true;
 		blackImage.enabled = false;
 		unlockButton.gameObject.SetActive (false);
+		newAlert.SetActive (false);
 		effectRecTransform.anchoredPosition = unlockedPosition;
 	}
 	public void UnlockButtonClicked ()

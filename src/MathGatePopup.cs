@@ -61,7 +61,7 @@ public class MathGatePopup : SimplePopup
     public void Input(int i)
     {
         // A leading zero is refused, so the typed number never starts with 0.
-        if ((string.IsNullOrEmpty(currentInput) && i == 0) || currentInput.Length > maxInputLength)
+        if ((string.IsNullOrEmpty(currentInput) && i == 0) || currentInput.Length >= maxInputLength)
         {
             Debug.Log("Wrong Input");
             return;
