@@ -48,9 +48,13 @@ public class StoreTests : GameTest
 		Run("call MenuSwitcher.Switch 1");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("ShopIAP/tableViewScript/IAPCell(Clone)/title: Gem Pack 1", Run("show ShopTableView"));
+		// The switcher tells the listeners the inspector gives its callback.
+		int switchedTo = -1;
+		Field<MenuCallback>(Commands.Live("MenuSwitcher"), "callback").AddListener(i => switchedTo = i);
 		Run("call MenuController.SwitchToShopEffect");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("ShopEffect/tableViewScript/ShopCell(Clone)/title: Coin Rain", Run("show ShopTableView"));
+		Assert.Equal(0, switchedTo);
 
 		// No gems left for a wounded hero's revive: the store opens on the packs that cover it.
 		Strengthen();
@@ -139,6 +143,13 @@ public class StoreTests : GameTest
 		string offer = Run("show SkinIAPPopup");
 		Assert.Contains("countdownText: 1d 23:59:", offer);
 		Assert.Contains("BundleCard(Clone)/description: Costume", offer);
+		Run("call SkinIAPPopup.Close");
+		// A shop id with no offer opens expired and without cards.
+		Run("call MainUIController.ShowSkinIAPPopup 999");
+		PlayerLoop.Run(1.5f);
+		offer = Run("show SkinIAPPopup");
+		Assert.Contains("countdownText: 0d 00:00:00", offer);
+		Assert.DoesNotContain("BundleCard", offer);
 		Run("call SkinIAPPopup.Close");
 
 		float critical = data.CriticalDamageModifier;
