@@ -61,7 +61,7 @@ public class ActiveEffectController : GameSaveObject {
 
     public override void Reset() {
         Destroy(this);
-        Instance = new ActiveEffectController();
+        Instance = null;
     }
 
     protected virtual void OnEnable() {

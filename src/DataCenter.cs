@@ -33,7 +33,7 @@ public class DataCenter : GameSaveObject
     public override void Reset()
     {
         Destroy(this);
-        instance = new DataCenter();
+        instance = null;
     }
 
     private void OnEnable()
