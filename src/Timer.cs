@@ -79,12 +79,12 @@ public class Timer
         {
             remainTime -= deltaTime;
             if (OnCounting != null) OnCounting(Mathf.Max(0f, remainTime), totalTime);
-            // The callback runs before remainTime is clamped, so a handler that reads the field
-            // directly may see a negative value.
+            // remainTime is clamped before the callback, so a handler that resets and restarts the
+            // timer keeps its new time.
             if (remainTime <= 0f)
             {
-                StopTimerAndExecuteCallback();
                 remainTime = 0;
+                StopTimerAndExecuteCallback();
             }
         }
     }

@@ -241,6 +241,17 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void DuringTheTutorialTheFairyTriesAgainEveryThreeSeconds()
+	{
+		GameSave.GeneralTutorial = 3;
+		Load("BattleScene");
+		PlayerLoop.Run(80f);
+		Assert.True(TutorialController.IsTutorial);
+		Assert.False(FairyController.Instance.Fairy.gameObject.activeSelf);
+		Assert.InRange(Field<Timer>(FairyController.Instance, "fairyTimer").RemainTime, 0.1f, 3f);
+	}
+
+	[Fact]
 	public void AnActiveSkillRunsItsEffectForItsPeriodThenCoolsDownAndIsReadyAgain()
 	{
 		GameSave.TotalRound = 29;
