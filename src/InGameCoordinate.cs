@@ -26,10 +26,10 @@ public class InGameCoordinate : SceneInstance<InGameCoordinate> {
 		}
 		switch (v) {
 			case Vertical.Down:
-				pos.y = -screenSize.y;
+				pos.y = screenSize.y;
 				break;
 			case Vertical.Up:
-				pos.y = screenSize.y;
+				pos.y = -screenSize.y;
 				break;
 			case Vertical.Center:
 				pos.y = 0;

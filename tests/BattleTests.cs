@@ -252,6 +252,17 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void ACoinRainFallsFromTheTopOfTheScreen()
+	{
+		StartBattle();
+		Run("call ActiveEffectController.CoinRain 750");
+		PlayerLoop.Tick();
+		GiftEffectHandler[] drops = Object.FindObjectsOfType<GiftEffectHandler>();
+		Assert.NotEmpty(drops);
+		Assert.All(drops, drop => Assert.True(Field<Component>(drop, "giftAnimator").transform.position.y > Camera.main.transform.position.y + 3f));
+	}
+
+	[Fact]
 	public void AnActiveSkillRunsItsEffectForItsPeriodThenCoolsDownAndIsReadyAgain()
 	{
 		GameSave.TotalRound = 29;
