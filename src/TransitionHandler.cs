@@ -102,10 +102,11 @@ public class TransitionHandler : SceneInstance<TransitionHandler>
 
         if(stageTransitionCallback != null)
         {
-            stageTransitionCallback();
-            // Cleared after the call so a later end event does not repeat it. A callback that
-            // starts a new transition has its new callback wiped here.
+            // Cleared before the call so a later end event does not repeat it, and a callback
+            // that starts a new transition keeps its new callback.
+            MethodVoid callback = stageTransitionCallback;
             stageTransitionCallback = null;
+            callback();
         }        
     }
 

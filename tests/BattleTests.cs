@@ -263,6 +263,18 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void AStageTransitionStartedFromAnEndCallbackRunsItsOwnCallback()
+	{
+		StartBattle();
+		TransitionHandler transition = Live<TransitionHandler>();
+		int ended = 0;
+		transition.StartStageTransitionFadeIn(false, () => transition.StartStageTransitionFadeOut(true, () => ended++));
+		PlayerLoop.Run(2f);
+		Assert.Equal(1, ended);
+		Assert.False(transition.transform.Find("stageTransition").gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AnActiveSkillRunsItsEffectForItsPeriodThenCoolsDownAndIsReadyAgain()
 	{
 		GameSave.TotalRound = 29;
