@@ -143,10 +143,10 @@ public class WeakPointGenerator : SceneInstance<WeakPointGenerator>
         }
 
         // A new instance is added to the list but never pushed to the pool until it ends.
-        go = (Resources.Load("Prefab/Effect/WeakPointFocus") as GameObject).ToInstantiate(transform);
+        // Made at the position, so its OnEnable start begins the path from there.
+        go = Instantiate(Resources.Load("Prefab/Effect/WeakPointFocus") as GameObject, position, Quaternion.identity, transform);
         weakPointList.Add(go.GetComponent<WeakPointHandler>());
         go.transform.localScale = GetSize() * Vector3.one;
-        go.transform.position = position;
     }
 
     /// <summary>

@@ -187,6 +187,19 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void ANewWeakPointSetsOffFromWhereItWasPlaced()
+	{
+		GameSave.TotalRound = 29;
+		StartBattle();
+		Random.InitState(3);
+		for (int i = 0; i < 1800 && WeakPointGenerator.Instance.WeakPointCount == 0; i++) PlayerLoop.Tick();
+		Transform point = Live<WeakPointHandler>().transform;
+		Vector3 placed = point.position;
+		PlayerLoop.Tick();
+		Assert.True(Vector3.Distance(placed, point.position) < 0.1f, placed + " to " + point.position);
+	}
+
+	[Fact]
 	public void TapsChargeTheRageAndADrawnThunderStartsAutoTapForItsPeriod()
 	{
 		GameSave.TotalRound = 29;

@@ -50,22 +50,21 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
+		/// <summary>As in Unity, the copy stands at the position before its Awake and OnEnable run.</summary>
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
 		{
-			T copy = (T)Instantiate((Object)original, parent, false);
-			Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return copy;
+			return (T)Instantiate((Object)original, parent, false, t => { t.position = position; t.rotation = rotation; });
 		}
 		public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
 		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
+		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Instantiate(original, parent, worldPositionStays, null); }
+		static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Action<Transform> place)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject go) return Cloner.Clone(go, parent, worldPositionStays);
+			if (original is GameObject go) return Cloner.Clone(go, parent, worldPositionStays, place);
 			if (original is Component c)
 			{
-				GameObject copy = Cloner.Clone(c.gameObject, parent, worldPositionStays);
+				GameObject copy = Cloner.Clone(c.gameObject, parent, worldPositionStays, place);
 				int index = c.gameObject.components.IndexOf(c);
 				return copy.components[index];
 			}
@@ -84,7 +83,7 @@ namespace UnityEngine
 	/// <summary>Copies a GameObject with its children and components, pointing references inside the copy at the copy.</summary>
 	static class Cloner
 	{
-		internal static GameObject Clone(GameObject original, Transform parent, bool worldPositionStays)
+		internal static GameObject Clone(GameObject original, Transform parent, bool worldPositionStays, Action<Transform> place = null)
 		{
 			var map = new Dictionary<Object, Object>();
 			GameObject copy = CopyTree(original, map);
@@ -97,6 +96,7 @@ namespace UnityEngine
 			copy.transform.localRotation = original.transform.localRotation;
 			copy.transform.localScale = original.transform.localScale;
 			if (worldPositionStays && parent != null) { copy.transform.position = original.transform.position; copy.transform.rotation = original.transform.rotation; }
+			if (place != null) place(copy.transform);
 			foreach (GameObject g in copy.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject)) PlayerLoop.Register(g);
 			PlayerLoop.Activate(copy);
 			return copy;
