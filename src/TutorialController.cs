@@ -190,6 +190,9 @@ public class TutorialController : SceneInstance<TutorialController> {
             break;
 
 		case 2: // 2
+            // Saves step + 1 before the step moves on, so that a restart resumes at step 4. Start
+            // adds one to the saved value.
+            GameSave.GeneralTutorial = step + 1;
             // If the player has already levelled up, jump to step 3 and then complete it, which
             // leaves the step at 4 to wait for a monster.
             if(DataCenter.Instance.Vellafen.Level > 1){
@@ -219,9 +222,6 @@ public class TutorialController : SceneInstance<TutorialController> {
                     OnStepCompletedAndNextImmediately();
                 }
             }
-            // Saves step + 1 so that a restart resumes at the step after this one. Start adds one
-            // to the saved value.
-            GameSave.GeneralTutorial = step + 1;
             GameSave.TaskTutorial = 1;
             break;
 		case 3: // 3
@@ -250,6 +250,8 @@ public class TutorialController : SceneInstance<TutorialController> {
                 break;
 
 		case 5:
+            // Saved before the step moves on, so that a restart resumes at step 7.
+            GameSave.GeneralTutorial = step + 1;
             // If hero 1 is already recruited, step 6 is completed directly, leaving the step at 7.
             if(DataCenter.Instance.HeroDic.ContainsKey(1) && DataCenter.Instance.HeroDic[1].Level > 0)
             {
@@ -277,7 +279,6 @@ public class TutorialController : SceneInstance<TutorialController> {
                     OnStepCompletedAndNextImmediately();
                 }
             }
-            GameSave.GeneralTutorial = step + 1;
             GameSave.TaskTutorial = 2;
             break;
 

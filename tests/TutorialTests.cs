@@ -82,7 +82,8 @@ public class TutorialTests : GameTest
 		Assert.Contains("button0", Run("call Finger.Tap TutorialController"));
 		Assert.Equal(2, data.Vellafen.Level);
 		Assert.Equal(gold - price, data.MainCurrency);
-		Assert.Equal(4, GameSave.GeneralTutorial);
+		// Saved as the level-up step came, so a restart now resumes at the weak-point step.
+		Assert.Equal(3, GameSave.GeneralTutorial);
 		// A kill ends the weak-point step; the heroes tab with its hint follows, then hero 1's recruit.
 		TouchUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
 		Assert.True(Object.FindObjectOfType<GeneralTutorialSheet>().transform.Find("indicator").gameObject.activeSelf);
@@ -146,6 +147,28 @@ public class TutorialTests : GameTest
 		// Resumed at the weak-point step: a kill ends it, and the recruit step follows.
 		TouchUntil(() => Screen("TutorialController").Contains(Text("txt_tutorial_text_3")));
 		Assert.Equal(6, GameSave.GeneralTutorial);
+	}
+
+	[Fact]
+	public void ARestartAfterAStepSkippedForWhatThePlayerHasResumesAtTheStepThatWaits()
+	{
+		NewPlayer();
+		Tap();
+		// The main hero is past level 1 when the level-up step comes, so the weak-point step waits.
+		Run("call DataCenter.UpgradeMainHero 1");
+		Run("call ActionController.GainMainCurrency 1000");
+		PlayerLoop.Run(2);
+		Restart();
+		// Hero 1 is hired before the recruit step comes, so the skill step waits.
+		Run("call ActionController.UpgradeHero 1 1");
+		TouchUntil(() => GameSave.GeneralTutorial > 4);
+		PlayerLoop.Run(1);
+		Restart();
+		Run("call DataCenter.UpgradeMainHero 100");
+		Run("call MenuController.SwitchMenu 1");
+		Run("call Cheat.CheatGold");
+		PlayerLoop.Run(2);
+		Assert.Contains(Text("txt_tutorial_text_6"), Screen("TutorialController"));
 	}
 
 	[Fact]
