@@ -1288,9 +1288,9 @@ public class DataCenter : GameSaveObject
                 UpdateMainHeroInfo();
                 break;
             case GameProperty.HeroDamage:
+                UpdateHeroInfo(HeroDic[id]);
                 UpdateTotalHeroDPS();
                 UpdateMainHeroInfo();                
-                UpdateHeroInfo(HeroDic[id]);
                 break;
             case GameProperty.HeroesDamage:
             case GameProperty.AllDamage:

@@ -71,6 +71,7 @@ public class UpgradeTests : GameTest
 		Assert.Equal(7, hero.OwnedSkill.Count);
 		Run("call HeroCell#0.OnFirstClick");
 		Assert.Equal(1, hero.EvolveCount);
+		Assert.Equal(hero.Damage, data.TotalHeroDPS);
 		Assert.Equal(2000, hero.MaxLevel);
 		// Past the old cap, gold for 26 levels buys 26 with the +100 button.
 		int level = hero.Level;
