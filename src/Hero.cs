@@ -145,7 +145,7 @@ public class Hero : BaseHero
         // A geometric series of amount consecutive level prices with ratio 1.075; amount 2 gives
         // BaseUpgradePrice × 2.075.
         price = BaseUpgradePrice * (1 - Math.Pow(1.075, amount)) / -0.07499999999999996;
-        return price * (1f + DataCenter.Instance.ArtifactEffect.UpgradeCostModifier);
+        return price;
     }
 
     public override double GetPriceAtLevel(int targetLevel)
