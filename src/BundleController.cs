@@ -330,9 +330,9 @@ public class BundleController : MonoBehaviour
             if (InGameTimer.RealTime > endDate)
             {
                 Debug.Log("Bundle " + key + " ended");
-                SceneInstance<NoticeController>.Instance.SetStatus(NoticeType.Store, BundleInCountdown.Count > 0);
                 BundleComplete.SafeInvoke(key);
                 BundleInCountdown.Remove(key);
+                SceneInstance<NoticeController>.Instance.SetStatus(NoticeType.Store, BundleInCountdown.Count > 0);
             }
         }
     }
@@ -360,7 +360,6 @@ public class BundleController : MonoBehaviour
             GameObject button = SceneInstance<MainUIController>.Instance.PlaceBundleFloatingButton(key);
             yield return new WaitForSeconds(0.5f);
             SceneInstance<FairyController>.Instance.SendFairy(button);
-            SceneInstance<NoticeController>.Instance.SetStatus(NoticeType.Store, BundleInCountdown.Count > 0);
             // Moving the entry into BundleInCountdown and out of ActiveBundle stops later ticks
             // from scheduling it again.
             if (ActiveBundle.ContainsKey(key) && !BundleInCountdown.ContainsKey(key))
@@ -368,6 +367,7 @@ public class BundleController : MonoBehaviour
                 BundleInCountdown.Add(key, ActiveBundle[key]);
             }
             ActiveBundle.Remove(key);
+            SceneInstance<NoticeController>.Instance.SetStatus(NoticeType.Store, BundleInCountdown.Count > 0);
         }
     }
 }
