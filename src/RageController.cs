@@ -149,6 +149,9 @@ public class RageController : MonoBehaviour
 
     void Start()
     {
+        // Removed first, so handlers that OnEnable already added are not added twice.
+        ActiveEffectController.Instance.HoldForTapTimer.OnCounting -= OnTimerCounting;
+        ActiveEffectController.Instance.HoldForTapTimer.OnTimeIsUp -= OnTimerEnd;
         ActiveEffectController.Instance.HoldForTapTimer.OnCounting += OnTimerCounting;
         ActiveEffectController.Instance.HoldForTapTimer.OnTimeIsUp += OnTimerEnd;
 
