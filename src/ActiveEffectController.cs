@@ -371,7 +371,7 @@ public class ActiveEffectController : GameSaveObject {
                     effectAnimator.SetCallback(()=> {
                         SceneInstance<BattleEffect>.Instance.PointToEffect(data.ExtraEffect, targetPosition);
                     });
-                    var soundName = "Skill" + UnityEngine.Random.Range(4, 5);
+                    var soundName = "Skill" + UnityEngine.Random.Range(4, 6);
                     SoundManager.Instance.Play(soundName);
 
                     StartCoroutine(DelayExecute(data.HitTime, () => {
