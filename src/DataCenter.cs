@@ -33,7 +33,7 @@ public class DataCenter : GameSaveObject
     public override void Reset()
     {
         Destroy(this);
-        instance = new DataCenter();
+        instance = null;
     }
 
     private void OnEnable()
@@ -1288,9 +1288,9 @@ public class DataCenter : GameSaveObject
                 UpdateMainHeroInfo();
                 break;
             case GameProperty.HeroDamage:
+                UpdateHeroInfo(HeroDic[id]);
                 UpdateTotalHeroDPS();
                 UpdateMainHeroInfo();                
-                UpdateHeroInfo(HeroDic[id]);
                 break;
             case GameProperty.HeroesDamage:
             case GameProperty.AllDamage:

@@ -187,6 +187,19 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void ANewWeakPointSetsOffFromWhereItWasPlaced()
+	{
+		GameSave.TotalRound = 29;
+		StartBattle();
+		Random.InitState(3);
+		for (int i = 0; i < 1800 && WeakPointGenerator.Instance.WeakPointCount == 0; i++) PlayerLoop.Tick();
+		Transform point = Live<WeakPointHandler>().transform;
+		Vector3 placed = point.position;
+		PlayerLoop.Tick();
+		Assert.True(Vector3.Distance(placed, point.position) < 0.1f, placed + " to " + point.position);
+	}
+
+	[Fact]
 	public void TapsChargeTheRageAndADrawnThunderStartsAutoTapForItsPeriod()
 	{
 		GameSave.TotalRound = 29;
@@ -247,6 +260,40 @@ public class BattleTests : GameTest
 		// The ad stand-in has no video, so only the free gifts are drawn: a rain of gold, gems or keys.
 		Assert.True(data.MainCurrency > gold || data.PremiumCurrency > gems || data.Relics > keys);
 		Assert.Null(PopupManager.Instance.ActivePopup);
+	}
+
+	[Fact]
+	public void DuringTheTutorialTheFairyTriesAgainEveryThreeSeconds()
+	{
+		GameSave.GeneralTutorial = 3;
+		Load("BattleScene");
+		PlayerLoop.Run(80f);
+		Assert.True(TutorialController.IsTutorial);
+		Assert.False(FairyController.Instance.Fairy.gameObject.activeSelf);
+		Assert.InRange(Field<Timer>(FairyController.Instance, "fairyTimer").RemainTime, 0.1f, 3f);
+	}
+
+	[Fact]
+	public void ACoinRainFallsFromTheTopOfTheScreen()
+	{
+		StartBattle();
+		Run("call ActiveEffectController.CoinRain 750");
+		PlayerLoop.Tick();
+		GiftEffectHandler[] drops = Object.FindObjectsOfType<GiftEffectHandler>();
+		Assert.NotEmpty(drops);
+		Assert.All(drops, drop => Assert.True(Field<Component>(drop, "giftAnimator").transform.position.y > Camera.main.transform.position.y + 3f));
+	}
+
+	[Fact]
+	public void AStageTransitionStartedFromAnEndCallbackRunsItsOwnCallback()
+	{
+		StartBattle();
+		TransitionHandler transition = Live<TransitionHandler>();
+		int ended = 0;
+		transition.StartStageTransitionFadeIn(false, () => transition.StartStageTransitionFadeOut(true, () => ended++));
+		PlayerLoop.Run(2f);
+		Assert.Equal(1, ended);
+		Assert.False(transition.transform.Find("stageTransition").gameObject.activeSelf);
 	}
 
 	[Fact]
