@@ -28,8 +28,6 @@ public class AchievementHandler : GameSaveObject {
     private int  fairyCollectedTimes;
     private Dictionary<int, string> GPGSAchievements = new Dictionary<int, string>();
 
-    private int cachedAchievementId = -1;
-
     /// <summary>
     /// Raised after an achievement level is stored; exceptions from listeners are caught and logged
     /// so they cannot stop the rest of the completion flow.
@@ -50,7 +48,7 @@ public class AchievementHandler : GameSaveObject {
 
     public override void Reset () {
         Destroy (this);
-        Instance = new AchievementHandler ();
+        Instance = null;
     }
 
     void OnEnable () {
@@ -366,16 +364,14 @@ public class AchievementHandler : GameSaveObject {
     {
         try {
             bool isUnlocked = GameSave.GetAchievementAcquired(id);
-            // Nothing is sent once the service has confirmed this id.
+            // Nothing is sent once the service has confirmed this id's last level.
             if (!isUnlocked)
             {
-                Debug.Log("GPGS ACHIEVEMENTS: " + id + "[ " + GPGSAchievements[id] + " ]");
+                AchievementData data = DataCenter.AchievementsList[id];
+                Debug.Log("GPGS ACHIEVEMENTS: " + id + "[ " + data.AndroidID[level] + " ]");
                 if (AppDataManager.IsNetworkReachable && GameSave.GameServiceActive)
                 {
-                    // Only one id is held for the callback, so a second report before the first
-                    // answer redirects that answer to the newer id.
-                    cachedAchievementId = id;
-                    GameAgent.Instance.reportAchievement(GPGSAchievements[id], 1.0, OnReportGPGSAchievement);
+                    GameAgent.Instance.reportAchievement(data.AndroidID[level], 1.0, (code, message) => OnReportGPGSAchievement(id, level, code, message));
                 } else {
                     Debug.Log("No Internet. Setting TryPostAchievement: " + id);
                     // Marked for retry when offline or the service is inactive;
@@ -388,21 +384,22 @@ public class AchievementHandler : GameSaveObject {
         }
     }
 
-    void OnReportGPGSAchievement(GSCode _success, string message)
+    void OnReportGPGSAchievement(int id, int level, GSCode _success, string message)
     {
         if (_success == GSCode.Success)
         {
             Debug.Log("GPGS Achievement Success");
-            GameSave.SetAchievementAcquired(cachedAchievementId, true);
-            if (GameSave.GetTryPostAchievement(cachedAchievementId)) {
-                GameSave.SetTryPostAchievement(cachedAchievementId, false);
+            if (level + 1 >= DataCenter.AchievementsList[id].AndroidID.Count) {
+                GameSave.SetAchievementAcquired(id, true);
+            }
+            if (GameSave.GetTryPostAchievement(id)) {
+                GameSave.SetTryPostAchievement(id, false);
             }
         } else {
-            Debug.Log("Post Failed. Add Achievement Later: " + cachedAchievementId);
+            Debug.Log("Post Failed. Add Achievement Later: " + id);
             // A failed post is marked for retry instead of being dropped.
-            GameSave.SetTryPostAchievement(cachedAchievementId, true);
+            GameSave.SetTryPostAchievement(id, true);
         }
-        cachedAchievementId = -1;
     }
 
     void ReportGPGSLeaderboard()
@@ -446,7 +443,8 @@ public class AchievementHandler : GameSaveObject {
                 for (int achievementNumber = 0; achievementNumber < 17; achievementNumber++) {
                     if (GameSave.GetTryPostAchievement(achievementNumber)) {
                         Debug.Log("Trying Achievement: " + achievementNumber);
-                        ReportGPGSAchievement(achievementNumber, GameSave.GetAchievementLevel(achievementNumber));
+                        // The stored level is the next one; the level owed is the one before it.
+                        ReportGPGSAchievement(achievementNumber, GameSave.GetAchievementLevel(achievementNumber) - 1);
                     }
                 }
             }

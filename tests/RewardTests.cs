@@ -133,8 +133,25 @@ public class RewardTests : GameTest
 		PlayerLoop.Run(0.5f);
 		JObject services = Services;
 		Assert.Equal(100.0, (double)services["achievements"]["ach_1_0"]);
-		// The retry posts the id the achievement holds now, that of its next level (the code's own choice).
-		Assert.Contains(((JObject)services["achievements"]).Properties(), p => p.Name.StartsWith("ach_8_"));
+		// The retry posts the level that was earned, not the next one the achievement holds now.
+		Assert.Equal(100.0, (double)services["achievements"]["ach_8_0"]);
+		Assert.Null(services["achievements"]["ach_8_1"]);
+		Assert.False(GameSave.GetTryPostAchievement(8));
+	}
+
+	[Fact]
+	public void EachLevelIsPostedAndALastLevelOwedFromAnEarlierRunToo()
+	{
+		GameSave.SetAchievementLevel(8, 3);
+		GameSave.SetTryPostAchievement(8, true);
+		BootReturning();
+		Run("call GSController.LoginInWithAction 0");
+		Run("call ActionController.GainMainCurrency 20");
+		Run("call ActionController.GainMainCurrency 200");
+		JObject achievements = (JObject)Services["achievements"];
+		Assert.Equal(100.0, (double)achievements["ach_1_0"]);
+		Assert.Equal(100.0, (double)achievements["ach_1_1"]);
+		Assert.Equal(100.0, (double)achievements["ach_8_2"]);
 		Assert.False(GameSave.GetTryPostAchievement(8));
 	}
 
