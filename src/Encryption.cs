@@ -70,16 +70,19 @@ public class Encryption : SceneInstance<Encryption>
     private void GetNetworkUTCTime()
     {
         int time = -1;
+        TcpClient client = null;
         try
         {
             // Servers are tried in order. The first to connect within timeout is used and the rest
             // are skipped.
             for (int i = 0; i < timeServers.Length; i++)
             { 
-                TcpClient client = new TcpClient();
+                client = new TcpClient();
                 IAsyncResult result = client.BeginConnect(timeServers[i], 13, null, null);
                 
-                bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(timeout));
+                // A refused or unresolved server also completes the attempt, but leaves the client
+                // unconnected.
+                bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(timeout)) && client.Connected;
                 if (success)
                 {
                     StreamReader sr = new StreamReader(client.GetStream());
@@ -108,6 +111,10 @@ public class Encryption : SceneInstance<Encryption>
         }
         finally
         {
+            if (client != null)
+            {
+                client.Close();
+            }
             // Runs whatever happened, so each started request raises exactly one callback.
             if (OnServerTimeRequested != null)
             {
