@@ -17,7 +17,7 @@ public class AnimatingBarHandler : BarHandler
     public override void UpdateContent(string nameKey, string hp, float progress)
     {
         // A rise or a zero snaps both bars at once. Only drops animate.
-        if(progress > currentProgress || progress == 0)
+        if(progress > targetProgress || progress == 0)
         {
             currentProgress = progress;
             delayHpBar.fillAmount = progress;

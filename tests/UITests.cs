@@ -153,6 +153,23 @@ public class UITests : GameTest
 	}
 
 	[Fact]
+	public void TrailingHpBarDrainsAfterADropAndFollowsARiseThatLandsBelowIt()
+	{
+		var bar = new GameObject("hpBar").AddComponent<AnimatingBarHandler>();
+		typeof(BarHandler).GetField("monsterName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(bar, new GameObject("monsterName").AddComponent<CalviNor.TMProLocalize>());
+		var trail = Field<UnityEngine.UI.Image>(bar, "delayHpBar");
+		bar.UpdateContent("txt_enemy_1", "80 HP", 0.8f);
+		bar.UpdateContent("txt_enemy_1", "20 HP", 0.2f);
+		PlayerLoop.Run(0.2f);
+		Assert.InRange(trail.fillAmount, 0.55f, 0.65f);
+		// Healed to 0.4 while the trail is still near 0.6: the trail goes to the main bar, not stays above it.
+		bar.UpdateContent("txt_enemy_1", "40 HP", 0.4f);
+		PlayerLoop.Run(1f);
+		Assert.Equal(0.4f, trail.fillAmount, 3);
+	}
+
+	[Fact]
 	public void EventBusCallsEachListenerUntilItStops()
 	{
 		var got = new List<string>();
