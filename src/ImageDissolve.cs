@@ -28,6 +28,8 @@ public class ImageDissolve : MonoBehaviour
 	void OnDisable ()
 	{
 		imageRenderer.color = to;
+		// The fade's coroutine stops with the object, so a later Play may start again.
+		isPlaying = false;
 	}
 
 	public void Play ()
@@ -43,6 +45,7 @@ public class ImageDissolve : MonoBehaviour
 		// skipped and the colour jumps to `to`.
 		int step = ( int ) ( time / updatePeriod ); 
 		thread = Playing (step, delay);
+		isPlaying = true;
 		StartCoroutine (thread);
 	}
 

@@ -170,6 +170,28 @@ public class UITests : GameTest
 	}
 
 	[Fact]
+	public void ADissolvePlayedAgainMidFadeKeepsToItsOneFade()
+	{
+		var fade = new GameObject("frame").AddComponent<ImageDissolve>();
+		var image = Field<UnityEngine.UI.Image>(fade, "imageRenderer");
+		fade.Set(new Color32(255, 255, 255, 255), new Color32(0, 0, 0, 0));
+		PlayerLoop.Tick();
+		// Faded back, as the share frame closes: from clear to white.
+		fade.SwapColor();
+		int done = 0;
+		fade.callback = () => done++;
+		fade.Play();
+		PlayerLoop.Run(0.1f);
+		fade.Play();
+		PlayerLoop.Run(1f);
+		Assert.Equal(new Color32(255, 255, 255, 255), (Color32)image.color);
+		Assert.Equal(1, done);
+		fade.Play();
+		PlayerLoop.Run(1f);
+		Assert.Equal(new Color32(0, 0, 0, 0), (Color32)image.color);
+	}
+
+	[Fact]
 	public void EventBusCallsEachListenerUntilItStops()
 	{
 		var got = new List<string>();
