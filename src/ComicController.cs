@@ -86,7 +86,7 @@ public class ComicController : MonoBehaviour
             this.startButton.GetComponent<Button>().interactable = true;
         }
         // Only one ShowComic coroutine runs at a time. The field is cleared once the last panel
-        // has been passed.
+        // has been passed, and when the comic starts again.
         if (this.coroutine != null)
             return;
         this.coroutine = this.ShowComic();
@@ -112,8 +112,10 @@ public class ComicController : MonoBehaviour
 
     public void SkipComic()
     {
-        // The skip button is disabled at once so repeated presses cannot queue a second
-        // SkipComicIE.
+        // The skip button is disabled at once so repeated presses, or Escape, cannot queue a
+        // second SkipComicIE.
+        if (!this.skipButton.GetComponent<Button>().interactable)
+            return;
         this.skipButton.GetComponent<Button>().interactable = false;
         if (GameSave.IsNewGame)
             GameAnalyticsManager.Instance.LogDesignEvent("GameFlow:Comic:Skip", -1f);
@@ -178,6 +180,10 @@ public class ComicController : MonoBehaviour
         this.index = 0;
         this.startComic = false;
         this.skipComic = false;
+        // A skip that hid the comic mid-way stopped ShowComic without clearing the field.
+        if (this.coroutine != null)
+            this.StopCoroutine(this.coroutine);
+        this.coroutine = null;
         using (List<ComicComponent>.Enumerator enumerator = this.ImageList.GetEnumerator())
         {
             while (enumerator.MoveNext())

@@ -213,6 +213,28 @@ public class TutorialTests : GameTest
 		PlayerLoop.Run(1);
 		Assert.False(Resources.FindObjectsOfTypeAll<ComicController>().Single(c => c.gameObject.scene.name != null).gameObject.activeSelf);
 		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		// Watched again after that skip mid-way: the panels come up on their own again.
+		Run("call SettingMenu.ShowStory");
+		PlayerLoop.Run(4);
+		Assert.Contains("Panel2", Screen("ComicController"));
+	}
+
+	[Fact]
+	public void EscapePressedTwiceSkipsTheComicOnce()
+	{
+		GameAnalyticsSDK.GameAnalytics.Events.Clear();
+		Load("InitScene");
+		PlayerLoop.Run(27);
+		for (int i = 0; i < 2; i++)
+		{
+			Input.keysHeld.Add(KeyCode.Escape);
+			PlayerLoop.Tick();
+			Input.keysHeld.Remove(KeyCode.Escape);
+			PlayerLoop.Tick();
+		}
+		PlayerLoop.Run(5);
+		Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Single(GameAnalyticsSDK.GameAnalytics.Events, "Design:GameFlow:Comic:Skip");
 	}
 
 	[Fact]
