@@ -66,7 +66,7 @@ public abstract class CountDownText : MonoBehaviour
     public virtual void SetCountDown(DateTime target, MethodVoid callback, string idleMessage, string noInternetMessage)
     {
         this.noInternetMessage = noInternetMessage;
-        SetCountDown(target, callback, noInternetMessage);
+        SetCountDown(target, callback, idleMessage);
     }
 
     /// <summary>

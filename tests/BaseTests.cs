@@ -47,6 +47,10 @@ public class BaseTests : GameTest
         label.TimeUpdate();
         Assert.Equal("0d 00:00:00", Field<TextMeshProUGUI>(label, "countdownText").text);
         Assert.Equal(1, ended);
+        // With a no-internet message beside it, the idle message is still the one shown at the end.
+        label.SetCountDown(InGameTimer.RealTime.AddSeconds(-1), () => ended++, "Ready", "No internet");
+        label.TimeUpdate();
+        Assert.Equal("Ready", Field<TextMeshProUGUI>(label, "countdownText").text);
     }
 
     [Fact]
