@@ -55,7 +55,7 @@ public class IAPCell : ShopCell
 
     protected override void SetDefaultDescription()
     {
-        var text = Language.Get(data.Description, "Shop");
+        var text = string.Format(Language.Get(data.Description, "Shop"), data.Value);
 
         // Splits on '+'. Example: "500 Gems+50 Bonus" shows "500 Gems" and "+50 Bonus". Any text
         // after a second '+' is dropped.
@@ -64,6 +64,7 @@ public class IAPCell : ShopCell
 
         if (texts.Length > 1)
         {
+            bottomTitleGO.SetActive(true);
             bottomTitleText.text = $"+{texts[1]}";
         }
         else

@@ -48,6 +48,19 @@ public class StoreTests : GameTest
 		Run("call MenuSwitcher.Switch 1");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("ShopIAP/tableViewScript/IAPCell(Clone)/title: Gem Pack 1", Run("show ShopTableView"));
+		Assert.Contains("IAPCell(Clone)/description: 100 Gems", Run("show ShopTableView"));
+		// A pack whose text gives a bonus after '+' shows it under its row, on the row that showed the plain pack.
+		ShopItemData pack = DataCenter.ShopItemDic[40];
+		string text = pack.Description;
+		try
+		{
+			pack.Description = "{0} Gems+50 Bonus";
+			Run("call ShopTableView.UpdateInformations");
+			IAPCell row = UnityEngine.Object.FindObjectsOfType<IAPCell>().Single(c => Commands.Show(c).Contains("title: Gem Pack 1"));
+			Assert.True(Field<GameObject>(row, "bottomTitleGO").activeSelf);
+			Assert.Equal("+50 Bonus", Field<Text>(row, "bottomTitleText").text);
+		}
+		finally { pack.Description = text; }
 		Run("call MenuController.SwitchToShopEffect");
 		PlayerLoop.Run(0.5f);
 		Assert.Contains("ShopEffect/tableViewScript/ShopCell(Clone)/title: Coin Rain", Run("show ShopTableView"));
