@@ -161,8 +161,7 @@ public class HeroCell : GameTableViewCell
     {
         for(int i = 21; i < GameSetting.MaxHeroCount; i++)
         {
-            data = DataCenter.Instance.HeroDic[i];
-            if (data.IsAvaliable)
+            if (heroId == i && data.IsAvaliable)
             {
                 description.text = $"{SystemExtensions.ToDecimalDisplay(data.Damage)}";
             }

@@ -70,14 +70,14 @@ public class HeroPopup : SimplePopup
 		{
 			Vector2 size = popupFrame.GetSize();
 			// The frame is 500 units shorter for ids above 20; growing back only when the previous
-			// id was above 20 keeps the two states balanced.
+			// id was above 20, and shrinking only when it was not, keeps the two states balanced.
 			if (newId <= 20)
 			{
 				if (id > 20) size += Vector2.up * 500;
 			}
 			else
 			{
-				size -= Vector2.up * 500;
+				if (id <= 20) size -= Vector2.up * 500;
 			}
 			popupFrame.SetSize(size);
 
