@@ -648,6 +648,8 @@ public class MainUIController : SceneInstance<MainUIController>
                     GameObject prefab = ReuseableObjectManager.Instantiate("Prefab/GestureInfo", SceneInstance<FairyEffectTimerHandler>.Instance.GestureBarContainer);
                     prefab.transform.position = GestureTargetPosition;
                     gestureEffectInfo = prefab.GetComponent<GestureInfo>();
+                    // The arrival callback acts on this info, even if a newer one is spawned meanwhile.
+                    GestureInfo info = gestureEffectInfo;
                     gestureEffectInfo.Reset(shape);
                     gestureEffectInfo.SetEffectActive(true);
                     PointToPointAnimator pointToPointAnimator = prefab.GetComponent<PointToPointAnimator>();
@@ -656,12 +658,12 @@ public class MainUIController : SceneInstance<MainUIController>
                         pointToPointAnimator = prefab.AddComponent<PointToPointAnimator>();
                     }
                     pointToPointAnimator.SetCallback(() => {
-                        gestureEffectInfo.PlayAnimator();
+                        info.PlayAnimator();
                         // On arrival the info snaps to the anchor inside the gesture bar
                         // container, replacing the world position used during the flight.
-                        gestureEffectInfo.gameObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                        info.gameObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                         StartCoroutine(DelayAnimation(0.4f, () => {
-                            gestureEffectInfo.SetEffectActive(false);
+                            info.SetEffectActive(false);
                         }));
                     });
                     pointToPointAnimator.Play(GestureTargetPosition, SceneInstance<FairyEffectTimerHandler>.Instance.GestureBarContainer.position, 0.8f, PointToPointAnimator.PathType.RandomCurve);
