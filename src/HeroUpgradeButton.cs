@@ -41,6 +41,12 @@ public class HeroUpgradeButton : MultiButton
 
             if (isEnd)
             {
+                // A step past the cap is the cap again, so the next tag gets this level and price.
+                if (i + 1 < buttonSize)
+                {
+                    level[i + 1] = level[i];
+                    price[i + 1] = price[i];
+                }
                 return i + 1;
             }
         }
@@ -60,8 +66,8 @@ public class HeroUpgradeButton : MultiButton
             buttons[i].SetApparenceActive(false);
         }
 
-        // Tags start at index 1 and also label the first rejected step, whose level and price were
-        // already filled in.
+        // Tags start at index 1 and also label the first rejected step (or the step past the cap),
+        // whose level and price were already filled in.
         for (int i = 1; i < activeButton + 1 && i < buttons.Length; ++i)
         {
             priceTags[i].text = $"+{level[i]}\n{price[i].ToDecimalDisplay()}";
