@@ -31,9 +31,9 @@ public class CountDownTMPro : CountDownText
                 }
                 else
                 {
-                    var remind = target - InGameTimer.RealTime;
-                    SetText(((int)remind.TotalSeconds).ToCountdownCleanFormat());
-                    OnUpdate(remind.TotalSeconds);
+                    var remaining = target - InGameTimer.RealTime;
+                    SetText(((int)remaining.TotalSeconds).ToCountdownCleanFormat());
+                    OnUpdate(remaining.TotalSeconds);
                 }
             }
             break;
@@ -46,9 +46,9 @@ public class CountDownTMPro : CountDownText
                 }
                 else
                 {
-                    var remind = target - InGameTimer.RealTime;
-                    SetText(((int)remind.TotalSeconds).ToCountdownSimpleFormat());
-                    OnUpdate(remind.TotalSeconds);
+                    var remaining = target - InGameTimer.RealTime;
+                    SetText(((int)remaining.TotalSeconds).ToCountdownSimpleFormat());
+                    OnUpdate(remaining.TotalSeconds);
                 }
             }
             break;
@@ -61,9 +61,9 @@ public class CountDownTMPro : CountDownText
                 }
                 else
                 {
-                    var remind = target - InGameTimer.RealTime;
-                    SetText( ((int)remind.TotalSeconds).ToCountdownWithoutDayFormat() );
-                    OnUpdate(remind.TotalSeconds);
+                    var remaining = target - InGameTimer.RealTime;
+                    SetText( ((int)remaining.TotalSeconds).ToCountdownWithoutDayFormat() );
+                    OnUpdate(remaining.TotalSeconds);
                 } 
             }
             break;
@@ -76,11 +76,11 @@ public class CountDownTMPro : CountDownText
                 }
                 else
                 {
-                    var remind = target - InGameTimer.RealTime;
+                    var remaining = target - InGameTimer.RealTime;
                     // Minutes are not wrapped into hours. Example: 3725 s shows as "62:05".
-                    int totalSecs = (int)remind.TotalSeconds;
+                    int totalSecs = (int)remaining.TotalSeconds;
                     SetText(string.Format("{0:00}:{1:00}", totalSecs/60, totalSecs%60));
-                    OnUpdate(remind.TotalSeconds);
+                    OnUpdate(remaining.TotalSeconds);
                 }
             }
             break;

@@ -96,10 +96,10 @@ public abstract class CountDownText : MonoBehaviour
         }
         else
         {
-            var remind = target - InGameTimer.RealTime;
+            var remaining = target - InGameTimer.RealTime;
             // Whole seconds are truncated. Example: 90.9 s left shows as 90 seconds.
-            SetText(((int)remind.TotalSeconds).ToTimeFormat());
-            OnUpdate(remind.TotalSeconds);
+            SetText(((int)remaining.TotalSeconds).ToTimeFormat());
+            OnUpdate(remaining.TotalSeconds);
         }
     }
 
@@ -122,7 +122,7 @@ public abstract class CountDownText : MonoBehaviour
     /// <summary>
     /// it is called on every frame while updating the count down
     /// </summary>
-    /// <param name="totalSeconds">time remind</param>
+    /// <param name="totalSeconds">time remaining</param>
     public virtual void OnUpdate(double totalSeconds)
     {
         if (onUpdateCallback != null)
