@@ -86,11 +86,11 @@ public class MenuController : MonoBehaviour
     {
         if (currentMenu == MenuContent.Skill && previousMenu == MenuContent.Hiden)
         {
-            SwitchMenu(0);
+            SwitchMenu((int)MenuContent.MainHero);
         }
         else if (currentMenu != MenuContent.Skill)
         {
-            SwitchMenu(5);
+            SwitchMenu((int)MenuContent.Hiden);
         }
         else
         {
@@ -103,7 +103,7 @@ public class MenuController : MonoBehaviour
         // Clicking the already open menu switches to index 5 instead.
         if ((int)currentMenu == menuIndex)
         {
-            SwitchMenu(5);
+            SwitchMenu((int)MenuContent.Hiden);
         }
         else
         {

@@ -44,7 +44,7 @@ public class SettingPopup : SimplePopup
     private void OnDisable()
     {
         // Resets to the main page on hide, so the popup always reopens on it.
-        SwitchPage(0);
+        SwitchPage((int)SettingPage.MainPage);
 
         Localization.LocalizeUpdate -= OnLocalize;
     }
@@ -55,8 +55,8 @@ public class SettingPopup : SimplePopup
     /// </summary>
     public void SwitchPage(int pageIndex)
     {
-        int i = (int)currentPage;
-        if (i != pageIndex)
+        int currentIndex = (int)currentPage;
+        if (currentIndex != pageIndex)
         {
             // An inactive page is activated first so its fade-in plays on a visible object.
             if (!settingPages[pageIndex].gameObject.activeSelf)
@@ -65,7 +65,7 @@ public class SettingPopup : SimplePopup
             }
 
             settingPages[pageIndex].FadeIn();
-            settingPages[i].FadeOut();
+            settingPages[currentIndex].FadeOut();
 
             currentPage = (SettingPage)pageIndex;
         }
@@ -91,7 +91,7 @@ public class SettingPopup : SimplePopup
         }
         else
         {
-            SwitchPage(0);
+            SwitchPage((int)SettingPage.MainPage);
         }
     }
 
