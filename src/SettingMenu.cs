@@ -290,15 +290,15 @@ public class SettingMenu : MonoBehaviour
         SoundManager.Instance.Play(SoundKey.UIButtonClick.ToString(), false);
         // Also finds inactive controllers, so a comic already made but hidden is reused and
         // reactivated; the loaded prefab asset, which is in no scene, is left out.
-        ComicController[] controlers = System.Array.FindAll(Resources.FindObjectsOfTypeAll<ComicController>(), c => c.gameObject.scene.name != null);
-        if (controlers.Length == 0)
+        ComicController[] controllers = System.Array.FindAll(Resources.FindObjectsOfTypeAll<ComicController>(), c => c.gameObject.scene.name != null);
+        if (controllers.Length == 0)
         {
             GameObject controllerPrefab = Resources.Load<GameObject>("Prefab/ComicController");
             if (controllerPrefab != null)
             {
                 // Expects an object named TopCanvas in the scene to parent the new comic.
-                GameObject controllerGo = GameObject.Find("TopCanvas");
-                GameObject go = Instantiate(controllerPrefab, controllerGo.transform);
+                GameObject topCanvas = GameObject.Find("TopCanvas");
+                GameObject go = Instantiate(controllerPrefab, topCanvas.transform);
                 // Last sibling so the comic draws above the rest of the canvas.
                 go.transform.SetAsLastSibling();
                 ComicController controller = go.GetComponent<ComicController>();
@@ -310,9 +310,9 @@ public class SettingMenu : MonoBehaviour
                 Debug.Log("Unable to find prefab ComicController");
             }
         }
-        else if (controlers.Length > 0)
+        else if (controllers.Length > 0)
         {
-            var controller = controlers[0];
+            var controller = controllers[0];
             controller.gameObject.SetActive(true);
             controller.StartComic(false);
         }
