@@ -83,7 +83,7 @@ public class MainUIController : SceneInstance<MainUIController>
 
     #region Battle
     bool canPlayMonsterSound = true;
-    List<string> monsterSound0 = new List<string>() { "txt_enemy_6", "txt_enemy_6"};
+    List<string> femaleMonsterNames = new List<string>() { "txt_enemy_6", "txt_enemy_6"};
     string enemyName;
 
     BarHandler currentHPBar;
@@ -102,8 +102,8 @@ public class MainUIController : SceneInstance<MainUIController>
         // "MonsterHit0".."MonsterHit4" must exist. With 5 sounds the result is uniform because 100
         // divides evenly; with 3 sounds suffix 0 comes up 34 times in 100 and the others 33.
         // numSounds of zero throws a divide-by-zero.
-        var rng = UnityEngine.Random.Range(0, 100)%numSounds;
-        SoundManager.Instance.Play(soundName + rng, false);
+        var suffix = UnityEngine.Random.Range(0, 100)%numSounds;
+        SoundManager.Instance.Play(soundName + suffix, false);
     }
 
     // play sound when monster is still with delay
@@ -331,8 +331,7 @@ public class MainUIController : SceneInstance<MainUIController>
         {
             // The button is created lazily on first availability and only toggled afterwards, so
             // there is at most one daily reward button.
-            GameObject clone = (Resources.Load("Prefab/RewardButtons/DailyRewardButton") as GameObject).ToInstantiate(rewardButtonGroup.transform) as GameObject;
-            dailyRewardButton = clone;
+            dailyRewardButton = (Resources.Load("Prefab/RewardButtons/DailyRewardButton") as GameObject).ToInstantiate(rewardButtonGroup.transform);
             dailyRewardButton.transform.SetParent(rewardButtonGroup.transform, false);
             Button button = dailyRewardButton.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
@@ -363,11 +362,10 @@ public class MainUIController : SceneInstance<MainUIController>
 		// The hero mesh stays hidden while the birth effect flies to it. It is shown again 0.45 s
 		// after arrival, when the effect object is also deactivated and returned for reuse.
 		heroRenderer.enabled = false;
-		GameObject effectPrefab = ReuseableObjectManager.Instantiate("Prefab/Effect/hero_born", Vector3.zero, Quaternion.identity);
-		effectPrefab.transform.SetParent(transform);
-        var moveTarget = position;
-        effectPrefab.transform.position = moveTarget;
-		PointToPointAnimator pointToPointAnimator = effectPrefab.GetComponent<PointToPointAnimator>();
+		GameObject bornEffect = ReuseableObjectManager.Instantiate("Prefab/Effect/hero_born", Vector3.zero, Quaternion.identity);
+		bornEffect.transform.SetParent(transform);
+        bornEffect.transform.position = position;
+		PointToPointAnimator pointToPointAnimator = bornEffect.GetComponent<PointToPointAnimator>();
 		pointToPointAnimator.SetCallback(() => {
 			UpgradeEffect(id);
 			// This is an exact float comparison. The power-up effect only plays when the modifier
@@ -378,12 +376,12 @@ public class MainUIController : SceneInstance<MainUIController>
 			}
 			StartCoroutine(DelayAnimation(0.45f, () => {
 				heroRenderer.enabled = true;
-				effectPrefab.SetActive(false);
+				bornEffect.SetActive(false);
 			}));
 		});
 		// This flies from the given position to the hero over 0.8 s. The callback above fires on
 		// arrival, so the level-up effect appears where the hero is.
-		pointToPointAnimator.Play(moveTarget, heroRenderer.transform.position, 0.8f, PointToPointAnimator.PathType.RandomCurve);
+		pointToPointAnimator.Play(position, heroRenderer.transform.position, 0.8f, PointToPointAnimator.PathType.RandomCurve);
     }
 
 	IEnumerator DelayAnimation(float time, CalviNor.MethodVoid callback) {
@@ -393,38 +391,38 @@ public class MainUIController : SceneInstance<MainUIController>
 
     public void UpgradeEffect(int heroId)
     {
-        GameObject effectTest = ReuseableObjectManager.Instantiate("Prefab/Effect/Lvup_Effect", Vector3.zero, Quaternion.identity);
-        effectTest.transform.SetParent(SceneInstance<BattleEffect>.Instance.transform);
-        effectTest.transform.localScale = Vector3.one;
+        GameObject effect = ReuseableObjectManager.Instantiate("Prefab/Effect/Lvup_Effect", Vector3.zero, Quaternion.identity);
+        effect.transform.SetParent(SceneInstance<BattleEffect>.Instance.transform);
+        effect.transform.localScale = Vector3.one;
         // Hero id 0 is the main hero, whose position comes from Vellafen rather than from HeroDic.
         if (heroId == 0)
         {
-            effectTest.transform.position = DataCenter.Instance.Vellafen.Position;
+            effect.transform.position = DataCenter.Instance.Vellafen.Position;
         }
         else
         {
-            effectTest.transform.position = DataCenter.Instance.HeroDic[heroId].Position;
+            effect.transform.position = DataCenter.Instance.HeroDic[heroId].Position;
         }
     }
 
     protected List<GameObject> powerupEffectList = new List<GameObject>();
     public void PowerUpEffect(int heroId)
     {
-        GameObject effectTest = ReuseableObjectManager.Instantiate("Prefab/Effect/DPSup_Effect", Vector3.zero, Quaternion.identity);
-        effectTest.transform.SetParent(SceneInstance<BattleEffect>.Instance.transform);
-        effectTest.transform.localScale = Vector3.one;
+        GameObject effect = ReuseableObjectManager.Instantiate("Prefab/Effect/DPSup_Effect", Vector3.zero, Quaternion.identity);
+        effect.transform.SetParent(SceneInstance<BattleEffect>.Instance.transform);
+        effect.transform.localScale = Vector3.one;
         if (heroId == 0)
         {
-            effectTest.transform.position = DataCenter.Instance.Vellafen.Position;
+            effect.transform.position = DataCenter.Instance.Vellafen.Position;
         }
         else
         {
-            effectTest.transform.position = DataCenter.Instance.HeroDic[heroId].Position;
+            effect.transform.position = DataCenter.Instance.HeroDic[heroId].Position;
         }
 
         // Kept so PowerUpEnd can deactivate every power-up effect started since the last call. The
         // list is cleared there, so each effect is switched off only once.
-        powerupEffectList.Add(effectTest);
+        powerupEffectList.Add(effect);
     }
 
     public void PowerUpEnd()
@@ -542,9 +540,9 @@ public class MainUIController : SceneInstance<MainUIController>
             enemyName = DataCenter.Instance.CurrentEnemy.Name;
             if (canPlayMonsterSound)
             {
-                // Enemies named in monsterSound0 get the female cry set. All other enemies get the
+                // Enemies named in femaleMonsterNames get the female cry set. All other enemies get the
                 // male hit set.
-                if (!monsterSound0.Contains(enemyName))
+                if (!femaleMonsterNames.Contains(enemyName))
                 {
                     StartCoroutine(PlayMonsterSound(false));
                 } 
@@ -645,17 +643,17 @@ public class MainUIController : SceneInstance<MainUIController>
                         gestureEffectInfo.FadeOut();
                     }
 
-                    GameObject prefab = ReuseableObjectManager.Instantiate("Prefab/GestureInfo", SceneInstance<FairyEffectTimerHandler>.Instance.GestureBarContainer);
-                    prefab.transform.position = GestureTargetPosition;
-                    gestureEffectInfo = prefab.GetComponent<GestureInfo>();
+                    GameObject infoObject = ReuseableObjectManager.Instantiate("Prefab/GestureInfo", SceneInstance<FairyEffectTimerHandler>.Instance.GestureBarContainer);
+                    infoObject.transform.position = GestureTargetPosition;
+                    gestureEffectInfo = infoObject.GetComponent<GestureInfo>();
                     // The arrival callback acts on this info, even if a newer one is spawned meanwhile.
                     GestureInfo info = gestureEffectInfo;
                     gestureEffectInfo.Reset(shape);
                     gestureEffectInfo.SetEffectActive(true);
-                    PointToPointAnimator pointToPointAnimator = prefab.GetComponent<PointToPointAnimator>();
+                    PointToPointAnimator pointToPointAnimator = infoObject.GetComponent<PointToPointAnimator>();
                     if (pointToPointAnimator == null)
                     {
-                        pointToPointAnimator = prefab.AddComponent<PointToPointAnimator>();
+                        pointToPointAnimator = infoObject.AddComponent<PointToPointAnimator>();
                     }
                     pointToPointAnimator.SetCallback(() => {
                         info.PlayAnimator();
@@ -713,8 +711,7 @@ public class MainUIController : SceneInstance<MainUIController>
 
         if (offlineGoldButton == null)
         {
-            GameObject clone = (Resources.Load("Prefab/RewardButtons/OfflineBonus") as GameObject).ToInstantiate(rewardButtonGroup.transform) as GameObject;
-            offlineGoldButton = clone;
+            offlineGoldButton = (Resources.Load("Prefab/RewardButtons/OfflineBonus") as GameObject).ToInstantiate(rewardButtonGroup.transform);
             offlineGoldButton.transform.SetParent(rewardButtonGroup.transform, false);
             Button button = offlineGoldButton.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
@@ -846,9 +843,9 @@ public class MainUIController : SceneInstance<MainUIController>
         if(leaveBattleButton.gameObject.activeSelf)
         {
     
-            GameObject go = (Resources.Load("Tutorial/Indicator") as GameObject).ToInstantiate(transform) as GameObject;
-			go.transform.position = leaveBattleButton.transform.position;
-			go.transform.localEulerAngles = new Vector3(0, 0, 90);
+            GameObject indicator = (Resources.Load("Tutorial/Indicator") as GameObject).ToInstantiate(transform);
+			indicator.transform.position = leaveBattleButton.transform.position;
+			indicator.transform.localEulerAngles = new Vector3(0, 0, 90);
 
 
 			int loop = 3;
@@ -860,7 +857,7 @@ public class MainUIController : SceneInstance<MainUIController>
 				loop--;
 			}
 
-			Destroy(go);
+			Destroy(indicator);
         }
     }
 
@@ -877,8 +874,7 @@ public class MainUIController : SceneInstance<MainUIController>
         
         if (weaponUpgradeButton == null)
         {
-            GameObject clone = (Resources.Load("Prefab/RewardButtons/WeaponUpgrade") as GameObject).ToInstantiate(rewardButtonGroup.transform) as GameObject;
-            weaponUpgradeButton = clone;
+            weaponUpgradeButton = (Resources.Load("Prefab/RewardButtons/WeaponUpgrade") as GameObject).ToInstantiate(rewardButtonGroup.transform);
             weaponUpgradeButton.transform.SetParent(rewardButtonGroup.transform, false);
             Button button = weaponUpgradeButton.GetComponent<Button>();
             button.onClick.RemoveAllListeners();
@@ -931,7 +927,7 @@ public class MainUIController : SceneInstance<MainUIController>
         // gets at most one floating button. When one already exists, the method returns null.
         if(!CheckBundleFloatingButton(bundleId))
         {
-            clone = (Resources.Load("Prefab/RewardButtons/BundleFloatingButton") as GameObject).ToInstantiate(rewardButtonGroup.transform) as GameObject;
+            clone = (Resources.Load("Prefab/RewardButtons/BundleFloatingButton") as GameObject).ToInstantiate(rewardButtonGroup.transform);
             clone.GetComponent<BundleFloatingButton>().Initiate(bundleId);
         }
         return clone;
@@ -942,7 +938,7 @@ public class MainUIController : SceneInstance<MainUIController>
         GameObject clone = null;
         if(!CheckBundleFloatingButton(bundleId))
         {
-            clone = (Resources.Load("Prefab/RewardButtons/BundleFloatingButton") as GameObject).ToInstantiate(rewardButtonGroup.transform) as GameObject;
+            clone = (Resources.Load("Prefab/RewardButtons/BundleFloatingButton") as GameObject).ToInstantiate(rewardButtonGroup.transform);
             clone.GetComponent<BundleFloatingButton>().Initiate(bundleId);
             // Same as ShowBundleFloatingButton, but the images are hidden after Initiate.
             clone.GetComponent<BundleFloatingButton>().HideImages();
@@ -972,7 +968,7 @@ public class MainUIController : SceneInstance<MainUIController>
     {
         if(!CheckBundleFloatingButton(bundleId))
         {
-            GameObject clone = (Resources.Load("Prefab/RewardButtons/BundleFloatingButton") as GameObject).ToInstantiate(rewardButtonGroup.transform) as GameObject;
+            GameObject clone = (Resources.Load("Prefab/RewardButtons/BundleFloatingButton") as GameObject).ToInstantiate(rewardButtonGroup.transform);
             BundleFloatingButton button = clone.GetComponent<BundleFloatingButton>();
             // Here HideImages runs before Initiate, the reverse of PlaceBundleFloatingButton. This
             // order matters if Initiate sets the images.
@@ -993,15 +989,15 @@ public class MainUIController : SceneInstance<MainUIController>
 				multiplierEffectInfo.FadeOut();
 			}
 
-			GameObject prefab = ReuseableObjectManager.Instantiate("Prefab/StoreMultiplierInfo", SceneInstance<FairyEffectTimerHandler>.Instance.StoreBarContainer);
-			prefab.transform.position = MultiplierTargetPosition;
-			multiplierEffectInfo = prefab.GetComponent<StoreMultiplierInfo>();
+			GameObject infoObject = ReuseableObjectManager.Instantiate("Prefab/StoreMultiplierInfo", SceneInstance<FairyEffectTimerHandler>.Instance.StoreBarContainer);
+			infoObject.transform.position = MultiplierTargetPosition;
+			multiplierEffectInfo = infoObject.GetComponent<StoreMultiplierInfo>();
 			multiplierEffectInfo.Reset(StoreMultiplierInfo.StoreMultiplierType.DPS);
 			multiplierEffectInfo.SetEffectActive(true);
-			PointToPointAnimator pointToPointAnimator = prefab.GetComponent<PointToPointAnimator>();
+			PointToPointAnimator pointToPointAnimator = infoObject.GetComponent<PointToPointAnimator>();
 			if (pointToPointAnimator == null)
 			{
-				pointToPointAnimator = prefab.AddComponent<PointToPointAnimator>();
+				pointToPointAnimator = infoObject.AddComponent<PointToPointAnimator>();
 			}
 			pointToPointAnimator.SetCallback(() => {
 				multiplierEffectInfo.PlayAnimator();
