@@ -43,15 +43,15 @@ public class FloatInEffect : MonoBehaviour
     /// The world position this effect is located.
     /// MT243 Floating Text offset from enemy location
     /// </summary>
-    private Vector3 temFrom, temTo;
+    private Vector3 startPosition, endPosition;
 
     public void Play(string text, Vector3 from, Vector3 to, int fontSize)
     {
         textBox.text = text;
         textBox.fontSize = fontSize;
         count = 0;
-        temFrom = from;
-        temTo = to;
+        startPosition = from;
+        endPosition = to;
         // The text colour is captured so that Update overwrites only its alpha.
         cachedColor = textBox.color;
     }
@@ -65,8 +65,8 @@ public class FloatInEffect : MonoBehaviour
         // The same horizontal jitter is added to both ends, so the text moves parallel to the
         // Inspector path.
         var random = new Vector3(UnityEngine.Random.Range(-leftRandom, rightRandom), 0);
-        temFrom = fromPosition + random;
-        temTo = toPosition + random;
+        startPosition = fromPosition + random;
+        endPosition = toPosition + random;
         cachedColor = textBox.color;
     }
 
@@ -75,9 +75,9 @@ public class FloatInEffect : MonoBehaviour
         textBox.text = text;
         textBox.fontSize = (isLarger ? 40 : 30) + Localization.instance.CurrentFontSizeOffset;
         count = 0;
-        temFrom = worldPosition;
+        startPosition = worldPosition;
         // Keeps the Inspector's travel vector but starts it from worldPosition.
-        temTo = temFrom + (toPosition - fromPosition);
+        endPosition = startPosition + (toPosition - fromPosition);
         cachedColor = textBox.color;
     }
 
@@ -97,7 +97,7 @@ public class FloatInEffect : MonoBehaviour
             // and alpha is curve(0.25).
             progress = count / duration;
 
-            transform.position = Vector3.Lerp(temFrom, temTo, progress);
+            transform.position = Vector3.Lerp(startPosition, endPosition, progress);
             cachedColor.a = curve.Evaluate(progress);
             textBox.color = cachedColor;
 

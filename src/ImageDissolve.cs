@@ -16,7 +16,7 @@ public class ImageDissolve : MonoBehaviour
     [SerializeField] private Image imageRenderer;
     public CalviNor.MethodVoid callback;
 
-	private IEnumerator thread;
+	private IEnumerator fadeRoutine;
 	private bool isPlaying = false;
 	private bool isSwapColor = false;
 
@@ -44,9 +44,9 @@ public class ImageDissolve : MonoBehaviour
 		// Truncated toward zero. A time shorter than updatePeriod gives 0 steps, so the loop is
 		// skipped and the colour jumps to `to`.
 		int step = ( int ) ( time / updatePeriod ); 
-		thread = Playing (step, delay);
+		fadeRoutine = Playing (step, delay);
 		isPlaying = true;
-		StartCoroutine (thread);
+		StartCoroutine (fadeRoutine);
 	}
 
 	public void Set ( Color32 from, Color32 to, float time = -1 )

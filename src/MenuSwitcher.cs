@@ -30,9 +30,9 @@ public class MenuSwitcher : MonoBehaviour
     /// <summary>
     /// Has an effect only before Start runs, or on a later Start when fadeInOnStart is set.
     /// </summary>
-    public void SetDefaultIndex(int i)
+    public void SetDefaultIndex(int index)
     {
-        defaultIndex = i;
+        defaultIndex = index;
     }
 
     /// <summary>

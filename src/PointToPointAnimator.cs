@@ -33,7 +33,7 @@ public class PointToPointAnimator : AnimatingUpdater
     protected float count;
 
     //Gravity Var
-    private float a;
+    private float acceleration;
 
     //Curve Var
     private float amp;
@@ -86,9 +86,9 @@ public class PointToPointAnimator : AnimatingUpdater
         switch (path)
         {
             case PathType.Gravity:
-                // Chosen so that 0.5 * a * duration^2 equals the height change and the arc lands
-                // exactly on toPosition.y. With a rise of 2 over a duration of 1, a = 4.
-                a = 2.0f * (toPosition.y - fromPosition.y) / (Mathf.Pow(duration, 2.0f));
+                // Chosen so that 0.5 * acceleration * duration^2 equals the height change and the arc lands
+                // exactly on toPosition.y. With a rise of 2 over a duration of 1, acceleration = 4.
+                acceleration = 2.0f * (toPosition.y - fromPosition.y) / (Mathf.Pow(duration, 2.0f));
                 formular = GravityFormular;
                 break;
             case PathType.StraightLine:
@@ -135,7 +135,7 @@ public class PointToPointAnimator : AnimatingUpdater
         returnVal.x = Mathf.Lerp(fromPosition.x, toPosition.x, count / duration);
         // The vertical offset grows with the square of time, while x moves linearly and z stays at
         // fromPosition.z.
-        returnVal.y += 0.5f * a * Mathf.Pow(count, 2.0f);
+        returnVal.y += 0.5f * acceleration * Mathf.Pow(count, 2.0f);
         return returnVal;
     }
 

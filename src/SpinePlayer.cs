@@ -58,11 +58,11 @@ public class SpinePlayer : MonoBehaviour
 			yield return new WaitForSeconds (delayStart);
 			for (int i = 0; i < animationArray.Count; i++)
 			{
-				string aName = animationArray [i];
-				SAnimation.state.SetAnimation (0, aName, false);
+				string animationName = animationArray [i];
+				SAnimation.state.SetAnimation (0, animationName, false);
 				// Waits for the animation's own duration taken from the skeleton data. Every name
 				// must exist there.
-				yield return new WaitForSeconds (SAnimation.skeletonDataAsset.GetSkeletonData (true).FindAnimation (aName).Duration);  	
+				yield return new WaitForSeconds (SAnimation.skeletonDataAsset.GetSkeletonData (true).FindAnimation (animationName).Duration);  	
 				yield return new WaitForSeconds (durationBetweenAnimation);
 			}
 			// isLoop is checked only after a full pass, so clearing it stops the sequence at the
@@ -75,20 +75,20 @@ public class SpinePlayer : MonoBehaviour
 	}
 	
 	
-	public void AddAnimation (string s)
+	public void AddAnimation (string animationName)
 	{
-		animationArray.Add (s);
+		animationArray.Add (animationName);
 	}
 	public string[] GetAnimation ()
 	{
 		// Lists the names of every animation in the skeleton data, not just those in
 		// animationArray.
 		Spine.Animation[] animations = SAnimation.skeletonDataAsset.GetSkeletonData (true).Animations.ToArray ();
-		string[] array = new string[animations.Length];
-		for (int i = 0; i < array.Length; i++)
+		string[] names = new string[animations.Length];
+		for (int i = 0; i < names.Length; i++)
 		{
-			array [i] = animations [i].Name;
+			names [i] = animations [i].Name;
 		}
-		return array;
+		return names;
 	}
 }

@@ -48,8 +48,8 @@ public class SpriteReference : MonoBehaviour {
 		}
 	}
 
-	public void AddSprite(Sprite s){
-		spriteList.Add (s);
+	public void AddSprite(Sprite sprite){
+		spriteList.Add (sprite);
 	}
 
 	public void SortList(){

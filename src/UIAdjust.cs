@@ -24,10 +24,10 @@ public class UIAdjust : MonoBehaviour
     // 扩展模式的UI布局
     private void UpdateLayoutExpand()
     {
-        float ratioScreen = (float)Screen.width / (float)Screen.height;
+        float ratioScreen = (float)Screen.width / Screen.height;
         if (ratioScreen < width / height)
         {
-            float ratio = (float)Screen.height / (float)Screen.width;
+            float ratio = (float)Screen.height / Screen.width;
             // Extra design-space height split between top and bottom, e.g. design 1080x1920 on a
             // 1080x2340 screen: (2.1667*1080-1920)/2 = 210.
             float offset = (ratio * width - height) / 2f;
@@ -52,7 +52,7 @@ public class UIAdjust : MonoBehaviour
     // 固定模式的UI布局
     private void UpdateLayoutMatch()
     {
-        float ratioScreen = (float)Screen.width / (float)Screen.height;
+        float ratioScreen = (float)Screen.width / Screen.height;
         if (ratioScreen < width / height)
         {
             float ratio = height / width;
