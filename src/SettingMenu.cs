@@ -298,10 +298,10 @@ public class SettingMenu : MonoBehaviour
             {
                 // Expects an object named TopCanvas in the scene to parent the new comic.
                 GameObject topCanvas = GameObject.Find("TopCanvas");
-                GameObject go = Instantiate(controllerPrefab, topCanvas.transform);
+                GameObject comic = Instantiate(controllerPrefab, topCanvas.transform);
                 // Last sibling so the comic draws above the rest of the canvas.
-                go.transform.SetAsLastSibling();
-                ComicController controller = go.GetComponent<ComicController>();
+                comic.transform.SetAsLastSibling();
+                ComicController controller = comic.GetComponent<ComicController>();
                 controller.StartComic(false);
 
             }
