@@ -35,7 +35,7 @@ public class GestureDetector : Singleton<GestureDetector>
 	protected volatile bool isAnalyzing;
 	protected volatile bool isAnalyzeCompleted;
 	protected GestureShape returnedResult;
-	protected float filterDistance = 25f;
+	protected float filterDistance = baseFilterDistance;
 
 	protected float filterAngle = 150f;
 
@@ -43,7 +43,7 @@ public class GestureDetector : Singleton<GestureDetector>
 
 	protected float minSimilarity = 0.75f;
 
-	protected float closurePointDistanceOffset = 100f;
+	protected float closurePointDistanceOffset = baseClosurePointDistanceOffset;
 
 	/// <summary>
 	/// A step counts as horizontal when |dy/dx| is at most this ratio, as vertical when |dx/dy| is,
@@ -167,7 +167,7 @@ public class GestureDetector : Singleton<GestureDetector>
 				maxSimilarityCount = Mathf.Max (maxSimilarityCount, similarityCount);
 			}
 		}
-		return (float)maxSimilarityCount / (float)sampleCount;
+		return (float)maxSimilarityCount / sampleCount;
 	}
 
 
@@ -185,7 +185,7 @@ public class GestureDetector : Singleton<GestureDetector>
 			}
 		}
 
-		return (float)similarityCount / (float)pattern.Count;
+		return (float)similarityCount / pattern.Count;
 	}
 
 	/// <summary>
@@ -363,8 +363,8 @@ public class GestureDetector : Singleton<GestureDetector>
 	/// </summary>
 	protected void ThreadGestureRecognize (object points)
 	{
-		List<Vector3> returnedList = (List<Vector3>)points;
-		returnedResult = GestureRecognize (returnedList);
+		List<Vector3> pointList = (List<Vector3>)points;
+		returnedResult = GestureRecognize (pointList);
 		isAnalyzeCompleted = true;
 	}
 
