@@ -237,9 +237,9 @@ namespace CalviNor
             // keeps its previous value, "English" by default, which maps to "en".
             try
             {
-                AndroidJavaClass cls_Locale = new AndroidJavaClass("java.util.Locale");
-                AndroidJavaObject objLocale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
-                locale = objLocale.Call<string>("toString");
+                AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale");
+                AndroidJavaObject defaultLocale = localeClass.CallStatic<AndroidJavaObject>("getDefault");
+                locale = defaultLocale.Call<string>("toString");
             }
             catch (System.Exception e)
             {
@@ -362,10 +362,10 @@ namespace CalviNor
         /// string.Format throws if the text uses a placeholder beyond the array, e.g. "{1}" with
         /// one element.
         /// </summary>
-        public static void SetTextWithParameters(string key, ref Text text, object[] array)
+        public static void SetTextWithParameters(string key, ref Text text, object[] parameters)
         {
             string val = Evmevan.Language.Find(key);
-            text.text = string.Format(val, array);
+            text.text = string.Format(val, parameters);
         }
 
         public static void SetFont(Text text)
@@ -384,10 +384,10 @@ namespace CalviNor
             text.text = Evmevan.Language.Find(key);
         }
 
-        public static void SetTextWithParameters(string key, ref TMPro.TextMeshProUGUI text, object[] array)
+        public static void SetTextWithParameters(string key, ref TMPro.TextMeshProUGUI text, object[] parameters)
         {
             string val = Evmevan.Language.Find(key);
-            text.text = string.Format(val, array);
+            text.text = string.Format(val, parameters);
         }
 
         public static void SetFont(TMPro.TextMeshProUGUI text)
@@ -575,14 +575,14 @@ namespace CalviNor
                 return;
             }
 
-            string[] temp = new string[values.size - 1];
+            string[] translations = new string[values.size - 1];
             for (int i = 1; i < values.size; ++i)
             {
-                temp[i - 1] = values[i];
+                translations[i - 1] = values[i];
             }
 
             // Add throws on a repeated key in the first column.
-            mDictionary.Add(values[0], temp);
+            mDictionary.Add(values[0], translations);
         }
 
         /// <summary>
