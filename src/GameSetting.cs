@@ -505,7 +505,7 @@ public static class GameSetting
         {
             // This is 20 normal heroes plus 1 premium hero, matching NormalHeroCount and
             // PremiumHeroCount.
-            return 20 + 1;
+            return NormalHeroCount + PremiumHeroCount;
         }
     }
 

@@ -262,7 +262,7 @@ namespace CalviNor
                         Debug.Log("Offline Duration: " + totalOfflineTime);
                         // Offline rewards need at least 30 minutes away and are never given during
                         // the tutorial.
-                        if (totalOfflineTime >= 30 * 60 && !TutorialController.IsTutorial)
+                        if (totalOfflineTime >= GameSetting.OfflineClaimTimeRequest && !TutorialController.IsTutorial)
                         {
                             GameSave.OfflineBonus = DataCenter.Instance.CalculateOfflineBonus(totalOfflineTime);
                             MainUIController.Instance.ShowOfflineCollectButton();
@@ -353,12 +353,12 @@ namespace CalviNor
             if (_result == PFCode.Success)
             {
                 getServerTimeSucceed = true;
-                var _d = Convert.ToDateTime(_date);
-                realServerTime = _d.ToUniversalTime();
+                var serverDate = Convert.ToDateTime(_date);
+                realServerTime = serverDate.ToUniversalTime();
                 // Measured from the epoch in UTC, as realServerTime is.
                 serverTime = (int)(realServerTime - new DateTime(1970, 1, 1)).TotalSeconds;
 
-                Debug.Log("Server Time -> " + _d + " || " + serverTime);
+                Debug.Log("Server Time -> " + serverDate + " || " + serverTime);
                 OnServerTimeUpdate(serverTime);
             }
             else
