@@ -42,20 +42,20 @@ namespace CalviNor
                     }
                 }
                 //物件都在使用中, 要再建立一個
-                var obj = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
-                obj.name = prefab.name;
-                objList.Add(obj);
-                return obj;
+                var instance = UnityEngine.Object.Instantiate(prefab, position, rotation);
+                instance.name = prefab.name;
+                objList.Add(instance);
+                return instance;
             }
             else
             {
                 //物件池建立
                 var objList = new List<GameObject>();
-                var obj = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
-                obj.name = prefab.name;
-                objList.Add(obj);
+                var instance = UnityEngine.Object.Instantiate(prefab, position, rotation);
+                instance.name = prefab.name;
+                objList.Add(instance);
                 _objectPool.Add(prefab.name, objList);
-                return obj;
+                return instance;
             }
         }
 
@@ -89,13 +89,13 @@ namespace CalviNor
         /// </summary>
         public static GameObject Instantiate(string prefabName, Transform parent)
         {
-            var obj = Instantiate(prefabName, Vector3.zero, Quaternion.identity);
+            var instance = Instantiate(prefabName, Vector3.zero, Quaternion.identity);
             // SetParent keeps the world transform by default, so scale and local position are
             // reset after parenting.
-            obj.transform.SetParent(parent);
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = Vector3.zero;
-            return obj;
+            instance.transform.SetParent(parent);
+            instance.transform.localScale = Vector3.one;
+            instance.transform.localPosition = Vector3.zero;
+            return instance;
         }
 
         /// <summary>

@@ -197,7 +197,7 @@ namespace CalviNor
         {
             if (targetButton)
             {
-                targetButton.onClick.RemoveListener((UnityEngine.Events.UnityAction)this.ButtonOnClick);
+                targetButton.onClick.RemoveListener(this.ButtonOnClick);
             }
             this.targetButton = null;
             this.targetButtonObj = null;
