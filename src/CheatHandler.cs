@@ -54,13 +54,13 @@ public class CheatHandler : MonoBehaviour
     /// </summary>
     public void CheatNotice(string method)
     {
-        System.Collections.Hashtable p = new System.Collections.Hashtable();
-        p[PopupProperty.Title] = "Cheat Detaction";
-        p[PopupProperty.Description] = "Cheated by method - " + method + "\n (This is only for cheat test)";
-        p[PopupProperty.Prefab] = SceneInstance<PopupManager>.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
-        p[PopupProperty.CrossButton] = new ButtonFormat();
+        System.Collections.Hashtable args = new System.Collections.Hashtable();
+        args[PopupProperty.Title] = "Cheat Detaction";
+        args[PopupProperty.Description] = "Cheated by method - " + method + "\n (This is only for cheat test)";
+        args[PopupProperty.Prefab] = SceneInstance<PopupManager>.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
+        args[PopupProperty.CrossButton] = new ButtonFormat();
 
-        SceneInstance<PopupManager>.Instance.ShowPopup(p);
+        SceneInstance<PopupManager>.Instance.ShowPopup(args);
     }
 
 }

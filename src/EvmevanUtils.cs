@@ -166,9 +166,9 @@ public class EvmevanUtils {
 		return Convert.ToBase64String(bytes);
 	}
 	
-	public static string get64(string temp)
+	public static string get64(string base64)
 	{
-		byte[] bytes = Convert.FromBase64String(temp);
+		byte[] bytes = Convert.FromBase64String(base64);
 		return UTF8Encoding.UTF8.GetString(bytes);
 	}
 

@@ -42,12 +42,12 @@ public class PGBitArray {
 			}
 			
 			var longValueIndex = index / PGBitArray.LongSize;
-			var deltaAmount = index % PGBitArray.LongSize;
+			var bitIndex = index % PGBitArray.LongSize;
 			if(value == true) {
-                this.LongValues[longValueIndex] |= one << deltaAmount;            
+                this.LongValues[longValueIndex] |= one << bitIndex;            
             }
             else {
-                this.LongValues[longValueIndex] &= ~(one << deltaAmount);         
+                this.LongValues[longValueIndex] &= ~(one << bitIndex);         
             }
 		}
 	}

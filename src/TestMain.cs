@@ -23,7 +23,7 @@ public class TestMain : MonoBehaviour
     
     System.Random random = new System.Random();
     
-    Bingo b;
+    Bingo board;
 
     string input = string.Empty;
 
@@ -65,27 +65,27 @@ public class TestMain : MonoBehaviour
     /// </summary>
     void Test()
     {
-        var bb = new Bingo(5, 1, 100);
-        bb.PrintBoard();
-        var json = bb.ToString();
-        Debug.Log(bb.ToString());
+        var original = new Bingo(5, 1, 100);
+        original.PrintBoard();
+        var json = original.ToString();
+        Debug.Log(original.ToString());
 
-        var json2 = Newtonsoft.Json.JsonConvert.DeserializeObject<Bingo>(json);
-        json2.PrintBoard();
+        var copy = Newtonsoft.Json.JsonConvert.DeserializeObject<Bingo>(json);
+        copy.PrintBoard();
     }
 
     void OnGUI()
     {
         if (GUI.Button(new Rect(0, 0, 100, 50), "Init"))
         {
-            b = new Bingo(5, 1, 100);
+            board = new Bingo(5, 1, 100);
         }
 
 		if (GUI.Button(new Rect(0, 50, 100, 50), "Print"))
 		{
-			// b stays null until Init has run, so there is nothing to print before it.
-			if (b != null)
-				b.PrintBoard();
+			// board stays null until Init has run, so there is nothing to print before it.
+			if (board != null)
+				board.PrintBoard();
 		}
 
 		input = GUI.TextField(new Rect(0, 100, 200, 50), input);

@@ -60,10 +60,10 @@ public class TestPointInput : MonoBehaviour, IPointerUpHandler, IPointerDownHand
 		// below.
 		if (gestureSample.Count >= 3)
 		{
-			List<Vector3> filteredVList = Singleton<GestureDetector>.Instance.DefaultPointFilter(gestureSample);
+			List<Vector3> filteredPoints = Singleton<GestureDetector>.Instance.DefaultPointFilter(gestureSample);
 
 			// visualize stroke
-			Singleton<PointPrinter>.Instance.PrintShape(filteredVList, true);			
+			Singleton<PointPrinter>.Instance.PrintShape(filteredPoints, true);			
 
 			// analyze sample
 			Singleton<GestureDetector>.Instance.StartAnalyze(gestureSample);
