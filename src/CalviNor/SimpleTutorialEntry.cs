@@ -110,14 +110,14 @@ namespace CalviNor
         /// </summary>
         public override void HandleShowAnimation()
         {
-            string animationType = (string)this.tutorialData[KEY_SHOW_ANIMATION_TYPE];
+            string animationType = this.tutorialData[KEY_SHOW_ANIMATION_TYPE];
             if (animationType != null)
             {
                 switch (animationType)
                 {
                     case "CrossFade":
                         {
-                            string animationName = (string)this.tutorialData[KEY_SHOW_ANIMATION_NAME];
+                            string animationName = this.tutorialData[KEY_SHOW_ANIMATION_NAME];
                             this.tutorialAnimator.CrossFade(animationName, 0.0f);
                             break;
                         }
@@ -141,7 +141,7 @@ namespace CalviNor
             {
                 this.targetButtonObj.SetActive(true);
             }
-            else if (string.IsNullOrEmpty((string)this.tutorialData[KEY_AUTO_HIDE]) || this.tutorialData[KEY_AUTO_HIDE].AsBool)
+            else if (string.IsNullOrEmpty(this.tutorialData[KEY_AUTO_HIDE]) || this.tutorialData[KEY_AUTO_HIDE].AsBool)
             {
                 this.Hide();
             }
@@ -156,14 +156,14 @@ namespace CalviNor
 
         public override void HandleHideAnimation()
         {
-            string hideAnimationType = (string)this.tutorialData[KEY_HIDE_ANIMATION_TYPE];
+            string hideAnimationType = this.tutorialData[KEY_HIDE_ANIMATION_TYPE];
             if (hideAnimationType != null)
             {
                 switch (hideAnimationType)
                 {
                     case "CrossFade":
                         {
-                            string hideAnimationName = (string)this.tutorialData[KEY_HIDE_ANIMATION_NAME];
+                            string hideAnimationName = this.tutorialData[KEY_HIDE_ANIMATION_NAME];
                             this.tutorialAnimator.CrossFade(hideAnimationName, 0.0f);
                             break;
                         }
@@ -215,7 +215,7 @@ namespace CalviNor
         public virtual void SetTargetButton()
         {
             Transform buttonTransform;
-            string prefabName = (string)this.tutorialData[KEY_PREFAB_BUTTON_NAME];
+            string prefabName = this.tutorialData[KEY_PREFAB_BUTTON_NAME];
             if (prefabName != null && (buttonTransform = this.transform.FindRecursively(prefabName)) != null)
             {
                 this.targetButton = buttonTransform.GetComponent<Button>();
@@ -223,7 +223,7 @@ namespace CalviNor
             }
             else
             {
-                string sceneName = (string)this.tutorialData[KEY_SCENE_BUTTON_NAME];
+                string sceneName = this.tutorialData[KEY_SCENE_BUTTON_NAME];
                 GameObject sceneButtonObj = GameObject.Find(sceneName);
                 if (sceneButtonObj != null)
                 {
@@ -278,7 +278,7 @@ namespace CalviNor
         public virtual void ChangeGeneralText()
         {
             // The field holds a translation key, not display text.
-            string dialogText = (string)this.tutorialData[KEY_DIALOG_TXT];
+            string dialogText = this.tutorialData[KEY_DIALOG_TXT];
             if (dialogText != null)
             {
                 generalText.text = Language.Get(dialogText);
