@@ -39,9 +39,9 @@ public class BundleController : MonoBehaviour
         InGameTimer.TimeUpdateEvent += OnTimeUpdate;
 
         // Restores floating buttons for offers still running after a restart.
-        foreach (KeyValuePair<int, ShopItemData> dic in BundleInCountdown)
+        foreach (KeyValuePair<int, ShopItemData> entry in BundleInCountdown)
         {
-            SceneInstance<MainUIController>.Instance.ShowBundleFloatingButton(dic.Key);
+            SceneInstance<MainUIController>.Instance.ShowBundleFloatingButton(entry.Key);
         }
 
         SceneInstance<NoticeController>.Instance.SetStatus(NoticeType.Store, BundleInCountdown.Count > 0);
@@ -101,35 +101,35 @@ public class BundleController : MonoBehaviour
     /// </summary>
     private void CheckBundleCriteria(ShopItemData data)
     {
-        ShopItemData currDic = null;
+        ShopItemData eligibleBundle = null;
         switch (data.Id)
         {
-            case 23:
+            case ShopItemData.Id_NakoruruB:
                 if (GameSave.PrestigeTimes <= 0 && GameSave.TotalRound <= 5)
                 {
-                    currDic = data;
+                    eligibleBundle = data;
                 }
                 break;
-            case 24:
+            case ShopItemData.Id_DPSPermanentUpgradePart3:
                 if (GameSave.PrestigeTimes <= 0 && GameSave.TotalRound <= 3)
                 {
-                    currDic = data;
+                    eligibleBundle = data;
                 }
                 break;
-            case 25:
+            case ShopItemData.Id_GoldPermanentUpgradePart3:
                 if (GameSave.PrestigeTimes > 0 && GameSave.TotalRound <= 3)
                 {
-                    currDic = data;
+                    eligibleBundle = data;
                 }
                 break;
-            case 26:
-                currDic = data;
+            case (int)BundleName.Odin:
+                eligibleBundle = data;
                 break;
-            case 33:
-                currDic = data;
+            case ShopItemData.Id_WeaponBoxSpecialOffer:
+                eligibleBundle = data;
                 break;
         }
-        if (currDic != null)
+        if (eligibleBundle != null)
         {
             ActiveBundle.Add(data.Id, data);
         }
@@ -166,9 +166,9 @@ public class BundleController : MonoBehaviour
 
     public bool CheckBundleEnd(int id)
     {
-        string lastPlayed = GameSave.GetBundleTime(id);
+        string endTime = GameSave.GetBundleTime(id);
         DateTime endDate;
-        ParseDateTime(lastPlayed, out endDate);
+        ParseDateTime(endTime, out endDate);
         // An unparsable time parses as MinValue and counts as ended.
         if (InGameTimer.RealTime > endDate)
         {
@@ -218,10 +218,9 @@ public class BundleController : MonoBehaviour
 
     private void ParseDateTime(string dateTimeString, out DateTime dateTime)
     {
-        string format = dateTimeString;
         // Parses with the current culture, the same way the value is written with ToString(). On
         // failure the result is MinValue.
-        DateTime.TryParse(format, out dateTime);
+        DateTime.TryParse(dateTimeString, out dateTime);
     }
 
     private void SetCurrentBundleCountdownTime()
@@ -244,27 +243,27 @@ public class BundleController : MonoBehaviour
         bool activated = false;
         switch(id)
         {
-            case 23:
+            case ShopItemData.Id_NakoruruB:
                 if (GameSave.TotalRound >= 5)
                 {
                     activated = true;
                 }
                 break;
 
-            case 24:
+            case ShopItemData.Id_DPSPermanentUpgradePart3:
                 if (GameSave.PrestigeTimes <= 0 && GameSave.TotalRound >= 3)
                 {
                     activated = true;
                 }
                 break;
-            case 25:
+            case ShopItemData.Id_GoldPermanentUpgradePart3:
                 if (GameSave.PrestigeTimes > 0 && GameSave.TotalRound >= 3)
                 {
                     activated = true;
                 }
                 break;
 
-            case 33:
+            case ShopItemData.Id_WeaponBoxSpecialOffer:
                 if (GameSave.PrestigeTimes > 0 || GameSave.TotalRound >= 10)
                 {
                     activated = true;
@@ -324,9 +323,9 @@ public class BundleController : MonoBehaviour
         List<int> keyList = new List<int>(BundleInCountdown.Keys);
         foreach (int key in keyList)
         {
-            string lastPlayed = GameSave.GetBundleTime(key);
+            string endTime = GameSave.GetBundleTime(key);
             DateTime endDate;
-            ParseDateTime(lastPlayed, out endDate);
+            ParseDateTime(endTime, out endDate);
             if (InGameTimer.RealTime > endDate)
             {
                 Debug.Log("Bundle " + key + " ended");

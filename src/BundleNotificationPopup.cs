@@ -78,9 +78,8 @@ public class BundleNotificationPopup : SimplePopup
 
     private void ParseDateTime(string dateTime)
     {
-        var temp = dateTime;
         // If parsing fails, targetDate is DateTime.MinValue.
-        DateTime.TryParse(temp, out targetDate);
+        DateTime.TryParse(dateTime, out targetDate);
         Debug.Log("BundleNotification: " + targetDate.ToString());
     }
 

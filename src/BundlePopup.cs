@@ -106,22 +106,22 @@ public class BundlePopup : SimplePopup
         oriPrice.text = Application.internetReachability == NetworkReachability.NotReachable || !IAPController.Instance.IsInitialized ? "..." : data.OriginalPrice;
         salePrice.text = string.Format(Language.Get("txt_save_price", "Game"), (Application.internetReachability == NetworkReachability.NotReachable || !IAPController.Instance.IsInitialized ? "..." : data.DisplayPrice));
         float ori = 0, sale = 0;
-        string sy = data.OriginalPrice;
-        // Keeps only digits, dot and sign for parsing, while sy keeps the remaining symbol. For
-        // example, "$20.00" parses as 20 with sy "$".
-        string d_ori = data.OriginalPrice.Replace("USD ", string.Empty);
-        string d_sale = data.DisplayPrice.Replace("USD ", string.Empty);
-        d_ori = System.Text.RegularExpressions.Regex.Replace(d_ori, @"[^0-9.+-]", string.Empty);
-        d_sale = System.Text.RegularExpressions.Regex.Replace(d_sale, @"[^0-9.+-]", string.Empty);
-        sy = System.Text.RegularExpressions.Regex.Replace(sy, @"[\d-.\s+]", string.Empty);
+        string currencySymbol = data.OriginalPrice;
+        // Keeps only digits, dot and sign for parsing, while currencySymbol keeps the remaining
+        // symbol. For example, "$20.00" parses as 20 with currencySymbol "$".
+        string originalDigits = data.OriginalPrice.Replace("USD ", string.Empty);
+        string saleDigits = data.DisplayPrice.Replace("USD ", string.Empty);
+        originalDigits = System.Text.RegularExpressions.Regex.Replace(originalDigits, @"[^0-9.+-]", string.Empty);
+        saleDigits = System.Text.RegularExpressions.Regex.Replace(saleDigits, @"[^0-9.+-]", string.Empty);
+        currencySymbol = System.Text.RegularExpressions.Regex.Replace(currencySymbol, @"[\d-.\s+]", string.Empty);
         // A failed parse leaves the value at 0.
-        float.TryParse(d_ori, out ori);
-        float.TryParse(d_sale, out sale);
+        float.TryParse(originalDigits, out ori);
+        float.TryParse(saleDigits, out sale);
         // For example, an original price of $20 and a sale price of $10 gives "$10".
-        savePriceDesc.text = string.Format(Language.Get("txt_save_price", "Game"), (sy + (ori - sale)));
+        savePriceDesc.text = string.Format(Language.Get("txt_save_price", "Game"), (currencySymbol + (ori - sale)));
         // The saving is rounded to the nearest 10 percent, midpoint away from zero. For example,
         // 20 → 15 gives 2.5 → 3 → 30, and 20 → 5 gives 7.5 → 8 → 80.
-        int saveValue = (int)(Math.Round((double)((ori - sale) / ori * 10), MidpointRounding.AwayFromZero) * 10);
+        int saveValue = (int)(Math.Round((ori - sale) / ori * 10, MidpointRounding.AwayFromZero) * 10);
         savePercentage.text = string.Format("-{0}%", saveValue);
         icon.sprite = ShopTableView.Sprites.GetSpriteByName(data.IconName);
         bool canBuy = GameSave.GetPurchaseRecord(bundleId) <= 0;
@@ -144,26 +144,26 @@ public class BundlePopup : SimplePopup
         // The description becomes one card per " + " part, e.g. "500 Gems + 2 Potions" gives 2
         // cards.
         string[] delimiter = new string[] {" + "};
-        string str = Language.Get(data.Description);
-        string[] rewardDesc = str.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
-        ContentSizeFitter t = table.GetComponent<ContentSizeFitter>();
-        if (t != null)
+        string description = Language.Get(data.Description);
+        string[] rewardDesc = description.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+        ContentSizeFitter fitter = table.GetComponent<ContentSizeFitter>();
+        if (fitter != null)
         {
             // With fewer than 4 cards the table takes its parent's size and the fitter is off.
             // With 4 or more, the fitter sizes the table.
             bool isExceed = (rewardDesc.Length >= 4 ? true : false);
             if (!isExceed)
             {
-                Vector2 siz = table.parent.GetComponent<RectTransform>().GetSize();
-                table.GetComponent<RectTransform>().SetSize(siz);
+                Vector2 size = table.parent.GetComponent<RectTransform>().GetSize();
+                table.GetComponent<RectTransform>().SetSize(size);
             }
-            t.enabled = isExceed;
+            fitter.enabled = isExceed;
         }
         foreach (string desc in rewardDesc)
         {
             GameObject go = Instantiate(cardPrefab, table);
             BundleCard card = go.GetComponent<BundleCard>();
-            bool isRight = false;
+            bool isMarked = false;
             string sprite = string.Empty;
             // The first match in this order picks the icon. Descriptions matching none of them get
             // icon_store_31.
@@ -195,7 +195,7 @@ public class BundlePopup : SimplePopup
             {
                 sprite = "icon_store_31";
             }
-            card.SetCard(sprite, desc, isRight);
+            card.SetCard(sprite, desc, isMarked);
             go.SetActive(true);
         }
     }
@@ -216,7 +216,7 @@ public class BundlePopup : SimplePopup
         switch (bundleId)
         {
             // Rejecting bundle 26 resets the effect items and prestiges instead of closing.
-            case 26:
+            case (int)BundleName.Odin:
                 DataCenter.ResetEffectItemDic();
                 SceneInstance<ActionController>.Instance.Prestige();
                 break;
@@ -268,8 +268,7 @@ public class BundlePopup : SimplePopup
 
     private void ParseDateTime(string dateTime)
     {
-        var temp = dateTime;
-        DateTime.TryParse(temp, out targetDate);
+        DateTime.TryParse(dateTime, out targetDate);
         Debug.Log("BundleNotification: " + targetDate.ToString());
     }
 
