@@ -28,9 +28,9 @@ public class DailyRewardCell : MonoBehaviour
     public void SetIndex(int index)
     {
         this.index = index;
-        DailyRewardData tmp;
+        DailyRewardData rewardData;
         // If a day has no data, the cell is left as it is.
-        if (!DataCenter.DailyRewardDataDic.TryGetValue(index, out tmp))
+        if (!DataCenter.DailyRewardDataDic.TryGetValue(index, out rewardData))
         {
             return;
         }
@@ -40,26 +40,26 @@ public class DailyRewardCell : MonoBehaviour
 
         DailyRewardData dailyReward = DataCenter.DailyRewardDataDic[index];
         // Percentage values are stored as fractions, so a value of 0.25 is shown as "25%".
-        if (tmp.VariableFormat == "Percentage")
+        if (rewardData.VariableFormat == "Percentage")
         {
-            quantityText.GetComponent<TMProLocalize>().Set(tmp.ShortDesc, dailyReward.Value[0] * 100f + "%");
+            quantityText.GetComponent<TMProLocalize>().Set(rewardData.ShortDesc, dailyReward.Value[0] * 100f + "%");
         }
-        else if (tmp.DailyRewardEffect == DailyRewardEffectType.Gold)
+        else if (rewardData.DailyRewardEffect == DailyRewardEffectType.Gold)
         {
             // The gold reward scales with the current stage's monster gold, so a value of 2 means
             // twice TotalStageMonsterGold.
-            quantityText.GetComponent<TMProLocalize>().Set(tmp.ShortDesc, SystemExtensions.ToDecimalDisplay(dailyReward.Value[0] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold));
+            quantityText.GetComponent<TMProLocalize>().Set(rewardData.ShortDesc, SystemExtensions.ToDecimalDisplay(dailyReward.Value[0] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold));
         }
-        else if (tmp.DailyRewardEffect == DailyRewardEffectType.Bundle)
+        else if (rewardData.DailyRewardEffect == DailyRewardEffectType.Bundle)
         {
-            float heroDPSMultiplier = dailyReward.Value[1] * DataCenter.Instance.GetPrestigeBonus(false);
+            float relics = dailyReward.Value[1] * DataCenter.Instance.GetPrestigeBonus(false);
 
             double gold = dailyReward.Value[3] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold;
-            quantityText.GetComponent<TMProLocalize>().Set(tmp.ShortDesc, dailyReward.Value[0], "\n" + heroDPSMultiplier, "\n" + dailyReward.Value[2], "\n" + SystemExtensions.ToDecimalDisplay(gold));
+            quantityText.GetComponent<TMProLocalize>().Set(rewardData.ShortDesc, dailyReward.Value[0], "\n" + relics, "\n" + dailyReward.Value[2], "\n" + SystemExtensions.ToDecimalDisplay(gold));
         }
         else
         {
-            quantityText.GetComponent<TMProLocalize>().Set(tmp.ShortDesc, dailyReward.Value[0]);
+            quantityText.GetComponent<TMProLocalize>().Set(rewardData.ShortDesc, dailyReward.Value[0]);
         }
         int tmpIndex = currentIndex - (SceneInstance<DailyRewardHandler>.Instance.IsDailyRewardReady ? 0 : 1);
         // Days before the current reward index are shown locked.

@@ -104,9 +104,9 @@ public class DailyRewardPopup : SimplePopup
 			// Bundle rows need at least four values; index 1 scales with the prestige bonus and
 			// index 3 with stage gold.
 			float prestigePointBonus = data.Value[1] * DataCenter.Instance.GetPrestigeBonus(false);
-			double artifactBonus = data.Value[3] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold;
+			double gold = data.Value[3] * DataCenter.Instance.CurrentStage.TotalStageMonsterGold;
 			currentRewardDes = string.Format(Language.Get(curData.Desc, "Game"), data.Value[0], " + " + prestigePointBonus,
-				" + " + data.Value[2], " + " + artifactBonus.ToDecimalDisplay());
+				" + " + data.Value[2], " + " + gold.ToDecimalDisplay());
 		}
 		else
 		{
@@ -138,9 +138,9 @@ public class DailyRewardPopup : SimplePopup
 	{
 		// The handler decides whether the claim succeeds; a false result leaves the popup
 		// unchanged.
-		var isReady = SceneInstance<DailyRewardHandler>.Instance.ClaimDailyReward();
+		var claimed = SceneInstance<DailyRewardHandler>.Instance.ClaimDailyReward();
 
-		if (isReady)
+		if (claimed)
 		{
 			isRewardAvaliable = false;
 			// The icon transition runs after the claim, so it shows the sprite for the index the
@@ -163,9 +163,9 @@ public class DailyRewardPopup : SimplePopup
 	private void ClaimDoubleDailyReward()
 	{
 		// Passes a multiplier of 2 for the doubled reward.
-		var isReady = SceneInstance<DailyRewardHandler>.Instance.ClaimDailyReward(2);
+		var claimed = SceneInstance<DailyRewardHandler>.Instance.ClaimDailyReward(2);
 
-		if (isReady)
+		if (claimed)
 		{
 			isRewardAvaliable = false;
 			todayRewardIconTransition.PlayTransition(
