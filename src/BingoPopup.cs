@@ -63,7 +63,7 @@ public class BingoPopup : SimplePopup
         base.Close();
     }
     
-    void OnSpecialEventCurrencyIncrease(int n)
+    void OnSpecialEventCurrencyIncrease(int amount)
     {
         currency.text = GameSave.BingoPoint.ToString();
     }

@@ -41,21 +41,21 @@ public class BingoPrizesCollectPopup : SimplePopup
             int i = 0;
             foreach(var pair in rewardDic)
             {
-                GameObject prefabOb;
+                GameObject rewardObject;
                 // Pooled objects are reused by index and new ones are created only for extra
                 // rewards. For example, with 5 pooled objects and 3 rewards, objects 3 and 4 are
                 // hidden.
                 if(rewardObjectList.Count - 1 >= i)
                 {
-                    prefabOb = rewardObjectList[i];
+                    rewardObject = rewardObjectList[i];
                 }
                 else
                 {
-                    prefabOb = (Resources.Load("Prefab/PrizeReward") as GameObject).ToInstantiate(rewardContent);
-                    rewardObjectList.Add(prefabOb);
+                    rewardObject = (Resources.Load("Prefab/PrizeReward") as GameObject).ToInstantiate(rewardContent);
+                    rewardObjectList.Add(rewardObject);
                 }
-                prefabOb.SetActive(true);
-                PrizeReward reward = prefabOb.GetComponent<PrizeReward>();
+                rewardObject.SetActive(true);
+                PrizeReward reward = rewardObject.GetComponent<PrizeReward>();
                 ++i;
             }
             while(i < rewardObjectList.Count)

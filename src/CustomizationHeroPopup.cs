@@ -53,7 +53,7 @@ public class CustomizationHeroPopup : SimplePopup
         DataCenter.OnMainHeroDPSUpdated += OnMainHeroDPSUpdated;
     }
 
-    private void OnMainHeroDPSUpdated(double n)
+    private void OnMainHeroDPSUpdated(double dps)
     {
         UpdateInfo();
     }
@@ -131,14 +131,14 @@ public class CustomizationHeroPopup : SimplePopup
             var skeletonAnim = spineSetter.Skeleton as SkeletonAnimation;
             if (skeletonAnim != null)
             {
-                string targ = data.SetAnimationInPreview;
+                string animationName = data.SetAnimationInPreview;
                 string idle = "idle";
                 if(previewLongDistanceMode)
                 {
-                    targ = "gun_" + targ;
+                    animationName = "gun_" + animationName;
                     idle = "gun_" + idle;
                 }
-                skeletonAnim.state.SetAnimation(0, targ, false);
+                skeletonAnim.state.SetAnimation(0, animationName, false);
                 skeletonAnim.state.AddAnimation(0, idle, true, 0);
             }
         }
@@ -173,7 +173,7 @@ public class CustomizationHeroPopup : SimplePopup
     public void ChangeEffect()
     {
         // Each selection spawns a costume_up effect under effectContainer.
-        GameObject obj = ReuseableObjectManager.Instantiate("Prefab/Effect/costume_up", effectContainer);
-        obj.SetActive(true);
+        GameObject effect = ReuseableObjectManager.Instantiate("Prefab/Effect/costume_up", effectContainer);
+        effect.SetActive(true);
     }
 }
