@@ -104,11 +104,11 @@ public class SkinIAPPopup : SimplePopup
         // `Destroy` is deferred to the end of the frame, so looping over the children while
         // destroying them is fine.
         Transform container = cardPrefab.transform.parent;
-        foreach (Transform t in container)
+        foreach (Transform child in container)
         {
-            if (t != cardPrefab.transform)
+            if (child != cardPrefab.transform)
             {
-                Destroy(t.gameObject);
+                Destroy(child.gameObject);
             }
         }
 
@@ -138,7 +138,7 @@ public class SkinIAPPopup : SimplePopup
             GameObject clone = Instantiate(cardPrefab, container);
             BundleCard card = clone.GetComponent<BundleCard>();
 
-            bool isInsufficient = false;
+            bool isMarked = false;
             string iconName = string.Empty;
             // The icon follows which localized word the card contains, in this order: costume,
             // currency, critical, then a fallback.
@@ -171,7 +171,7 @@ public class SkinIAPPopup : SimplePopup
                 }
             }
 
-            card.SetCard(iconName, attr, isInsufficient);
+            card.SetCard(iconName, attr, isMarked);
 
             // A clone copies the template's active state, so each card is activated explicitly.
             clone.SetActive(true);

@@ -73,7 +73,7 @@ public class StorePopup : SimplePopup
         PluginWrapper.Instance.InsufficientGemCount = 0f;
     }
 
-    private void UpdateGemCount(long i)
+    private void UpdateGemCount(long amount)
     {
         premiumCurrency.text = DataCenter.Instance.PremiumCurrency.ToDecimalDisplay();
     }

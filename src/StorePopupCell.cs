@@ -46,11 +46,11 @@ public class StorePopupCell : MonoBehaviour
             buttonImage.sprite = ShopTableView.Sprites.GetSpriteByName("btn_lock");
         }
 
-        StoreBonus e;
-        if (PluginWrapper.Instance.IAPPromotion.TryGetValue(productId, out e))
+        StoreBonus storeBonus;
+        if (PluginWrapper.Instance.IAPPromotion.TryGetValue(productId, out storeBonus))
         {
             extraTag.SetActive(true);
-            extraMessage.text = e.Message;
+            extraMessage.text = storeBonus.Message;
         }
         else
         {
@@ -77,11 +77,11 @@ public class StorePopupCell : MonoBehaviour
         // the tag "+50 bonus".
         string[] attrs = title.Split('+');
         this.name.text = attrs[0];
-        bool b = attrs.Length > 1;
-        if (b)
+        bool hasBonus = attrs.Length > 1;
+        if (hasBonus)
         {
             extraMessage.text = "+" + attrs[1];
         }
-        extraTag.SetActive(b);
+        extraTag.SetActive(hasBonus);
     }
 }

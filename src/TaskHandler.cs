@@ -65,7 +65,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
     /// <summary>
     /// The first currency gain fades the tracker in.
     /// </summary>
-    void OnMainCurrencyIncreased(double n)
+    void OnMainCurrencyIncreased(double amount)
     {
         if (!isShown)
         {
@@ -83,17 +83,17 @@ public class TaskHandler : SceneInstance<TaskHandler>
         }
     }
 
-    void OnHeroUpgraded(int id, int amout)
+    void OnHeroUpgraded(int id, int amount)
     {
         // Only upgrades of hero 0 count, each adding its upgrade amount.
         if (isChecking && currentStep.Id == 1 && id == 0)
         {
-            currentProgress += amout;
+            currentProgress += amount;
             UpdateProgress();
         }
     }
 
-    void OnHeroPurchased(int n)
+    void OnHeroPurchased(int heroId)
     {
         if (isChecking && currentStep.Id == 3)
         {
@@ -102,7 +102,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
         }
     }
 
-    void OnActiveSkillUpgraded(int n)
+    void OnActiveSkillUpgraded(int skillId)
     {
         if (isChecking && currentStep.Id == 4)
         {
@@ -111,7 +111,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
         }
     }
 
-    void OnActiveSkillUsed(int n)
+    void OnActiveSkillUsed(int skillId)
     {
         if (isChecking && currentStep.Id == 5)
         {
@@ -120,7 +120,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
         }
     }
 
-    void OnRelicsIncreased(long n)
+    void OnRelicsIncreased(long amount)
     {
         if (isChecking && currentStep.Id == 6)
         {
@@ -130,7 +130,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
         }
     }
 
-    void OnArtifactPurchased(int n)
+    void OnArtifactPurchased(int artifactId)
     {
         if (isChecking && currentStep.Id == 7)
         {
@@ -146,7 +146,7 @@ public class TaskHandler : SceneInstance<TaskHandler>
         currentTaskIndex = GameSave.TaskTutorial;
         // A saved index of -1, or 4 and above, leaves nothing to track, so the tracker removes
         // itself.
-        if (currentTaskIndex < 4 && currentTaskIndex != -1)
+        if (currentTaskIndex < TotalTask && currentTaskIndex != -1)
         {
             // Past the first task the tracker shows at once. Otherwise it waits for the first
             // currency gain.

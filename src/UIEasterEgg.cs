@@ -16,7 +16,7 @@ using TMPro;
 /// </summary>
 public class UIEasterEgg : MonoBehaviour
 {
-    static int iSeed = 5;
+    static int seedOffset = 5;
 
     GameObject eggInstance;
     UIEasterEggGraphics eggGraphics;
@@ -85,7 +85,7 @@ public class UIEasterEgg : MonoBehaviour
     int GetRandomSeed()
     {
         int UTCday = InGameTimer.ServerTime / 3600 / 24;
-        int seed = (UTCday) * (id + 1) + iSeed;
+        int seed = (UTCday) * (id + 1) + seedOffset;
 
         return seed;
     }

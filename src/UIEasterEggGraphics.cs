@@ -17,10 +17,10 @@ public class UIEasterEggGraphics : MonoBehaviour
     int skinIndex = 0;
     public int SkinIndex => skinIndex;
 
-    public void Init(int rndSeed)
+    public void Init(int seed)
     {
         // Seeded by day and id, so the same egg shows the same skin across reloads that day.
-        skinIndex = Calculation.UnityRandomWithSeed(rndSeed, 0, skeletonGraphic.SkeletonData.skins.Count);
+        skinIndex = Calculation.UnityRandomWithSeed(seed, 0, skeletonGraphic.SkeletonData.skins.Count);
         skeletonGraphic.Skeleton.SetSkin(skeletonGraphic.SkeletonData.skins.ToArray()[skinIndex]);
     }
 
