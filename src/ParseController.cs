@@ -885,10 +885,10 @@ public class ParseController :  SceneInstance<ParseController>{
 
     public void ShowObjectIdAtStartScreen()
     {
-        GameObject objGO = GameObject.Find("ParseObjectID");
-        if (objGO != null)
+        GameObject objectIdLabel = GameObject.Find("ParseObjectID");
+        if (objectIdLabel != null)
         {
-            objGO.GetComponent<Text>().text = (ParseAgent.Instance.IsCurrentUserAvailable) ? Parse.ParseUser.CurrentUser.ObjectId : string.Empty; 
+            objectIdLabel.GetComponent<Text>().text = (ParseAgent.Instance.IsCurrentUserAvailable) ? Parse.ParseUser.CurrentUser.ObjectId : string.Empty; 
         }
     }
 
@@ -1172,10 +1172,10 @@ public class ParseController :  SceneInstance<ParseController>{
 
             if (canMerge) {
                 Credentials["merge"] = "1";
-                Credentials["merge_primary_objectId"] = (string)res["primaryId"];
-                Credentials["merge_secondary_objectId"] = (string)res["secondaryId"];
-                Credentials["merge_primary_data"] = (string)res["primaryData"];
-                Credentials["merge_secondary_data"] = (string)res["secondaryData"];
+                Credentials["merge_primary_objectId"] = res["primaryId"];
+                Credentials["merge_secondary_objectId"] = res["secondaryId"];
+                Credentials["merge_primary_data"] = res["primaryData"];
+                Credentials["merge_secondary_data"] = res["secondaryData"];
             }
 
             switch (Account_Type) {

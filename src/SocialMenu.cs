@@ -467,11 +467,9 @@ public class SocialMenu : MonoBehaviour
     #region FB.GetLeaderboard
     public void PublishScore(int score)
     {
-        Dictionary<string, string> scoreData;
-        var param = new Dictionary<string, string>() {
+        var scoreData = new Dictionary<string, string>() {
             { "score", score.ToString() }
         };
-        scoreData = param;
 
         FB.API("/me/scores", HttpMethod.POST, delegate(IGraphResult result)
         {
@@ -536,22 +534,18 @@ public class SocialMenu : MonoBehaviour
 
     private void GetFriendsFacebookData()
     {
-        Dictionary<string, string> leaderboard;
         var param = new Dictionary<string, string>() {
             { "fields", "name,id,picture.width(128).height(128),scores{score}"}
         };
-        leaderboard = param;
-        FB.API("/me/friends", HttpMethod.GET, GetDataCallback, leaderboard);
+        FB.API("/me/friends", HttpMethod.GET, GetDataCallback, param);
     }
 
     private void GetSelfFacebookData()
     {
-        Dictionary<string, string> leaderboard;
         var param = new Dictionary<string, string>() {
             { "fields", "name,id,gender,email,first_name,picture.width(128).height(128),scores{score}"}
         };
-        leaderboard = param;
-        FB.API("/me", HttpMethod.GET, GetSelfDataCallback, leaderboard);
+        FB.API("/me", HttpMethod.GET, GetSelfDataCallback, param);
     }
 
     public List<Player> PlayerList {
@@ -611,15 +605,15 @@ public class SocialMenu : MonoBehaviour
             this.playerList = new List<Player>();
             for (int i=0; i<info.Count; ++i)
             {
-                string id = (string)info[i]["id"];
+                string id = info[i]["id"];
                 Debug.Log(String.Format("ID:{0}, Name:{1}, Score:{2}", id, info[i]["name"], info[i]["scores"]["data"][0]["score"].AsInt));
-                this.playerList.Add(new Player(id, (string)info[i]["name"], info[i]["scores"]["data"][0]["score"].AsInt));
+                this.playerList.Add(new Player(id, info[i]["name"], info[i]["scores"]["data"][0]["score"].AsInt));
                 // Silhouettes and already cached ids count as finished at once. The others count
                 // when their download coroutine ends.
                 if (info[i]["picture"]["data"]["is_silhouette"].AsBool == false && !this.playerPic.ContainsKey(id))
                 {
                     playerPicList.Add(id);
-                    StartCoroutine(this.DownLoadPicture(id, (string)info[i]["picture"]["data"]["url"]));
+                    StartCoroutine(this.DownLoadPicture(id, info[i]["picture"]["data"]["url"]));
                 }
                 else
                 {
@@ -654,11 +648,11 @@ public class SocialMenu : MonoBehaviour
         {
             JSONNode data = JSON.Parse(result.RawResult);
 
-            string id = (string)data["id"];
-            string name = (string)data["name"];
-            string gender =  (string)data["gender"];
-            string email = (string)data["email"];
-            string firstname = (string)data["first_name"];
+            string id = data["id"];
+            string name = data["name"];
+            string gender =  data["gender"];
+            string email = data["email"];
+            string firstname = data["first_name"];
             // The token comes from the current access token, not from the response.
             string token = AccessToken.CurrentAccessToken.TokenString;
             Debug.Log(String.Format("ID:{0}, Name:{1}, Gender:{2}, Email:{3}, FirstName:{4} Score:{5}", id, name, gender, email, firstname, data["scores"]["data"][0]["score"].AsInt));
@@ -677,11 +671,11 @@ public class SocialMenu : MonoBehaviour
         }
     }
 
-    IEnumerator DownLoadPicture(string id, string path)
+    IEnumerator DownLoadPicture(string id, string url)
     {
-        WWW url = new WWW(path);
-        yield return url;
-        Texture2D texture = url.texture;
+        WWW request = new WWW(url);
+        yield return request;
+        Texture2D texture = request.texture;
         try
         {
             // The rect is picWidth by picHeight, matching the 128x128 picture requested in the
