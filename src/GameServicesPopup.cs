@@ -97,7 +97,7 @@ public class GameServicesPopup : SimplePopup
 		}
 		else
 		{
-			SwitchPage(0);
+			SwitchPage((int) GameServicesPage.MainPage);
 		}
 	}
 

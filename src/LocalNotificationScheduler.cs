@@ -127,7 +127,7 @@ public class LocalNotificationScheduler : MonoBehaviour
     {
         // Hero ids 1 through 20. A positive dead time is used directly as the delay in seconds. A
         // missing id in HeroDataDic throws.
-        for (int i = 1; i < 21; i++)
+        for (int i = 1; i <= GameSetting.NormalHeroCount; i++)
         {
             if (GameSave.GetHeroDeadTime(i) > 0)
             {

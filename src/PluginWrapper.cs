@@ -1045,7 +1045,7 @@ public class PluginWrapper : MonoBehaviour
     public void CheckStageForRate(EnemyType type)
     {
         GameSave.TotalMonstersDefeated++;
-        if (GameSave.TotalMonstersDefeated % 400 == 0)
+        if (GameSave.TotalMonstersDefeated % GameSetting.RateCounter == 0)
         {
             isNoRemainder = true;
         }
@@ -1098,7 +1098,7 @@ public class PluginWrapper : MonoBehaviour
         int prestigeTimes = GameSave.PrestigeTimes;
         // Pads single digits with a leading zero so "Prestige:Level:05" sorts before
         // "Prestige:Level:10".
-        string prestigeTimesProgress = (prestigeTimes < 10) ? ("0" + prestigeTimes).ToString() : prestigeTimes.ToString();
+        string prestigeTimesProgress = (prestigeTimes < 10) ? ("0" + prestigeTimes) : prestigeTimes.ToString();
 
         // Level events are capped at 50 prestiges to bound the number of distinct event names.
         if (prestigeTimes <= 50)
