@@ -212,8 +212,8 @@ public class AchievementHandler : GameSaveObject {
 
     private void OnArtifactPurchased (int id) {
         // Progress here is the number of artifacts owned, not the upgrade count.
-        int upgradeLevel = DataCenter.Instance.ArtifactsList.Count;
-        VerifyProgress (4, upgradeLevel);
+        int artifactCount = DataCenter.Instance.ArtifactsList.Count;
+        VerifyProgress (4, artifactCount);
     }
 
     private void OnArtifactSold(int id) {

@@ -36,11 +36,11 @@ public class GameAnalyticsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The argument is passed straight to the SDK's enable flag, whatever its name suggests.
+    /// The argument is passed straight to the SDK's enable flag.
     /// </summary>
-    public void SetEnableManualSessionHandling(bool _automatic)
+    public void SetEnableManualSessionHandling(bool enable)
     {
-        GameAnalytics.SetEnabledManualSessionHandling(_automatic);
+        GameAnalytics.SetEnabledManualSessionHandling(enable);
     }
 
     public void SetSession(bool active)

@@ -58,16 +58,16 @@ public class MathGatePopup : SimplePopup
         formulaString.text = string.Format("{0} + {1} = ?", a, b);
     }
 
-    public void Input(int i)
+    public void Input(int digit)
     {
         // A leading zero is refused, so the typed number never starts with 0.
-        if ((string.IsNullOrEmpty(currentInput) && i == 0) || currentInput.Length >= maxInputLength)
+        if ((string.IsNullOrEmpty(currentInput) && digit == 0) || currentInput.Length >= maxInputLength)
         {
             Debug.Log("Wrong Input");
             return;
         }
 
-        currentInput += i;
+        currentInput += digit;
         inputField.text = currentInput;
     }
 

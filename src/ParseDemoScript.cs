@@ -53,8 +53,8 @@ public class ParseDemoScript : MonoBehaviour
         // OnLoginMethodChanged casts the selected index straight back to LoginMethod. Both stay in
         // step only while the enum values run 0, 1, 2… in that order and the dropdown has no
         // options of its own before these.
-        var arr = Enum.GetNames(typeof(LoginMethod));
-        m_loginMethodDropDown.AddOptions(new List<string>(arr));
+        var methodNames = Enum.GetNames(typeof(LoginMethod));
+        m_loginMethodDropDown.AddOptions(new List<string>(methodNames));
         m_loginMethodDropDown.onValueChanged.AddListener(OnLoginMethodChanged);
 
         // The first refresh happens in FixedUpdate, not here, so the panels and id fields are set
@@ -546,11 +546,11 @@ public class ParseDemoScript : MonoBehaviour
             // requests this fetch again once the sync succeeds.
             if (ParseAgent.Instance.IsUserDataAvailable)
             {
-                System.Object obj = ParseAgent.Instance.getUserData("data");
+                System.Object data = ParseAgent.Instance.getUserData("data");
                 // A user with no "data" value gets an empty field, not the text of a null.
-                if (obj != null)
+                if (data != null)
                 {
-                    m_dataField.text = obj.ToString();
+                    m_dataField.text = data.ToString();
                 }
                 else
                 {
@@ -597,23 +597,23 @@ public class ParseDemoScript : MonoBehaviour
         // The search matches users whose "data" equals the query text exactly. An empty query text
         // is still sent as the match value.
         ParseQuery<ParseUser> query = new ParseQuery<ParseUser>();
-        query.WhereEqualTo("data", m_queryField.text).FindAsync().ContinueWith(tsk =>
+        query.WhereEqualTo("data", m_queryField.text).FindAsync().ContinueWith(task =>
         {
             ParseException.ErrorCode tempErrCode;
             string errMsg;
             // The result line is written before the ids, and each id is appended on its own line
             // after it.
-            PFCode result = ParseAgent.checkTaskComplete(tsk, out tempErrCode, out errMsg);
+            PFCode result = ParseAgent.checkTaskComplete(task, out tempErrCode, out errMsg);
             msg = string.Format("Find Object Result: {0}, Parse Err Code: {1}, message: {2}", result, tempErrCode, errMsg);
 
             if (result == PFCode.Success)
             {
                 // The results are copied into a list before looping. If the search finds nothing,
                 // only the result line is shown.
-                List<ParseUser> results = new List<ParseUser>(tsk.Result);
-                foreach (ParseUser r in results)
+                List<ParseUser> results = new List<ParseUser>(task.Result);
+                foreach (ParseUser user in results)
                 {
-                    msg += "Result: " + r.ObjectId + "\n";
+                    msg += "Result: " + user.ObjectId + "\n";
                 }
             }
         });

@@ -53,9 +53,9 @@ public class SocialWrapper : MonoBehaviour
     /// Prepares a text-only share. Clearing the stored screenshot means the next click shares a
     /// link rather than an image.
     /// </summary>
-    public void PrepareTextForSharing(string m, string popupDescription)
+    public void PrepareTextForSharing(string text, string popupDescription)
     {
-        message = m;
+        message = text;
         PopupDescription = popupDescription;
         screenshotForSharing = null;
         ReadyToShare = true;
@@ -221,8 +221,8 @@ public class SocialWrapper : MonoBehaviour
         for (int i = 0; i < size; i++)
         {
             AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get", i);
-            String packageNew = appInfo.Get<String>("packageName");
-            if (packageNew.CompareTo(package) == 0)
+            String packageName = appInfo.Get<String>("packageName");
+            if (packageName.CompareTo(package) == 0)
             {
                 return true;
             }
@@ -245,16 +245,16 @@ public class SocialWrapper : MonoBehaviour
     // if "sucess" is true, give an icon of "sucessed". otherwise, "failed"
     public void ShareResultPopup(bool success)
     {
-        System.Collections.Hashtable v = new System.Collections.Hashtable();
-        v[PopupProperty.Prefab] = SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
-        v[PopupProperty.Title] = "txt_share";
-        v[PopupProperty.ConfirmButton] = new ButtonFormat("txt_ok", null, SpriteAlignment.BottomCenter, false, new Vector3(0f, 100f, 0f));
+        System.Collections.Hashtable args = new System.Collections.Hashtable();
+        args[PopupProperty.Prefab] = SceneInstance<CalviNor.PopupManager>.Instance.GetPopupPrefab(PopupPrefab.SimplePopup);
+        args[PopupProperty.Title] = "txt_share";
+        args[PopupProperty.ConfirmButton] = new ButtonFormat("txt_ok", null, SpriteAlignment.BottomCenter, false, new Vector3(0f, 100f, 0f));
         if(success) {
-            v[PopupProperty.Description] = "txt_shared";
+            args[PopupProperty.Description] = "txt_shared";
         } else {
-            v[PopupProperty.Description] = "txt_sorry_fail";
+            args[PopupProperty.Description] = "txt_sorry_fail";
         }
-        SceneInstance<CalviNor.PopupManager>.Instance.AddPopupToQueueAndShow(v);
+        SceneInstance<CalviNor.PopupManager>.Instance.AddPopupToQueueAndShow(args);
     }
 
 

@@ -39,10 +39,10 @@ public class UIWebView : MonoBehaviour
 			Debug.Log(string.Format("CallOnError[{0}]", err));
 			if (CallOnErrorEvent != null) CallOnErrorEvent(err);
 			},
-		httpErr =>
+		msg =>
 		{
-			Debug.Log(string.Format("CallOnLoaded[{0}]", httpErr));
-			if (CallOnLoadedEvent != null) CallOnLoadedEvent(httpErr);
+			Debug.Log(string.Format("CallOnLoaded[{0}]", msg));
+			if (CallOnLoadedEvent != null) CallOnLoadedEvent(msg);
 			},
 		true);
 
