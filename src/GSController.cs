@@ -203,7 +203,7 @@ public class GSController : SceneInstance<GSController>
                 GameAgent.createInstanceIfNeed();
                 GameAgent.Instance.setupClient();
             }
-            if (index == 0)
+            if (index == (int)GSAction.Login)
             {
 				showDownloadDataPopup = true;
                 GameAgent.Instance.connect(OnLoginFromMenu);

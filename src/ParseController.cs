@@ -615,10 +615,10 @@ public class ParseController :  SceneInstance<ParseController>{
 
 	void GetKeys(){
 		if (ConfigFile != null) {
-			string val = string.Empty;
+			string storeLink = string.Empty;
 			bool isKeyAvailable = false;
-			isKeyAvailable = ConfigFile.TryGetValue<string> ("GOOGLE_PLAY_STORE_LINK", out val);
-			PluginWrapper.Instance.AppstoreLink = (isKeyAvailable)? val : PluginWrapper.Instance.DefaultStoreLink;
+			isKeyAvailable = ConfigFile.TryGetValue<string> ("GOOGLE_PLAY_STORE_LINK", out storeLink);
+			PluginWrapper.Instance.AppstoreLink = (isKeyAvailable)? storeLink : PluginWrapper.Instance.DefaultStoreLink;
 			
             int ver = -1;
             if (ConfigFile.TryGetValue<int>("NEWS_VERSION", out ver))

@@ -10,7 +10,7 @@ public class PluginWrapper : MonoBehaviour
 {
     private static PluginWrapper instance;
     public static PluginWrapper Instance { get { return instance; } }
-    public static videoCallback rewardVideoCAllback;
+    public static videoCallback rewardVideoCallback;
 
     public static VideoReward CachedVideoReward;
 
