@@ -114,7 +114,7 @@ public class ArtifactListPopup : SimplePopup
         }
     }
 
-    private void OnArtifactSold(int n)
+    private void OnArtifactSold(int id)
     {
         UpdateList();
     }
@@ -161,16 +161,16 @@ public class ArtifactListPopup : SimplePopup
 	{
 		Hashtable hashtable = new Hashtable();
 		hashtable[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.ArtifactPopup);
-		long num;
-		long num2;
-		// num is the cost checked against PremiumCurrency. num2 is only shown, in blue, inside the
+		long price;
+		long relicsBack;
+		// price is the cost checked against PremiumCurrency. relicsBack is only shown, in blue, inside the
 		// description.
-		DataCenter.Instance.CheckSellArtifactPrice(SelectedArtifactId, out num, out num2);
-        hashtable[PopupProperty.Description] = string.Format(Language.Get("txt_salvage_artifact", "Game"), Language.Get(data.Name), string.Format("<color=#1A89FF>{0}</color>", num2));
+		DataCenter.Instance.CheckSellArtifactPrice(SelectedArtifactId, out price, out relicsBack);
+        hashtable[PopupProperty.Description] = string.Format(Language.Get("txt_salvage_artifact", "Game"), Language.Get(data.Name), string.Format("<color=#1A89FF>{0}</color>", relicsBack));
 		hashtable["id"] = SelectedArtifactId;
 		hashtable["artifactData"] = data;
-		hashtable["cost"] = num;
-		hashtable["isEnoughGem"] = DataCenter.Instance.PremiumCurrency >= num;
+		hashtable["cost"] = price;
+		hashtable["isEnoughGem"] = DataCenter.Instance.PremiumCurrency >= price;
         // The confirm action reads SelectedArtifactId when clicked, not when the popup opens.
         hashtable[PopupProperty.ConfirmButton] = new ButtonFormat(string.Empty, SellArtifact);
 		PopupManager.Instance.ShowPopup(hashtable);

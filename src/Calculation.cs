@@ -31,11 +31,11 @@ public static class Calculation
     /// </summary>
     public static int UnityRandomWithSeed(int seed, int min, int max)
     {
-        int temp = Random.seed;
+        int previousSeed = Random.seed;
         Random.seed = seed;
-        int val = Random.Range(min, max);
-        Random.seed = temp;
-        return val;
+        int value = Random.Range(min, max);
+        Random.seed = previousSeed;
+        return value;
     }
 
     /// <summary>

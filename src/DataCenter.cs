@@ -929,8 +929,8 @@ public class DataCenter : GameSaveObject
             else if (item.Key == 5) //x5 dps
             {
                 // Skipped while the stored fairy multiplier is above 5.
-                float fairyActiveTime = GameSave.FairyDPSMultiplier;
-                if (fairyActiveTime > 5)
+                float fairyDPSMultiplier = GameSave.FairyDPSMultiplier;
+                if (fairyDPSMultiplier > 5)
                     continue;
             }
 
@@ -1178,14 +1178,14 @@ public class DataCenter : GameSaveObject
         {
             // get back
             long getBack = GetRelicsBackFromArtifact(artifactData.Id);
-            long paybackAction = 0;
+            long costToMaxLevel = 0;
             // Prices are summed for i = 1 to MaxLv-1, which is the cost of raising the level from
             // 1 up to MaxLv.
             for (int i = 1; i < artifactData.MaxLv; i++)
             {
-                paybackAction += GameSetting.GetArtifactUpgradePrice(i, artifactData.CostCoX, artifactData.CostCoY);
+                costToMaxLevel += GameSetting.GetArtifactUpgradePrice(i, artifactData.CostCoX, artifactData.CostCoY);
             }
-            SceneInstance<ActionController>.Instance.GainRelics(getBack - paybackAction);
+            SceneInstance<ActionController>.Instance.GainRelics(getBack - costToMaxLevel);
             UpgradeArtifact(artifactData.Id, artifactData.MaxLv);
         }
     }
@@ -1415,7 +1415,7 @@ public class DataCenter : GameSaveObject
         double baseDamage, damage;
         double allDamageMultiplier = AllDamageMultiplier * (1f + artifactEffect.HeroDamageModifier) * DPSMultipler;
         double modifierOnBoss = 1f + passiveSkillEffect.AllDamageOnBossModifier;
-        double nextModifierOnBoss;
+        double nextBaseDamage;
         foreach (var item in HeroDic)
         {
             item.Value.UpdateInfo();
@@ -1427,9 +1427,9 @@ public class DataCenter : GameSaveObject
                 // This is next-level damage built with the same factors. SetDamage receives its
                 // difference from baseDamage as the upgrade preview, and it is never multiplied by
                 // the boss modifier.
-                nextModifierOnBoss = item.Value.NextBaseDamage * (1f + passiveSkillEffect.HeroDamageModifiers(item.Key)) * allDamageMultiplier * (1 + GameSave.GetPowerCoreDamageModifier(item.Key)) * (1f + GameSave.GetWeaponModifier(item.Key)) * Math.Max(1, GameSave.WeaponCollectionLevel * 5);
+                nextBaseDamage = item.Value.NextBaseDamage * (1f + passiveSkillEffect.HeroDamageModifiers(item.Key)) * allDamageMultiplier * (1 + GameSave.GetPowerCoreDamageModifier(item.Key)) * (1f + GameSave.GetWeaponModifier(item.Key)) * Math.Max(1, GameSave.WeaponCollectionLevel * 5);
                 damage = baseDamage * modifierOnBoss;
-                item.Value.SetDamage(Math.Round(baseDamage), Math.Round(damage), Math.Round(nextModifierOnBoss - baseDamage));
+                item.Value.SetDamage(Math.Round(baseDamage), Math.Round(damage), Math.Round(nextBaseDamage - baseDamage));
             }
             else
             {
@@ -1809,15 +1809,15 @@ public class DataCenter : GameSaveObject
 
     public long GetPrestigeBonus(bool realTravel)
     {
-        long i, j, k, l;
-        return GetPrestigeBonus(out i, out j, out k, out l, realTravel);
+        long heroLevelBonus, stageCompletionBonus, fullTeamBonus, potionBonus;
+        return GetPrestigeBonus(out heroLevelBonus, out stageCompletionBonus, out fullTeamBonus, out potionBonus, realTravel);
     }
 
     /// <summary>
     /// heroLevel sums the levels of available heroes. The team counts as full only when every
     /// available hero is alive; dead heroes still add their levels.
     /// </summary>
-    public long GetPrestigeBonus(out long heroLevelBonus, out long stageCompletionBonus, out long fullTeamBonus, out long portionBonus, bool realTravel)
+    public long GetPrestigeBonus(out long heroLevelBonus, out long stageCompletionBonus, out long fullTeamBonus, out long potionBonus, bool realTravel)
     {
         bool fullTeam = true;
         int heroLevel = 0;
@@ -1836,11 +1836,11 @@ public class DataCenter : GameSaveObject
         // false leave it out.
         if (realTravel && timeTravelPotion > 0)
         {
-            portionBonus = stageCompletionBonus;
+            potionBonus = stageCompletionBonus;
         }
         else
         {
-            portionBonus = 0;
+            potionBonus = 0;
         }
         if (fullTeam)
         {
@@ -1853,7 +1853,7 @@ public class DataCenter : GameSaveObject
 
         // For example, with a hero bonus of 100, a stage bonus of 200 and a modifier of 1, a full
         // team gives 100 + 200 + 300 = 600, and 800 with a potion.
-        return heroLevelBonus + stageCompletionBonus + fullTeamBonus + portionBonus;
+        return heroLevelBonus + stageCompletionBonus + fullTeamBonus + potionBonus;
     }
 
     public void OfflineRevive(int duration)

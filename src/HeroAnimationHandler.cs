@@ -208,13 +208,13 @@ public class HeroAnimationHandler : AutoAnimationHandler {
 				SetAnimation(AnimationsName.die2, true);
 				break;
 			case HeroAnimation.UniqueSkill:
-				var animationDuration = AnimationController.Skeleton.Data.FindAnimation(AnimationsName.attack3.ToString());
-				if (animationDuration != null) {
-					this.countDown = animationDuration.Duration;
+				var attack3Clip = AnimationController.Skeleton.Data.FindAnimation(AnimationsName.attack3.ToString());
+				if (attack3Clip != null) {
+					this.countDown = attack3Clip.Duration;
 				}
 				// The countdown follows the attack3 clip's length, or 5 seconds if the skeleton
 				// has no such clip.
-				this.countDown = animationDuration != null ? animationDuration.Duration : 5;
+				this.countDown = attack3Clip != null ? attack3Clip.Duration : 5;
 				this.nextStep = HeroAnimation.Idle;
 				SetAnimation(AnimationsName.attack3, false);
 				break;
@@ -257,14 +257,14 @@ public class HeroAnimationHandler : AutoAnimationHandler {
 					// The emitter is built on first use and kept. Its BoneFollower tracks the
 					// named bone, so later casts reuse it.
 					if (uniqueSkillEmitter == null) {
-						var temp = new GameObject();
-						temp.name = "UniqueSkill";
-						temp.transform.SetParent(AnimationController.transform);
-						temp.transform.localScale = Vector3.one;
-						Spine.Unity.BoneFollower boneFollower = temp.AddComponent<Spine.Unity.BoneFollower>();
+						var emitter = new GameObject();
+						emitter.name = "UniqueSkill";
+						emitter.transform.SetParent(AnimationController.transform);
+						emitter.transform.localScale = Vector3.one;
+						Spine.Unity.BoneFollower boneFollower = emitter.AddComponent<Spine.Unity.BoneFollower>();
 						boneFollower.SkeletonRenderer = AnimationController;
 						boneFollower.boneName = animationData.EmitPointName;
-						uniqueSkillEmitter = temp.transform;
+						uniqueSkillEmitter = emitter.transform;
 					}
 					pointPos = uniqueSkillEmitter.position;
 					break;
