@@ -97,18 +97,18 @@ public class HeroesTableView : TableViewBase
         UpdateInformations();
     }
 
-    protected void OnHeroLifeChanged(int n)
+    protected void OnHeroLifeChanged(int heroId)
     {
         UpdateInformations();
         UpdateProgressiveInformations();
     }
 
-    protected void OnMainCurrencyIncreased(double n)
+    protected void OnMainCurrencyIncreased(double amount)
     {
         UpdateProgressiveInformations();
     }
 
-    protected void OnHeroPurchased(int n)
+    protected void OnHeroPurchased(int heroId)
     {
         UpdateInformations();
     }

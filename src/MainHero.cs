@@ -58,9 +58,9 @@ public class MainHero : BaseHero
         if (amount == 1)
             return BaseUpgradePrice;
 
-        int fromCall = Level + 1;
-        int toCall = fromCall + amount;
-        return 13.5135 * (Math.Exp(0.07139 * toCall) * (toCall - 12.5135) - Math.Exp(0.07139 * fromCall) * (fromCall - 12.5135));
+        int fromLevel = Level + 1;
+        int toLevel = fromLevel + amount;
+        return 13.5135 * (Math.Exp(0.07139 * toLevel) * (toLevel - 12.5135) - Math.Exp(0.07139 * fromLevel) * (fromLevel - 12.5135));
     }
 
     public override double GetPriceAtLevel(int targetLevel)

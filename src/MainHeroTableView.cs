@@ -47,7 +47,7 @@ public class MainHeroTableView : TableViewBase
         ActionController.OnMainCurrencyIncreased -= OnMainCurrencyIncreased;
     }
 
-    private void OnMainCurrencyIncreased(double n)
+    private void OnMainCurrencyIncreased(double amount)
     {
         UpdateProgressiveInformations();
     }

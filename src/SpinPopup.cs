@@ -104,9 +104,9 @@ public class SpinPopup : SimplePopup
         }
         PluginWrapper.Instance.ResumeGameSound();
 
-        foreach (GameObject e in rarityEffect)
+        foreach (GameObject effect in rarityEffect)
         {
-            Destroy(e);
+            Destroy(effect);
         }
     }
 
@@ -163,15 +163,15 @@ public class SpinPopup : SimplePopup
 
             spinResult = SceneInstance<ActionController>.Instance.PurchaseArtifact();
 
-            ArtifactRarityData d = DataCenter.ArtifactRarityDic[spinResult.Rarity];
+            ArtifactRarityData rarityData = DataCenter.ArtifactRarityDic[spinResult.Rarity];
             
             // Both hands get the same rarity effect, so `orkoHands` needs at least two entries.
-            rarityEffect.Add(ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + d.OrkoEffect, orkoHands[0]));
-            rarityEffect.Add(ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + d.OrkoEffect, orkoHands[1]));
+            rarityEffect.Add(ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + rarityData.OrkoEffect, orkoHands[0]));
+            rarityEffect.Add(ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + rarityData.OrkoEffect, orkoHands[1]));
             // "na" means the rarity has no background effect.
-            if (!d.BgEffect.Equals("na"))
+            if (!rarityData.BgEffect.Equals("na"))
             {
-                rarityEffect.Add(ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + d.BgEffect, this.transform));
+                rarityEffect.Add(ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + rarityData.BgEffect, this.transform));
             }
 
             spinResultTimer.Reset();

@@ -56,10 +56,10 @@ public class SpinResultHandler : SceneInstance<SpinResultHandler>
     {
         var dataRarity = DataCenter.ArtifactRarityDic[data.Rarity];
         // Loads a prefab from Prefab/Effect/SpinEffect/, named by the rarity's LightingEffect.
-        var obj = ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + dataRarity.LightingEffect, transform);
-        effectList.Add(obj);
+        var lightingEffect = ReuseableObjectManager.Instantiate("Prefab/Effect/SpinEffect/" + dataRarity.LightingEffect, transform);
+        effectList.Add(lightingEffect);
         // Parented to this transform but moved onto the icon's world position.
-        obj.transform.position = resultIcon.transform.position;
+        lightingEffect.transform.position = resultIcon.transform.position;
     }
 
     public virtual void ShowResult(ArtifactData data)
@@ -72,7 +72,7 @@ public class SpinResultHandler : SceneInstance<SpinResultHandler>
         // Sizes the icon to its sprite's native pixel size.
         resultIcon.SetNativeSize();
         name.text = Evmevan.Language.Get(data.Name, "Artifact");
-        rarityText.color = (Color)dataRarity.RarityColor;
+        rarityText.color = dataRarity.RarityColor;
         rarityText.text = Evmevan.Language.Get(DataCenter.ArtifactRarityDic[data.Rarity].Text, "Game");
         // Percentage values are scaled by 100 before formatting into the localized text, so
         // InitValue 0.25 shows as 25.
