@@ -471,7 +471,7 @@ public class DataCenter : GameSaveObject
                                         effectItemDic.Add(data);
                                     }
                                 }
-                                else if (data.Id != 19)
+                                else if (data.Id != ShopItemData.Id_Nakoruru)
                                 {
                                     effectItemDic.Add(data);
                                 }
@@ -668,7 +668,7 @@ public class DataCenter : GameSaveObject
 
     public static List<int> PremiumCharacterShopIdList = new List<int>()
     {
-        19,
+        ShopItemData.Id_Nakoruru,
     };
 
 
@@ -740,7 +740,7 @@ public class DataCenter : GameSaveObject
         {
             // StageMonsterModifier is already an int, so the count is 10 plus it, never fewer than
             // 3. A modifier of -2 gives 8, and -9 gives 3.
-            return Mathf.Max(3, 10 + Mathf.CeilToInt(StageMonsterModifier));
+            return Mathf.Max(GameSetting.MinimumMonster, GameSetting.EnemyCountInWave + Mathf.CeilToInt(StageMonsterModifier));
         }
     }
 
@@ -801,7 +801,7 @@ public class DataCenter : GameSaveObject
         foreach (var item in HeroDic)
         {
             // Only ids up to 20 can die or count toward hero DPS.
-            if (item.Value.IsAlive && item.Value.Id <= 20)
+            if (item.Value.IsAlive && item.Value.Id <= GameSetting.NormalHeroCount)
             {
                 idPool.Add(item.Key);
             }
@@ -857,7 +857,7 @@ public class DataCenter : GameSaveObject
             // The heroId only gates on the hero being alive, and the amount is the same for every
             // hero. With DPS 100, neutral multipliers and crit modifier 10, it is 100 × 11 × 1000
             // = 1,100,000.
-            return TotalHeroDPS * (1f + AllDamageMultiplier) * (1f + artifactEffect.TapDamageModifier) * (1f + CriticalDamageModifier) * 1000d;
+            return TotalHeroDPS * (1f + AllDamageMultiplier) * (1f + artifactEffect.TapDamageModifier) * (1f + CriticalDamageModifier) * GameSetting.uniqueSkillDamageModifier;
         }
         return 0d;
     }
@@ -960,19 +960,19 @@ public class DataCenter : GameSaveObject
         int price = 0;
         switch (id)
         {
-            case 1:
+            case ShopItemData.Id_KillAllMonster:
                 price = Instance.GetInstantlyDefeatEnemyPrice(iapItem.Price);
                 break;
-            case 4:
+            case ShopItemData.Id_ReduceActiveSkillCD:
                 price = Instance.GetSkillCoolDownPrice();
                 break;
-            case 5:
+            case ShopItemData.Id_UpActiveSkillEffect:
                 price = Instance.GetSkillDoubleTimePrice();
                 break;
-            case 6:
+            case ShopItemData.Id_RuneSpot:
                 price = Instance.GetFakeTimeTravelPrice();
                 break;
-            case 8:
+            case ShopItemData.Id_DPS_Leaderboard:
                 // Each purchase raises the price geometrically. Price 50, ExtraValue 1.5 and 2
                 // past purchases give 112.5, which rounds up to 113.
                 price = Mathf.CeilToInt(iapItem.Price * Mathf.Pow(iapItem.ExtraValue, GameSave.StoreBattlecryPurchasedCount));
@@ -1173,7 +1173,7 @@ public class DataCenter : GameSaveObject
     /// </summary>
     private void ResetArtifactMaxLevel()
     {
-        var artifactData = ArtifactDataDic[11];
+        var artifactData = ArtifactDataDic[(int)ArtifactID.ReviveTime];
         if (GameSave.GetArtifactLevel(artifactData.Id) > artifactData.MaxLv)
         {
             // get back
@@ -1363,7 +1363,7 @@ public class DataCenter : GameSaveObject
     /// <summary>
     /// The base is 30 s, so a modifier of 0.5 gives 45 s.
     /// </summary>
-    public float BossTime { get { return 30f * (1f + artifactEffect.BossTimeModifier); } }
+    public float BossTime { get { return GameSetting.BaseBossTime * (1f + artifactEffect.BossTimeModifier); } }
 
     /// <summary>
     /// Runs on every ReactionTimeUpdate tick. It moves the tap damage gathered since the last tick
@@ -1399,7 +1399,7 @@ public class DataCenter : GameSaveObject
         this.TotalHeroBossDPS = 0;
         foreach (var item in HeroDic)
         {
-            if (item.Value.IsAlive && item.Value.Id <= 20)
+            if (item.Value.IsAlive && item.Value.Id <= GameSetting.NormalHeroCount)
             {
                 this.TotalHeroDPS += item.Value.Damage;
                 this.TotalHeroBossDPS += item.Value.BossDamage;
@@ -1419,7 +1419,7 @@ public class DataCenter : GameSaveObject
         foreach (var item in HeroDic)
         {
             item.Value.UpdateInfo();
-            if (item.Value.Id <= 20)
+            if (item.Value.Id <= GameSetting.NormalHeroCount)
             {
                 // The weapon-collection factor jumps from 1 straight to 5 at level 1, then adds 5
                 // per level. Level 0 gives ×1 and level 3 gives ×15.
@@ -1443,7 +1443,7 @@ public class DataCenter : GameSaveObject
     private void UpdateHeroInfo(Hero hero)
     {
         hero.UpdateLevel();
-        if (hero.Id <= 20)
+        if (hero.Id <= GameSetting.NormalHeroCount)
         {
             float allDamageModifier = (1f + passiveSkillEffect.HeroDamageModifiers(hero.Id)) * AllDamageMultiplier * (1f + artifactEffect.HeroDamageModifier) * DPSMultipler
                 * (1 + GameSave.GetPowerCoreDamageModifier(hero.Id)) * (1f + GameSave.GetWeaponModifier(hero.Id)) * Math.Max(1, GameSave.WeaponCollectionLevel * 5);
@@ -1478,7 +1478,7 @@ public class DataCenter : GameSaveObject
         double damage = baseDamage * (1f + passiveSkillEffect.AllDamageOnBossModifier);
         // Weak-point damage starts from the boss-adjusted damage, not the base. A damage of 200
         // gives 10,000 before the three weak-point modifiers.
-        double weakPointDamage = damage * 50 * (1f + passiveSkillEffect.WeakPointDamageModifier) * (1f + artifactEffect.WeakPointDamageModifier) * (1f + ActiveWeakPointDamageModifier);
+        double weakPointDamage = damage * GameSetting.BaseWeakPointDamageModifier * (1f + passiveSkillEffect.WeakPointDamageModifier) * (1f + artifactEffect.WeakPointDamageModifier) * (1f + ActiveWeakPointDamageModifier);
         vellafen.SetDamage(Math.Round(baseDamage), Math.Round(damage), Math.Round(weakPointDamage), Math.Round(damageIncrease));
 
         if (OnMainHeroDPSUpdated != null)
@@ -1503,14 +1503,14 @@ public class DataCenter : GameSaveObject
         get
         {
             // The base is 1% plus the artifact chance. A hit multiplies the enemy's gold by 10.
-            return UnityEngine.Random.Range(0f, 1f) < artifactEffect.BonusGoldChanceModifier + 0.01f;
+            return UnityEngine.Random.Range(0f, 1f) < artifactEffect.BonusGoldChanceModifier + GameSetting.BaseBonusGoldChance;
         }
     }
 
     public float GetFairyFrequency()
     {
         // The base is 75 s, so modifier 0.5 gives 50 s.
-        return (75f / (1f + ArtifactEffect.FairyFrequencyModifier));
+        return (GameSetting.FairyFrequency / (1f + ArtifactEffect.FairyFrequencyModifier));
     }
 
     /// <summary>
@@ -1551,7 +1551,7 @@ public class DataCenter : GameSaveObject
     public bool CheckIsTimeTravelUnlocked()
     {
         // This opens at main-hero level 400, or once a hero with id 10 or higher has been spawned.
-        return Vellafen.Level >= 400 || HighestHeroId >= 10;
+        return Vellafen.Level >= GameSetting.PrestigeRequirementLevel || HighestHeroId >= GameSetting.PrestigeRequirementMinHeroId;
     }
 
     public bool CheckHeroPrice(int id, int amount, out double price)
@@ -1585,7 +1585,7 @@ public class DataCenter : GameSaveObject
     public void UpgradeHero(int id, int amount)
     {
         int originLevel = GameSave.GetHeroLevel(id);
-        if (id <= 20)
+        if (id <= GameSetting.NormalHeroCount)
         {
             if (id > GameSave.HighestHero)
                 GameSave.HighestHero = id;
@@ -1982,7 +1982,7 @@ public class DataCenter : GameSaveObject
         animationController.Activate();
         HeroDic[data.Id].Activate(animationController);
         // Only ids up to 20 raise HighestHeroId.
-        if (data.Id <= 20)
+        if (data.Id <= GameSetting.NormalHeroCount)
             HighestHeroId = Mathf.Max(HighestHeroId, data.Id);
     }
 
@@ -2013,13 +2013,13 @@ public class DataCenter : GameSaveObject
         switch (currency)
         {
             case Currency.Coin:
-                return (unitIcon ? "<sprite=0> " : string.Empty) + mainCurrency.ToDecimalDisplay();
+                return (unitIcon ? GameSetting.CoinUnit : string.Empty) + mainCurrency.ToDecimalDisplay();
             case Currency.Gem:
-                return (unitIcon ? "<sprite=1> " : string.Empty) + premiumCurrency.ToDecimalDisplay();
+                return (unitIcon ? GameSetting.GemUnit : string.Empty) + premiumCurrency.ToDecimalDisplay();
             case Currency.Key:
-                return (unitIcon ? "<sprite=2> " : string.Empty) + relics.ToDecimalDisplay();
+                return (unitIcon ? GameSetting.KeyUnit : string.Empty) + relics.ToDecimalDisplay();
             case Currency.TournamentPoint:
-                return (unitIcon ? "<sprite=5> " : string.Empty) + tournamentPoint.ToDecimalDisplay();
+                return (unitIcon ? GameSetting.TPUnit : string.Empty) + tournamentPoint.ToDecimalDisplay();
         }
 
         return string.Empty;
@@ -2151,7 +2151,7 @@ public class DataCenter : GameSaveObject
     List<int> GenerateEnemyPool(int stage)
     {
         List<int> resultList = new List<int>(EnemyDataDic.Keys);
-        resultList.Remove(25);  //remove the chest monster from the list
+        resultList.Remove(GameSetting.ChestMonsterId);  //remove the chest monster from the list
         return resultList;
     }
 
@@ -2177,7 +2177,7 @@ public class DataCenter : GameSaveObject
         currentStage.CurrentIndexOfEnemy++;
 
         // The ×10 roll applies to bosses, chests and normal monsters alike.
-        float goldBonusModifier = IsGoldBonus ? 10f : 1f;
+        float goldBonusModifier = IsGoldBonus ? GameSetting.GoldBonusModifier : 1f;
         EnemyData data;
         Vector3 scale = Vector3.one;
         if (currentStage.IsBoss)    //Generate boss
@@ -2189,7 +2189,7 @@ public class DataCenter : GameSaveObject
         {
             if (IsChestMonster)
             {
-                data = EnemyDataDic[25];
+                data = EnemyDataDic[GameSetting.ChestMonsterId];
                 CurrentEnemy.SetEnemy(data.Id, data.Name, currentStage.MonsterHp, EnemyType.ChestMonster, currentStage.ChestGold * goldBonusModifier);
             }                
             else 
@@ -2278,19 +2278,19 @@ public class DataCenter : GameSaveObject
 
     private void UpdateChestChance()
     {
-        treasureChance = 0.02f * (1 + artifactEffect.TreasureChanceModifier);
+        treasureChance = GameSetting.BaseChestMonsterChance * (1 + artifactEffect.TreasureChanceModifier);
     }
 
     private void UpdateCriticalDamageModifier()
     {
         // Crits start at 10×, and the passive bonus is added before the multiplications.
-        criticalDamageModifier = (10f + passiveSkillEffect.CriticalDamageModifier) * (1 + artifactEffect.CriticalDamageModifier) * (1 + CustomizationEffect.CriticalDamageModifier);
+        criticalDamageModifier = (GameSetting.BaseCriticalDamageModifier + passiveSkillEffect.CriticalDamageModifier) * (1 + artifactEffect.CriticalDamageModifier) * (1 + CustomizationEffect.CriticalDamageModifier);
     }
 
     private void UpdateCriticalChance()
     {
         // Chance sources add up, starting from 1%. A total of 1 or more crits on every roll.
-        criticalChance = 0.01f + passiveSkillEffect.CriticalChanceModifier + artifactEffect.CriticalChanceModifier + customizationEffect.CriticalChanceModifier;
+        criticalChance = GameSetting.BaseCriticalDamageChance + passiveSkillEffect.CriticalChanceModifier + artifactEffect.CriticalChanceModifier + customizationEffect.CriticalChanceModifier;
     }
 
     #endregion

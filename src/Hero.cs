@@ -102,7 +102,7 @@ public class Hero : BaseHero
         // Zero at level 0, since 1.075^0 − 1 is 0; level 1 gives InitCost × 0.29154. Each evolve
         // multiplies by 25,000,000, and every evolve after the first by another 2,500. Heroes with
         // Id above 9 lose a factor of 0.2 per id.
-        return Data.InitCost * Math.Pow(0.9718, level) * (Math.Pow(1.075, level) - 1) * Math.Pow(25000000, EvolveCount) * Math.Pow(2500,Math.Max(0,EvolveCount - 1)) * Math.Pow(0.2,Math.Max(0,Id - 9)) * 4;
+        return Data.InitCost * Math.Pow(0.9718, level) * (Math.Pow(1.075, level) - 1) * Math.Pow(GameSetting.EvolveMultiplier, EvolveCount) * Math.Pow(2500,Math.Max(0,EvolveCount - 1)) * Math.Pow(0.2,Math.Max(0,Id - 9)) * 4;
     }
 
     public virtual void Evolve()
@@ -121,7 +121,7 @@ public class Hero : BaseHero
     public int MaxLevel
     {
         // The cap grows by 1,000 per evolve, for example 2,000 after one evolve.
-        get { return (EvolveCount + 1) * 1000; }
+        get { return (EvolveCount + 1) * GameSetting.HeroEvolveRequiredLevel; }
     }
 
     public void OfflineRevive(int duration)

@@ -136,7 +136,7 @@ public class HeroCell : GameTableViewCell
         }
         skillSetter.SetRemain(data.OwnedSkill.Count, HeroesTableView.LockSkillSprite, Color.white);
         // Skills are shown only for heroes with id 20 or below.
-        skillSetter.gameObject.SetActive(data.Id <= 20);
+        skillSetter.gameObject.SetActive(data.Id <= GameSetting.NormalHeroCount);
 
         availableSkillForUnlock = GameSetting.GetSkillUnlockedCount(currentLevel);
         // Zero or less means no more levels can be bought, so the button switches to evolve.
@@ -277,7 +277,7 @@ public class HeroCell : GameTableViewCell
         else
         {
             levelupButtonImage.NormalSprite = HeroesTableView.Sprites.GetSpriteByName("btn_hero");
-            bool isEnough = DataCenter.Instance.MainCurrency >= data.BaseUpgradePrice && data.Id <= 20;
+            bool isEnough = DataCenter.Instance.MainCurrency >= data.BaseUpgradePrice && data.Id <= GameSetting.NormalHeroCount;
             levelupButtonImage.SetStatus(isEnough ? ButtonStatus.Normal : ButtonStatus.Deactive);
             levelupButton.AllowMultipleButton = false;
 
@@ -305,7 +305,7 @@ public class HeroCell : GameTableViewCell
         activeButton = levelupButton.UpdateActiveButton();
 
         // check premium
-        if(data.Id > 20)
+        if(data.Id > GameSetting.NormalHeroCount)
         {
             levelupButtonImage.NormalSprite = HeroesTableView.Sprites.GetSpriteByName("btn_hero");
             levelupButtonImage.SetStatus(ButtonStatus.Deactive);
@@ -334,7 +334,7 @@ public class HeroCell : GameTableViewCell
     public void OnFirstClick()
     {
         // Clicks do nothing for heroes with id above 20.
-        if (data.Id <= 20)
+        if (data.Id <= GameSetting.NormalHeroCount)
         {
             switch (executeActionType)
             {
@@ -416,7 +416,7 @@ public class HeroCell : GameTableViewCell
             {
                 if (firstTimeActive)
                     SceneInstance<MainUIController>.Instance.HeroPurchasedEffect(data.Id, icon.transform.position);
-                else if (data.Id <= 20)
+                else if (data.Id <= GameSetting.NormalHeroCount)
                     SceneInstance<MainUIController>.Instance.UpgradeEffect(data.Id);
                 icon.transform.SetGlowFrame();
                 UpdateInformations();

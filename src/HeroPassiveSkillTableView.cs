@@ -25,7 +25,7 @@ public class HeroPassiveSkillTableView : TableViewBase
     public override int GetNumberOfRowsForTableView(Tacticsoft.TableView tableView)
     {
         // Id 0 is the main hero, which gets 11 passive skill rows; any other hero gets 8.
-        return SelectedHeroId == 0 ? 11 : 8;
+        return SelectedHeroId == 0 ? GameSetting.ActiveSkillCount : GameSetting.PassiveSkillCount;
     }
 
     public void Reload()

@@ -63,7 +63,7 @@ public class HeroPopup : SimplePopup
 		bool isUnlocked = (bool) parameters["isUnlocked"];
 		int newId = (int) parameters["id"];
         // Heroes with ids above 20 have no skill table.
-        skillTableView.gameObject.SetActive((newId <= 20));
+        skillTableView.gameObject.SetActive((newId <= GameSetting.NormalHeroCount));
 		// The preview is rebuilt only when the hero or its lock state changes, so reopening the
 		// same hero keeps the instance.
 		if (id != newId || lockStatus != isUnlocked)
@@ -71,13 +71,13 @@ public class HeroPopup : SimplePopup
 			Vector2 size = popupFrame.GetSize();
 			// The frame is 500 units shorter for ids above 20; growing back only when the previous
 			// id was above 20, and shrinking only when it was not, keeps the two states balanced.
-			if (newId <= 20)
+			if (newId <= GameSetting.NormalHeroCount)
 			{
-				if (id > 20) size += Vector2.up * 500;
+				if (id > GameSetting.NormalHeroCount) size += Vector2.up * 500;
 			}
 			else
 			{
-				if (id <= 20) size -= Vector2.up * 500;
+				if (id <= GameSetting.NormalHeroCount) size -= Vector2.up * 500;
 			}
 			popupFrame.SetSize(size);
 

@@ -62,7 +62,7 @@ public class MainHeroCell : GameTableViewCell
         data = DataCenter.Instance.Vellafen;
 
         name.text = Language.Get(data.Data.Name, "Game");
-        price.text = "<sprite=0> " + data.BaseUpgradePrice.ToDecimalDisplay();
+        price.text = GameSetting.CoinUnit + data.BaseUpgradePrice.ToDecimalDisplay();
         // Shows damage without the permanent store multiplier. Example: damage 600 with multiplier
         // 3 shows 200.
         var baseDamage = data.Damage / GameSave.StoreDPSPermanentMultiplier;

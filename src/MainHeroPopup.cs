@@ -68,9 +68,9 @@ public class MainHeroPopup : SimplePopup
         if (id != newId || lockStatus != isUnlocked)
         {
             Vector2 size = popupFrame.GetSize();
-            if (newId <= 20)
+            if (newId <= GameSetting.NormalHeroCount)
             {
-                if (id > 20) size += Vector2.up * 500;
+                if (id > GameSetting.NormalHeroCount) size += Vector2.up * 500;
             }
             else
             {

@@ -86,7 +86,7 @@ public class PassiveSkillDetailCell : GameTableViewCell
                 if (RowNumber == 7)
                 {
                     // Row 7 shows (EvolveCount + 1) * 1000; with 2 evolves, 3000.
-                    skillDescription.text = string.Format(Language.Get(data.Description, "Master"), (hero.EvolveCount + 1) * 1000);
+                    skillDescription.text = string.Format(Language.Get(data.Description, "Master"), (hero.EvolveCount + 1) * GameSetting.HeroEvolveRequiredLevel);
                 }
                 else
                 {
@@ -109,7 +109,7 @@ public class PassiveSkillDetailCell : GameTableViewCell
                     skillBg.color = Color.white;
                     if (RowNumber == 7)
                     {
-                        unlockLevel.text = Language.Get("txt_level", "Game") + 1000;
+                        unlockLevel.text = Language.Get("txt_level", "Game") + GameSetting.HeroEvolveRequiredLevel;
                     }
                     else
                     {
@@ -119,7 +119,7 @@ public class PassiveSkillDetailCell : GameTableViewCell
 
                 // Heroes with an id above 20 have no row 7, so all of its children are hidden;
                 // every other case must re-enable them because cells are reused.
-                if (id > 20 && RowNumber == 7)
+                if (id > GameSetting.NormalHeroCount && RowNumber == 7)
                 {
                     foreach (Transform item in transform)
                     {

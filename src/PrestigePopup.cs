@@ -30,19 +30,19 @@ public class PrestigePopup : SimplePopup
         if (potionText != null)
         {
             potionText.text = string.Format(Language.Get("txt_time_travel_potion", "Game"),
-            "<sprite=7> " + DataCenter.Instance.TimeTravelPotion);
+            GameSetting.PotionIcon + DataCenter.Instance.TimeTravelPotion);
         }
 
         // Every text slot i needs a matching "data" + i entry in the parameters.
         for (int i = 0; i < dataTexts.Length; i++)
         {
-            dataTexts[i].text = "<sprite=2> " + parameters["data" + i].ToString();
+            dataTexts[i].text = GameSetting.KeyUnit + parameters["data" + i].ToString();
         }
 
         if (conditionText != null)
         {
             // The unlock condition names 400 and Lisa.
-            conditionText.text = string.Format(Language.Get("txt_prestige_unlock_desc", "Skills"), 400, Language.Get(DataCenter.HeroDataDic[(int)HeroName.Lisa].Name));
+            conditionText.text = string.Format(Language.Get("txt_prestige_unlock_desc", "Skills"), GameSetting.PrestigeRequirementLevel, Language.Get(DataCenter.HeroDataDic[(int)HeroName.Lisa].Name));
         }
 
         if (buttonImageSetter != null)

@@ -57,7 +57,7 @@ public class RevivePopup : SimplePopup
 
             // The 0.7 factor must match the one passed to `ReviveHero`, so the shown price equals
             // the charge.
-            enoughGem = DataCenter.Instance.CheckReviveCost(heroId, out long price, 0.7f);
+            enoughGem = DataCenter.Instance.CheckReviveCost(heroId, out long price, GameSetting.ReviveDiscount);
             // The price is kept so a failed revive can hand the shortfall to the gem store, which
             // filters its packs by it.
             itemPrice = price;
@@ -101,7 +101,7 @@ public class RevivePopup : SimplePopup
             if (enoughGem)
             {
                 SceneInstance<ActionController>.Instance.InstantRevive = true;
-                SceneInstance<ActionController>.Instance.ReviveHero(heroId, 0.7f);
+                SceneInstance<ActionController>.Instance.ReviveHero(heroId, GameSetting.ReviveDiscount);
             }
             else
             {

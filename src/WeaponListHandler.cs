@@ -113,14 +113,14 @@ public class WeaponListHandler : MonoBehaviour {
       }
     }
 
-    List<ChestItem> list = new List<ChestItem> ();
+    List<ChestItem> chestItems = new List<ChestItem> ();
     foreach (KeyValuePair<WeaponData, int> item in itemResults) {
-      list.Add (new ChestItem (weaponSprites.GetSpriteByName(weaponKey + item.Key.Icon), item.Value));
+      chestItems.Add (new ChestItem (weaponSprites.GetSpriteByName(weaponKey + item.Key.Icon), item.Value));
     }
 
     Hashtable componentList = new Hashtable ();
     componentList[PopupProperty.Prefab] = SceneInstance<PopupManager>.Instance.GetPopupPrefab (PopupPrefab.ChestPopup);
-    componentList["items"] = list;
+    componentList["items"] = chestItems;
     componentList ["chestType"] = chestType;
     SceneInstance<PopupManager>.Instance.AddPopupToQueueAndShow (componentList);
   }
@@ -144,8 +144,8 @@ public class WeaponListHandler : MonoBehaviour {
     Dictionary<int, int> drawResult = new Dictionary<int, int>();
     
     int numberOfDraw;
-    if (DataCenter.Instance.WeaponPoint > 120) {
-      numberOfDraw = 120;
+    if (DataCenter.Instance.WeaponPoint > GameSetting.WeaponDrawLimit) {
+      numberOfDraw = GameSetting.WeaponDrawLimit;
     } else {
       numberOfDraw = DataCenter.Instance.WeaponPoint;
     }
