@@ -295,7 +295,7 @@ public class ActionController : SceneInstance<ActionController>
     public void HeroUniqueAttack(int heroId)
     {
         SceneInstance<CameraShaker>.Instance.Shake(CameraShaker.IntensityLevel.High);
-        if (heroId <= 20)
+        if (heroId <= GameSetting.NormalHeroCount)
         {
             this.AttackedMonster(DataCenter.Instance.HeroUniqueAttackEnemy(heroId), AttackType.Heroes);
         }
@@ -308,7 +308,7 @@ public class ActionController : SceneInstance<ActionController>
 
 	public void HeroAttack(int id, float frequency)
 	{
-		if (id <= 20)
+		if (id <= GameSetting.NormalHeroCount)
 		{
 			this.AttackedMonster(DataCenter.Instance.HeroAttackEnemy(id, frequency), AttackType.Heroes);
 		}
@@ -328,9 +328,9 @@ public class ActionController : SceneInstance<ActionController>
         }
     }
 
-	public void HeavenlyStrike(float multipier)
+	public void HeavenlyStrike(float multiplier)
 	{
-		this.AttackedMonster(DataCenter.Instance.HeavenlyStrike(multipier), AttackType.ActiveSkill);
+		this.AttackedMonster(DataCenter.Instance.HeavenlyStrike(multiplier), AttackType.ActiveSkill);
 	}
 
 	public void InstantlyKillMonster()
@@ -355,18 +355,18 @@ public class ActionController : SceneInstance<ActionController>
 			{
 				ActionController.OnMonsterBeKilledMethodEnemy(DataCenter.Instance.CurrentEnemy);
 			}
-			bool flag = false;
+			bool isRegionCompleted = false;
 			if (currentType == EnemyType.Monster)
 			{
 				int currentRound = DataCenter.Instance.CurrentStage.CurrentRound;
-				flag = DataCenter.Instance.CurrentStage.NextRound();
+				isRegionCompleted = DataCenter.Instance.CurrentStage.NextRound();
 				if (ActionController.OnStageCompleted != null)
 				{
 					ActionController.OnStageCompleted(currentRound);
 				}
 			}
 			GameSave.EnemyIndex = DataCenter.Instance.CurrentStage.CurrentIndexOfEnemy;
-			if (flag)
+			if (isRegionCompleted)
 			{
 				SceneInstance<TransitionHandler>.Instance.StartStageTransitionFadeIn(false, new CalviNor.MethodVoid(this.NextStage));
 				if (ActionController.OnRegionCompleted != null)
@@ -407,8 +407,8 @@ public class ActionController : SceneInstance<ActionController>
 	public void DropRelics(long amount)
 	{
 		GameSave.RainCachedRelics += amount;
-		int num = 10;
-		SceneInstance<CoinController>.Instance.DropCoin((int)Math.Min(amount, (long)num), Math.Max(1f, Mathf.Round((float)(amount / (long)num))), CoinController.MonsterGoldDropPosition, Currency.Key, false);
+		int coinCount = 10;
+		SceneInstance<CoinController>.Instance.DropCoin((int)Math.Min(amount, coinCount), Math.Max(1f, Mathf.Round(amount / coinCount)), CoinController.MonsterGoldDropPosition, Currency.Key, false);
 	}
 
 	public void DropGold(double dropGold, int amount, bool isContainSpecial)
@@ -416,13 +416,13 @@ public class ActionController : SceneInstance<ActionController>
 		if (dropGold > 0.0)
 		{
 			dropGold *= (1f + DataCenter.Instance.ActiveGoldDropModifier) * (1f + DataCenter.Instance.DailyBoostGoldDropModifier);
-			SceneInstance<CoinController>.Instance.DropCoin(amount, dropGold / (double)amount, isContainSpecial);
+			SceneInstance<CoinController>.Instance.DropCoin(amount, dropGold / amount, isContainSpecial);
 		}
 	}
 
 	public void DropEventCurrency()
 	{
-		if (UnityEngine.Random.Range(0f, 1f) <= 0.066f)
+		if (UnityEngine.Random.Range(0f, 1f) <= GameSetting.EventCurrencyChance)
 		{
 			EventCurrencyController.Instance.CreateEgg();
 		}
@@ -528,18 +528,18 @@ public class ActionController : SceneInstance<ActionController>
 
 	public int RandomHeroDie(float modifier)
 	{
-		int num = DataCenter.Instance.RandomHeroDie(modifier);
-		DataCenter.Instance.SetDeadData(num);
-		SceneInstance<BattleEffect>.Instance.HeroDieEffect(num);
-		if (num != -1)
+		int heroId = DataCenter.Instance.RandomHeroDie(modifier);
+		DataCenter.Instance.SetDeadData(heroId);
+		SceneInstance<BattleEffect>.Instance.HeroDieEffect(heroId);
+		if (heroId != -1)
 		{
-			DataCenter.Instance.UpdateHeroRelatedData(num);
+			DataCenter.Instance.UpdateHeroRelatedData(heroId);
 			SystemExtensions.SafeInvoke(ActionController.OnHeroDead, new object[]
 			{
-				num
+				heroId
 			});
 		}
-		return num;
+		return heroId;
 	}
 
 	public void ReviveAllHero()
@@ -567,12 +567,12 @@ public class ActionController : SceneInstance<ActionController>
 
 	public bool ReviveHero(int heroId, float discount)
 	{
-		long num2;
-		if (DataCenter.Instance.CheckReviveCost(heroId, out num2, discount))
+		long cost;
+		if (DataCenter.Instance.CheckReviveCost(heroId, out cost, discount))
 		{
-			this.GainPremiumCurrency(-num2);
+			this.GainPremiumCurrency(-cost);
 			DataCenter.Instance.ReviveHero(heroId);
-			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Sink, "Gem", (float)num2, "Effect", "ReviveHero");
+			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Sink, "Gem", cost, "Effect", "ReviveHero");
 			return true;
 		}
 		return false;
@@ -589,10 +589,10 @@ public class ActionController : SceneInstance<ActionController>
 
 	public bool UpgradeMainHero(int amount)
 	{
-		double num;
-		if (DataCenter.Instance.CheckMainHeroPrice(amount, out num))
+		double price;
+		if (DataCenter.Instance.CheckMainHeroPrice(amount, out price))
 		{
-			this.GainMainCurrency(-num);
+			this.GainMainCurrency(-price);
 			DataCenter.Instance.UpgradeMainHero(amount);
 			SystemExtensions.SafeInvoke(ActionController.OnHeroUpgraded, new object[]
 			{
@@ -616,14 +616,14 @@ public class ActionController : SceneInstance<ActionController>
 
 	public bool UpgradeHero(int id, int amount)
 	{
-		double num;
-		if (amount > 0 && DataCenter.Instance.CheckHeroPrice(id, amount, out num))
+		double price;
+		if (amount > 0 && DataCenter.Instance.CheckHeroPrice(id, amount, out price))
 		{
-			bool flag = GameSave.GetHeroLevel(id) > 0 || GameSave.GetHeroLevel(id) == -2;
-			this.GainMainCurrency(-num);
+			bool isUpgrade = GameSave.GetHeroLevel(id) > 0 || GameSave.GetHeroLevel(id) == -2;
+			this.GainMainCurrency(-price);
 			DataCenter.Instance.UpgradeHero(id, amount);
 			DataCenter.Instance.UpdateData(GameProperty.HeroesDamage);
-			if (flag)
+			if (isUpgrade)
 			{
 				SystemExtensions.SafeInvoke(ActionController.OnHeroUpgraded, new object[]
 				{
@@ -646,10 +646,10 @@ public class ActionController : SceneInstance<ActionController>
 
 	public bool EvolveHero(int id)
 	{
-		double num;
-		if (DataCenter.Instance.CheckHeroEvolvePrice(id, out num))
+		double price;
+		if (DataCenter.Instance.CheckHeroEvolvePrice(id, out price))
 		{
-			this.GainMainCurrency(-num);
+			this.GainMainCurrency(-price);
 			DataCenter.Instance.EvolveHero(id);
 			SystemExtensions.SafeInvoke(ActionController.OnHeroUpgraded, new object[]
 			{
@@ -663,10 +663,10 @@ public class ActionController : SceneInstance<ActionController>
 
 	public bool UpgradeActiveSkill(int id)
 	{
-		double num;
-		if (DataCenter.Instance.CheckActiveSkillPrice(id, out num))
+		double price;
+		if (DataCenter.Instance.CheckActiveSkillPrice(id, out price))
 		{
-			this.GainMainCurrency(-num);
+			this.GainMainCurrency(-price);
 			DataCenter.Instance.UpgradeActiveSkill(id);
 			SystemExtensions.SafeInvoke(ActionController.OnActiveSkillUpgraded, new object[]
 			{
@@ -679,10 +679,10 @@ public class ActionController : SceneInstance<ActionController>
 
 	public bool PurchasePassiveSkill(int heroID,int id,int index)
 	{
-		double num;
-		if (DataCenter.Instance.CheckPassiveSkillPrice(heroID,id, out num))
+		double price;
+		if (DataCenter.Instance.CheckPassiveSkillPrice(heroID,id, out price))
 		{
-			this.GainMainCurrency(-num);
+			this.GainMainCurrency(-price);
 			DataCenter.Instance.PurchasePassiveSkill(heroID, id, index);
 			ActionController.OnPassiveSkillUpgraded(heroID);
 			return true;
@@ -737,7 +737,7 @@ public class ActionController : SceneInstance<ActionController>
 	private void AskForWatchVideo(FairyEffectData data, Vector3 position)
 	{
 		string description;
-		string text;
+		string effectName;
 		Hashtable hashtable = new Hashtable();
 		hashtable[PopupProperty.Prefab] = SceneInstance<PopupManager>.Instance.GetPopupPrefab(PopupPrefab.FairyPopup);
 		if (!data.VariableFormat.Equals("na"))
@@ -751,20 +751,20 @@ public class ActionController : SceneInstance<ActionController>
 			}
 			else
 			{
-				arg = (DataCenter.Instance.CurrentStage.TotalStageMonsterGold * (double)data.Value).ToDecimalDisplay();
+				arg = (DataCenter.Instance.CurrentStage.TotalStageMonsterGold * data.Value).ToDecimalDisplay();
 			}
 			description = string.Format(Language.Get(data.Description, "Fairy"), arg);
 			description = description.Replace(Language.Get("txt_normal_currency_name", "Game"), "<sprite=0> ");
 			description = description.Replace(Language.Get("txt_premium_currency_name", "Game"), "<sprite=1> ");
-			text = string.Format(Language.Get(data.Name, "Fairy"), arg);
+			effectName = string.Format(Language.Get(data.Name, "Fairy"), arg);
 			this.fairyEffectDescription = description;
 		}
 		else
 		{
 			description = data.Description;
-			text = data.Name;
+			effectName = data.Name;
 		}
-		hashtable["Name"] = text;
+		hashtable["Name"] = effectName;
 		hashtable["isReward"] = false;
 		hashtable[PopupProperty.Description] = description;
 		hashtable[PopupProperty.Image] = FairyController.Sprites.GetSpriteByName(data.IconName);
@@ -829,10 +829,10 @@ public class ActionController : SceneInstance<ActionController>
 
 	public ArtifactData PurchaseArtifact()
 	{
-		long num;
-		if (DataCenter.Instance.CheckArtifactPrice(out num) && DataCenter.Instance.AvailableArtifactCount > 0)
+		long price;
+		if (DataCenter.Instance.CheckArtifactPrice(out price) && DataCenter.Instance.AvailableArtifactCount > 0)
 		{
-			this.GainRelics(-num);
+			this.GainRelics(-price);
 			ArtifactData artifactData = DataCenter.Instance.PurchaseArtifact();
 			SystemExtensions.SafeInvoke(ActionController.OnArtifactPurchased, new object[]
 			{
@@ -845,28 +845,28 @@ public class ActionController : SceneInstance<ActionController>
 
 	public void SellArtifact(int id)
 	{
-		long num;
+		long gemCost;
 		long amount;
-		if (DataCenter.Instance.CheckSellArtifactPrice(id, out num, out amount))
+		if (DataCenter.Instance.CheckSellArtifactPrice(id, out gemCost, out amount))
 		{
-			this.GainPremiumCurrency(-num);
+			this.GainPremiumCurrency(-gemCost);
 			this.GainRelics(amount);
 			DataCenter.Instance.SellArtifact(id);
 			SystemExtensions.SafeInvoke(ActionController.OnArtifactSold, new object[]
 			{
 				id
 			});
-			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Sink, "Gem", (float)num, "Item", "SellArtifact");
-			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Runes", (float)amount, "Item", "SellArtifact");
+			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Sink, "Gem", gemCost, "Item", "SellArtifact");
+			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Runes", amount, "Item", "SellArtifact");
 		}
 	}
 
 	public bool UpgradeArtifact(int id, bool free = false)
 	{
-		long num = 0L;
-		if (free || DataCenter.Instance.CheckArtifactUpgradePrice(id, out num))
+		long price = 0L;
+		if (free || DataCenter.Instance.CheckArtifactUpgradePrice(id, out price))
 		{
-			this.GainRelics(-num);
+			this.GainRelics(-price);
 			DataCenter.Instance.UpgradeArtifact(id);
 			if (free)
 			{
@@ -1001,15 +1001,15 @@ public class ActionController : SceneInstance<ActionController>
 		{
 			if (product == "Gems")
 			{
-				this.GainPremiumCurrency((long)credit);
+				this.GainPremiumCurrency(credit);
 				this.ShowConsoleRewardPopup(credit, productName, message);
-				GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Gem", (float)credit, "Effect", "Console");
+				GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Gem", credit, "Effect", "Console");
 				return;
 			}
 			if (product == "DEBUG_STAGE")
 			{
-				int num = Math.Max(1, Math.Min(3500, credit));
-				GameSave.TotalRound = num;
+				int round = Math.Max(1, Math.Min(GameSetting.MaxStage, credit));
+				GameSave.TotalRound = round;
 				Application.Quit();
 				return;
 			}
@@ -1017,10 +1017,10 @@ public class ActionController : SceneInstance<ActionController>
 			{
 				try
 				{
-                    double num2 = 1.7 * Math.Pow(10.0, (double)credit);
-					if (num2 > 0.0)
+                    double gold = 1.7 * Math.Pow(10.0, credit);
+					if (gold > 0.0)
 					{
-						this.GainMainCurrency(num2);
+						this.GainMainCurrency(gold);
 					}
 					return;
 				}
@@ -1032,14 +1032,14 @@ public class ActionController : SceneInstance<ActionController>
 			}
 			if (product == "DEBUG_KEY")
 			{
-				this.GainRelics((long)credit);
+				this.GainRelics(credit);
 				this.ShowConsoleRewardPopup(credit, "Key", message);
-				GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Runes", (float)credit, "Effect", "Console");
+				GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Runes", credit, "Effect", "Console");
 				return;
 			}
 			if (product == "DEBUG_TP")
 			{
-				this.GainTournamentPoints((long)credit);
+				this.GainTournamentPoints(credit);
 				this.ShowConsoleRewardPopup(credit, "Medal(s)", message);
 				return;
 			}
@@ -1238,14 +1238,14 @@ public class ActionController : SceneInstance<ActionController>
 		int achievementRewardLevel = GameSave.GetAchievementRewardLevel(id);
 		if (achievementLevel > 0 && achievementRewardLevel < achievementLevel)
 		{
-			int num = GameSetting.AchievementRewardList[achievementRewardLevel];
+			int gemReward = GameSetting.AchievementRewardList[achievementRewardLevel];
 			GameSave.SetAchievementRewardLevel(id, achievementRewardLevel + 1);
-			this.GainPremiumCurrency((long)num);
+			this.GainPremiumCurrency(gemReward);
 			SystemExtensions.SafeInvoke(ActionController.OnAchievementRewardCollected, new object[]
 			{
 				id
 			});
-			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Gem", (float)num, "Achievement", "Achievement_" + id + "_" + achievementLevel);
+			GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Gem", gemReward, "Achievement", "Achievement_" + id + "_" + achievementLevel);
 		}
 	}
 
@@ -1261,11 +1261,11 @@ public class ActionController : SceneInstance<ActionController>
 			int amount = 20;
 			if (doubleAmount)
 			{
-				SceneInstance<CoinController>.Instance.OfflineClaimCoinExplsion(amount, Math.Round(GameSave.OfflineBonus * 2.0, 0) / (double)amount, position);
+				SceneInstance<CoinController>.Instance.OfflineClaimCoinExplsion(amount, Math.Round(GameSave.OfflineBonus * 2.0, 0) / amount, position);
 			}
 			else
 			{
-				SceneInstance<CoinController>.Instance.OfflineClaimCoinExplsion(amount, Math.Round(GameSave.OfflineBonus, 0) / (double)amount, position);
+				SceneInstance<CoinController>.Instance.OfflineClaimCoinExplsion(amount, Math.Round(GameSave.OfflineBonus, 0) / amount, position);
 			}
 			Singleton<SoundManager>.Instance.Play("OfflineCollect", false);
 			GameSave.OfflineBonus = 0.0;
@@ -1279,17 +1279,17 @@ public class ActionController : SceneInstance<ActionController>
 
 	public void ShowPrestige()
 	{
-		long num;
-		long num2;
-		long num3;
-		long num4;
-		long prestigeBonus = DataCenter.Instance.GetPrestigeBonus(out num, out num2, out num3, out num4, true);
+		long heroLevelBonus;
+		long stageCompletionBonus;
+		long fullTeamBonus;
+		long potionBonus;
+		long prestigeBonus = DataCenter.Instance.GetPrestigeBonus(out heroLevelBonus, out stageCompletionBonus, out fullTeamBonus, out potionBonus, true);
 		Hashtable hashtable = new Hashtable();
 		hashtable[PopupProperty.Prefab] = SceneInstance<PopupManager>.Instance.GetPopupPrefab(PopupPrefab.PrestigePopup);
-		hashtable["data0"] = num.ToDecimalDisplay();
-		hashtable["data1"] = num2.ToDecimalDisplay();
-		hashtable["data2"] = num3.ToDecimalDisplay();
-		hashtable["data3"] = num4.ToDecimalDisplay();
+		hashtable["data0"] = heroLevelBonus.ToDecimalDisplay();
+		hashtable["data1"] = stageCompletionBonus.ToDecimalDisplay();
+		hashtable["data2"] = fullTeamBonus.ToDecimalDisplay();
+		hashtable["data3"] = potionBonus.ToDecimalDisplay();
 		hashtable["data4"] = prestigeBonus.ToDecimalDisplay();
 		SceneInstance<PopupManager>.Instance.AddPopupToQueueAndShow(hashtable);
 	}
@@ -1417,7 +1417,7 @@ public class ActionController : SceneInstance<ActionController>
 		{
 
 		case Currency.Coin:
-			this.GainMainCurrency((double)amount);
+			this.GainMainCurrency(amount);
 			break;
 		case Currency.Gem:
 			this.GainPremiumCurrency(amount);
