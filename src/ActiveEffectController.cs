@@ -628,7 +628,7 @@ public class ActiveEffectController : GameSaveObject {
             case FairyEffectData.CollectKeyId: {
                 // The shower is worth this fraction times the gold of every monster on the current
                 // stage.
-                var coinAmount = (double)(data.Value * DataCenter.Instance.CurrentStage.TotalStageMonsterGold);
+                var coinAmount = data.Value * DataCenter.Instance.CurrentStage.TotalStageMonsterGold;
                 CoinRain(coinAmount);
             }
                 break;
@@ -658,7 +658,7 @@ public class ActiveEffectController : GameSaveObject {
                 GameSave.FairyDPSMultiplier = Mathf.Min(GameSave.FairyDPSMultiplier + data.Value, 10.0f);
                 DataCenter.Instance.UpdateData(GameProperty.TotalDPS);
                 var colorText = string.Format("+{0}% DPS", data.Value * 100);
-                SceneInstance<BattleEffect>.Instance.GenerateFloatText(colorText, new Color32((byte)233, (byte)128, (byte)110, 255), SceneInstance<InGameCoordinate>.Instance.BattleCenter
+                SceneInstance<BattleEffect>.Instance.GenerateFloatText(colorText, new Color32(233, 128, 110, 255), SceneInstance<InGameCoordinate>.Instance.BattleCenter
                     , new Vector3(0.0f,1.0f), 50, 1);
             }
                 break;
@@ -748,9 +748,9 @@ public class ActiveEffectController : GameSaveObject {
                     }
                     break;
                 case ShopItemData.Id_RuneSpot: {
-                        var repuation = DataCenter.Instance.GetPrestigeBonus(false);
-                        KeyRain(repuation);
-                        GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Runes", repuation, "Item", "Store_" + id);
+                        var relics = DataCenter.Instance.GetPrestigeBonus(false);
+                        KeyRain(relics);
+                        GameAnalyticsManager.Instance.LogResourceEvent(GAResourceFlowType.Source, "Runes", relics, "Item", "Store_" + id);
                         break;
                     }
                 case ShopItemData.Id_Tablet: {
@@ -764,7 +764,7 @@ public class ActiveEffectController : GameSaveObject {
                         GameSave.StoreBattlecryPurchasedCount += 1;
                         DataCenter.Instance.UpdateData(GameProperty.TotalDPS);
                         var colorText = string.Format("+{0}% DPS", effectValue * 100);
-                        SceneInstance<BattleEffect>.Instance.GenerateFloatText(colorText,new Color32((byte)233, (byte)128, (byte)110,255), SceneInstance<InGameCoordinate>.Instance.BattleCenter
+                        SceneInstance<BattleEffect>.Instance.GenerateFloatText(colorText,new Color32(233, 128, 110,255), SceneInstance<InGameCoordinate>.Instance.BattleCenter
                             , new Vector3(0.0f,1.0f), 50, 1);
                         break;
                     }
@@ -943,8 +943,8 @@ public class ActiveEffectController : GameSaveObject {
         var rainAmount = 15;
         var divideToRound = 5;
         var coinInRain = 5;
-        var currenyAmount = coin / rainAmount / coinInRain;
-        MakeItRain(rainAmount, divideToRound, coinInRain, currenyAmount, 0, Currency.Coin);
+        var coinValue = coin / rainAmount / coinInRain;
+        MakeItRain(rainAmount, divideToRound, coinInRain, coinValue, 0, Currency.Coin);
     }
 
     /// <summary>
@@ -957,9 +957,9 @@ public class ActiveEffectController : GameSaveObject {
         var rainAmount = (int)Math.Min(15L, collectedRelics);
         var divideToRound = Mathf.Min(5, rainAmount);
         var coinInRain = (int)Mathf.Min(3, collectedRelics / rainAmount);
-        var currenyAmount = collectedRelics / rainAmount / coinInRain;
-        var reminder = collectedRelics - currenyAmount * rainAmount * coinInRain;
-        MakeItRain(rainAmount, divideToRound, coinInRain, currenyAmount, reminder, Currency.Key);
+        var coinValue = collectedRelics / rainAmount / coinInRain;
+        var remainder = collectedRelics - coinValue * rainAmount * coinInRain;
+        MakeItRain(rainAmount, divideToRound, coinInRain, coinValue, remainder, Currency.Key);
     }
 
     /// <summary>
@@ -971,20 +971,20 @@ public class ActiveEffectController : GameSaveObject {
         var rainAmount = (int)Math.Min(15L, collectedGem);
         var divideToRound = Mathf.Min(5, rainAmount);
         var coinInRain = (int)Mathf.Min(3, collectedGem / rainAmount);
-        var currenyAmount = collectedGem / rainAmount / coinInRain;
-        var reminder = collectedGem - currenyAmount * rainAmount * coinInRain;
-        MakeItRain(rainAmount, divideToRound, coinInRain, currenyAmount, reminder, Currency.Gem);
+        var coinValue = collectedGem / rainAmount / coinInRain;
+        var remainder = collectedGem - coinValue * rainAmount * coinInRain;
+        MakeItRain(rainAmount, divideToRound, coinInRain, coinValue, remainder, Currency.Gem);
     }
 
-    public void MakeItRain(int rainAmount, int divideToRound, int coinInRain, double currenyAmount, double reminder, Currency type) {
+    public void MakeItRain(int rainAmount, int divideToRound, int coinInRain, double coinValue, double remainder, Currency type) {
         StartCoroutine(SceneInstance<FairyController>.Instance.MakeItRain((position) => {
-            SceneInstance<CoinController>.Instance.DropCoin(coinInRain, currenyAmount, position, type, false);
+            SceneInstance<CoinController>.Instance.DropCoin(coinInRain, coinValue, position, type, false);
         }, rainAmount, divideToRound));
         // The remainder from integer division falls as one extra coin, so the total dropped
         // matches the amount.
-        if (reminder > 0.0f) {
+        if (remainder > 0.0f) {
             StartCoroutine(SceneInstance<FairyController>.Instance.MakeItRain((position) => {
-                SceneInstance<CoinController>.Instance.DropCoin(1, reminder, position, type, false);
+                SceneInstance<CoinController>.Instance.DropCoin(1, remainder, position, type, false);
             }, 1, 1));
         }
     }
