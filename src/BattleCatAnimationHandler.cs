@@ -49,8 +49,8 @@ public class BattleCatAnimationHandler : AutoAnimationHandler
     protected Vector3 fadeInPosition;
 
     int attackCount = 0;
-    private Vector3 fadeInFrom;
-    private Vector3 fadeOutTo;
+    private Vector3 moveFrom;
+    private Vector3 moveTo;
     private float movingFromTime;
     private float stopAtTime;
     private float progress;
@@ -62,8 +62,8 @@ public class BattleCatAnimationHandler : AutoAnimationHandler
         this.leaveStep = leaveStep;
         this.animationController = controller;
         this.animationTransform = controller.transform;
-        var coor = SceneInstance<InGameCoordinate>.Instance.GetCoordinate(Horizontal.Right, Vertical.Center);
-        fadeInPosition = new Vector3(coor.x + outDistance, position.y);
+        var rightCenter = SceneInstance<InGameCoordinate>.Instance.GetCoordinate(Horizontal.Right, Vertical.Center);
+        fadeInPosition = new Vector3(rightCenter.x + outDistance, position.y);
         animationTransform.localPosition = fadeInPosition;
     }
 
@@ -151,8 +151,8 @@ public class BattleCatAnimationHandler : AutoAnimationHandler
 
     protected virtual void FadeIn()
     {
-        fadeInFrom = fadeInPosition;
-        fadeOutTo = position;
+        moveFrom = fadeInPosition;
+        moveTo = position;
         movingFromTime = comeStep.DelayTime;
         stopAtTime = comeStep.EndTime;
         Timer timer = new Timer(comeStep.Duration);
@@ -163,8 +163,8 @@ public class BattleCatAnimationHandler : AutoAnimationHandler
     protected virtual void FadeOut()
     {
         // Starts from the current position, so leaving mid-entry does not jump.
-        fadeInFrom = animationTransform.localPosition;
-        fadeOutTo = fadeInPosition;
+        moveFrom = animationTransform.localPosition;
+        moveTo = fadeInPosition;
         movingFromTime = leaveStep.DelayTime;
         stopAtTime = leaveStep.EndTime;
         Timer timer = new Timer(leaveStep.Duration);
@@ -180,7 +180,7 @@ public class BattleCatAnimationHandler : AutoAnimationHandler
         if (timeFromStart > movingFromTime && timeFromStart < stopAtTime)
         {
             progress = (timeFromStart - movingFromTime) / (stopAtTime - movingFromTime);
-            animationTransform.localPosition = Vector3.Lerp(fadeInFrom, fadeOutTo, progress);
+            animationTransform.localPosition = Vector3.Lerp(moveFrom, moveTo, progress);
         }
     }
 }

@@ -71,29 +71,29 @@ public class CoinController : SceneInstance<CoinController>
 
         for (int i = 0; i < amount; i++)
         {
-            CoinEffect e;
+            CoinEffect coin;
             Currency currType = type;
             if (reusableObject.Count > 0)
             {
-                e = reusableObject.Pop();
-                e.gameObject.SetActive(true);
+                coin = reusableObject.Pop();
+                coin.gameObject.SetActive(true);
             }
             else
             {
-                e = CoinPrefab.ToInstantiate(transform).GetComponent<CoinEffect>();
+                coin = CoinPrefab.ToInstantiate(transform).GetComponent<CoinEffect>();
             }
             // Each coin has a 0.5% chance to become BlueCoin, so about 1 in 200 coins.
-            if (isContainSpecial && Random.Range(0f, 1f) <= 0.005f)
+            if (isContainSpecial && Random.Range(0f, 1f) <= GameSetting.SpecialCoinChance)
             {
                 currType = Currency.BlueCoin;
             }
 
             // Keeps a coin listed only once.
-            if(!activeCoinList.Contains(e))
+            if(!activeCoinList.Contains(coin))
             {
-                activeCoinList.Add(e);
+                activeCoinList.Add(coin);
             }
-            e.Explsion(position, new Vector2(Random.Range(-0.5f, 0.5f), Random.Range(1.7f, 2f)), coinValue, currType, 1f);
+            coin.Explsion(position, new Vector2(Random.Range(-0.5f, 0.5f), Random.Range(1.7f, 2f)), coinValue, currType, 1f);
         }
     }
 
@@ -102,18 +102,18 @@ public class CoinController : SceneInstance<CoinController>
         coinEffectList = new List<CoinEffect>();
         for (int i = 0; i < amount; i++)
         {
-            CoinEffect e;
+            CoinEffect coin;
             if (reusableObject.Count > 0)
             {
-                e = reusableObject.Pop();
-                e.gameObject.SetActive(true);
+                coin = reusableObject.Pop();
+                coin.gameObject.SetActive(true);
             }
             else
             {
-                e = CoinPrefab.ToInstantiate(transform).GetComponent<CoinEffect>();
+                coin = CoinPrefab.ToInstantiate(transform).GetComponent<CoinEffect>();
             }
-            coinEffectList.Add(e);
-            e.Explsion(position, new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 2f)), coinValue, Currency.Coin, 0.5f);
+            coinEffectList.Add(coin);
+            coin.Explsion(position, new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 2f)), coinValue, Currency.Coin, 0.5f);
         }
         // The whole burst is collected together 0.5 s later.
         StartCoroutine(OfflineClaimCollect());
@@ -128,28 +128,28 @@ public class CoinController : SceneInstance<CoinController>
         }
     }
 
-    public void AddReusableObject(CoinEffect e)
+    public void AddReusableObject(CoinEffect coin)
     {
         // Removed from both lists before pooling, so a pooled coin is not collected again.
-        if(autoCollectList.Contains(e))
+        if(autoCollectList.Contains(coin))
         {
-            autoCollectList.Remove(e);
+            autoCollectList.Remove(coin);
         }
 
-        if(activeCoinList.Contains(e))
+        if(activeCoinList.Contains(coin))
         {
-            activeCoinList.Remove(e);
+            activeCoinList.Remove(coin);
         }
-        e.gameObject.SetActive(false);
+        coin.gameObject.SetActive(false);
 
-        reusableObject.Push(e);
+        reusableObject.Push(coin);
     }
 
-    public void AddAutoCollect(CoinEffect e)
+    public void AddAutoCollect(CoinEffect coin)
     {
-        if(!autoCollectList.Contains(e))
+        if(!autoCollectList.Contains(coin))
         {
-            autoCollectList.Add(e);
+            autoCollectList.Add(coin);
         }
         // More than 50 queued coins are flushed at once instead of waiting for the slow tick.
         if (autoCollectList.Count > 50)

@@ -32,7 +32,7 @@ public class FairyAnimator : AnimatingUpdater
 
 	protected Vector3 offset = Vector3.zero;
 	protected Vector3 nextPosition = Vector3.zero;
-	protected Vector3 leavePoistion = Vector3.zero;
+	protected Vector3 leavePosition = Vector3.zero;
 	protected Vector3 targetPosition = Vector3.zero;
 	private float count = 0;
 
@@ -71,9 +71,9 @@ public class FairyAnimator : AnimatingUpdater
 		// World point of the bottom-left screen corner. With the camera centred on x = 0, its x is
 		// minus half the screen width, so width = |2x| and offset puts progress 0 at the left
 		// edge, flyHeight up.
-		Vector3 halfScreenWidth = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
-		width = Mathf.Abs(halfScreenWidth.x * 2);
-		offset = new Vector3(halfScreenWidth.x, flyHeight);
+		Vector3 bottomLeft = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
+		width = Mathf.Abs(bottomLeft.x * 2);
+		offset = new Vector3(bottomLeft.x, flyHeight);
 		// When the post-gift pause on leaveTimer runs out, the fairy starts to leave.
 		leaveTimer.OnTimeIsUp += ReadyLeave;
 
@@ -84,9 +84,9 @@ public class FairyAnimator : AnimatingUpdater
 	{
 		// An even roll starts at the left edge (progress 0), an odd one at the right edge. FlipX
 		// matches the facing used at each edge in Handaround.
-		bool randPivot = UnityEngine.Random.Range(0, 100) % 2 == 0;
-		Play(randPivot ? 0 : 1);
-		fairyAnimation.Skeleton.FlipX = randPivot;
+		bool startAtLeft = UnityEngine.Random.Range(0, 100) % 2 == 0;
+		Play(startAtLeft ? 0 : 1);
+		fairyAnimation.Skeleton.FlipX = startAtLeft;
 	}
 
 	public void Send(Vector3 position, GameObject[] points)
@@ -194,8 +194,8 @@ public class FairyAnimator : AnimatingUpdater
 				}
 
 				sequence.SetLoops(0);
-				var tweenA = transform.DOPath(path, 8, PathType.CatmullRom, PathMode.Sidescroller2D, 10).OnComplete(MissionComplete);
-				tweenA.SetEase(Ease.OutSine);
+				var pathTween = transform.DOPath(path, 8, PathType.CatmullRom, PathMode.Sidescroller2D, 10).OnComplete(MissionComplete);
+				pathTween.SetEase(Ease.OutSine);
 			}
 
 			sequence.Play();
@@ -238,7 +238,7 @@ public class FairyAnimator : AnimatingUpdater
 		count += deltaTime * leaveSpeed;
 
 		if (count < 1)
-			transform.position = Vector3.Lerp(leavePoistion, targetPosition, count);
+			transform.position = Vector3.Lerp(leavePosition, targetPosition, count);
 		else
 			SetIdle();
 	}
@@ -273,8 +273,8 @@ public class FairyAnimator : AnimatingUpdater
 	/// </summary>
 	protected void ReadyLeave(int id)
 	{
-		leavePoistion = transform.position;
-		targetPosition = new Vector3(leavePoistion.x, 6f);
+		leavePosition = transform.position;
+		targetPosition = new Vector3(leavePosition.x, 6f);
 		currentStatus = FairyStatus.Leave;
 		count = 0;
 	}

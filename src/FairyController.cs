@@ -59,19 +59,19 @@ public class FairyController : SceneInstance<FairyController>
 
     public GiftEffectHandler GetGiftEffect()
     {
-        GameObject obj = ReuseableObjectManager.Instantiate("Prefab/Effect/GiftEffect", Vector3.zero, Quaternion.identity);
-        obj.transform.SetParent(transform);
-        obj.transform.localScale = Vector3.one;
+        GameObject giftEffect = ReuseableObjectManager.Instantiate("Prefab/Effect/GiftEffect", Vector3.zero, Quaternion.identity);
+        giftEffect.transform.SetParent(transform);
+        giftEffect.transform.localScale = Vector3.one;
 
-        return obj.GetComponent<GiftEffectHandler>();
+        return giftEffect.GetComponent<GiftEffectHandler>();
     }
     public GiftEffectHandler GetRainEffect()
     {
-        GameObject obj = ReuseableObjectManager.Instantiate("Prefab/Effect/RainEffect", Vector3.zero, Quaternion.identity);
-        obj.transform.SetParent(transform);
-        obj.transform.localScale = Vector3.one;
+        GameObject rainEffect = ReuseableObjectManager.Instantiate("Prefab/Effect/RainEffect", Vector3.zero, Quaternion.identity);
+        rainEffect.transform.SetParent(transform);
+        rainEffect.transform.localScale = Vector3.one;
 
-        return obj.GetComponent<GiftEffectHandler>();
+        return rainEffect.GetComponent<GiftEffectHandler>();
     }
 
 
@@ -116,12 +116,12 @@ public class FairyController : SceneInstance<FairyController>
     {
         // The creature's last waypoint is moved to 0.3 units below the target, so its path ends at
         // the target.
-        Vector3 distance = target.transform.position;
-        float dis = target.transform.position.y;
-        dis -= 0.3f;
-        distance.y = dis;
+        Vector3 landingPosition = target.transform.position;
+        float landingY = target.transform.position.y;
+        landingY -= 0.3f;
+        landingPosition.y = landingY;
 
-        waypoints[waypoints.Length - 1].transform.position = distance;
+        waypoints[waypoints.Length - 1].transform.position = landingPosition;
 
         target.SetActive(false);
         // Stops the spawn timer so a timed spawn can't start while this sent creature is in the

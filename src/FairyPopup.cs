@@ -52,14 +52,14 @@ public class FairyPopup : SimplePopup
 		videoGroup.SetActive(!isReward);
 		mainImage.enabled = isReward;
 
-		var comfirm = (ButtonFormat) parameters[PopupProperty.ConfirmButton];
+		var confirm = (ButtonFormat) parameters[PopupProperty.ConfirmButton];
 		// Video offers prefix the button with sprite 3 from the text's sprite asset; reward
 		// notices show plain text.
-		buttonDescrption.text = (isReward ? string.Empty : "<sprite=3> ") + Language.Get(comfirm.ButtonText, "Game");
+		buttonDescrption.text = (isReward ? string.Empty : "<sprite=3> ") + Language.Get(confirm.ButtonText, "Game");
 		comfirmButton.onClick.RemoveAllListeners();
 		// Close is added before the caller's action, so the popup is closed when that action runs.
 		comfirmButton.onClick.AddListener(Close);
-		comfirmButton.onClick.AddListener(comfirm.ButtonAction.Invoke);
+		comfirmButton.onClick.AddListener(confirm.ButtonAction.Invoke);
 
 		crossButton.gameObject.SetActive(!isReward);
 	}

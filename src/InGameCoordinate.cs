@@ -11,14 +11,14 @@ public class InGameCoordinate : SceneInstance<InGameCoordinate> {
 	/// while the camera is centred on the origin.
 	/// </summary>
 	public Vector3 GetCoordinate(Horizontal h, Vertical v) {
-		Vector3 screenSize = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 5));
+		Vector3 bottomLeft = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 5));
 		Vector3 pos = new Vector3(0,0,0);
 		switch (h) {
 			case Horizontal.Left:
-				pos.x = screenSize.x;
+				pos.x = bottomLeft.x;
 				break;
 			case Horizontal.Right:
-				pos.x = -screenSize.x;
+				pos.x = -bottomLeft.x;
 				break;
 			case Horizontal.Center:
 				pos.x = 0;
@@ -26,10 +26,10 @@ public class InGameCoordinate : SceneInstance<InGameCoordinate> {
 		}
 		switch (v) {
 			case Vertical.Down:
-				pos.y = screenSize.y;
+				pos.y = bottomLeft.y;
 				break;
 			case Vertical.Up:
-				pos.y = -screenSize.y;
+				pos.y = -bottomLeft.y;
 				break;
 			case Vertical.Center:
 				pos.y = 0;
