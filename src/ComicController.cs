@@ -31,7 +31,7 @@ public class ComicController : MonoBehaviour
     private void Start()
     {
         // -1 is SleepTimeout.NeverSleep, so the screen stays on while panels advance on their own.
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     private void Update()

@@ -71,7 +71,7 @@ public class GameController : SceneInstance<GameController>
         {
             return MainHeroPositionL * SizeOffset;
         }
-        else if (id == 21)
+        else if (id == HeroData.NakoruruSkillId)
         {
             return PremiumHeroPositionR;
         }
@@ -101,7 +101,7 @@ public class GameController : SceneInstance<GameController>
 
     public Transform GetHeroContainer(int id)
     {
-        if (id == 21)
+        if (id == HeroData.NakoruruSkillId)
         {
             return rightContainer;
         }

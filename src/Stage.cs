@@ -17,7 +17,7 @@ public class Stage
     {
         // The player resumes on the round after the last completed one, e.g. TotalRound 12 gives
         // round 13, capped at 3500.
-        currentRound = (ObscuredInt) Mathf.Min(GameSave.TotalRound + 1, 3500);
+        currentRound = (ObscuredInt) Mathf.Min(GameSave.TotalRound + 1, GameSetting.MaxStage);
         CurrentIndexOfEnemy = GameSave.EnemyIndex;
         UpdateInfo();
         RefreshStage();
@@ -50,7 +50,7 @@ public class Stage
             GameAnalyticsManager.Instance.LogFirstSessionProgression("First Session Stage", currentStageRound.ToString());
         }
         // At the 3500 cap the round stays at 3500, so later calls replay that round.
-        currentRound = (ObscuredInt) Mathf.Min((int)currentRound + 1, 3500);
+        currentRound = (ObscuredInt) Mathf.Min((int)currentRound + 1, GameSetting.MaxStage);
         CurrentIndexOfEnemy = 0;
         UpdateInfo();
         // True only when the new round starts a stage (rounds 1, 6, 11...), which is when the
@@ -122,7 +122,7 @@ public class Stage
     /// <summary>
     /// Capped at 1 because the index goes past EnemyCount when the boss is up.
     /// </summary>
-    public float StageProgress { get { return Mathf.Min(1f, (float)CurrentIndexOfEnemy / (float)EnemyCount); } }
+    public float StageProgress { get { return Mathf.Min(1f, (float)CurrentIndexOfEnemy / EnemyCount); } }
 
     public string Description { get { return Mathf.Min(CurrentIndexOfEnemy, EnemyCount) + " / " + EnemyCount; } }
 

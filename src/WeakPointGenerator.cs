@@ -101,7 +101,7 @@ public class WeakPointGenerator : SceneInstance<WeakPointGenerator>
         {
             // At most one weak point is active at once. Each time update rolls again, so the real
             // spawn rate also depends on how often the timer fires.
-            if (Random.Range(0f, 1f) <= GetProbability() && WeakPointCount < 1)
+            if (Random.Range(0f, 1f) <= GetProbability() && WeakPointCount < GameSetting.MaxWeakPointCount)
             {
                 GenerateWeakPoint();
             }
@@ -123,30 +123,30 @@ public class WeakPointGenerator : SceneInstance<WeakPointGenerator>
     /// </summary>
     public void GenerateWeakPoint()
     {
-        Vector3 position = GetFoucsPoint();
-        GameObject go;
+        Vector3 position = GetFocusPoint();
+        GameObject weakPoint;
 
         if (usableWeakPointObject.Count > 0)
         {
-            go = usableWeakPointObject.Pop();
+            weakPoint = usableWeakPointObject.Pop();
             // A pooled object destroyed meanwhile pops as null and is skipped, and a fresh one is
             // created below.
-            if(go != null)
+            if(weakPoint != null)
             {
                 // Scale and position are set before SetActive, so the OnEnable restart begins its
                 // path from the new spot.
-                go.transform.localScale = GetSize() * Vector3.one;
-                go.transform.position = position;
-                go.SetActive(true);
+                weakPoint.transform.localScale = GetSize() * Vector3.one;
+                weakPoint.transform.position = position;
+                weakPoint.SetActive(true);
                 return;
             }
         }
 
         // A new instance is added to the list but never pushed to the pool until it ends.
         // Made at the position, so its OnEnable start begins the path from there.
-        go = Instantiate(Resources.Load("Prefab/Effect/WeakPointFocus") as GameObject, position, Quaternion.identity, transform);
-        weakPointList.Add(go.GetComponent<WeakPointHandler>());
-        go.transform.localScale = GetSize() * Vector3.one;
+        weakPoint = Instantiate(Resources.Load("Prefab/Effect/WeakPointFocus") as GameObject, position, Quaternion.identity, transform);
+        weakPointList.Add(weakPoint.GetComponent<WeakPointHandler>());
+        weakPoint.transform.localScale = GetSize() * Vector3.one;
     }
 
     /// <summary>
@@ -227,11 +227,11 @@ public class WeakPointGenerator : SceneInstance<WeakPointGenerator>
     /// <summary>
     /// 新增可使用的弱點物件
     /// </summary>
-    /// <param name="go">弱點物件</param>
-    public void AddUsableWeakPointObject(GameObject go)
+    /// <param name="weakPoint">弱點物件</param>
+    public void AddUsableWeakPointObject(GameObject weakPoint)
     {
-        go.SetActive(false);
-        usableWeakPointObject.Push(go);
+        weakPoint.SetActive(false);
+        usableWeakPointObject.Push(weakPoint);
     }
 
     /// <summary>
@@ -261,7 +261,7 @@ public class WeakPointGenerator : SceneInstance<WeakPointGenerator>
     /// 取得隨機位置
     /// </summary>
     /// <returns></returns>
-    public Vector3 GetFoucsPoint()
+    public Vector3 GetFocusPoint()
     {
         // Each of the two circles is equally likely, whatever its radius.
         int index = Random.Range(0, pointList.Length);
