@@ -28,22 +28,22 @@ public class InGameVoiceOverController : VoiceOverController
         ActionController.OnArtifactPurchased -= OnArtifactPurchased;
     }
 
-    void OnHeroDead(int n)
+    void OnHeroDead(int heroId)
     {
         PlayVoiceOverByName("MasterWounded");
     }
 
-    void OnHeroRevived(int n)
+    void OnHeroRevived(int heroId)
     {
         PlayVoiceOverByName("MasterRecovered");
     }
 
-    void OnActiveSkillUsed(int n)
+    void OnActiveSkillUsed(int skillId)
     {
-        if (n != 8) //skip robot
+        if (skillId != 8) //skip robot
         {
             // Skill 0 has two variants, picked at random.
-            if (n == 0)
+            if (skillId == 0)
             {
                 int rand = Random.Range(0, 100) % 2;
                 PlayVoiceOverByName("skillActivate1_" + rand);
@@ -51,14 +51,14 @@ public class InGameVoiceOverController : VoiceOverController
             else
             {
                 // Skills are numbered from 1 in clip names, e.g. skill 3 plays skillActivate4.
-                PlayVoiceOverByName("skillActivate" + (n + 1));
+                PlayVoiceOverByName("skillActivate" + (skillId + 1));
             }
         }
     }
 
-    void OnMonsterGeneratedMethodEnemy(Enemy e)
+    void OnMonsterGeneratedMethodEnemy(Enemy enemy)
     {
-        if (e.IsSkeletor)
+        if (enemy.IsSkeletor)
         {
             if (GameSave.SkeletorAppearCount == 0)
             {
@@ -81,9 +81,9 @@ public class InGameVoiceOverController : VoiceOverController
         }
     }
 
-    void OnMonsterBeKilledMethodEnemy(Enemy e)
+    void OnMonsterBeKilledMethodEnemy(Enemy enemy)
     {
-        if (e.IsSkeletor)
+        if (enemy.IsSkeletor)
         {
             if (GameSave.SkeletorDefeatCount == 0)
             {
@@ -93,10 +93,10 @@ public class InGameVoiceOverController : VoiceOverController
         }
     }
 
-    void OnArtifactPurchased(int n)
+    void OnArtifactPurchased(int artifactId)
     {
-        var tartifact = DataCenter.ArtifactDataDic[n];
-        if (tartifact.Rarity == (int)ArtifactRarity.Rainbow)
+        var artifact = DataCenter.ArtifactDataDic[artifactId];
+        if (artifact.Rarity == (int)ArtifactRarity.Rainbow)
         {
             // Counts 0 to 3 play RainbowArtifact1 to 4; the counter keeps rising afterwards
             // without a line.

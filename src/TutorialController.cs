@@ -58,7 +58,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 		ActionController.OnHeroUpgraded -= OnHeroUpgraded;
 	}
 
-	void OnMainCurrencyIncreased(double n)
+	void OnMainCurrencyIncreased(double amount)
 	{
 		// Step 2 starts once the main hero's level-up becomes affordable.
 		if (step == 2 && !isTriger) {
@@ -83,10 +83,10 @@ public class TutorialController : SceneInstance<TutorialController> {
 		// its initial cost.
 		if(step == 7 && !isTriger)
 		{
-			ActiveSkillData SkillData = DataCenter.ActiveSkillDataDic[0];
+			ActiveSkillData skillData = DataCenter.ActiveSkillDataDic[0];
 
-			if(DataCenter.Instance.Vellafen.Level >= SkillData.UnLockLevel
-			   && DataCenter.Instance.MainCurrency >= SkillData.InitCost)
+			if(DataCenter.Instance.Vellafen.Level >= skillData.UnLockLevel
+			   && DataCenter.Instance.MainCurrency >= skillData.InitCost)
 			{
 				isTriger = true;
 				SwitchToStep();
@@ -95,7 +95,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 	}
 
 
-	void OnRelicsIncreased(long n){
+	void OnRelicsIncreased(long amount){
 		if(step == 11 && !isTriger)
 		{
             long price;
@@ -210,10 +210,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
-                    generalSheet.SetIndicator(temT.position
+                    var targetRect = newButton.transform as RectTransform;
+                    generalSheet.SetIndicator(targetRect.position
                                               , IndicatorDirection.Down
-                                              , new Vector3(temT.GetWidth() / 2f, 0f)
+                                              , new Vector3(targetRect.GetWidth() / 2f, 0f)
                                               , "txt_tutorial_text_2"
                                               , true);
                 }
@@ -237,10 +237,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                         GameAnalyticsManager.Instance.LogFirstSession("FirstSession:Tutorial:Level Up Thor");
                     });
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
                                               , IndicatorDirection.Right
-                                              , new Vector3(-temT.GetWidth() / 2f, 0f));
+                                              , new Vector3(-targetRect.GetWidth() / 2f, 0f));
                 }, 0.5f));
                 break;
 
@@ -267,10 +267,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
-                    generalSheet.SetIndicator(temT.position
+                    var targetRect = newButton.transform as RectTransform;
+                    generalSheet.SetIndicator(targetRect.position
                                               , IndicatorDirection.Down
-                                              , new Vector3(temT.GetWidth() / 2f, 0f)
+                                              , new Vector3(targetRect.GetWidth() / 2f, 0f)
                                               , "txt_tutorial_text_3"
                                               , true);
                 }
@@ -295,10 +295,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                         GameAnalyticsManager.Instance.LogFirstSession("FirstSession:Tutorial:Recruit Ally");
                     });
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newObject.transform as RectTransform;
-                    generalSheet.SetIndicator(temT.position
+                    var targetRect = newObject.transform as RectTransform;
+                    generalSheet.SetIndicator(targetRect.position
                                               , IndicatorDirection.Right
-                                              , new Vector3(-temT.GetWidth(), 0f));
+                                              , new Vector3(-targetRect.GetWidth(), 0f));
                 }, 0.5f));
                 break;
 
@@ -318,17 +318,17 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
-                    GameObject tempOb = (Resources.Load("Prefab/Effect/Alert") as GameObject).ToInstantiate(newButton.transform);
-                    RectTransform tempRT = tempOb.transform as RectTransform;
-                    tempRT.anchorMax = Vector2.one;
-                    tempRT.anchorMin = Vector2.one;
+                    var targetRect = newButton.transform as RectTransform;
+                    GameObject alert = (Resources.Load("Prefab/Effect/Alert") as GameObject).ToInstantiate(newButton.transform);
+                    RectTransform alertRect = alert.transform as RectTransform;
+                    alertRect.anchorMax = Vector2.one;
+                    alertRect.anchorMin = Vector2.one;
                     // Pins the alert effect 3 units inside the top-right corner of the copied
                     // button.
-                    tempRT.anchoredPosition = new Vector2(-3f, -3f);                  
-                    generalSheet.SetIndicator(temT.position
+                    alertRect.anchoredPosition = new Vector2(-3f, -3f);                  
+                    generalSheet.SetIndicator(targetRect.position
                                               , IndicatorDirection.Down
-                                              , new Vector3(temT.GetWidth() / 2f, 0f)
+                                              , new Vector3(targetRect.GetWidth() / 2f, 0f)
                                               , "txt_tutorial_text_6"
                                               , true);
                 }
@@ -352,10 +352,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform, false);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
                                               , IndicatorDirection.Right
-                                              , new Vector3(-temT.GetWidth() / 2f, 0f));
+                                              , new Vector3(-targetRect.GetWidth() / 2f, 0f));
                 }, 0.5f));
 			break;
 
@@ -367,10 +367,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
                                              , IndicatorDirection.Right
-                                             , new Vector3(-temT.GetWidth() / 2f, 0f)
+                                             , new Vector3(-targetRect.GetWidth() / 2f, 0f)
                                              , "txt_tutorial_text_7"
                                              , true);
                 }, 0.5f));
@@ -386,10 +386,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                         GameAnalyticsManager.Instance.LogFirstSession("FirstSession:Tutorial:Activate Skill");
                     });
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
                                              , IndicatorDirection.Left
-                                             , new Vector3(temT.GetWidth() / 2f, 0f));
+                                             , new Vector3(targetRect.GetWidth() / 2f, 0f));
                     // Clears IsTutorial before the last step is clicked, so the rest of the game
                     // behaves normally while the skill pointer is still shown.
                     IsTutorial = false;
@@ -406,13 +406,13 @@ public class TutorialController : SceneInstance<TutorialController> {
             }
             else
             {
-                Hashtable condition = new Hashtable();
-                condition[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.TutorialHints);
-                condition[PopupProperty.Image] = Sprites.GetSpriteByName("tut_icon_5_a");
-                condition[PopupProperty.Title] = "txt_tutorial_text_5_title";
-                condition[PopupProperty.Description] = "txt_tutorial_text_5";
-                condition[PopupProperty.ConfirmButton] = new ButtonFormat("txt_ok", OnStepCompletedAndNextImmediately);
-                PopupManager.Instance.ShowPopup(condition);
+                Hashtable artifactHint = new Hashtable();
+                artifactHint[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.TutorialHints);
+                artifactHint[PopupProperty.Image] = Sprites.GetSpriteByName("tut_icon_5_a");
+                artifactHint[PopupProperty.Title] = "txt_tutorial_text_5_title";
+                artifactHint[PopupProperty.Description] = "txt_tutorial_text_5";
+                artifactHint[PopupProperty.ConfirmButton] = new ButtonFormat("txt_ok", OnStepCompletedAndNextImmediately);
+                PopupManager.Instance.ShowPopup(artifactHint);
             }
             GameSave.GeneralTutorial = step + 3;
             GameSave.TaskTutorial = -1;
@@ -425,10 +425,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
                                               , IndicatorDirection.Down
-                                              , new Vector3(temT.GetWidth() / 2f, 0f));
+                                              , new Vector3(targetRect.GetWidth() / 2f, 0f));
                 }, 0.5f));
             break;
 
@@ -443,21 +443,21 @@ public class TutorialController : SceneInstance<TutorialController> {
                         GameAnalyticsManager.Instance.LogFirstSession("FirstSession:Tutorial:Start Treasure");
                     });
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
 					                         , IndicatorDirection.Right
-					                         , new Vector3(-temT.GetWidth() / 2f, 0f));
+					                         , new Vector3(-targetRect.GetWidth() / 2f, 0f));
 				}, 0.5f));
 			break;
 
 		case 14:
-                Hashtable condition2 = new Hashtable();
-                condition2[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.TutorialHints);
-                condition2[PopupProperty.Image] = Sprites.GetSpriteByName("icon_time_travel");
-                condition2[PopupProperty.Title] = "txt_prestige";
-                condition2[PopupProperty.Description] = "txt_prestige_unlock_popup_desc";
-                condition2[PopupProperty.ConfirmButton] = new ButtonFormat("txt_prestige_unlock_button_desc", OnStepCompletedAndNextImmediately);
-                PopupManager.Instance.ShowPopup(condition2);
+                Hashtable prestigeHint = new Hashtable();
+                prestigeHint[PopupProperty.Prefab] = PopupManager.Instance.GetPopupPrefab(PopupPrefab.TutorialHints);
+                prestigeHint[PopupProperty.Image] = Sprites.GetSpriteByName("icon_time_travel");
+                prestigeHint[PopupProperty.Title] = "txt_prestige";
+                prestigeHint[PopupProperty.Description] = "txt_prestige_unlock_popup_desc";
+                prestigeHint[PopupProperty.ConfirmButton] = new ButtonFormat("txt_prestige_unlock_button_desc", OnStepCompletedAndNextImmediately);
+                PopupManager.Instance.ShowPopup(prestigeHint);
                 GameSave.GeneralTutorial = step + 3;
                 GameSave.TaskTutorial = -1;
 			break;
@@ -470,15 +470,15 @@ public class TutorialController : SceneInstance<TutorialController> {
                     Button newButton = refButton.gameObject.CopyButton(currentStep.transform);
                     newButton.onClick.AddListener(OnStepCompletedAndNextImmediately);
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
-                    GameObject tempOb = (Resources.Load("Prefab/Effect/Alert") as GameObject).ToInstantiate(newButton.transform);
-                    RectTransform tempRT = tempOb.transform as RectTransform;
-                    tempRT.anchorMax = Vector2.one;
-                    tempRT.anchorMin = Vector2.one;
-                    tempRT.anchoredPosition = new Vector2(-3f, -3f);
-                    generalSheet.SetIndicator(temT.position
+                    var targetRect = newButton.transform as RectTransform;
+                    GameObject alert = (Resources.Load("Prefab/Effect/Alert") as GameObject).ToInstantiate(newButton.transform);
+                    RectTransform alertRect = alert.transform as RectTransform;
+                    alertRect.anchorMax = Vector2.one;
+                    alertRect.anchorMin = Vector2.one;
+                    alertRect.anchoredPosition = new Vector2(-3f, -3f);
+                    generalSheet.SetIndicator(targetRect.position
                                               , IndicatorDirection.Down
-                                              , new Vector3(temT.GetWidth() / 2f, 0f)
+                                              , new Vector3(targetRect.GetWidth() / 2f, 0f)
                                               , "txt_tutorial_text_7"
                                               , true);
                 }
@@ -500,10 +500,10 @@ public class TutorialController : SceneInstance<TutorialController> {
                         OnStepCompleted();
                     });
                     var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-                    var temT = newButton.transform as RectTransform;
+                    var targetRect = newButton.transform as RectTransform;
                     generalSheet.SetIndicator(newButton.transform.position
 					                         , IndicatorDirection.Right
-					                         , new Vector3(-temT.GetWidth() / 2f, 0f));
+					                         , new Vector3(-targetRect.GetWidth() / 2f, 0f));
                     // Ends the tutorial as soon as the pointer is shown, without waiting for the
                     // click.
                     EndOfRountineTutorial();
@@ -585,10 +585,10 @@ public class TutorialController : SceneInstance<TutorialController> {
 
 		currentStep = (Resources.Load("Tutorial/GeneralStep") as GameObject).ToInstantiateForUI(transform);
 		var generalSheet = currentStep.GetComponent<GeneralTutorialSheet>();
-		var temT = RageController.Instance.transform as RectTransform;
+		var targetRect = RageController.Instance.transform as RectTransform;
 		generalSheet.SetIndicator(RageController.Instance.transform.position
 		                          , IndicatorDirection.Down
-		                          , new Vector3(0f, temT.GetHeight() / 2f)
+		                          , new Vector3(0f, targetRect.GetHeight() / 2f)
 		                          , string.Empty
 		                          , false);
 		yield return new WaitForSeconds (3f);
