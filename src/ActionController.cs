@@ -60,7 +60,7 @@ public class ActionController : SceneInstance<ActionController>
 
     private bool isWaitingForNextMonster;
 
-	private IEnumerator thread;
+	private IEnumerator nextMonsterRoutine;
 
 	private int currentHeroId;
 
@@ -379,11 +379,11 @@ public class ActionController : SceneInstance<ActionController>
 				if (this.isWaitingForNextMonster)
 				{
 					Debug.Log("Error at kill monster cause duplicate monster.");
-					base.StopCoroutine(this.thread);
+					base.StopCoroutine(this.nextMonsterRoutine);
 				}
-				this.thread = this.NextMonster(0.33f);
+				this.nextMonsterRoutine = this.NextMonster(0.33f);
 				this.isWaitingForNextMonster = true;
-				base.StartCoroutine(this.thread);
+				base.StartCoroutine(this.nextMonsterRoutine);
 			}
 		}
 	}
@@ -473,7 +473,7 @@ public class ActionController : SceneInstance<ActionController>
 	{
 		if (this.isWaitingForNextMonster)
 		{
-			base.StopCoroutine(this.thread);
+			base.StopCoroutine(this.nextMonsterRoutine);
 			this.isWaitingForNextMonster = false;
 		}
 		GameSave.IsOnProgress = true;
@@ -484,7 +484,7 @@ public class ActionController : SceneInstance<ActionController>
 	{
 		if (this.isWaitingForNextMonster)
 		{
-			base.StopCoroutine(this.thread);
+			base.StopCoroutine(this.nextMonsterRoutine);
 			this.isWaitingForNextMonster = false;
 		}
 		DataCenter.Instance.QuitBoss();
@@ -744,7 +744,7 @@ public class ActionController : SceneInstance<ActionController>
 		{
 			string arg;
 			int id = data.Id;
-			if (id != 6)
+			if (id != FairyEffectData.CoinRainId)
 			{
                 arg = (data.Value * ((!data.VariableFormat.Equals("Percentage")) ? 1 : 100)).ToString();
 
@@ -994,8 +994,7 @@ public class ActionController : SceneInstance<ActionController>
 	private void GainConsolePoints(int credit, string productName, string message)
 	{
 		Debug.Log("Console Product: " + productName + " : " + credit);
-		Dictionary<string, CustomizationContentData> customizationContentDic = new Dictionary<string, CustomizationContentData>();
-		customizationContentDic = DataCenter.CustomizationContentDic;
+		Dictionary<string, CustomizationContentData> customizationContentDic = DataCenter.CustomizationContentDic;
 		string product;
 		if ((product = productName) != null)
 		{
@@ -1074,15 +1073,15 @@ public class ActionController : SceneInstance<ActionController>
 			if (product == "Customization_Set")
 			{
 				string name = "default";
-				using (Dictionary<string, CustomizationContentData>.Enumerator enumerator2 = customizationContentDic.GetEnumerator())
+				using (Dictionary<string, CustomizationContentData>.Enumerator enumerator = customizationContentDic.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						KeyValuePair<string, CustomizationContentData> current2 = enumerator2.Current;
-						if (current2.Value.SetID == credit)
+						KeyValuePair<string, CustomizationContentData> current = enumerator.Current;
+						if (current.Value.SetID == credit)
 						{
-							this.UnlockCustomizationFree(current2.Value);
-							name = current2.Value.Name;
+							this.UnlockCustomizationFree(current.Value);
+							name = current.Value.Name;
 						}
 					}
 				}

@@ -47,7 +47,7 @@ public class RageController : MonoBehaviour
 
     private float period = 30f;
 
-    private int noOfTap;
+    private int warmUpTapCount;
 
     private float increment = 0.0017f;
 
@@ -131,7 +131,7 @@ public class RageController : MonoBehaviour
         rightFlash.CrossFadeAlpha(0, 0, false);
     }
 
-    private void AlertTimer_OnCounting(float n, float m)
+    private void AlertTimer_OnCounting(float remainTime, float totalTime)
     {
 
     }
@@ -265,13 +265,13 @@ public class RageController : MonoBehaviour
         if (!charging)
         {
             tapTime += Time.deltaTime;
-            noOfTap += 1;
+            warmUpTapCount += 1;
             if (tapTime >= 1)
             {
                 charging = true;
                 tapTime = 0;
                 increment = 1 / noOfTaps;
-                noOfTap = 0;
+                warmUpTapCount = 0;
             }
         }
         if (charging)
