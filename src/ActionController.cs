@@ -68,7 +68,7 @@ public class ActionController : SceneInstance<ActionController>
 
 	private int activeSkillID;
 
-	private double cacheCurrenyIncrease;
+	private double cachedCurrencyIncrease;
 
 	public static GameModeType GameMode = GameModeType.Normal;
 
@@ -1177,7 +1177,7 @@ public class ActionController : SceneInstance<ActionController>
 	{
 		if (amount > 0.0)
 		{
-			this.cacheCurrenyIncrease += amount;
+			this.cachedCurrencyIncrease += amount;
 		}
 		else
 		{
@@ -1187,10 +1187,10 @@ public class ActionController : SceneInstance<ActionController>
 
 	private void GainMainCurrencyFromCache()
 	{
-		if (this.cacheCurrenyIncrease > 0.0)
+		if (this.cachedCurrencyIncrease > 0.0)
 		{
-			this.GainMainCurrencyImmediate(this.cacheCurrenyIncrease);
-			this.cacheCurrenyIncrease = 0.0;
+			this.GainMainCurrencyImmediate(this.cachedCurrencyIncrease);
+			this.cachedCurrencyIncrease = 0.0;
 		}
 	}
 

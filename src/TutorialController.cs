@@ -31,7 +31,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 	/// Guards event-driven steps so that repeated currency or monster events within one step start
 	/// that step only once. CompletedStep clears it.
 	/// </summary>
-	protected bool isTriger;
+	protected bool isTriggered;
 	protected bool pauseRountineTutorial = false;
 	protected GameObject currentStep;
 	protected GameObject extraUI;
@@ -61,34 +61,34 @@ public class TutorialController : SceneInstance<TutorialController> {
 	void OnMainCurrencyIncreased(double amount)
 	{
 		// Step 2 starts once the main hero's level-up becomes affordable.
-		if (step == 2 && !isTriger) {
+		if (step == 2 && !isTriggered) {
 			double price;
 			if(DataCenter.Instance.CheckMainHeroPrice(1, out price))
 			{
-				isTriger = true;
+				isTriggered = true;
                 SwitchToStep();
 			}
 		}
 		// Step 5 starts once hero 1 becomes affordable.
-		if (step == 5 && !isTriger) 
+		if (step == 5 && !isTriggered) 
 		{
 			double price;
 			if (DataCenter.Instance.CheckHeroPrice(1, 1,out price))
 			{
-				isTriger = true;
+				isTriggered = true;
                 SwitchToStep();
 			}
 		}
 		// Step 7 needs both the hero level required by active skill 0 and enough currency to pay
 		// its initial cost.
-		if(step == 7 && !isTriger)
+		if(step == 7 && !isTriggered)
 		{
 			ActiveSkillData skillData = DataCenter.ActiveSkillDataDic[0];
 
 			if(DataCenter.Instance.Vellafen.Level >= skillData.UnLockLevel
 			   && DataCenter.Instance.MainCurrency >= skillData.InitCost)
 			{
-				isTriger = true;
+				isTriggered = true;
 				SwitchToStep();
 			}
 		}
@@ -96,12 +96,12 @@ public class TutorialController : SceneInstance<TutorialController> {
 
 
 	void OnRelicsIncreased(long amount){
-		if(step == 11 && !isTriger)
+		if(step == 11 && !isTriggered)
 		{
             long price;
             if(DataCenter.Instance.CheckArtifactPrice(out price))
             {
-				isTriger = true;
+				isTriggered = true;
 				SwitchToStep();
 			}
 		}
@@ -110,14 +110,14 @@ public class TutorialController : SceneInstance<TutorialController> {
 	void OnMonsterGenerated(EnemyType type){
 		// Only normal monsters start the weak-point step. Killing one or leaving a boss battle
 		// with a normal type then completes it.
-		if (step == 4 && !isTriger && type == EnemyType.Normal) {
-			isTriger = true;
+		if (step == 4 && !isTriggered && type == EnemyType.Normal) {
+			isTriggered = true;
             SwitchToStep();
 		}
 	}
 
 	void OnMonsterBeKilled(EnemyType type){
-		// This handler does not check isTriger, so a kill during step 4 completes the step even if
+		// This handler does not check isTriggered, so a kill during step 4 completes the step even if
 		// the weak-point prompt was never shown.
 		if (step == 4 && type == EnemyType.Normal) {
 			OnStepCompleted();
@@ -133,9 +133,9 @@ public class TutorialController : SceneInstance<TutorialController> {
 	void OnHeroUpgraded(int id, int amount){
 		// Step 14 fires on the main hero's upgrades only after time travel is unlocked. If the
 		// level is above 500, the popup and the following step are skipped by saving step + 2.
-		if(step == 14 && !isTriger && id == 0 && DataCenter.Instance.CheckIsTimeTravelUnlocked()){
+		if(step == 14 && !isTriggered && id == 0 && DataCenter.Instance.CheckIsTimeTravelUnlocked()){
 			if(DataCenter.Instance.Vellafen.Level - 400 <= 100){
-				isTriger = true;
+				isTriggered = true;
 				SwitchToStep();
 			}
 			else
@@ -523,7 +523,7 @@ public class TutorialController : SceneInstance<TutorialController> {
 
 	protected void CompletedStep(){
 		step ++;
-		isTriger = false;
+		isTriggered = false;
 		DestroyCurrentStep();
 	}
 
