@@ -17,7 +17,7 @@ public class Stage
     {
         // The player resumes on the round after the last completed one, e.g. TotalRound 12 gives
         // round 13, capped at 3500.
-        currentRound = (ObscuredInt) Mathf.Min(GameSave.TotalRound + 1, GameSetting.MaxStage);
+        currentRound = Mathf.Min(GameSave.TotalRound + 1, GameSetting.MaxStage);
         CurrentIndexOfEnemy = GameSave.EnemyIndex;
         UpdateInfo();
         RefreshStage();
@@ -50,7 +50,7 @@ public class Stage
             GameAnalyticsManager.Instance.LogFirstSessionProgression("First Session Stage", currentStageRound.ToString());
         }
         // At the 3500 cap the round stays at 3500, so later calls replay that round.
-        currentRound = (ObscuredInt) Mathf.Min((int)currentRound + 1, GameSetting.MaxStage);
+        currentRound = Mathf.Min(currentRound + 1, GameSetting.MaxStage);
         CurrentIndexOfEnemy = 0;
         UpdateInfo();
         // True only when the new round starts a stage (rounds 1, 6, 11...), which is when the
@@ -70,7 +70,7 @@ public class Stage
     /// <summary>
     /// Rounds 1-5 are stage 1, 6-10 stage 2, and so on.
     /// </summary>
-    public int CurrentStage { get { return ((int)currentRound - 1) / 5 + 1; } }
+    public int CurrentStage { get { return (currentRound - 1) / 5 + 1; } }
 
     /// <summary>
     /// Each round within a stage uses its own boss slot, so BossIds needs at least five entries.
