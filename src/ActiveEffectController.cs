@@ -1130,13 +1130,13 @@ public class ActiveEffectController : GameSaveObject {
     private void PurchasePremiumCharacter(int id) {
         // Only id 19 grants a hero here.
         if (id == 19) {
-            if (SceneInstance<ActionController>.Instance.UpgradeHero(HeroData.NakoruruSkillId, 1)) {
+            if (SceneInstance<ActionController>.Instance.UpgradeHero(HeroData.NakoruruHeroId, 1)) {
                 // With no shop cell position cached, the effect plays at the battle centre. The
                 // cache is cleared after each use.
                 if( cachedShopCellPosition == Vector3.zero) {
                     cachedShopCellPosition = SceneInstance<InGameCoordinate>.Instance.BattleCenter;
                 }
-                SceneInstance<MainUIController>.Instance.HeroPurchasedEffect(HeroData.NakoruruSkillId, cachedShopCellPosition);
+                SceneInstance<MainUIController>.Instance.HeroPurchasedEffect(HeroData.NakoruruHeroId, cachedShopCellPosition);
                 cachedShopCellPosition = Vector3.zero;
             }
         }

@@ -71,7 +71,7 @@ public class GameController : SceneInstance<GameController>
         {
             return MainHeroPositionL * SizeOffset;
         }
-        else if (id == HeroData.NakoruruSkillId)
+        else if (id == HeroData.NakoruruHeroId)
         {
             return PremiumHeroPositionR;
         }
@@ -101,7 +101,7 @@ public class GameController : SceneInstance<GameController>
 
     public Transform GetHeroContainer(int id)
     {
-        if (id == HeroData.NakoruruSkillId)
+        if (id == HeroData.NakoruruHeroId)
         {
             return rightContainer;
         }

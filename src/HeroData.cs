@@ -11,7 +11,7 @@ public class HeroData
     /// <summary>
     /// The premium hero bought in the store (ShopItemData.Id_Nakoruru).
     /// </summary>
-    public const int NakoruruSkillId = 21;
+    public const int NakoruruHeroId = 21;
 
     #region  Read from table
 

@@ -61,7 +61,7 @@ public class HeroUpgradeButton : MultiButton
             buttons[i].SetApparenceActive(true);
         }
 
-        for (int i = Mathf.Max(1, activeButton); i < showingButton; ++i)
+        for (int i = Mathf.Max(1, activeButton); i < showingButtonCount; ++i)
         {
             buttons[i].SetApparenceActive(false);
         }

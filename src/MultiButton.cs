@@ -28,7 +28,7 @@ public abstract class MultiButton : MonoBehaviour
     /// </summary>
     protected abstract int GetActiveButtonCount();
 
-    protected int showingButton = 1; // 1 button is just main button
+    protected int showingButtonCount = 1; // 1 button is just main button
 
     public Button MainButton { get => buttons[0]; }
 
@@ -47,7 +47,7 @@ public abstract class MultiButton : MonoBehaviour
 
         // Set to the full count first so HideExtraButtons walks every extra button, whatever the
         // scene left active.
-        showingButton = buttons.Length;
+        showingButtonCount = buttons.Length;
         HideExtraButtons();
 
         holdDetectTimer.OnTimeIsUp += OnHoldEnd;
@@ -59,7 +59,7 @@ public abstract class MultiButton : MonoBehaviour
         // Skipped before Start, since the listeners and timers are not wired until then.
         if (isInit)
         {
-            showingButton = buttons.Length;
+            showingButtonCount = buttons.Length;
             HideExtraButtons();
             // No need to stop counting
         }
@@ -76,7 +76,7 @@ public abstract class MultiButton : MonoBehaviour
         if (buttons.Length > 1)
         {
             // While extras are showing, any tap restarts the hide countdown instead of toggling.
-            if (showingButton > 1)
+            if (showingButtonCount > 1)
             {
                 showingTimer.Reset();
             }
@@ -96,7 +96,7 @@ public abstract class MultiButton : MonoBehaviour
     protected virtual void OnButtonDown(AdvanceButton sender)
     {
         // Hold detection only runs while the extras are hidden; releasing before 0.3 s stops it.
-        if (showingButton == 1)
+        if (showingButtonCount == 1)
         {
             holdDetectTimer.Reset();
             holdDetectTimer.StartTimer();
@@ -120,8 +120,8 @@ public abstract class MultiButton : MonoBehaviour
             var activeButton = GetActiveButtonCount();
             // Shows one button past the active ones, capped at the array length; with 2 active of
             // 4, three are shown.
-            showingButton = Mathf.Min(activeButton + 1, buttons.Length);
-            ShowButton(showingButton);
+            showingButtonCount = Mathf.Min(activeButton + 1, buttons.Length);
+            ShowButton(showingButtonCount);
             UpdateActiveButton(activeButton);
 
             showingTimer.Reset();
@@ -138,11 +138,11 @@ public abstract class MultiButton : MonoBehaviour
     {
         // Only buttons below the current showing count are hidden, so that count must not be lower
         // than what is really active.
-        for (int i = 1; i < showingButton && i < buttons.Length; i++)
+        for (int i = 1; i < showingButtonCount && i < buttons.Length; i++)
         {
             buttons[i].gameObject.SetActive(false);
         }
-        showingButton = 1;
+        showingButtonCount = 1;
     }
 
     protected virtual void ShowButton(int count)
@@ -161,7 +161,7 @@ public abstract class MultiButton : MonoBehaviour
         }
 
         // Buttons that are shown but beyond the active count keep an inactive look.
-        for (int i = activeButton; i < showingButton; i++)
+        for (int i = activeButton; i < showingButtonCount; i++)
         {
             buttons[i].SetApparenceActive(false);
         }

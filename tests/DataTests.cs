@@ -20,7 +20,7 @@ public class DataTests : GameTest
 	{
 		for (int i = 0; i <= GameSetting.MaxHeroCount; i++)
 			Assert.Equal(i, DataCenter.HeroDataDic[i].Id);
-		Assert.Equal(HeroData.NakoruruSkillId, GameSetting.MaxHeroCount);
+		Assert.Equal(HeroData.NakoruruHeroId, GameSetting.MaxHeroCount);
 		Assert.Equal("E25", DataCenter.EnemyDataDic[25].PrefabName);
 		Assert.Equal(11, DataCenter.ArtifactDataDic[11].Id);
 		Assert.All(Constants(typeof(ShopItemData), "Id_"), id => Assert.Equal(id, DataCenter.ShopItemDic[id].Id));
@@ -89,7 +89,7 @@ public class DataTests : GameTest
 		Language.SwitchLanguage(LanguageCode.ENGLISH);
 		Assert.Equal("MAX", Language.Get("txt_max", "Game"));
 		Assert.Equal("Level Up +5 DPS", string.Format(Language.Get("txt_level_up_dps", "Game"), 5));
-		Assert.Equal("Nakoruru", Language.Get(DataCenter.HeroDataDic[HeroData.NakoruruSkillId].Name, "Game"));
+		Assert.Equal("Nakoruru", Language.Get(DataCenter.HeroDataDic[HeroData.NakoruruHeroId].Name, "Game"));
 		Assert.Equal("Nakoruru", Language.Find("txt_master_21"));
 		Assert.Equal("txt_no_such_key", Language.Get("txt_no_such_key", "Game"));
 		Assert.All(DataCenter.ArtifactDataDic.Values, a => Assert.NotEqual(a.Name, Language.Get(a.Name, "Artifact")));
